@@ -1,0 +1,551 @@
+namespace Renterel.BusinessLayer.IO.Export
+{
+    using System;
+    using System.Data;
+    using System.Globalization;
+    using Renterel.BusinessLayer;
+    using Renterel.BusinessLayer.RenterelObjects;
+    using CommonTypes;
+    using CommonTypes.Entities;
+    using MelriNor;
+    using MelriNor.Xml;
+
+    /// <summary>
+    /// Writes a bookkeeping administration as an XAF 3.2 audit file; the shared export flow lives
+    /// in AuditFileBase and this class fills in the XAF element names, codes and formats.
+    /// </summary>
+    internal class XAF : AuditFileBase
+	{
+		public string CompanyIdent ="";
+
+		public XAF(IxviVio bl, Renterel.BusinessLayer.RenterelObjects.Administratie admin) : base(bl, admin){}
+
+        protected override Document CreateBasicDocument()
+        {
+            Document doc = new Document("<auditfile/>");
+
+            const string schema = "http://www.w3.org/2001/XMLSchema-instance";
+            doc.Root.SetAttribute("xmlns", "http://www.auditfiles.nl/XAF/3.2");
+            doc.Root.SetAttribute("xmlns:xsi", schema); 
+            doc.Root.SetAttribute("schemaLocation", schema, "http://www.auditfiles.nl/XAF/3.2 XmlAuditfileFinancieel3.2.xsd");
+
+            return doc;
+        }
+   
+        //Mutaties van het journaal
+        protected void AddJournaalMutatie(Mutatie m, Node journal, int periodeNummer)
+        {
+            Node transaction = journal.AppendChild("transaction");
+
+            transaction.AppendChild("nr", m.ID.ToString());
+            transaction.AppendChild("desc", m.Description);
+            transaction.AppendChild("periodNumber", periodeNummer.ToString());//periodenummer is geen datum maar een nummer
+            transaction.AppendChild("trDt", _ToXAFDate(m.Datum.Value));//invoer datum
+            transaction.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));//bedrag in valuta administratie
+            // The indicator depends only on whether Credit is set, never on the sign of the
+            // amount. Amounts are written as absolute values, so this element alone carries the
+            // direction.
+            if (m.Credit != null)//Credit amount indicator. Possible values: 'C' = credit, 'D' = debit
+            {
+                transaction.AppendChild("amntTp", "C");
+            }
+            else
+            {
+                transaction.AppendChild("amntTp", "D");
+            }
+
+            Node line = transaction.AppendChild("trLine");
+
+            // The transaction and its single trLine share the mutation ID as their number, so each
+            // transaction always holds exactly one line.
+            line.AppendChild("nr", m.ID.ToString());   //uniek nummer van deze tranactieregel
+            line.AppendChild("accID", m.TgrNr.ToString());   //grootboekrekening
+            line.AppendChild("docRef", m.BoekNr.ToString());//factuurnummer
+            line.AppendChild("effDate", _ToXAFDate(m.Datum.Value));   //datum factuur
+            line.AppendChild("desc", m.Description);   //omschrijving transactie
+            line.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag)); //bedrag in valuta administratie
+            if (m.Credit != null) //Credit amount indicator. Possible values: 'C' = credit, 'D' = debit
+            {
+                line.AppendChild("amntTp", "C");
+            }
+            else
+            {
+                line.AppendChild("amntTp", "D");
+            }
+
+            // Only customer and supplier contra accounts get a custSupID, and here it is the Tgr
+            // code. The subledger lines below use RekNr instead.
+            if(m.Tgr.Type == RekeningkaartType.Debiteur || m.Tgr.Type == RekeningkaartType.Crediteur)
+            {
+                line.AppendChild("custSupID", m.Tgr.Code.ToString());   //Referentie van geboekte klant/leverancier
+            } 
+            
+            if(m.Type == MutatieType.AutomatischeInvoer || m.Type == MutatieType.Hoofdboek) 
+            {
+                line.AppendChild("invRef", m.BoekNr.ToString());
+            }
+
+            //Btw rekening
+			Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
+            BTWGroep btwGroep =null;
+            if (btwRekening!=null)
+            {
+                btwGroep=Admin.BTWGroep.Select(btwRekening.BTWCode);
+            }
+            if(btwGroep != null)
+            {
+                Node vatRec = line.AppendChild("vat");
+                vatRec.AppendChild("vatID", m.BTWCode.ToString());   //Rekeningnummer
+                vatRec.AppendChild("vatPerc",  _ToXAFDecimal(btwGroep.Percentage)); //%-Satz der Umsatzsteuer: z.B. 15, 07, 00 etc.
+                vatRec.AppendChild("vatAmnt", _ToXAFDecimal(m.AbsBtw)); // #decimal Umsatzsteuerbetrag in der Währung, in der das Konto geführt wird
+                
+                //Credit-/DebitIndicator
+                if(m.Credit!=null)
+                {
+                    vatRec.AppendChild("vatAmntTp", "C");
+                }
+                else
+                {
+                    vatRec.AppendChild("vatAmntTp", "D");
+                }
+            }
+
+            //Als valuta afwijkt van de administratie dan ook het originele bedrag en valuta tonen
+            if (m.OriginalValuta != Admin.AdminValuta)
+            {
+                Node currency = line.AppendChild("currency");
+                currency.AppendChild("curCode", m.OriginalValuta);	//valuta
+                currency.AppendChild("curAmnt", _ToXAFDecimal(m.OriginalBedrag));	//bedrag in originele valuta
+            }
+        }
+
+        /// <summary>
+        /// Writes one subledger line for a mutation. trNr and trLineNr both reuse the mutation ID,
+        /// so they match the nr values written by AddJournaalMutatie for the same mutation.
+        /// </summary>
+        protected void AddSubledgerMutatie(Mutatie m, Node subLedger)
+        {
+            Node sbLine = subLedger.AppendChild("sbLine");
+            sbLine.AppendChild("nr", m.ID.ToString());   //Uniek nummer van de afboeking
+			sbLine.AppendChild("jrnID", m.TgrNr.ToString());
+            sbLine.AppendChild("trNr", m.ID.ToString());
+            sbLine.AppendChild("trLineNr", m.ID.ToString());
+            sbLine.AppendChild("desc", m.Description);
+            sbLine.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));
+            //Credit-/DebitIndicator
+            if(m.Credit != null)
+            {
+                sbLine.AppendChild("amntTp", "C");
+            }
+            else
+            {
+                sbLine.AppendChild("amntTp", "D");
+            }
+            sbLine.AppendChild("custSupID", m.RekNr.ToString()); //oude referentieveld voor rekening nummer van debiteur crediteur ( nu TgrNr )
+            sbLine.AppendChild("invRef", m.BoekNr.ToString());
+            sbLine.AppendChild("invPurSalTp", _ToXAFPurchaseSalesType(m)); //indicator of the item was a “P” = purchase or an “S” = sales
+            sbLine.AppendChild("invTp", this.IsCreditFactuur(m) ? "C" : "D");//“C” = credit invoice or a “D” = debet invoice.
+            // Datum.Value is read without a check here and in the journal line, so every exported
+            // mutation needs a date.
+            sbLine.AppendChild("invDt", _ToXAFDate(m.Datum.Value));
+            sbLine.AppendChild("mutTp", _ToXAFMutationType(m.Type));
+
+            //Btw rekening
+			Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
+            BTWGroep btwGroep =null;
+            if (btwRekening!=null)
+            {
+                btwGroep=Admin.BTWGroep.Select(btwRekening.BTWCode);
+            }
+            if(btwGroep != null)
+            {
+                Node vatRec = sbLine.AppendChild("vat");
+                vatRec.AppendChild("vatID", m.BTWCode.ToString());   //Rekeningnummer
+                vatRec.AppendChild("vatPerc",  _ToXAFDecimal(btwGroep.Percentage)); //%-Satz der Umsatzsteuer: z.B. 15, 07, 00 etc.
+                vatRec.AppendChild("vatAmnt", _ToXAFDecimal(m.AbsBtw)); // #decimal Umsatzsteuerbetrag in der Währung, in der das Konto geführt wird
+                
+                //Credit-/DebitIndicator
+                if(m.Credit!=null)
+                {
+                    vatRec.AppendChild("vatAmntTp", "C");
+                }
+                else
+                {
+                    vatRec.AppendChild("vatAmntTp", "D");
+                }
+            }
+
+            //Als valuta afwijkt van de administratie dan ook het originele bedrag en valuta tonen
+            if (m.OriginalValuta != Admin.AdminValuta)
+            {
+                Node currency = sbLine.AppendChild("currency");
+                currency.AppendChild("curCode", m.OriginalValuta);	//valuta
+                currency.AppendChild("curAmnt", _ToXAFDecimal(m.OriginalBedrag));	//bedrag in originele valuta
+            }
+        }
+
+        //Debiteuren en crediteuren ophalen
+        protected void CreateCustSupSection(Node company)
+        {
+            BL.SetProgressFeedbackAction(99999, "Debiteuren en crediteuren");
+
+            // With no customers or suppliers, the customersSuppliers element is left out entirely
+            // instead of being written empty.
+            if (DebCreds.Count > 0)
+            {
+                Node custSup = company.AppendChild("customersSuppliers");
+
+                foreach (DebCred debCred in DebCreds)
+                {
+                    Rekeningkaart rekKaart = null;
+                    // The debtor cards are searched first and the creditor cards only on a miss,
+                    // so a code present in both is typed as a customer. Entries found in neither
+                    // are skipped.
+                    rekKaart = DebKaarten.FindCode(debCred.Code.ToString());
+                    if (rekKaart == null)
+                    {
+                        rekKaart = CredKaarten.FindCode(debCred.Code.ToString());
+                    }
+
+                    if (rekKaart != null)
+                    {
+                        Node custSupecord =custSup.AppendChild("customerSupplier");//verplicht
+
+                        custSupecord.AppendChild("custSupID", debCred.Code.ToString());//rekeningnummer verplicht
+                        custSupecord.AppendChild("custSupName", debCred.Naam);//naam verplicht
+
+                        // Contact, phone, VAT number, type, address and bank account are written
+                        // only when a main address exists; without one the record holds just the
+                        // ID and name.
+                        if (debCred.Adres != null)
+                        {
+                            if (debCred.Adres.Naam2 != null && debCred.Adres.Naam2.Length > 0)
+                            {
+                                custSupecord.AppendChild("contact", debCred.Adres.Naam2);
+                            }
+                            custSupecord.AppendChild("telephone", debCred.Adres.Tel);
+                            custSupecord.AppendChild("fax", debCred.Adres.Fax);
+                            custSupecord.AppendChild("eMail", debCred.Adres.Mail);
+
+                            custSupecord.AppendChild("taxRegIdent", debCred.BTWNummer);
+
+                            // custSupTp is "C" only for a debtor card; anything else found falls
+                            // through to "S".
+                            if(rekKaart.Type == RekeningkaartType.Debiteur)
+                            {
+                                custSupecord.AppendChild("custSupTp", "C");
+                            }
+                            else
+                            {
+                                custSupecord.AppendChild("custSupTp", "S");
+                            }
+
+                            AddDCAdress(custSupecord, debCred);
+
+                            custSupecord.AppendChild("bankAccount").AppendChild("bankAccNr", debCred.RekeningNr);
+                        }
+                    }
+                }
+            }
+        }
+
+        //Rekeningkaarten ophalen
+        protected void CreateGeneralLedgerSection(Node company)
+        {
+            Node generalLedger = company.AppendChild("generalLedger");
+
+            BL.SetProgressFeedbackAction(99999, "Rekeningkaarten");
+
+            foreach (Rekeningkaart rkaart in Admin.Rekeningschema.Rekeningschema)
+            {
+				// Accounts of type Overig are excluded from the general ledger, so no
+				// ledgerAccount is written for them.
+				if (rkaart.Type != RekeningkaartType.Overig)
+                {
+                    Node kaart = generalLedger.AppendChild("ledgerAccount");
+                    kaart.AppendChild("accID", rkaart.Code.ToString());//rekeningnummer
+                    // The description is cut to the first 999 characters.
+                    kaart.AppendChild("accDesc", StringOps.Left(rkaart.Description, 999));//Omschrijving van de rekening. 
+                    kaart.AppendChild("accTp", this._ToXAFAccountType(rkaart.BalansVW));//P = Profit and Loss Item B = Balance Sheet Item
+                    // subelement vat bewaren we niet
+                }
+            }
+        }
+
+        protected void CreateVATSection(Node company)
+        {
+            BL.SetProgressFeedbackAction(99999, "BTW Groepen");
+
+            Node vatCodes = company.AppendChild("vatCodes");
+
+            // VAT codes are taken from the VAT accounts in the chart of accounts. An account whose
+            // group cannot be found adds nothing.
+            foreach (Rekeningkaart rek in Admin.Rekeningschema.GetAllType(RekeningkaartType.BTWRekening))
+            {
+                BTWGroep btwCode = Admin.BTWGroep.Select(rek.BTWCode);
+                if (btwCode != null)
+                {
+                    Node code = vatCodes.AppendChild("vatCode");
+                    code.AppendChild("vatID", btwCode.Code.ToString());   // de niet-unieke sleutel tbv rapportage en boekingen
+                    code.AppendChild("vatDesc", btwCode.Description);//Omschrijving van btw-code
+
+                    // The type text in the group's extra data decides between the pay and claim
+                    // account elements. Any other value gives a vatCode with neither account.
+                    if(btwCode.Extra.Root.GetText("type") == "afdragen")
+                    {
+                        code.AppendChild("vatToPayAccID", rek.Code.ToString());   // Rekeningnummer - rekeningschema
+                    }
+                    else if(btwCode.Extra.Root.GetText("type") == "vorderen")
+                    {
+                        code.AppendChild("vatToClaimAccID", rek.Code.ToString());
+                    }
+                }
+            }
+        }
+
+        //Periodes voor een periode
+        protected void CreatePeriodSection(Node company, int periodeNummer)
+        {
+            BL.SetProgressFeedbackAction(99999, "Periodes");
+
+            //huidige boekjaar moet binnen komen!
+            Node period = company.AppendChild("periods").AppendChild("period");
+            period.AppendChild("periodNumber", periodeNummer.ToString());
+            period.AppendChild("periodDesc", this.Boekjaar.Description);// Text Enige vrij definieerbare omschrijving die bij elke periode wordt weergegeven
+            period.AppendChild("startDatePeriod",  _ToXAFDate(Boekjaar.StartDatum.Value));//Startdatum van een periode (incl. dag)
+            period.AppendChild("endDatePeriod", _ToXAFDate(Boekjaar.EindDatum.Value));//Einddatum van een periode (incl. dag)
+        }
+
+
+
+        //Mutaties van het openstaande posten
+        protected void AddOBSubledgerMutatie(Mutatie m, Node subLedger)
+        {
+            // Open items reuse the mutation ID for both nr and obLineNr.
+            Node obSbLine = subLedger.AppendChild("obSbLine");
+            obSbLine.AppendChild("nr", m.ID.ToString());   //Uniek nummer van de openstaande post
+            obSbLine.AppendChild("obLineNr", m.ID.ToString());
+            obSbLine.AppendChild("desc", m.Description);
+            obSbLine.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));
+            //Credit-/DebitIndicator
+            if(m.Credit != null)
+            {
+                obSbLine.AppendChild("amntTp", "C");
+            }
+            else
+            {
+                obSbLine.AppendChild("amntTp", "D");
+            }
+            obSbLine.AppendChild("custSupID", m.RekNr.ToString()); //oude referentieveld voor rekening nummer van debiteur crediteur ( nu TgrNr )
+            obSbLine.AppendChild("invRef", m.BoekNr.ToString());
+            obSbLine.AppendChild("invPurSalTp", _ToXAFPurchaseSalesType(m)); //indicator of the item was a “P” = purchase or an “S” = sales
+            obSbLine.AppendChild("invTp", this.IsCreditFactuur(m) ? "C" : "D");//“C” = credit invoice or a “D” = debet invoice.
+            obSbLine.AppendChild("invDt", _ToXAFDate(m.Datum.Value));
+            obSbLine.AppendChild("mutTp", _ToXAFMutationType(m.Type));
+        }
+
+        protected bool IsCreditFactuur(Mutatie m)
+        {
+            // A mutation counts as a credit invoice when the booking runs against the normal side
+            // of the customer or supplier account: D on a customer via Rek, C on a customer via
+            // Tgr, and the reverse for suppliers. Rek and Tgr must both be non-null, because every
+            // branch reads their Type.
+            if( (m.Rek.Type == RekeningkaartType.Debiteur && m.DC == 'D') ||
+                (m.Tgr.Type == RekeningkaartType.Debiteur && m.DC == 'C') ||
+                (m.Rek.Type == RekeningkaartType.Crediteur && m.DC == 'C') ||
+                (m.Tgr.Type == RekeningkaartType.Crediteur && m.DC == 'D') )
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        //adres ophalen verzendadres en factuuradres falen terug op adres.
+        protected void AddDCAdress(Node custSup, DebCred dc)
+        {
+            if (dc.AdresVerzend != null)
+            {
+                Node streetAddress = custSup.AppendChild("streetAddress");
+                // A non-empty Format string replaces the separate fields and goes into streetname
+                // as the whole address text.
+                if (dc.AdresVerzend.Format == null || (dc.AdresVerzend.Format != null && dc.AdresVerzend.Format.Length == 0))
+                {
+                    streetAddress.AppendChild("streetname", dc.AdresVerzend != null ? dc.AdresVerzend.Adres : "");
+                    // property is always written empty.
+                    streetAddress.AppendChild("property", StringOps.Left("", 20));
+                    streetAddress.AppendChild("city", dc.AdresVerzend != null ? dc.AdresVerzend.Plaats : "");
+                    streetAddress.AppendChild("postalCode", dc.AdresVerzend != null ? dc.AdresVerzend.Postcode : "");
+                    streetAddress.AppendChild("region", dc.AdresVerzend != null ? StringOps.Left(dc.AdresVerzend.Staat, 20) : "");
+                }
+                else
+                {
+                    streetAddress.AppendChild("streetname", dc.AdresVerzend.Format);
+                }
+
+                // The invoice address is only considered when a shipping address exists. Without a
+                // shipping address only the main address is written, as streetAddress.
+                if (dc.AdresFactuur != null)
+                {
+                    Node postalAddress = custSup.AppendChild("postalAddress");
+                    if (dc.AdresFactuur.Format == null || (dc.AdresFactuur.Format != null && dc.AdresFactuur.Format.Length == 0))
+                    {
+                        postalAddress.AppendChild("streetname", dc.AdresFactuur != null ? dc.AdresFactuur.Adres : "");
+                        postalAddress.AppendChild("city", dc.AdresFactuur != null ? dc.AdresFactuur.Plaats : "");
+                        postalAddress.AppendChild("postalCode", dc.AdresFactuur != null ? dc.AdresFactuur.Postcode : "");
+                        postalAddress.AppendChild("region", dc.AdresFactuur != null ? StringOps.Left(dc.AdresFactuur.Staat, 20) : "");
+                    }
+                    else
+                    {
+                        postalAddress.AppendChild("streetname", dc.AdresFactuur.Format);
+                    }
+                }
+            }
+            else if (dc.Adres != null)
+            {
+                Node streetAddress = custSup.AppendChild("streetAddress");
+                if (dc.Adres.Format == null || (dc.Adres.Format != null && dc.Adres.Format.Length == 0))
+                {
+                    streetAddress.AppendChild("streetname", dc.Adres != null ? dc.Adres.Adres : "");
+                    streetAddress.AppendChild("city", dc.Adres != null ? dc.Adres.Plaats : "");
+                    streetAddress.AppendChild("postalCode", dc.Adres != null ? dc.Adres.Postcode : "");
+                    streetAddress.AppendChild("region", dc.Adres != null ? StringOps.Left(dc.Adres.Staat, 20) : "");
+                }
+                else
+                {
+                    streetAddress.AppendChild("streetname", dc.Adres.Format);
+                }
+            }
+        }
+
+        protected string _ToXAFDate(DateTime dt)
+        {
+            // Keeps the first 10 characters of the XML date, which is the yyyy-MM-dd date part
+            // without time or zone.
+            return StringOps.SubString(Conversions.ToXmlDate(dt), 0, 10);
+        }
+
+        protected string _ToXAFDecimal(CommonTypes.Entities.Decimal value)
+        {
+            // A null amount becomes an empty string, so the element is still written, just without
+            // content.
+            if (value == null)
+            {
+                return "";
+            }
+            else
+            {
+                return _ToXAFDecimal(value.Value);
+            }
+        }
+
+        protected string _ToXAFDecimal(CommonTypes.Entities.Money value)
+        {
+            if (value == null)
+            {
+                return "";
+            }
+            else
+            {
+                return _ToXAFDecimal(value.Value);
+            }
+        }
+
+        protected string _ToXAFDecimal(decimal value)
+        {
+            // Always uses a dot and two decimals whatever the machine's culture: 1234.5 becomes
+            // "1234.50", and -3 becomes "-3.00".
+            return value.ToString("0.00", CultureInfo.InvariantCulture);
+        }
+
+        protected string _ToXAFAccountType(BalansVW bvwType)
+        {
+            switch (bvwType)
+            {
+                // Any value not listed here, just like WV_, maps to "M".
+                case BalansVW.WV_:
+                    return "M";
+                case BalansVW.ResultaatrekeningW:
+                    return "B";
+                case BalansVW.ResultaatrekeningV:
+                    return "P";
+                default:
+                    return "M";
+            }
+        }
+
+        protected string _ToXAFPurchaseSalesType(Mutatie m)
+        {
+            // Any customer on either side makes the line a sale ("S"), even when the other side is
+            // a supplier; every other combination, including no customer or supplier at all, is
+            // reported as a purchase ("P").
+            if (m.Rek.Type == RekeningkaartType.Debiteur || m.Tgr.Type == RekeningkaartType.Debiteur)
+            {
+                return "S";
+            }
+            else
+            {
+                return "P";
+            }
+        }
+
+        /// <summary>
+        /// Maps customer accounts to "CU", supplier accounts to "SU" and every other type to "ZZ".
+        /// </summary>
+        protected string _ToXAFSubledgerType(RekeningkaartType rekType)
+        {
+            switch (rekType)
+            {
+                case RekeningkaartType.Debiteur:
+                    return "CU";
+                case RekeningkaartType.Crediteur:
+                    return "SU";
+                default:
+                    return "ZZ";
+            }
+        }
+
+        /// <summary>
+        /// Automatic input maps to "I", general ledger to "P" and every other mutation type to "Z".
+        /// </summary>
+        protected string _ToXAFMutationType(MutatieType mutType)
+        {
+            switch (mutType)
+            {
+                case MutatieType.AutomatischeInvoer:
+                    return "I";
+                case MutatieType.Hoofdboek:
+                    return "P";
+                default:
+                    return "Z";
+            }
+        }
+
+        protected override string _ToJournalType(RekeningkaartType rekType)
+        {
+            switch (rekType)
+            {
+                case RekeningkaartType.Bank:
+                    return "B";
+                case RekeningkaartType.Grootboek:
+                case RekeningkaartType.BTWRekening:
+                case RekeningkaartType.Omschrijving:
+                case RekeningkaartType.Overig:
+                    return "M";
+                case RekeningkaartType.Omzetrekening:
+                    return "O";
+                case RekeningkaartType.Provisie:
+                case RekeningkaartType.ProvisieCumulatief:
+                    return "P";
+                case RekeningkaartType.Waarborgsom:
+                case RekeningkaartType.WaarborgsomCumulatief:
+                    return "S";
+                // Customer and supplier accounts share the default journal type "Z".
+                case RekeningkaartType.Debiteur:
+                case RekeningkaartType.Crediteur:
+                default:
+                    return "Z";
+            }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Globalization;
+using Renterel.BusinessLayer.RenterelObjects;
+using CommonTypes.Entities;
+using MelriNor;
+using Microsoft.VisualBasic.FileIO;
+
+namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
+{
+    /// <summary>
+    /// Importeren van Bankmutaties.
+    /// Formaat: ING
+    /// </summary>
+    public class TBImportCSVING : TBImportCSV
+    {
+        #region Constructor
+
+        public TBImportCSVING(Administratie blRoot) : base(blRoot)
+        {
+        }
+
+        #endregion //Constructor
+
+        #region Public Methods
+
+        #endregion //Public Methods
+
+        #region Protected Methods
+
+        /// <summary>
+        /// Maak de Banktransacties.
+        /// </summary>
+        /// <param name="settings"></param>
+        /// <returns></returns>
+        protected override BankMutatieCollection MaakBankMutaties(BankSettings settings)
+        {
+            BankMutatieCollection bms = new BankMutatieCollection();
+
+            // An empty collection is returned when the file does not pass TestFile.
+            if (!TestFile(settings.FileName)) return bms;
+
+            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
+            {
+                parser.SetDelimiters(new string[] { "," });
+                parser.HasFieldsEnclosedInQuotes = true;
+
+                // Every line, including the first, becomes a mutation; the file is expected to
+                // have no header row.
+                while (parser.PeekChars(1) != null)
+                {
+                    string[] fields = parser.ReadFields();
+                    // Rows are appended, so the collection keeps the file order.
+                    bms.Add(MaakBankMutatie(fields));
+                }
+            }
+            return bms;
+        }
+
+        /// <summary>
+        /// Maak de Banktransactie uit de String[]
+        /// </summary>
+        /// <param name="data"></param>
+        /// <returns></returns>
+        protected override BankMutatie MaakBankMutatie(string[] data)
+        {
+            BankMutatie bm = new BankMutatie();
+            bm.Rek = data[0];
+            bm.ValutaDatum = ToDate(data[1]);
+            bm.TypeCode = data[2].Trim();
+            // Columns 3, 6 and 9 are not read; each row needs at least 12 fields.
+            bm.Tgr = data[4];
+            bm.TgrNaam = data[5].Trim();
+            // The debit/credit indicator is in column 8 and the amount in column 7.
+            bm.AfBij = ToDC(data[8]);
+            // A debit is stored negative and a credit positive, the opposite of the other CSV
+            // importers.
+            if (bm.AfBij == "af")
+                bm.Bedrag = -Conversions.StringToDecimal(data[7], ',');
+            else
+                bm.Bedrag = Conversions.StringToDecimal(data[7], ',');
+            bm.Description = data[10].Trim();
+            bm.Valuta = data[11];
+            return bm;
+        }
+
+        /// <summary>
+        /// Omzetten datum.
+        /// Formaat: yyyymmdd
+        /// </summary>
+        /// <param name="date"></param>
+        /// <returns></returns>
+        protected override Date ToDate(string date)
+        {
+            // Expects yyyymmdd, e.g. "20131231" becomes "31122013" before conversion.
+            string year = date.Substring(0, 4);
+            string month = date.Substring(4, 2);
+            string day = date.Substring(6, 2);
+
+            DateTime? dt = Conversions.StringToDate(day + month + year);
+            if (dt.HasValue)
+                return new Date(dt.Value);
+
+            return base.ToDate(date);
+        }
+
+        /// <summary>
+        /// Af of Bij.
+        /// </summary>
+        /// <param name="data"></param>
+        /// <returns></returns>
+        protected override string ToDC(string data)
+        {
+            switch (data.ToUpper(CultureInfo.InvariantCulture))
+            {
+                // Both the full words and their first letters are accepted, in any case.
+                case "AF":
+                case "A":
+                    return "af";
+
+                case "BIJ":
+                case "B":
+                    return "bij";
+            }
+            // An unknown value gives an empty string and the amount is then stored positive.
+            return "";
+        }
+
+        #endregion //Protected Methods
+    }
+}

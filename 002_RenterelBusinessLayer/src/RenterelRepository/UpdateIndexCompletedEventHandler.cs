@@ -1,0 +1,8 @@
+#pragma warning disable 1591
+
+namespace Renterel.BusinessLayer.RenterelRepository {
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.5420")]
+    public delegate void UpdateIndexCompletedEventHandler(object sender, System.ComponentModel.AsyncCompletedEventArgs e);
+}
+
+#pragma warning restore 1591

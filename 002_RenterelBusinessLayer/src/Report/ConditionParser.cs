@@ -1,0 +1,20 @@
+using Renterel.BusinessLayer.RenterelObjects;
+using CommonTypes.TypedLists;
+using MelriNor;
+
+namespace Renterel.BusinessLayer.Report
+{
+    /// <summary>
+    /// Has only an empty constructor and no members.
+    /// </summary>
+    public class ConditionParser
+    {
+        #region Constructors
+
+        public ConditionParser()
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,160 @@
+using Renterel.DataLayer;
+using CommonTypes.Clauses;
+using CommonTypes.Entities;
+namespace Renterel.DataLayer.Tables.SQLite
+{
+	/// <summary>
+	/// Turns generic query clauses on invoice fields into SQLite column expressions on [factuur];
+	/// any entity not listed here falls through to the base processor.
+	/// </summary>
+	internal abstract class FactuurQueryProcessorSQLiteBase : QueryProcessor
+	{
+		#region Protected Methods
+
+		/// <summary>
+		/// Builds a WHERE fragment for one clause. Datum and debxml pass true as the extra
+		/// argument, unlike the other columns.
+		/// </summary>
+		public override string ProcessClauseEntity(Clause clause, SearchCommand batchCmd)
+		{
+			switch (clause.Entity)
+			{
+				case ClauseEntity.FactuurID:
+					return new WhereClause("[factuur].id", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurNummer:
+					return new WhereClause("[factuur].[nummer]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurDatum:
+					return new WhereClause("[factuur].[datum]", clause.MatchType, clause.Value, true).ToString();
+				case ClauseEntity.FactuurLock:
+					return new WhereClause("[factuur].[lock]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurDeleted:
+					return new WhereClause("[factuur].[deleted]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurDoorgeboekt:
+					return new WhereClause("[factuur].[doorgeboekt]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurBoekjaar:
+					return new WhereClause("[factuur].[boekjaar]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurType:
+					return new WhereClause("[factuur].[type]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurExtNummer:
+					return new WhereClause("[factuur].[extnummer]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.FactuurDebXml:
+					return new WhereClause("[factuur].[debxml]", clause.MatchType, clause.Value, true).ToString();
+				case ClauseEntity.FactuurSubType:
+					return new WhereClause("[factuur].[subtype]", clause.MatchType, clause.Value).ToString();
+				default:
+					return base.ProcessClauseEntity(clause, batchCmd);
+			}
+		}
+
+		/// <summary>
+		/// Adds an ORDER BY term for the entity. " desc" is appended only for descending order, so
+		/// ascending relies on SQLite's default.
+		/// </summary>
+		protected override void ProcessOrderEntity(OrderBy item, SearchCommand batchCmd)
+		{
+			string directionValue = "";
+			if (item.SortingOrder == Direction.DescendingOrder)
+			{
+				directionValue = " desc";
+			}
+			switch (item.Entity)
+			{
+				case ClauseEntity.FactuurID:
+					batchCmd.OrderFields.Add("[factuur].id" + directionValue);
+					break;
+				case ClauseEntity.FactuurNummer:
+					batchCmd.OrderFields.Add("[factuur].[nummer]" + directionValue);
+					break;
+				case ClauseEntity.FactuurDatum:
+					// Datum and debxml sort with COLLATE NOCASE, so text values compare without
+					// regard to letter case.
+					batchCmd.OrderFields.Add("[factuur].[datum] COLLATE NOCASE" + directionValue);
+					break;
+				case ClauseEntity.FactuurLock:
+					batchCmd.OrderFields.Add("[factuur].[lock]" + directionValue);
+					break;
+				case ClauseEntity.FactuurDeleted:
+					batchCmd.OrderFields.Add("[factuur].[deleted]" + directionValue);
+					break;
+				case ClauseEntity.FactuurDoorgeboekt:
+					batchCmd.OrderFields.Add("[factuur].[doorgeboekt]" + directionValue);
+					break;
+				case ClauseEntity.FactuurBoekjaar:
+					batchCmd.OrderFields.Add("[factuur].[boekjaar]" + directionValue);
+					break;
+				case ClauseEntity.FactuurType:
+					batchCmd.OrderFields.Add("[factuur].[type]" + directionValue);
+					break;
+				case ClauseEntity.FactuurExtNummer:
+					batchCmd.OrderFields.Add("[factuur].[extnummer]" + directionValue);
+					break;
+				case ClauseEntity.FactuurDebXml:
+					batchCmd.OrderFields.Add("[factuur].[debxml] COLLATE NOCASE" + directionValue);
+					break;
+				case ClauseEntity.FactuurSubType:
+					batchCmd.OrderFields.Add("[factuur].[subtype]" + directionValue);
+					break;
+				// Created and Modified are shared entities, mapped here to this table's own
+				// columns so they resolve against [factuur].
+				case ClauseEntity.Created:
+					batchCmd.OrderFields.Add("[factuur].[created]" + directionValue);
+					break;
+				case ClauseEntity.Modified:
+					batchCmd.OrderFields.Add("[factuur].[modified]" + directionValue);
+					break;
+				default:
+					base.ProcessOrderEntity(item, batchCmd);
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Adds a GROUP BY column for the entity. Grouping does not handle Created or Modified
+		/// here, so those fall through to the base processor.
+		/// </summary>
+		protected override void ProcessGroupByEntity(GroupBy item, SearchCommand batchCmd)
+		{
+			switch (item.Entity)
+			{
+				case ClauseEntity.FactuurID:
+					batchCmd.GroupFields.Add("[factuur].id");
+					break;
+				case ClauseEntity.FactuurNummer:
+					batchCmd.GroupFields.Add("[factuur].[nummer]");
+					break;
+				case ClauseEntity.FactuurDatum:
+					batchCmd.GroupFields.Add("[factuur].[datum]");
+					break;
+				case ClauseEntity.FactuurLock:
+					batchCmd.GroupFields.Add("[factuur].[lock]");
+					break;
+				case ClauseEntity.FactuurDeleted:
+					batchCmd.GroupFields.Add("[factuur].[deleted]");
+					break;
+				case ClauseEntity.FactuurDoorgeboekt:
+					batchCmd.GroupFields.Add("[factuur].[doorgeboekt]");
+					break;
+				case ClauseEntity.FactuurBoekjaar:
+					batchCmd.GroupFields.Add("[factuur].[boekjaar]");
+					break;
+				case ClauseEntity.FactuurType:
+					batchCmd.GroupFields.Add("[factuur].[type]");
+					break;
+				case ClauseEntity.FactuurExtNummer:
+					batchCmd.GroupFields.Add("[factuur].[extnummer]");
+					break;
+				case ClauseEntity.FactuurDebXml:
+					batchCmd.GroupFields.Add("[factuur].[debxml]");
+					break;
+				case ClauseEntity.FactuurSubType:
+					batchCmd.GroupFields.Add("[factuur].[subtype]");
+					break;
+				default:
+					base.ProcessGroupByEntity(item, batchCmd);
+					break;
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,25 @@
+using CommonTypes.Clauses;
+using MelriNor.Data;
+
+namespace Renterel.DataLayer.Tables.SQLite
+{
+    internal class RekeningkaartQueryProcessorSQLite : RekeningkaartQueryProcessorSQLiteBase
+    {
+        public override string ProcessClauseEntity(Clause clause, SearchCommand batchCmd)
+        {
+            switch (clause.Entity)
+            {
+                case ClauseEntity.RekSubIds:
+                    if (clause.MatchType == ClauseMatchType.In)
+                        return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + clause.Value.ToString() + ")))";
+                    break;
+                case ClauseEntity.RekSubSubIds:
+                    if (clause.MatchType == ClauseMatchType.In)
+                        return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + clause.Value.ToString() + ")))";
+                    break;
+            }
+            // Other match types for these two entities fall through to the base processor.
+            return base.ProcessClauseEntity(clause, batchCmd);
+        }
+    }
+}

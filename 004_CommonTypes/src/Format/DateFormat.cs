@@ -1,0 +1,15 @@
+using CommonTypes.Feedback;
+using MelriNor.Generics;
+using System.Windows.Forms;
+
+namespace CommonTypes.Format
+{
+  /// <summary>
+  /// Order of day and month in dates.
+  /// </summary>
+  public enum DateFormat
+  {
+    dmy,
+    mdy
+  }
+}
