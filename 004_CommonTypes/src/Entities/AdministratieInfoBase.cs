@@ -5,12 +5,9 @@ using System.Text;
 using System.Globalization;
 using MelriNor;
 using MelriNor.Data;
-using CommonTypes.Controls;
-using CommonTypes; using CommonTypes.Helpers;
+using CommonTypes;
 using CommonTypes.Entities;
-using CommonTypes.ApplicationSettings;
 using CommonTypes.Clauses;
-using CommonTypes.Serialization;
 
 namespace CommonTypes.Entities
 {

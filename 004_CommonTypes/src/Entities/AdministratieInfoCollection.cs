@@ -21,12 +21,12 @@ namespace CommonTypes.Entities
     public AdministratieInfoCollection(IntCollection ids)
     {
       foreach (int id in ids)
-        This.Add(new AdministratieInfo(id));
+        g.Add(new AdministratieInfo(id));
     }
 
     public AdministratieInfoCollection(AdministratieInfo item) : this() { Add(item); }
 
-    public AdministratieInfo this[Int32 index] { get { return (AdministratieInfo)This[index]; } set { This[index] = value; } }
+    public AdministratieInfo this[Int32 index] { get { return (AdministratieInfo)g[index]; } set { g[index] = value; } }
 
     /// <summary>
     /// Hides the untyped base Add so only AdministratieInfo items go in.
@@ -42,7 +42,7 @@ namespace CommonTypes.Entities
       {
         foreach (AdministratieInfo entity in items)
           if (entity != null)
-            This.Add(entity);
+            g.Add(entity);
       }
     }
 
@@ -60,13 +60,13 @@ namespace CommonTypes.Entities
       }
     }
 
-    public void Insert(int position, AdministratieInfo item) { This.Insert(position, item); }
+    public void Insert(int position, AdministratieInfo item) { g.Insert(position, item); }
 
     public AdministratieInfo Find(int id) { return (AdministratieInfo)base.Find(id); }
 
-    public int IndexOf(AdministratieInfo item) { return This.IndexOf(item); }
-    public int IndexOf(AdministratieInfo item, int index) { return This.IndexOf(item, index); }
-    public int IndexOf(AdministratieInfo item, int index, int count) { return This.IndexOf(item, index, count); }
+    public int IndexOf(AdministratieInfo item) { return g.IndexOf(item); }
+    public int IndexOf(AdministratieInfo item, int index) { return g.IndexOf(item, index); }
+    public int IndexOf(AdministratieInfo item, int index, int count) { return g.IndexOf(item, index, count); }
 
     public override string ToXml()
     {
@@ -82,13 +82,13 @@ namespace CommonTypes.Entities
       if (root != null)
       {
         Node node = root.AppendChild(tag);
-        foreach (AdministratieInfo entity in This)
+        foreach (AdministratieInfo entity in g)
           entity.ToXml("administratieinfo", node);
         return root.OuterXml;
       }
       System.Text.StringBuilder sXml = new System.Text.StringBuilder();
       sXml.Append("<" + tag + ">");
-      foreach (AdministratieInfo entity in This)
+      foreach (AdministratieInfo entity in g)
         sXml.Append(entity.ToXml("administratieinfo"));
       sXml.Append("</" + tag + ">");
       return sXml.ToString();
@@ -103,7 +103,7 @@ namespace CommonTypes.Entities
       {
         AdministratieInfo entity = new AdministratieInfo();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -113,7 +113,7 @@ namespace CommonTypes.Entities
       {
         AdministratieInfo entity = new AdministratieInfo();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -126,7 +126,7 @@ namespace CommonTypes.Entities
       {
         AdministratieInfo entity = new AdministratieInfo();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -135,7 +135,7 @@ namespace CommonTypes.Entities
     /// </summary>
     public new IEnumerator<AdministratieInfo> GetEnumerator()
     {
-      return new AdministratieInfoEnumerator(This.GetEnumerator());
+      return new AdministratieInfoEnumerator(g.GetEnumerator());
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

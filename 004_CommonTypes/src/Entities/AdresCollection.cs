@@ -17,7 +17,7 @@ namespace CommonTypes.Entities
     public AdresCollection(IntCollection ids)
     {
       foreach (int id in ids)
-        This.Add(new Adres(id));
+        g.Add(new Adres(id));
     }
 
     /// <summary>
@@ -25,7 +25,7 @@ namespace CommonTypes.Entities
     /// </summary>
     public AdresCollection(Adres item) : this() { Add(item); }
 
-    public Adres this[Int32 index] { get { return (Adres)This[index]; } set { This[index] = value; } }
+    public Adres this[Int32 index] { get { return (Adres)g[index]; } set { g[index] = value; } }
 
     /// <summary>
     /// Hides the untyped base Add so only Adres items go in.
@@ -41,7 +41,7 @@ namespace CommonTypes.Entities
       {
         foreach (Adres entity in items)
           if (entity != null)
-            This.Add(entity);
+            g.Add(entity);
       }
     }
 
@@ -56,13 +56,13 @@ namespace CommonTypes.Entities
       }
     }
 
-    public void Insert(int position, Adres item) { This.Insert(position, item); }
+    public void Insert(int position, Adres item) { g.Insert(position, item); }
 
     public Adres Find(int id) { return (Adres)base.Find(id); }
 
-    public int IndexOf(Adres item) { return This.IndexOf(item); }
-    public int IndexOf(Adres item, int index) { return This.IndexOf(item, index); }
-    public int IndexOf(Adres item, int index, int count) { return This.IndexOf(item, index, count); }
+    public int IndexOf(Adres item) { return g.IndexOf(item); }
+    public int IndexOf(Adres item, int index) { return g.IndexOf(item, index); }
+    public int IndexOf(Adres item, int index, int count) { return g.IndexOf(item, index, count); }
 
     public override string ToXml()
     {
@@ -79,13 +79,13 @@ namespace CommonTypes.Entities
       if (root != null)
       {
         Node node = root.AppendChild(tag);
-        foreach (Adres entity in This)
+        foreach (Adres entity in g)
           entity.ToXml("adres", node);
         return root.OuterXml;
       }
       System.Text.StringBuilder sXml = new System.Text.StringBuilder();
       sXml.Append("<" + tag + ">");
-      foreach (Adres entity in This)
+      foreach (Adres entity in g)
         sXml.Append(entity.ToXml("adres"));
       sXml.Append("</" + tag + ">");
       return sXml.ToString();
@@ -100,7 +100,7 @@ namespace CommonTypes.Entities
       {
         Adres entity = new Adres();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -110,7 +110,7 @@ namespace CommonTypes.Entities
       {
         Adres entity = new Adres();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -123,7 +123,7 @@ namespace CommonTypes.Entities
       {
         Adres entity = new Adres();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -132,7 +132,7 @@ namespace CommonTypes.Entities
     /// </summary>
     public new IEnumerator<Adres> GetEnumerator()
     {
-      return new AdresEnumerator(This.GetEnumerator());
+      return new AdresEnumerator(g.GetEnumerator());
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

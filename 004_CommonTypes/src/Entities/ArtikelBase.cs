@@ -155,7 +155,7 @@ namespace CommonTypes.Entities
             {
                 object fieldValue = (object) data["verkoopprijs"];
                 if(null != fieldValue)
-                    this.VerkoopPrijs = (CommonTypes.Money) fieldValue;
+                    this.VerkoopPrijs = (CommonTypes.Entities.Money) fieldValue;
                 else
                     this.VerkoopPrijs = null;
             }
@@ -182,7 +182,7 @@ namespace CommonTypes.Entities
             {
                 object fieldValue = (object) data["omzetkaartnr"];
                 if(null != fieldValue)
-                    this.OmzetKaartNr = (CommonTypes.B36) fieldValue;
+                    this.OmzetKaartNr = (CommonTypes.Entities.B36) fieldValue;
                 else
                     this.OmzetKaartNr = null;
             }
@@ -219,7 +219,7 @@ namespace CommonTypes.Entities
             {
                 object fieldValue = (object) data["inkoopprijs"];
                 if(null != fieldValue)
-                    this.InkoopPrijs = (CommonTypes.Money) fieldValue;
+                    this.InkoopPrijs = (CommonTypes.Entities.Money) fieldValue;
                 else
                     this.InkoopPrijs = null;
             }
@@ -492,7 +492,7 @@ namespace CommonTypes.Entities
                 // element leaves the existing Money, Rekeningkaart or Memo in place.
                 subNode = (MelriNor.Xml.Node)n.SelectSingleNode("verkoopprijs");
                 if (subNode != null) {
-					VerkoopPrijs = new CommonTypes.Money();
+					VerkoopPrijs = new CommonTypes.Entities.Money();
 					VerkoopPrijs.FromXml(subNode);
 				}
                 subNode = (MelriNor.Xml.Node)n.SelectSingleNode("korting");
@@ -502,7 +502,7 @@ namespace CommonTypes.Entities
                 Eenheid = n.GetText("eenheid", Eenheid);
                 subNode = (MelriNor.Xml.Node)n.SelectSingleNode("omzetkaartnr");
                 if (subNode != null) {
-					OmzetKaartNr = new CommonTypes.B36(n.GetText("omzetkaartnr"));
+					OmzetKaartNr = new CommonTypes.Entities.B36(n.GetText("omzetkaartnr"));
 				}
                 subNode = (MelriNor.Xml.Node)n.SelectSingleNode("omzetkaart");
                 if (subNode != null) {
@@ -516,7 +516,7 @@ namespace CommonTypes.Entities
 				}
                 subNode = (MelriNor.Xml.Node)n.SelectSingleNode("inkoopprijs");
                 if (subNode != null) {
-					InkoopPrijs = new CommonTypes.Money();
+					InkoopPrijs = new CommonTypes.Entities.Money();
 					InkoopPrijs.FromXml(subNode);
 				}
                 subNode = (MelriNor.Xml.Node)n.SelectSingleNode("minvoorraad");

@@ -74,7 +74,7 @@ namespace CommonTypes.Entities
 			// Each id becomes a new BTWGroep built with the id constructor. Duplicate ids are not
 			// filtered out.
 			foreach (int id in ids)
-				base.InnerList.Add(new BTWGroep(id));
+				base.g.Add(new BTWGroep(id));
 		}
 
 		/// <summary>
@@ -95,8 +95,8 @@ namespace CommonTypes.Entities
 		/// </summary>
 		public new BTWGroep this[int index]
 		{
-			get { return (BTWGroep)base.InnerList[index]; }
-			set { base.InnerList[index] = value; }
+			get { return (BTWGroep)base.g[index]; }
+			set { base.g[index] = value; }
 		}
 
 		#endregion Indexer
@@ -124,7 +124,7 @@ namespace CommonTypes.Entities
 				foreach (BTWGroep Item in items)
 				{
 					if (Item != null)
-						base.InnerList.Add(Item);
+						base.g.Add(Item);
 				}
 			}
 		}
@@ -163,7 +163,7 @@ namespace CommonTypes.Entities
 		public void Insert(int position, BTWGroep item)
 		{
 			// Unlike Add, the item is inserted exactly as given.
-			base.InnerList.Insert(position, item);
+			base.g.Insert(position, item);
 		}
 		#endregion Insert()
 
@@ -188,7 +188,7 @@ namespace CommonTypes.Entities
 		public int IndexOf(BTWGroep item)
 		{
 			// Matching uses the inner list's IndexOf, so it follows the item's Equals.
-			return base.InnerList.IndexOf(item);
+			return base.g.IndexOf(item);
 		}
 
 		/// <summary>
@@ -199,7 +199,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found BTWGroep, -1 if not found</returns>
 		public int IndexOf(BTWGroep item, int index)
 		{
-			return base.InnerList.IndexOf(item, index);
+			return base.g.IndexOf(item, index);
 		}
 
 		/// <summary>
@@ -211,7 +211,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found BTWGroep, -1 if not found</returns>
 		public int IndexOf(BTWGroep item, int index, int count)
 		{
-			return base.InnerList.IndexOf(item, index, count);
+			return base.g.IndexOf(item, index, count);
 		}
 		#endregion IndexOf()
 
@@ -255,7 +255,7 @@ namespace CommonTypes.Entities
 			{
 				BTWGroep obj = new BTWGroep();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace CommonTypes.Entities
 			{
 				BTWGroep obj = new BTWGroep();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace CommonTypes.Entities
 			{
 				BTWGroep obj = new BTWGroep();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 		#endregion IXML
@@ -288,7 +288,7 @@ namespace CommonTypes.Entities
 		public new IEnumerator<BTWGroep> GetEnumerator()
 		{
 			// Wraps the inner enumerator so that foreach yields typed BTWGroep items.
-			return new BTWGroepEnumerator(base.InnerList.GetEnumerator());
+			return new BTWGroepEnumerator(base.g.GetEnumerator());
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

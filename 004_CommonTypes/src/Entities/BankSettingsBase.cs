@@ -4,9 +4,6 @@ namespace CommonTypes.Entities
   using System.Text;
   using System.Xml;
 
-  using MelriNor.Extensions;
-  using MelriNor.Linq;
-
   using MelriNor.Data;
   using MelriNor.Xml;
   

@@ -22,7 +22,7 @@ namespace CommonTypes.Entities
     {
       foreach (int id in ids)
       {
-        _list.Add(new BankSettings(id));
+        g.Add(new BankSettings(id));
       }
     }
     
@@ -35,8 +35,8 @@ namespace CommonTypes.Entities
     
     public BankSettings this[int index]
     {
-      get { return (BankSettings)_list[index]; }
-      set { _list[index] = value; }
+      get { return (BankSettings)g[index]; }
+      set { g[index] = value; }
     }
 
     /// <summary>
@@ -60,7 +60,7 @@ namespace CommonTypes.Entities
         {
           if (item != null)
           {
-            _list.Add(item);
+            g.Add(item);
           }
         }
       }
@@ -90,7 +90,7 @@ namespace CommonTypes.Entities
     public void Insert(int position, BankSettings item)
     {
       // Unlike Add, this does not filter null, so a null item can end up in the list.
-      _list.Insert(position, item);
+      g.Insert(position, item);
     }
 
     public BankSettings Find(int id)
@@ -100,17 +100,17 @@ namespace CommonTypes.Entities
     
     public int IndexOf(BankSettings item)
     {
-      return _list.IndexOf(item);
+      return g.IndexOf(item);
     }
     
     public int IndexOf(BankSettings item, int index)
     {
-      return _list.IndexOf(item, index);
+      return g.IndexOf(item, index);
     }
 
     public int IndexOf(BankSettings item, int index, int count)
     {
-      return _list.IndexOf(item, index, count);
+      return g.IndexOf(item, index, count);
     }
 
     public override string ToXml()
@@ -127,7 +127,7 @@ namespace CommonTypes.Entities
       if (root != null)
       {
         MelriNor.Xml.Node list = root.AppendChild(tag);
-        foreach (BaseEntity item in _list)
+        foreach (BaseEntity item in g)
         {
           item.ToXml("banksettings", list);
         }
@@ -139,7 +139,7 @@ namespace CommonTypes.Entities
         StringBuilder sb = new StringBuilder();
 
         sb.Append("<" + tag + ">");
-        foreach (BaseEntity item in _list)
+        foreach (BaseEntity item in g)
         {
           sb.Append(item.ToXml("banksettings"));
         }
@@ -155,7 +155,7 @@ namespace CommonTypes.Entities
       {
         BankSettings item = new BankSettings();
         item.FromXml(node);
-        _list.Add(item);
+        g.Add(item);
       }
     }
   
@@ -165,7 +165,7 @@ namespace CommonTypes.Entities
       {
         BankSettings item = new BankSettings();
         item.FromXml(node);
-        _list.Add(item);
+        g.Add(item);
       }
     }
 
@@ -176,7 +176,7 @@ namespace CommonTypes.Entities
       {
         BankSettings item = new BankSettings();
         item.FromXml(node);
-        _list.Add(item);
+        g.Add(item);
       }
     }
 
@@ -185,7 +185,7 @@ namespace CommonTypes.Entities
     /// </summary>
     public new System.Collections.Generic.IEnumerator<BankSettings> GetEnumerator()
     {
-      return new BankSettingsEnumerator(_list.GetEnumerator());
+      return new BankSettingsEnumerator(g.GetEnumerator());
     }
 
     // System.Collections.IEnumerable Members

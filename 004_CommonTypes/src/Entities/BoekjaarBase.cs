@@ -4,12 +4,8 @@ namespace CommonTypes.Entities
   using System.Text;
   using System.Xml;
 
-  using MelriNor.Extensions;
-  using MelriNor.Linq;
-
   using MelriNor.Data;
   using MelriNor.Xml;
-  using Date = NorveVo.Date;
 
   using CommonTypes.Clauses;
   using System.Globalization;

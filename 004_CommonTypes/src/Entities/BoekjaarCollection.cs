@@ -22,7 +22,7 @@ namespace CommonTypes.Entities
     {
       foreach (int id in ids)
       {
-        _list.Add(new Boekjaar(id));
+        g.Add(new Boekjaar(id));
       }
     }
     
@@ -35,8 +35,8 @@ namespace CommonTypes.Entities
     
     public Boekjaar this[int index]
     {
-      get { return (Boekjaar)_list[index]; }
-      set { _list[index] = value; }
+      get { return (Boekjaar)g[index]; }
+      set { g[index] = value; }
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ namespace CommonTypes.Entities
         {
           if (item != null)
           {
-            _list.Add(item);
+            g.Add(item);
           }
         }
       }
@@ -84,7 +84,7 @@ namespace CommonTypes.Entities
     public void Insert(int position, Boekjaar item)
     {
       // Null is not filtered here, unlike in Add.
-      _list.Insert(position, item);
+      g.Insert(position, item);
     }
 
     public Boekjaar Find(int id)
@@ -94,17 +94,17 @@ namespace CommonTypes.Entities
     
     public int IndexOf(Boekjaar item)
     {
-      return _list.IndexOf(item);
+      return g.IndexOf(item);
     }
     
     public int IndexOf(Boekjaar item, int index)
     {
-      return _list.IndexOf(item, index);
+      return g.IndexOf(item, index);
     }
 
     public int IndexOf(Boekjaar item, int index, int count)
     {
-      return _list.IndexOf(item, index, count);
+      return g.IndexOf(item, index, count);
     }
 
     public override string ToXml()
@@ -121,7 +121,7 @@ namespace CommonTypes.Entities
       if (root != null)
       {
         MelriNor.Xml.Node list = root.AppendChild(tag);
-        foreach (BaseEntity item in _list)
+        foreach (BaseEntity item in g)
         {
           item.ToXml("boekjaar", list);
         }
@@ -133,7 +133,7 @@ namespace CommonTypes.Entities
         StringBuilder sb = new StringBuilder();
 
         sb.Append("<" + tag + ">");
-        foreach (BaseEntity item in _list)
+        foreach (BaseEntity item in g)
         {
           sb.Append(item.ToXml("boekjaar"));
         }
@@ -150,7 +150,7 @@ namespace CommonTypes.Entities
       {
         Boekjaar item = new Boekjaar();
         item.FromXml(node);
-        _list.Add(item);
+        g.Add(item);
       }
     }
   
@@ -160,7 +160,7 @@ namespace CommonTypes.Entities
       {
         Boekjaar item = new Boekjaar();
         item.FromXml(node);
-        _list.Add(item);
+        g.Add(item);
       }
     }
 
@@ -171,7 +171,7 @@ namespace CommonTypes.Entities
       {
         Boekjaar item = new Boekjaar();
         item.FromXml(node);
-        _list.Add(item);
+        g.Add(item);
       }
     }
 
@@ -180,7 +180,7 @@ namespace CommonTypes.Entities
     /// </summary>
     public new System.Collections.Generic.IEnumerator<Boekjaar> GetEnumerator()
     {
-      return new BoekjaarEnumerator(_list.GetEnumerator());
+      return new BoekjaarEnumerator(g.GetEnumerator());
     }
 
     // System.Collections.IEnumerable Members

@@ -93,7 +93,7 @@ namespace CommonTypes.Entities
 			// Each id becomes a new Criteria built with the id constructor. Duplicate ids are not
 			// filtered out.
 			foreach (int id in ids)
-				base.InnerList.Add(new Criteria(id));
+				base.g.Add(new Criteria(id));
 		}
 
 		/// <summary>
@@ -114,8 +114,8 @@ namespace CommonTypes.Entities
 		/// </summary>
 		public new Criteria this[int index]
 		{
-			get { return (Criteria)base.InnerList[index]; }
-			set { base.InnerList[index] = value; }
+			get { return (Criteria)base.g[index]; }
+			set { base.g[index] = value; }
 		}
 
 		#endregion Indexer
@@ -143,7 +143,7 @@ namespace CommonTypes.Entities
 				foreach (Criteria Item in items)
 				{
 					if (Item != null)
-						base.InnerList.Add(Item);
+						base.g.Add(Item);
 				}
 			}
 		}
@@ -181,7 +181,7 @@ namespace CommonTypes.Entities
 		public void Insert(int position, Criteria item)
 		{
 			// Unlike Add, the item is inserted exactly as given.
-			base.InnerList.Insert(position, item);
+			base.g.Insert(position, item);
 		}
 		#endregion Insert()
 
@@ -205,7 +205,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found Criteria, -1 if not found</returns>
 		public int IndexOf(Criteria item)
 		{
-			return base.InnerList.IndexOf(item);
+			return base.g.IndexOf(item);
 		}
 
 		/// <summary>
@@ -216,7 +216,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found Criteria, -1 if not found</returns>
 		public int IndexOf(Criteria item, int index)
 		{
-			return base.InnerList.IndexOf(item, index);
+			return base.g.IndexOf(item, index);
 		}
 
 		/// <summary>
@@ -228,7 +228,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found Criteria, -1 if not found</returns>
 		public int IndexOf(Criteria item, int index, int count)
 		{
-			return base.InnerList.IndexOf(item, index, count);
+			return base.g.IndexOf(item, index, count);
 		}
 		#endregion IndexOf()
 
@@ -270,7 +270,7 @@ namespace CommonTypes.Entities
 			{
 				Criteria obj = new Criteria();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 
@@ -281,7 +281,7 @@ namespace CommonTypes.Entities
 			{
 				Criteria obj = new Criteria();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 
@@ -292,7 +292,7 @@ namespace CommonTypes.Entities
 			{
 				Criteria obj = new Criteria();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 		#endregion IXML
@@ -300,7 +300,7 @@ namespace CommonTypes.Entities
 
 		public new IEnumerator<Criteria> GetEnumerator()
 		{
-			return new CriteriaEnumerator(base.InnerList.GetEnumerator());
+			return new CriteriaEnumerator(base.g.GetEnumerator());
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -17,11 +17,11 @@ namespace CommonTypes.Entities
         /// </summary>
         public void Remove(int id)
         {
-            for (int i = 0; i < this.InnerList.Count; i++)
+            for (int i = 0; i < this.g.Count; i++)
             {
-                if (this.InnerList[i] != null && this.InnerList[i].ID == id)
+                if (this.g[i] != null && this.g[i].ID == id)
                 {
-                    this.InnerList.RemoveAt(i);
+                    this.g.RemoveAt(i);
                 }
             }
         }
@@ -57,7 +57,7 @@ namespace CommonTypes.Entities
 		{
 			// Each id becomes a new CustomCondition built with the id constructor.
 			foreach (int id in ids)
-				base.InnerList.Add(new CustomCondition(id));
+				base.g.Add(new CustomCondition(id));
 		}
 
 		/// <summary>
@@ -78,8 +78,8 @@ namespace CommonTypes.Entities
 		/// </summary>
 		public new CustomCondition this[int index]
 		{
-			get { return (CustomCondition)base.InnerList[index]; }
-			set { base.InnerList[index] = value; }
+			get { return (CustomCondition)base.g[index]; }
+			set { base.g[index] = value; }
 		}
 
 		#endregion Indexer
@@ -106,7 +106,7 @@ namespace CommonTypes.Entities
 				foreach (CustomCondition Item in items)
 				{
 					if (Item != null)
-						base.InnerList.Add(Item);
+						base.g.Add(Item);
 				}
 			}
 		}
@@ -144,7 +144,7 @@ namespace CommonTypes.Entities
 		public void Insert(int position, CustomCondition item)
 		{
 			// Unlike Add, the item is inserted exactly as given.
-			base.InnerList.Insert(position, item);
+			base.g.Insert(position, item);
 		}
 		#endregion Insert()
 
@@ -168,7 +168,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found CustomCondition, -1 if not found</returns>
 		public int IndexOf(CustomCondition item)
 		{
-			return base.InnerList.IndexOf(item);
+			return base.g.IndexOf(item);
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found CustomCondition, -1 if not found</returns>
 		public int IndexOf(CustomCondition item, int index)
 		{
-			return base.InnerList.IndexOf(item, index);
+			return base.g.IndexOf(item, index);
 		}
 
 		/// <summary>
@@ -191,7 +191,7 @@ namespace CommonTypes.Entities
 		/// <returns>The index of the found CustomCondition, -1 if not found</returns>
 		public int IndexOf(CustomCondition item, int index, int count)
 		{
-			return base.InnerList.IndexOf(item, index, count);
+			return base.g.IndexOf(item, index, count);
 		}
 		#endregion IndexOf()
 
@@ -233,7 +233,7 @@ namespace CommonTypes.Entities
 			{
 				CustomCondition obj = new CustomCondition();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace CommonTypes.Entities
 			{
 				CustomCondition obj = new CustomCondition();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 
@@ -255,7 +255,7 @@ namespace CommonTypes.Entities
 			{
 				CustomCondition obj = new CustomCondition();
 				obj.FromXml(xn);
-				base.InnerList.Add(obj);
+				base.g.Add(obj);
 			}
 		}
 		#endregion IXML
@@ -263,7 +263,7 @@ namespace CommonTypes.Entities
 
 		public new IEnumerator<CustomCondition> GetEnumerator()
 		{
-			return new CustomConditionEnumerator(base.InnerList.GetEnumerator());
+			return new CustomConditionEnumerator(base.g.GetEnumerator());
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -27,7 +27,7 @@ namespace CommonTypes.Entities
     {
       foreach (int id in ids)
       {
-        this.InnerList.Add(new DatabaseEvent(id));
+        this.g.Add(new DatabaseEvent(id));
       }
     }
 
@@ -39,8 +39,8 @@ namespace CommonTypes.Entities
 
     new public DatabaseEvent this[int index]
     {
-      get { return (DatabaseEvent)InnerList[index]; }
-      set { InnerList[index] = value; }
+      get { return (DatabaseEvent)g[index]; }
+      set { g[index] = value; }
     }
 
     private void Add(params BaseEntity[] items)
@@ -52,7 +52,7 @@ namespace CommonTypes.Entities
     {
       if(items != null)
         foreach(DatabaseEvent value in items)
-          if(value!= null) InnerList.Add(value);
+          if(value!= null) g.Add(value);
     }
 
     private void Add(BaseEntityCollection collection)
@@ -69,7 +69,7 @@ namespace CommonTypes.Entities
 
     public void Insert(int position, DatabaseEvent item)
     {
-      InnerList.Insert(position, item);
+      g.Insert(position, item);
     }
 
     new public DatabaseEvent Find (int id)
@@ -79,17 +79,17 @@ namespace CommonTypes.Entities
 
     public int IndexOf(DatabaseEvent item)
     {
-      return InnerList.IndexOf((BaseEntity)item);
+      return g.IndexOf((BaseEntity)item);
     }
 
   	public int IndexOf(DatabaseEvent item, int index)
     {
-      return InnerList.IndexOf((BaseEntity)item, index);
+      return g.IndexOf((BaseEntity)item, index);
     }
 
   	public int IndexOf(DatabaseEvent item, int index, int count)
     {
-      return InnerList.IndexOf((BaseEntity)item, index, count);
+      return g.IndexOf((BaseEntity)item, index, count);
     }
 
     public override string ToXml()
@@ -102,7 +102,7 @@ namespace CommonTypes.Entities
     if (root != null)
     {
       Node tagNode = root.AppendChild(tag);
-      foreach (BaseEntity a in InnerList)
+      foreach (BaseEntity a in g)
       { 
         a.ToXml("databaseevent", tagNode);
       }
@@ -112,7 +112,7 @@ namespace CommonTypes.Entities
     {
       StringBuilder sb = new StringBuilder();
       sb.Append("<" + tag + ">");
-      foreach (BaseEntity a in InnerList)
+      foreach (BaseEntity a in g)
       { 
         sb.Append(a.ToXml("databaseevent"));
       }
@@ -127,7 +127,7 @@ namespace CommonTypes.Entities
       {
         DatabaseEvent obj = new DatabaseEvent();
         obj.FromXml(n);
-        InnerList.Add(obj);
+        g.Add(obj);
       }
     }
 
@@ -137,7 +137,7 @@ namespace CommonTypes.Entities
       {
         DatabaseEvent obj = new DatabaseEvent();
         obj.FromXml(n);
-        InnerList.Add(obj);
+        g.Add(obj);
       }
     }
 
@@ -147,13 +147,13 @@ namespace CommonTypes.Entities
       {
         DatabaseEvent obj = new DatabaseEvent();
         obj.FromXml(n);
-        InnerList.Add(obj);
+        g.Add(obj);
       }
     }
 
     public IEnumerator<DatabaseEvent> GetEnumerator()
     {
-      return new DatabaseEventEnumerator(InnerList.GetEnumerator());
+      return new DatabaseEventEnumerator(g.GetEnumerator());
     }
     
     IEnumerator System.Collections.IEnumerable.GetEnumerator()

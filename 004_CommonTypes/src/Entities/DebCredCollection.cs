@@ -7,8 +7,6 @@ using System.Collections.Generic;
 using System.Text;
 using MelriNor;
 using MelriNor.Data;
-using MelriNor.Functions;
-using MelriNor.Settings;
 using MelriNor.Xml;
 #endregion Using Directives
 
@@ -110,7 +108,7 @@ using MelriNor.Xml;
 		public DebCredCollection(IntCollection ids)
 		{
 			foreach (int id in ids)
-				items.Add(new DebCred(id));
+				g.Add(new DebCred(id));
 		}
 		public DebCredCollection(DebCred item)
 			: this()
@@ -121,8 +119,8 @@ using MelriNor.Xml;
 
 		public new DebCred this[int index]
 		{
-			get { return (DebCred)items[index]; }
-			set { items[index] = value; }
+			get { return (DebCred)g[index]; }
+			set { g[index] = value; }
 		}
 
 		#region All Add methods
@@ -142,7 +140,7 @@ using MelriNor.Xml;
 			if (items != null)
 				foreach (DebCred item in items)
 					if (item != null)
-						this.items.Add(item);
+						this.g.Add(item);
 		}
 		private new void Add(HierarchicalBaseEntityCollection collection)
 		{
@@ -159,7 +157,7 @@ using MelriNor.Xml;
 
 		new public void Insert(int position, DebCred item)
 		{
-			items.Insert(position, item);
+			g.Insert(position, item);
 		}
 		new public DebCred Find(int id)
 		{
@@ -168,15 +166,15 @@ using MelriNor.Xml;
 
 		new public int IndexOf(DebCred item)
 		{
-			return items.IndexOf(item);
+			return g.IndexOf(item);
 		}
 		new public int IndexOf(DebCred item, int index)
 		{
-			return items.IndexOf(item, index);
+			return g.IndexOf(item, index);
 		}
 		new public int IndexOf(DebCred item, int index, int count)
 		{
-			return items.IndexOf(item, index, count);
+			return g.IndexOf(item, index, count);
 		}
 
 		#region Xml
@@ -194,7 +192,7 @@ using MelriNor.Xml;
 			if (root != null)
 			{
 				MelriNor.Xml.Node n = root.AppendChild(tag);
-				foreach (BaseEntity item in items)
+				foreach (BaseEntity item in g)
 					item.ToXml("debcred", n);
 				return root.OuterXml;
 			}
@@ -202,7 +200,7 @@ using MelriNor.Xml;
 			{
 				StringBuilder sb = new StringBuilder();
 				sb.Append("<" + tag + ">");
-				foreach (BaseEntity item in items)
+				foreach (BaseEntity item in g)
 					sb.Append(item.ToXml("debcred"));
 				sb.Append("</" + tag + ">");
 				return sb.ToString();
@@ -218,7 +216,7 @@ using MelriNor.Xml;
 			{
 				DebCred debcred = new DebCred();
 				debcred.FromXml(nDebCred);
-				items.Add(debcred);
+				g.Add(debcred);
 			}
 		}
 		public void FromXml(MelriNor.Xml.Node d)
@@ -227,7 +225,7 @@ using MelriNor.Xml;
 			{
 				DebCred debcred = new DebCred();
 				debcred.FromXml(nDebCred);
-				items.Add(debcred);
+				g.Add(debcred);
 			}
 		}
 
@@ -241,13 +239,13 @@ using MelriNor.Xml;
 			{
 				DebCred debcred = new DebCred();
 				debcred.FromXml(nDebCred);
-				items.Add(debcred);
+				g.Add(debcred);
 			}
 
 		}
 		public new IEnumerator<DebCred> GetEnumerator()
 		{
-			return new DebCredEnumerator(items.GetEnumerator());
+			return new DebCredEnumerator(g.GetEnumerator());
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()

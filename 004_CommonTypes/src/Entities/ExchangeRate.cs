@@ -4,7 +4,6 @@ namespace CommonTypes.Entities
 using System;
 using MelriNor;
 using MelriNor.Data;
-using MelriNor.Functions;
 #endregion Using Directives
 
 	/// <summary>

@@ -8,7 +8,6 @@ using System.Xml;
 using MelriNor;
 using MelriNor.Xml;
 using MelriNor.Data;
-using MelriNor.Functions;
 using System.Text;
 #endregion Using Directives
 
@@ -76,7 +75,7 @@ using System.Text;
 		public ExchangeRateCollection(IntCollection ids)
 		{
 			foreach (int id in ids)
-				items.Add(new ExchangeRate(id));
+				g.Add(new ExchangeRate(id));
 		}
 		public ExchangeRateCollection(ExchangeRate item)
 			: this()
@@ -87,8 +86,8 @@ using System.Text;
 
 		public new ExchangeRate this[int index]
 		{
-			get { return (ExchangeRate)items[index]; }
-			set { items[index] = value; }
+			get { return (ExchangeRate)g[index]; }
+			set { g[index] = value; }
 		}
 
 		#region All Add methods
@@ -108,7 +107,7 @@ using System.Text;
 			if (items != null)
 				foreach (ExchangeRate item in items)
 					if (item != null)
-						this.items.Add(item);
+						this.g.Add(item);
 		}
 		private new void Add(BaseEntityCollection collection)
 		{
@@ -125,7 +124,7 @@ using System.Text;
 
 		new public void Insert(int position, ExchangeRate item)
 		{
-			items.Insert(position, item);
+			g.Insert(position, item);
 		}
 		new public ExchangeRate Find(int id)
 		{
@@ -134,15 +133,15 @@ using System.Text;
 
 		new public int IndexOf(ExchangeRate item)
 		{
-			return items.IndexOf(item);
+			return g.IndexOf(item);
 		}
 		new public int IndexOf(ExchangeRate item, int index)
 		{
-			return items.IndexOf(item, index);
+			return g.IndexOf(item, index);
 		}
 		new public int IndexOf(ExchangeRate item, int index, int count)
 		{
-			return items.IndexOf(item, index, count);
+			return g.IndexOf(item, index, count);
 		}
 
 		#region Xml
@@ -160,7 +159,7 @@ using System.Text;
 			if (root != null)
 			{
 				MelriNor.Xml.Node n = root.AppendChild(tag);
-				foreach (BaseEntity item in items)
+				foreach (BaseEntity item in g)
 					item.ToXml("exchangerate", n);
 				return root.OuterXml;
 			}
@@ -168,7 +167,7 @@ using System.Text;
 			{
 				StringBuilder sb = new StringBuilder();
 				sb.Append("<" + tag + ">");
-				foreach (BaseEntity item in items)
+				foreach (BaseEntity item in g)
 					sb.Append(item.ToXml("exchangerate"));
 				sb.Append("</" + tag + ">");
 				return sb.ToString();
@@ -183,7 +182,7 @@ using System.Text;
 			{
 				ExchangeRate exchangerate = new ExchangeRate();
 				exchangerate.FromXml(nExchangeRate);
-				items.Add(exchangerate);
+				g.Add(exchangerate);
 			}
 		}
 		public void FromXml(MelriNor.Xml.Node d)
@@ -192,7 +191,7 @@ using System.Text;
 			{
 				ExchangeRate exchangerate = new ExchangeRate();
 				exchangerate.FromXml(nExchangeRate);
-				items.Add(exchangerate);
+				g.Add(exchangerate);
 			}
 		}
 
@@ -205,13 +204,13 @@ using System.Text;
 			{
 				ExchangeRate exchangerate = new ExchangeRate();
 				exchangerate.FromXml(nExchangeRate);
-				items.Add(exchangerate);
+				g.Add(exchangerate);
 			}
 
 		}
 		public new IEnumerator<ExchangeRate> GetEnumerator()
 		{
-			return new ExchangeRateEnumerator(items.GetEnumerator());
+			return new ExchangeRateEnumerator(g.GetEnumerator());
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()

@@ -5,7 +5,6 @@ namespace CommonTypes.Entities {
 	using System;
 	using MelriNor;
 	using MelriNor.Data;
-	using MelriNor.Settings;
 	using MelriNor.Xml;
 
 	#endregion Using Directives

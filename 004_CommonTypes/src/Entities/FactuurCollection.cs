@@ -8,7 +8,6 @@ using System.Xml;
 using MelriNor;
 using MelriNor.Xml;
 using MelriNor.Data;
-using MelriNor.Functions;
 using System.Text;
 #endregion Using Directives
 
@@ -98,7 +97,7 @@ using System.Text;
 		public FactuurCollection(IntCollection ids)
 		{
 			foreach (int id in ids)
-				items.Add(new Factuur(id));
+				g.Add(new Factuur(id));
 		}
 		public FactuurCollection(Factuur item)
 			: this()
@@ -109,8 +108,8 @@ using System.Text;
 
 		public new Factuur this[int index]
 		{
-			get { return (Factuur)items[index]; }
-			set { items[index] = value; }
+			get { return (Factuur)g[index]; }
+			set { g[index] = value; }
 		}
 
 		#region All Add methods
@@ -127,7 +126,7 @@ using System.Text;
 			if (items != null)
 				foreach (Factuur item in items)
 					if (item != null)
-						this.items.Add(item);
+						this.g.Add(item);
 		}
 		private new void Add(BaseEntityCollection collection)
 		{
@@ -144,7 +143,7 @@ using System.Text;
 
 		new public void Insert(int position, Factuur item)
 		{
-			items.Insert(position, item);
+			g.Insert(position, item);
 		}
 		new public Factuur Find(int id)
 		{
@@ -153,15 +152,15 @@ using System.Text;
 
 		new public int IndexOf(Factuur item)
 		{
-			return items.IndexOf(item);
+			return g.IndexOf(item);
 		}
 		new public int IndexOf(Factuur item, int index)
 		{
-			return items.IndexOf(item, index);
+			return g.IndexOf(item, index);
 		}
 		new public int IndexOf(Factuur item, int index, int count)
 		{
-			return items.IndexOf(item, index, count);
+			return g.IndexOf(item, index, count);
 		}
 
 		#region Xml
@@ -179,7 +178,7 @@ using System.Text;
 			if (root != null)
 			{
 				MelriNor.Xml.Node n = root.AppendChild(tag);
-				foreach (BaseEntity item in items)
+				foreach (BaseEntity item in g)
 					item.ToXml("factuur", n);
 				return root.OuterXml;
 			}
@@ -187,7 +186,7 @@ using System.Text;
 			{
 				StringBuilder sb = new StringBuilder();
 				sb.Append("<" + tag + ">");
-				foreach (BaseEntity item in items)
+				foreach (BaseEntity item in g)
 					sb.Append(item.ToXml("factuur"));
 				sb.Append("</" + tag + ">");
 				return sb.ToString();
@@ -202,7 +201,7 @@ using System.Text;
 			{
 				Factuur factuur = new Factuur();
 				factuur.FromXml(nFactuur);
-				items.Add(factuur);
+				g.Add(factuur);
 			}
 		}
 		public void FromXml(MelriNor.Xml.Node d)
@@ -211,7 +210,7 @@ using System.Text;
 			{
 				Factuur factuur = new Factuur();
 				factuur.FromXml(nFactuur);
-				items.Add(factuur);
+				g.Add(factuur);
 			}
 		}
 
@@ -224,13 +223,13 @@ using System.Text;
 			{
 				Factuur factuur = new Factuur();
 				factuur.FromXml(nFactuur);
-				items.Add(factuur);
+				g.Add(factuur);
 			}
 
 		}
 		public new IEnumerator<Factuur> GetEnumerator()
 		{
-			return new FactuurEnumerator(items.GetEnumerator());
+			return new FactuurEnumerator(g.GetEnumerator());
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()

@@ -127,7 +127,7 @@ namespace CommonTypes.Entities
         Money val = PrijsExclBtw;
         // Only Standaard lines multiply by Aantal. PrijsPer above 1 makes the price apply per that
         // many units, e.g. 250 units at 8 per 100 gives 20.
-        if (Type == (int)FactuurRegelType.Standaard && Aantal != null)
+        if (Type == (int)FactuurRegelType.Artikel && Aantal != null)
         {
           val = val * Aantal;
           if (PrijsPer > 1.0M)
@@ -144,7 +144,7 @@ namespace CommonTypes.Entities
         if (Type == (int)FactuurRegelType.Begin_van_sectie)
           return new Money(0.0M);
         Money val = PrijsInclKortingExclBtw;
-        if (Type == (int)FactuurRegelType.Standaard && Aantal != null)
+        if (Type == (int)FactuurRegelType.Artikel && Aantal != null)
         {
           val = val * Aantal;
           if (PrijsPer > 1.0M)
@@ -165,7 +165,7 @@ namespace CommonTypes.Entities
         if (!PrijsIncBTW)
           return RegelTotaalInclKortingExclBtw + RegelBtw;
         Money val = PrijsInclKortingInclBtw;
-        if (Type == (int)FactuurRegelType.Standaard && Aantal != null)
+        if (Type == (int)FactuurRegelType.Artikel && Aantal != null)
         {
           val = val * Aantal;
           if (PrijsPer > 1.0M)

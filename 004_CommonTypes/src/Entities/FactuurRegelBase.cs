@@ -1,9 +1,7 @@
 #pragma warning disable 1591,1592,1574
 using MelriNor.Data;
-using MelriNor.Logging;
 using NorveVo;
 using System;
-using CommonTypes.Enums;
 using MelriNor.Xml;
 using CommonTypes.Interfaces;
 namespace CommonTypes.Entities {

@@ -18,12 +18,12 @@ namespace CommonTypes.Entities
     {
       get
       {
-        if (This == null)
+        if (g == null)
           return 0;
-        if (This.Count == 0)
+        if (g.Count == 0)
           return 0;
         int rank = 0;
-        foreach (FactuurRegel entity in This)
+        foreach (FactuurRegel entity in g)
           rank = Math.Max(rank, entity.Rank);
         return rank;
       }
@@ -55,7 +55,7 @@ namespace CommonTypes.Entities
         {
           Money retMoney = null;
           // Counts downward from first; an index at or past Count skips the loop and gives null.
-          for (int i = first; i >= 0 && i < This.Count; --i)
+          for (int i = first; i >= 0 && i < g.Count; --i)
           {
             // Substring(10) drops "subtotaal." so the rest names a FactuurRegel field. Needs at
             // least 10 characters after the prefix, or this throws.
@@ -81,7 +81,7 @@ namespace CommonTypes.Entities
     public void RecalcLineNrs()
     {
       int lineNr = 0;
-      foreach (FactuurRegel regel in This)
+      foreach (FactuurRegel regel in g)
         regel.LineNr = ++lineNr;
     }
 
@@ -90,12 +90,12 @@ namespace CommonTypes.Entities
     public FactuurRegelCollection(IntCollection ids)
     {
       foreach (int id in ids)
-        This.Add(new FactuurRegel(id));
+        g.Add(new FactuurRegel(id));
     }
 
     public FactuurRegelCollection(FactuurRegel item) : this() { Add(item); }
 
-    public FactuurRegel this[Int32 index] { get { return (FactuurRegel)This[index]; } set { This[index] = value; } }
+    public FactuurRegel this[Int32 index] { get { return (FactuurRegel)g[index]; } set { g[index] = value; } }
 
     /// <summary>
     /// Hides the untyped base Add so callers can only add FactuurRegel items.
@@ -111,7 +111,7 @@ namespace CommonTypes.Entities
       {
         foreach (FactuurRegel entity in items)
           if (entity != null)
-            This.Add(entity);
+            g.Add(entity);
       }
     }
 
@@ -126,13 +126,13 @@ namespace CommonTypes.Entities
       }
     }
 
-    public void Insert(int position, FactuurRegel item) { This.Insert(position, item); }
+    public void Insert(int position, FactuurRegel item) { g.Insert(position, item); }
 
     public FactuurRegel Find(int id) { return (FactuurRegel)base.Find(id); }
 
-    public int IndexOf(FactuurRegel item) { return This.IndexOf(item); }
-    public int IndexOf(FactuurRegel item, int index) { return This.IndexOf(item, index); }
-    public int IndexOf(FactuurRegel item, int index, int count) { return This.IndexOf(item, index, count); }
+    public int IndexOf(FactuurRegel item) { return g.IndexOf(item); }
+    public int IndexOf(FactuurRegel item, int index) { return g.IndexOf(item, index); }
+    public int IndexOf(FactuurRegel item, int index, int count) { return g.IndexOf(item, index, count); }
 
     public override string ToXml()
     {
@@ -149,13 +149,13 @@ namespace CommonTypes.Entities
       if (root != null)
       {
         Node node = root.AppendChild(tag);
-        foreach (FactuurRegel entity in This)
+        foreach (FactuurRegel entity in g)
           entity.ToXml("factuurregel", node);
         return root.OuterXml;
       }
       System.Text.StringBuilder sXml = new System.Text.StringBuilder();
       sXml.Append("<" + tag + ">");
-      foreach (FactuurRegel entity in This)
+      foreach (FactuurRegel entity in g)
         sXml.Append(entity.ToXml("factuurregel"));
       sXml.Append("</" + tag + ">");
       return sXml.ToString();
@@ -170,7 +170,7 @@ namespace CommonTypes.Entities
       {
         FactuurRegel entity = new FactuurRegel();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -180,7 +180,7 @@ namespace CommonTypes.Entities
       {
         FactuurRegel entity = new FactuurRegel();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -190,7 +190,7 @@ namespace CommonTypes.Entities
       {
         FactuurRegel entity = new FactuurRegel();
         entity.FromXml(node);
-        This.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -200,7 +200,7 @@ namespace CommonTypes.Entities
     /// </summary>
     public new IEnumerator<FactuurRegel> GetEnumerator()
     {
-      return new FactuurRegelEnumerator(This.GetEnumerator());
+      return new FactuurRegelEnumerator(g.GetEnumerator());
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

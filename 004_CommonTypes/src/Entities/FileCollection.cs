@@ -15,7 +15,7 @@ namespace CommonTypes.Entities
       get
       {
         StringCollection names = new UniqueStringCollection();
-        foreach (File file in This)
+        foreach (File file in g)
           names.Add(file.Name);
         return names;
       }

@@ -24,7 +24,7 @@ namespace CommonTypes.Entities
       foreach (int id in ids)
       {
         Mutatie entity = new Mutatie(id);
-        InnerList.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -38,7 +38,7 @@ namespace CommonTypes.Entities
 
     public IEnumerator<Mutatie> GetEnumerator()
     {
-      return new MutatieEnumerator(InnerList.GetEnumerator());
+      return new MutatieEnumerator(g.GetEnumerator());
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -99,8 +99,8 @@ namespace CommonTypes.Entities
   // Methods
     public new Mutatie this[int index]
     {
-      get { return (Mutatie)InnerList[index]; }
-      set { InnerList[index] = value; }
+      get { return (Mutatie)g[index]; }
+      set { g[index] = value; }
     }
 
     #region Add
@@ -124,7 +124,7 @@ namespace CommonTypes.Entities
         foreach (Mutatie entity in items)
         {
           if (entity != null)
-            InnerList.Add(entity);
+            g.Add(entity);
         }
       }
     }
@@ -147,7 +147,7 @@ namespace CommonTypes.Entities
     #region Insert
     public void Insert(int position, Mutatie item)
     {
-      InnerList.Insert(position, item);
+      g.Insert(position, item);
     }
     #endregion
 
@@ -161,17 +161,17 @@ namespace CommonTypes.Entities
     #region IndexOf
     public int IndexOf(Mutatie item)
     {
-      return InnerList.IndexOf(item);
+      return g.IndexOf(item);
     }
 
     public int IndexOf(Mutatie item, int index)
     {
-      return InnerList.IndexOf(item, index);
+      return g.IndexOf(item, index);
     }
 
     public int IndexOf(Mutatie item, int index, int count)
     {
-      return InnerList.IndexOf(item, index, count);
+      return g.IndexOf(item, index, count);
     }
     #endregion
 
@@ -190,7 +190,7 @@ namespace CommonTypes.Entities
       if (root != null)
       {
         Node subRoot = root.AppendChild(tag);
-        foreach (BaseEntity entity in InnerList)
+        foreach (BaseEntity entity in g)
           entity.ToXml("mutatie", subRoot);
         return root.OuterXml;
       }
@@ -198,7 +198,7 @@ namespace CommonTypes.Entities
       {
         StringBuilder sb = new StringBuilder();
         sb.Append("<" + tag + ">");
-        foreach (BaseEntity entity in InnerList)
+        foreach (BaseEntity entity in g)
           sb.Append(entity.ToXml("mutatie"));
         sb.Append("</" + tag + ">");
         return sb.ToString();
@@ -216,7 +216,7 @@ namespace CommonTypes.Entities
       {
         Mutatie entity = new Mutatie();
         entity.FromXml(n);
-        InnerList.Add(entity);
+        g.Add(entity);
       }
     }
 
@@ -226,7 +226,7 @@ namespace CommonTypes.Entities
       {
         Mutatie entity = new Mutatie();
         entity.FromXml(n);
-        InnerList.Add(entity);
+        g.Add(entity);
       }
     }
     #endregion
@@ -241,7 +241,7 @@ namespace CommonTypes.Entities
       {
         Mutatie entity = new Mutatie();
         entity.FromXml(n);
-        InnerList.Add(entity);
+        g.Add(entity);
       }
     }
     #endregion
@@ -252,7 +252,7 @@ namespace CommonTypes.Entities
       get
       {
         Money total = new Money(0);
-        foreach (Mutatie entity in InnerList)
+        foreach (Mutatie entity in g)
         {
           // Entries without a debit amount are skipped. An empty list totals zero.
           if(entity.Debet != null)
@@ -267,7 +267,7 @@ namespace CommonTypes.Entities
       get
       {
         Money total = new Money(0);
-        foreach (Mutatie entity in InnerList)
+        foreach (Mutatie entity in g)
         {
           if (entity.Credit != null)
             total += entity.Credit;
@@ -290,7 +290,7 @@ namespace CommonTypes.Entities
       get
       {
         UniqueIntCollection prios = new UniqueIntCollection();
-        foreach (Mutatie m in InnerList)
+        foreach (Mutatie m in g)
           prios.Add(m.Prio);
         return prios;
       }
@@ -298,7 +298,7 @@ namespace CommonTypes.Entities
 
     public void SetValutas(string valuta)
     {
-      foreach (Mutatie m in InnerList)
+      foreach (Mutatie m in g)
         m.SetValutas(valuta);
     }
 
@@ -307,7 +307,7 @@ namespace CommonTypes.Entities
       get
       {
         UniqueIntCollection boekjaren = new UniqueIntCollection();
-        foreach (Mutatie m in InnerList)
+        foreach (Mutatie m in g)
           boekjaren.Add(m.Boekjaar);
         return boekjaren;
       }
@@ -318,7 +318,7 @@ namespace CommonTypes.Entities
       get
       {
         UniqueStringCollection guids = new UniqueStringCollection();
-        foreach (Mutatie m in InnerList)
+        foreach (Mutatie m in g)
           guids.Add(m.Guid);
         return guids;
       }
@@ -329,7 +329,7 @@ namespace CommonTypes.Entities
       get
       {
         UniqueStringCollection codes = new UniqueStringCollection();
-        foreach (Mutatie m in InnerList)
+        foreach (Mutatie m in g)
           codes.Add(m.RekNr + " - " + m.TgrNr);
         return codes;
       }
@@ -346,7 +346,7 @@ namespace CommonTypes.Entities
       get
       {
         B36 rekNr = null;
-        foreach (Mutatie m in InnerList)
+        foreach (Mutatie m in g)
         {
           if (rekNr == null)
           {
@@ -378,7 +378,7 @@ namespace CommonTypes.Entities
       get
       {
         Money saldo = new Money(0);
-        foreach (Mutatie m in InnerList)
+        foreach (Mutatie m in g)
           saldo += m.Bedrag;
         return saldo;
       }
@@ -390,7 +390,7 @@ namespace CommonTypes.Entities
       {
         UniqueIntCollection boeknummers = new UniqueIntCollection();
         // Booking numbers of zero or below are left out.
-        foreach (Mutatie m in InnerList)
+        foreach (Mutatie m in g)
           if (m.BoekNr > 0)
             boeknummers.Add(m.BoekNr);
         return boeknummers;
@@ -430,11 +430,11 @@ namespace CommonTypes.Entities
             {
               object result = null;
               // Subtotalen moeten opgeteld worden
-              for (int i = index; i >= 0 && i < InnerList.Count; i--)
+              for (int i = index; i >= 0 && i < g.Count; i--)
               {
                 // Substring(10) drops "subtotaal." (nine letters plus the dot), so
                 // "subtotaal.bedrag" asks each entry for "bedrag".
-                object lResult = InnerList[i][entityNameLocal.Substring(10)];
+                object lResult = g[i][entityNameLocal.Substring(10)];
                 // Values that are not Money are skipped. The result stays null unless at least one
                 // Money value was found.
                 if (lResult is Money)

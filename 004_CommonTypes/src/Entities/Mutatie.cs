@@ -705,7 +705,7 @@ namespace CommonTypes.Entities
                     if (this.Rek.Type == RekeningkaartType.Debiteur ||
                         this.Rek.Type == RekeningkaartType.Crediteur)
                     {
-                        if (this.Rek.SubType != RekeningkaartSubType.Normal)
+                        if (this.Rek.SubType != RekeningkaartSubtype.Binnenland)
                         {
                             rekbtw = false;
                             tgrbtw = false;
@@ -717,7 +717,7 @@ namespace CommonTypes.Entities
                     if (this.Tgr.Type == RekeningkaartType.Debiteur ||
                         this.Tgr.Type == RekeningkaartType.Crediteur)
                     {
-                        if (this.Tgr.SubType != RekeningkaartSubType.Normal)
+                        if (this.Tgr.SubType != RekeningkaartSubtype.Binnenland)
                         {
                             rekbtw = false;
                             tgrbtw = false;
@@ -738,7 +738,7 @@ namespace CommonTypes.Entities
                         if (split.Rek.Type == RekeningkaartType.Debiteur ||
                             split.Rek.Type == RekeningkaartType.Crediteur)
                         {
-                            if (split.Rek.SubType != RekeningkaartSubType.Normal)
+                            if (split.Rek.SubType != RekeningkaartSubtype.Binnenland)
                             {
                                 rekbtw = false;
                                 tgrbtw = false;

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using MelriNor.Data;
 using MelriNor.Xml;
-#if !COMPACTFRAMEWORK
-using CommonTypes.Requests;
-#else
-#endif
 
 namespace CommonTypes.Entities
 {
@@ -76,7 +72,7 @@ namespace CommonTypes.Entities
     
     public void Insert(int position, Pin item)
     {
-      base.Insert(position, item);
+      g.Insert(position, item);
     }
     
     public new Pin Find(int id)
@@ -86,17 +82,17 @@ namespace CommonTypes.Entities
     
     public int IndexOf(Pin item)
     {
-      return base.IndexOf(item);
+      return g.IndexOf(item);
     }
     
     public int IndexOf(Pin item, int index)
     {
-      return base.IndexOf(item, index);
+      return g.IndexOf(item, index);
     }
     
     public int IndexOf(Pin item, int index, int count)
     {
-      return base.IndexOf(item, index, count);
+      return g.IndexOf(item, index, count);
     }
     
     public override string ToXml()

@@ -4,10 +4,6 @@ using System.Text;
 using System.Globalization;
 using MelriNor.Data;
 using MelriNor.Xml;
-#if !COMPACTFRAMEWORK
-using CommonTypes.Requests;
-#else
-#endif
 
 namespace CommonTypes.Entities
 {
@@ -77,7 +73,7 @@ namespace CommonTypes.Entities
     
     public void Insert(int position, Rapport item)
     {
-      base.Insert(position, item);
+      g.Insert(position, item);
     }
     
     public new Rapport Find(int id)
@@ -87,17 +83,17 @@ namespace CommonTypes.Entities
     
     public int IndexOf(Rapport item)
     {
-      return base.IndexOf(item);
+      return g.IndexOf(item);
     }
     
     public int IndexOf(Rapport item, int index)
     {
-      return base.IndexOf(item, index);
+      return g.IndexOf(item, index);
     }
     
     public int IndexOf(Rapport item, int index, int count)
     {
-      return base.IndexOf(item, index, count);
+      return g.IndexOf(item, index, count);
     }
     
     public override string ToXml()

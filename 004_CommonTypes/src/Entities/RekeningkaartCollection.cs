@@ -96,11 +96,11 @@ namespace CommonTypes.Entities
         {
             get
             {
-                return (Rekeningkaart)List[index];
+                return (Rekeningkaart)g[index];
             }
             set
             {
-                List[index] = value;
+                g[index] = value;
             }
         }
 
@@ -126,7 +126,7 @@ namespace CommonTypes.Entities
                 {
                     if (item != null)
                     {
-                        List.Add(item);
+                        g.Add(item);
                     }
                 }
             }
@@ -164,7 +164,7 @@ namespace CommonTypes.Entities
         public void Insert(int position, Rekeningkaart item)
         {
             // Unlike Add, this does not skip a null item.
-            List.Insert(position, item);
+            g.Insert(position, item);
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace CommonTypes.Entities
         /// <returns>Zero based index position</returns>
         public int IndexOf(Rekeningkaart item)
         {
-            return List.IndexOf(item);
+            return g.IndexOf(item);
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace CommonTypes.Entities
         /// <returns>Zero based index position</returns>
         public int IndexOf(Rekeningkaart item, int index)
         {
-            return List.IndexOf(item, index);
+            return g.IndexOf(item, index);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace CommonTypes.Entities
         /// <returns>Zero based index position</returns>
         public int IndexOf(Rekeningkaart item, int index, int count)
         {
-            return List.IndexOf(item, index, count);
+            return g.IndexOf(item, index, count);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace CommonTypes.Entities
             if (root != null)
             {
                 Node xRoot = root.AppendChild(tag);
-                foreach (BaseEntity b in List)
+                foreach (BaseEntity b in g)
                 {
                     b.ToXml("rekeningkaart", xRoot);
                 }
@@ -239,7 +239,7 @@ namespace CommonTypes.Entities
             {
                 StringBuilder result = new StringBuilder();
                 result.Append(String.Concat("<", tag, ">"));
-                foreach (BaseEntity b in List)
+                foreach (BaseEntity b in g)
                 {
                     result.Append(b.ToXml("rekeningkaart"));
                 }
@@ -260,7 +260,7 @@ namespace CommonTypes.Entities
             {
                 Rekeningkaart b = new Rekeningkaart();
                 b.FromXml(n);
-                List.Add(b);
+                g.Add(b);
             }
         }
         /// <summary>
@@ -275,7 +275,7 @@ namespace CommonTypes.Entities
             {
                 Rekeningkaart b = new Rekeningkaart();
                 b.FromXml(n);
-                List.Add(b);
+                g.Add(b);
             }
         }
         /// <summary>
@@ -289,7 +289,7 @@ namespace CommonTypes.Entities
             {
                 Rekeningkaart b = new Rekeningkaart();
                 b.FromXml(n);
-                List.Add(b);
+                g.Add(b);
             }
         }
 
@@ -299,7 +299,7 @@ namespace CommonTypes.Entities
         /// <returns>IEnumerator.</returns>
         public new IEnumerator<Rekeningkaart> GetEnumerator()
         {
-            return new RekeningkaartEnumerator(List.GetEnumerator());
+            return new RekeningkaartEnumerator(g.GetEnumerator());
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace CommonTypes.Entities
         public Rekeningkaart FindCode(string code)
         {
             // Compares the string form of the code. A card with a null Code would throw here.
-            foreach (Rekeningkaart item in List)
+            foreach (Rekeningkaart item in g)
             {
                 if (item.Code.ToString() == code)
                 {
@@ -339,7 +339,7 @@ namespace CommonTypes.Entities
             {
                 // A unique collection, so cards with the same code appear once.
                 UniqueStringCollection codes = new UniqueStringCollection();
-                foreach (Rekeningkaart kaart in List)
+                foreach (Rekeningkaart kaart in g)
                 {
                     codes.Add(kaart.Code.ToString());
                 }
@@ -356,7 +356,7 @@ namespace CommonTypes.Entities
             get
             {
                 UniqueLongCollection codes = new UniqueLongCollection();
-                foreach (Rekeningkaart kaart in List)
+                foreach (Rekeningkaart kaart in g)
                 {
                     codes.Add(kaart.Code.Value);
                 }
@@ -402,11 +402,11 @@ namespace CommonTypes.Entities
                 {
                     object result = null;
 
-                    while (index >= 0 && index < this.List.Count)
+                    while (index >= 0 && index < this.g.Count)
                     {
                         // The path must go on past "subtotaal."; a bare "subtotaal" leaves
                         // Substring out of range.
-                        object prop = ((Rekeningkaart)this.List[index])[subject.Substring("subtotaal.".Length)];
+                        object prop = ((Rekeningkaart)this.g[index])[subject.Substring("subtotaal.".Length)];
                         if (prop is Money)
                         {
                             if (result == null)

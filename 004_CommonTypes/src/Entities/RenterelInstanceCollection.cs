@@ -62,7 +62,7 @@ namespace CommonTypes.Entities {
 			}
 		}
 		public void Insert(int position, RenterelInstance item) {
-			base.Insert(position, item);
+			g.Insert(position, item);
 		}
 		#endregion
 
@@ -73,9 +73,9 @@ namespace CommonTypes.Entities {
 		#endregion
 
 		#region IndexOf() , didn' know I could overload ;-)
-		public int IndexOf(RenterelInstance item) { return base.IndexOf(item);	}
-		public int IndexOf(RenterelInstance item, int index) { return base.IndexOf(item, index); }
-		public int IndexOf(RenterelInstance item, int index, int count) { return base.IndexOf(item, index, count); }
+		public int IndexOf(RenterelInstance item) { return g.IndexOf(item);	}
+		public int IndexOf(RenterelInstance item, int index) { return g.IndexOf(item, index); }
+		public int IndexOf(RenterelInstance item, int index, int count) { return g.IndexOf(item, index, count); }
 		#endregion
 
 		#region Xml output

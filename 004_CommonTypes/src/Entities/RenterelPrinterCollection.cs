@@ -58,7 +58,7 @@ namespace CommonTypes.Entities {
 			}
 		}
 		public void Insert(int position, RenterelPrinter item) {
-			base.Insert(position, item);
+			g.Insert(position, item);
 		}
 		#endregion
 
@@ -69,9 +69,9 @@ namespace CommonTypes.Entities {
 		#endregion
 
 		#region IndexOf() , didn' know I could overload ;-)
-		public int IndexOf(RenterelPrinter item) { return base.IndexOf(item);	}
-		public int IndexOf(RenterelPrinter item, int index) { return base.IndexOf(item, index); }
-		public int IndexOf(RenterelPrinter item, int index, int count) { return base.IndexOf(item, index, count); }
+		public int IndexOf(RenterelPrinter item) { return g.IndexOf(item);	}
+		public int IndexOf(RenterelPrinter item, int index) { return g.IndexOf(item, index); }
+		public int IndexOf(RenterelPrinter item, int index, int count) { return g.IndexOf(item, index, count); }
 		#endregion
 
 		#region Xml output

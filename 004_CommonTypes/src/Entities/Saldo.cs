@@ -95,7 +95,7 @@ namespace CommonTypes.Entities
         {
             foreach (Int32 id in ids)
             {
-                _entities.Add(new Saldo(id));
+                g.Add(new Saldo(id));
             }
         }
 
@@ -113,11 +113,11 @@ namespace CommonTypes.Entities
 		{
 			get
 			{
-				return (Saldo)_entities[index];
+				return (Saldo)g[index];
 			}
 			set
 			{
-				_entities[index] = value;
+				g[index] = value;
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace CommonTypes.Entities
 				{
 					if (item != null)
 					{
-						_entities.Add(item);
+						g.Add(item);
 					}
 				}
 			}
@@ -169,7 +169,7 @@ namespace CommonTypes.Entities
 
         public void Insert(Int32 position, Saldo item)
         {
-            _entities.Insert(position, item);
+            g.Insert(position, item);
         }
         
         /// <summary>
@@ -184,17 +184,17 @@ namespace CommonTypes.Entities
 
         public int IndexOf(Saldo item)
         {
-            return this._entities.IndexOf(item);
+            return this.g.IndexOf(item);
         }
 
         public int IndexOf(Saldo item, int index)
         {
-            return this._entities.IndexOf(item, index);
+            return this.g.IndexOf(item, index);
         }
 
         public int IndexOf(Saldo item, int index, int count)
         {
-            return this._entities.IndexOf(item, index, count);
+            return this.g.IndexOf(item, index, count);
         }
 
         public override string ToXml()
@@ -211,7 +211,7 @@ namespace CommonTypes.Entities
 			if (root != null)
 			{
 				Node n = root.AppendChild(tag);
-				foreach (BaseEntity be in _entities)
+				foreach (BaseEntity be in g)
 				{
 					be.ToXml("saldo", n);
 				}
@@ -221,7 +221,7 @@ namespace CommonTypes.Entities
 			{
 				StringBuilder xml  = new StringBuilder();
 				xml.Append("<" +tag + ">");
-				foreach (BaseEntity be in _entities)
+				foreach (BaseEntity be in g)
 				{
 					xml.Append(be.ToXml("saldo"));
 				}
@@ -239,7 +239,7 @@ namespace CommonTypes.Entities
 			{
 				Saldo i = new Saldo();
 				i.FromXml(n);
-				_entities.Add(i);
+				g.Add(i);
 			}
 		}
 
@@ -249,7 +249,7 @@ namespace CommonTypes.Entities
             {
                 Saldo i = new Saldo();
                 i.FromXml(n);
-                _entities.Add(i);
+                g.Add(i);
             }
         }
 
@@ -259,7 +259,7 @@ namespace CommonTypes.Entities
 			{
 				Saldo i = new Saldo();
 				i.FromXml(n);
-				_entities.Add(i);
+				g.Add(i);
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace CommonTypes.Entities
 
         public IEnumerator<Saldo> GetEnumerator()
 		{
-			return new SaldoEnumerator(_entities.GetEnumerator());
+			return new SaldoEnumerator(g.GetEnumerator());
 		}
 
 		#region IEnumerable Members

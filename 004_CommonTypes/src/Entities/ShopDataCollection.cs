@@ -27,7 +27,7 @@ namespace CommonTypes.Entities
         {
             foreach (Int32 id in ids)
             {
-                _entities.Add(new ShopData(id));
+                g.Add(new ShopData(id));
             }
         }
 
@@ -45,11 +45,11 @@ namespace CommonTypes.Entities
 		{
 			get
 			{
-				return (ShopData)_entities[index];
+				return (ShopData)g[index];
 			}
 			set
 			{
-				_entities[index] = value;
+				g[index] = value;
 			}
 		}
 
@@ -76,7 +76,7 @@ namespace CommonTypes.Entities
 				{
 					if (item != null)
 					{
-						_entities.Add(item);
+						g.Add(item);
 					}
 				}
 			}
@@ -100,7 +100,7 @@ namespace CommonTypes.Entities
 
         public void Insert(Int32 position, ShopData item)
         {
-            _entities.Insert(position, item);
+            g.Insert(position, item);
         }
         
         /// <summary>
@@ -115,17 +115,17 @@ namespace CommonTypes.Entities
 
         public int IndexOf(ShopData item)
         {
-            return this._entities.IndexOf(item);
+            return this.g.IndexOf(item);
         }
 
         public int IndexOf(ShopData item, int index)
         {
-            return this._entities.IndexOf(item, index);
+            return this.g.IndexOf(item, index);
         }
 
         public int IndexOf(ShopData item, int index, int count)
         {
-            return this._entities.IndexOf(item, index, count);
+            return this.g.IndexOf(item, index, count);
         }
 
         public override string ToXml()
@@ -138,7 +138,7 @@ namespace CommonTypes.Entities
 			if (root != null)
 			{
 				Node n = root.AppendChild(tag);
-				foreach (BaseEntity be in _entities)
+				foreach (BaseEntity be in g)
 				{
 					be.ToXml("shopdata", n);
 				}
@@ -148,7 +148,7 @@ namespace CommonTypes.Entities
 			{
 				StringBuilder xml  = new StringBuilder();
 				xml.Append("<" +tag + ">");
-				foreach (BaseEntity be in _entities)
+				foreach (BaseEntity be in g)
 				{
 					xml.Append(be.ToXml("shopdata"));
 				}
@@ -166,7 +166,7 @@ namespace CommonTypes.Entities
 			{
 				ShopData i = new ShopData();
 				i.FromXml(n);
-				_entities.Add(i);
+				g.Add(i);
 			}
 		}
 
@@ -176,7 +176,7 @@ namespace CommonTypes.Entities
             {
                 ShopData i = new ShopData();
                 i.FromXml(n);
-                _entities.Add(i);
+                g.Add(i);
             }
         }
 
@@ -186,7 +186,7 @@ namespace CommonTypes.Entities
 			{
 				ShopData i = new ShopData();
 				i.FromXml(n);
-				_entities.Add(i);
+				g.Add(i);
 			}
 		}
 
@@ -251,7 +251,7 @@ namespace CommonTypes.Entities
 
 		public IEnumerator<ShopData> GetEnumerator()
 		{
-			return new ShopDataEnumerator(_entities.GetEnumerator());
+			return new ShopDataEnumerator(g.GetEnumerator());
 		}
 
 		#endregion

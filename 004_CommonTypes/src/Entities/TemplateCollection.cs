@@ -26,7 +26,7 @@ namespace CommonTypes.Entities
         {
             foreach (int i in ids)
             {
-                list.Add(new Template(i));
+                g.Add(new Template(i));
             }
         }
 
@@ -42,8 +42,8 @@ namespace CommonTypes.Entities
 
 		public Template this[int index]
 		{
-			get {return (Template)list[index];}
-			set {list[index] = value;}
+			get {return (Template)g[index];}
+			set {g[index] = value;}
 		}
 
 		#endregion
@@ -65,7 +65,7 @@ namespace CommonTypes.Entities
 				{
 					if (i != null)
 					{
-						list.Add(i);
+						g.Add(i);
 					}
 				}
 			}
@@ -92,7 +92,7 @@ namespace CommonTypes.Entities
         /// </summary>
         public void Insert(int position, Template item)
         {
-            list.Insert(position, item);
+            g.Insert(position, item);
         }
 
         public Template Find(int id)
@@ -102,17 +102,17 @@ namespace CommonTypes.Entities
 
         public int IndexOf(Template item)
         {
-            return list.IndexOf(item);
+            return g.IndexOf(item);
         }
 
         public int IndexOf(Template item, int index)
         {
-            return list.IndexOf(item, index);
+            return g.IndexOf(item, index);
         }
 
         public int IndexOf(Template item, int index, int count)
         {
-            return list.IndexOf(item, index, count);
+            return g.IndexOf(item, index, count);
         }
 
 
@@ -165,7 +165,7 @@ namespace CommonTypes.Entities
 			{
                 Template item = new Template();
 				item.FromXml(collectionNode);
-				list.Add(item);
+				g.Add(item);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace CommonTypes.Entities
             {
                 Template item = new Template();
                 item.FromXml(collectionNode);
-                list.Add(item);
+                g.Add(item);
             }
         }
 
@@ -188,7 +188,7 @@ namespace CommonTypes.Entities
 			{
 				Template item = new Template();
 				item.FromXml(itemNode);
-				list.Add(item);
+				g.Add(item);
 			}
 		}
         #endregion
@@ -199,7 +199,7 @@ namespace CommonTypes.Entities
         {
             // Wraps the untyped enumerator so that foreach yields Template; an item of another
             // type fails at Current.
-            return new TemplateEnumerator((IEnumerator<BaseEntity>)list.GetEnumerator());
+            return new TemplateEnumerator((IEnumerator<BaseEntity>)g.GetEnumerator());
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -23,7 +23,7 @@ namespace CommonTypes.Entities
         {
             foreach (int i in ids)
             {
-                list.Add(new Valuta(i));
+                g.Add(new Valuta(i));
             }
         }
 
@@ -39,8 +39,8 @@ namespace CommonTypes.Entities
 
 		public Valuta this[int index]
 		{
-			get {return (Valuta)list[index];}
-			set {list[index] = value;}
+			get {return (Valuta)g[index];}
+			set {g[index] = value;}
 		}
 
 		#endregion
@@ -59,7 +59,7 @@ namespace CommonTypes.Entities
 				{
 					if (i != null)
 					{
-						list.Add(i);
+						g.Add(i);
 					}
 				}
 			}
@@ -83,7 +83,7 @@ namespace CommonTypes.Entities
 
         public void Insert(int position, Valuta item)
         {
-            list.Insert(position, item);
+            g.Insert(position, item);
         }
 
         public Valuta Find(int id)
@@ -93,17 +93,17 @@ namespace CommonTypes.Entities
 
         public int IndexOf(Valuta item)
         {
-            return list.IndexOf(item);
+            return g.IndexOf(item);
         }
 
         public int IndexOf(Valuta item, int index)
         {
-            return list.IndexOf(item, index);
+            return g.IndexOf(item, index);
         }
 
         public int IndexOf(Valuta item, int index, int count)
         {
-            return list.IndexOf(item, index, count);
+            return g.IndexOf(item, index, count);
         }
 
 		#endregion
@@ -151,7 +151,7 @@ namespace CommonTypes.Entities
 			{
 				Valuta item = new Valuta();
 				item.FromXml(collectionNode);
-				list.Add(item);
+				g.Add(item);
 			}
 		}
         
@@ -161,7 +161,7 @@ namespace CommonTypes.Entities
             {
                 Valuta item = new Valuta();
                 item.FromXml(collectionNode);
-                list.Add(item);
+                g.Add(item);
             }
         }
 
@@ -171,7 +171,7 @@ namespace CommonTypes.Entities
 			{
 				Valuta item = new Valuta();
 				item.FromXml(itemNode);
-				list.Add(item);
+				g.Add(item);
 			}
 		}
         #endregion
@@ -181,7 +181,7 @@ namespace CommonTypes.Entities
         public new IEnumerator<Valuta> GetEnumerator()
         {
             // Typed wrapper so that foreach yields Valuta.
-            return new ValutaEnumerator((IEnumerator<BaseEntity>)list.GetEnumerator());
+            return new ValutaEnumerator((IEnumerator<BaseEntity>)g.GetEnumerator());
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -1,5 +1,4 @@
 using CommonTypes.Feedback;
-using MelriNor.Generics;
 using System.Windows.Forms;
 
 namespace CommonTypes.Format

@@ -1,5 +1,3 @@
-using MelriNor.XML;
-
 namespace CommonTypes.Interfaces
 {
   /// <summary>

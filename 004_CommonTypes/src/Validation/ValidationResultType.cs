@@ -1,5 +1,4 @@
 using CommonTypes.Feedback;
-using MelriNor.Generics;
 
 namespace CommonTypes.Validation
 {

@@ -140,6 +140,24 @@ namespace MelriNor.Xml
 			return ((XmlDocument) this.node).CreateTextNode(text);
 		}
 
+		/// <summary>
+		/// Creates an XML declaration and puts it in front of everything else in the document.
+		/// </summary>
+		public void CreateXmlDeclaration(string version, string encoding, string standalone)
+		{
+			XmlDocument doc = (XmlDocument) this.node;
+			doc.InsertBefore(doc.CreateXmlDeclaration(version, encoding, standalone), doc.FirstChild);
+		}
+
+		/// <summary>
+		/// Creates a free element in the given namespace, written as prefix:localName. The
+		/// element is not added to the document.
+		/// </summary>
+		public Node CreateElement(string prefix, string localName, string namespaceUri)
+		{
+			return new Node(((XmlDocument) this.node).CreateElement(prefix, localName, namespaceUri));
+		}
+
 
 		/// <summary>
 		/// Imports the nodes of another Document feed into the current feed at the location
