@@ -5,7 +5,6 @@ using MelriNor;
 using MelriNor.Data;
 using System.IO;
 using CommonTypes;
-using CommonTypes.Enums;
 using Renterel.DataLayer.Tables;
 using CommonTypes.Log;
 using CommonTypes.Interfaces;
@@ -46,9 +45,9 @@ namespace Renterel.DataLayer
         public BankSettingsTable BankSettings;
 
         /// <summary>
-        /// Stays ERROR until a derived class assigns another result.
+        /// Stays NoDB until a derived class assigns another result.
         /// </summary>
-        public CheckAdminInfoResult Status = CheckAdminInfoResult.ERROR;
+        public CheckAdminInfoResult Status = CheckAdminInfoResult.NoDB;
 
         #endregion
 

@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using System.Text;
-using CommonTypes.ArrayCollections;
-using CommonTypes.FormClasses;
 using CommonTypes.Clauses;
-using CommonTypes.Business;
 using CommonTypes.Exceptions;
 using CommonTypes.Interfaces;
 using CommonTypes.Log;
 
 using MelriNor.Data;
 
-using Renterel.DataLayer.DatabaseMap;
 
 namespace Renterel.DataLayer
 {
@@ -32,9 +28,9 @@ namespace Renterel.DataLayer
             {
                 // " 0=1" is always false and " 1=1" is always true, so these clauses filter out
                 // everything or nothing.
-                case ClauseEntity.NotExistsSortKey:
+                case ClauseEntity.Never:
                     return " 0=1";
-                case ClauseEntity.ExistsSortKey:
+                case ClauseEntity.Always:
                     return " 1=1";
             }
             return "";

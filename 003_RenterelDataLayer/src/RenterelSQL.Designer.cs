@@ -48,38 +48,12 @@ namespace Renterel.DataLayer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to CREATE TABLE &apos;Annotation&apos; ( 
-        ///  &apos;ID&apos; integer primary key autoincrement, 
-        ///  &apos;AnnotationText&apos; text,
-        ///  &apos;AnnotationType&apos; integer,
-        ///  &apos;BoundingBox&apos; text,
-        ///  &apos;StackIndex&apos; integer,
-        ///  &apos;ImageID&apos; integer,
-        ///  &apos;InstruID&apos; integer,
-        ///  &apos;ModelCode&apos; text,
-        ///  &apos;Source&apos; text,
-        ///  &apos;TimeStamp&apos; integer 
-        /// );
-        ///CREATE TABLE &apos;Batch&apos; ( 
-        ///  &apos;BatchId&apos; integer primary key autoincrement, 
-        ///  &apos;Title&apos; text,
-        ///  &apos;Substrates&apos; text,
-        ///  &apos;SubmitDate&apos; date,
-        ///  &apos;CompleteDate&apos; date,
-        ///  &apos;TimeStamp&apos; integer 
-        ///);
-        ///CREATE TABLE &apos;Calibration&apos; ( 
-        ///  &apos;ID&apos; integer primary key autoincrement, 
-        ///  &apos;Name&apos; text,
-        ///  &apos;Options&apos; integer,
-        ///  &apos;OxAbs&apos; numeric,
-        ///  &apos;OxMm&apos; numeric,
-        ///  &apos;OxPix&apos; integer,
-        ///  &apos;OyAbs&apos; numeric,
-        ///  &apos;OyMm&apos; numeric,
-        ///  &apos;OyPix&apos; integer,
-        ///  &apos;XMagnification&apos; numeric,
-        ///  &apos;YMag [rest of string was truncated]&quot;;.
+        ///   Looks up a localized string similar to CREATE TABLE [settings] ([key] nvarchar(128), [value] nvarchar(max));
+        ///INSERT INTO [settings] ([key], [value]) VALUES (&apos;dbversion&apos;, &apos;1&apos;);
+        ///CREATE TABLE [keys] ([tablename] nvarchar(128), [lastvalue] int);
+        ///CREATE TABLE [mutatie] ([id] int, [rek] bigint, [tgr] bigint, [boeknr] int, [bedrag] money, [btw] money, [parentid] int,
+        ///  [description] nvarchar(max), [datum] datetime, [afschriftnr] int, [originalbedrag] money, [originalvaluta] nchar(3),
+        ///  [boekjaar] int, [periode] int, [status] int, [deleted] int, [openin [rest of string was truncated]&quot;;.
         /// </summary>
         internal static string CreateTables {
             get {

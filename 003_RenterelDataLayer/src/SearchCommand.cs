@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using CommonTypes.ArrayCollections;
-using CommonTypes.FormClasses;
 using CommonTypes.Clauses;
-using CommonTypes.Business;
 using CommonTypes.Data;
 using CommonTypes.Exceptions;
 
 using MelriNor.Data;
 
-using Renterel.DataLayer.DatabaseMap;
 
 namespace Renterel.DataLayer
 {

@@ -2,12 +2,9 @@ using System;
 using System.Globalization;
 using System.Text;
 
-using CommonTypes.ArrayCollections;
 using CommonTypes.Exceptions;
 using CommonTypes.Clauses;
-using CommonTypes.Business;
 
-using Renterel.DataLayer.DatabaseMap;
 
 using MelriNor.Data;
 
@@ -50,36 +47,33 @@ namespace Renterel.DataLayer
             StringBuilder b = new StringBuilder();
             switch (_matchType)
             {
-                case ClauseMatchType.NotZero:
+                case ClauseMatchType.DummyInt:
                     b.Append(_columnName + " >=0 ");
                     break;
-                case ClauseMatchType.NotEmpty:
-                    b.Append(_columnName + " >='' ");
-                    break;
-                case ClauseMatchType.Equal:
+                case ClauseMatchType.Equals:
                     b.Append(this.CreateSingleMatch(" = "));
                     break;
-                case ClauseMatchType.Greater:
+                case ClauseMatchType.GreaterThan:
                     b.Append(this.CreateSingleMatch(" > "));
                     break;
-                case ClauseMatchType.Less:
+                case ClauseMatchType.LessThan:
                     b.Append(this.CreateSingleMatch(" < "));
                     break;
-                case ClauseMatchType.GreaterOrEqual:
+                case ClauseMatchType.GreaterThanOrEqual:
                     b.Append(this.CreateSingleMatch(" >= "));
                     break;
-                case ClauseMatchType.LessOrEqual:
+                case ClauseMatchType.LessThanOrEqual:
                     b.Append(this.CreateSingleMatch(" <= "));
                     break;
-                case ClauseMatchType.DifferentFrom:
+                case ClauseMatchType.NotEqual:
                     b.Append(this.CreateSingleMatch(" <> "));
                     break;
 
                 case ClauseMatchType.Contains:
                     b.Append(this.CreateContains(ClauseMatchType.Contains));
                     break;
-                case ClauseMatchType.ContainsAll:
-                    b.Append(this.CreateContains(ClauseMatchType.ContainsAll));
+                case ClauseMatchType.ContainsAND:
+                    b.Append(this.CreateContains(ClauseMatchType.ContainsAND));
                     break;
                 case ClauseMatchType.NotContains:
                     b.Append(CreateContains(ClauseMatchType.NotContains));
@@ -90,31 +84,33 @@ namespace Renterel.DataLayer
                 
 
                  //For sets.
-                case ClauseMatchType.InSet:
-                case ClauseMatchType.NotInSet:
-                case ClauseMatchType.InCollection:
-                case ClauseMatchType.NotInCollection:
+                case ClauseMatchType.ListMatch:
+                case ClauseMatchType.NotListMatch:
                     b.Append(this.CreateMultipleMatch(_matchType));
                     break;
-                case ClauseMatchType.NotNull:
+                // The value list, or a NULL column.
+                case ClauseMatchType.ListMatchOrNull:
+                    b.Append("(" + this.CreateMultipleMatch(ClauseMatchType.ListMatch) + " OR " + _columnName + " IS NULL)");
+                    break;
+                case ClauseMatchType.IsNotNull:
                     b.Append(_columnName + " IS NOT NULL");
                     break;
-                case ClauseMatchType.Null:
+                case ClauseMatchType.IsNull:
                     b.Append(_columnName + " IS NULL");
                     break;
 
-                case ClauseMatchType.ComesBefore:
+                case ClauseMatchType.Path:
                     b.Append(this.CreateStartsWith());
                     break;
 
-                case ClauseMatchType.Empty:
+                case ClauseMatchType.NotEmpty:
                     if (_valueIsString)
                         b.Append("(" + _columnName + " IS NOT NULL AND " + _columnName + "<>'')");
                     break;
-                case ClauseMatchType.Between:
+                case ClauseMatchType.Range:
                      b.Append(this.CreateRangeMatch(true));
                      break;
-                 case ClauseMatchType.NotBetween:
+                 case ClauseMatchType.NotInRange:
                      b.Append(this.CreateRangeMatch(false));
                      break;
             }
@@ -185,7 +181,7 @@ namespace Renterel.DataLayer
                     else
                         v += _columnName + " LIKE '%'";
                     break;
-                case ClauseMatchType.ContainsAll: //Check for "AND" operator
+                case ClauseMatchType.ContainsAND: //Check for "AND" operator
                     if (_fieldValue.Count > 0)
                     {
                         for (int i = 0; i < _fieldValue.Count; i++)
@@ -248,8 +244,8 @@ namespace Renterel.DataLayer
             string v = "";
             switch (clauseMatchType)
             {
-                case ClauseMatchType.InSet:
-                    // An empty set gives " 0=1", which is always false; an empty NotInSet gives "
+                case ClauseMatchType.ListMatch:
+                    // An empty set gives " 0=1", which is always false; an empty NotListMatch gives "
                     // 1=1", which is always true. This keeps "IN ()" out of the SQL.
                     if (_fieldValue.Count == 0)
                         v = " 0=1";
@@ -259,7 +255,7 @@ namespace Renterel.DataLayer
                         else
                             v = _columnName + " IN (" + FormatNumbers(_fieldValue) + ")";
                     break;
-                case ClauseMatchType.NotInSet:
+                case ClauseMatchType.NotListMatch:
                     if (_fieldValue.Count == 0)
                         v = " 1=1";
                     else

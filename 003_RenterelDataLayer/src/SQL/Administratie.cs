@@ -56,7 +56,7 @@ namespace Renterel.DataLayer.SQL
 				// No Database
 				if (!b)
 				{
-					adminInfo.CheckResult = CheckAdminInfoResult.DatabaseDoesntExists;
+					adminInfo.CheckResult = CheckAdminInfoResult.NoRenterel;
 				}
 				else
 				{
@@ -92,16 +92,16 @@ namespace Renterel.DataLayer.SQL
 						case 10054:
 						case 11001:
 							// Invalid server
-							adminInfo.CheckResult = CheckAdminInfoResult.DatabaseServerInvalid;
+							adminInfo.CheckResult = CheckAdminInfoResult.NoServer;
 							break;
 						case 4060:
 							// Invalid database
-							adminInfo.CheckResult = CheckAdminInfoResult.DatabaseInvalid;
+							adminInfo.CheckResult = CheckAdminInfoResult.NoDB;
 							break;
 						case 18456:
 						case 18488:
 							// Login failed
-							adminInfo.CheckResult = CheckAdminInfoResult.UserInformationInvalid;
+							adminInfo.CheckResult = CheckAdminInfoResult.NoAccess;
 							break;
 						// Unknown error numbers also go to the data log with the full exception
 						// message.
@@ -111,7 +111,7 @@ namespace Renterel.DataLayer.SQL
 							{
 								log.DlLog.Write("Fout in CreateDL, " + e.Message);
 							}
-							adminInfo.CheckResult = CheckAdminInfoResult.OtherError;
+							adminInfo.CheckResult = CheckAdminInfoResult.NoDB;
 							break;
 					}
 
@@ -444,7 +444,7 @@ namespace Renterel.DataLayer.SQL
 		/// <returns>1 if up to date, 2 if updated, 0 if update failed</returns>
 		public override AdminVersionCheck CheckDatabaseVersion()
 		{
-			AdminVersionCheck result = AdminVersionCheck.UpToDate;
+			AdminVersionCheck result = AdminVersionCheck.OK;
 
 			// This value is passed to UpdateDatabase as the required version, but the upgrade
 			// steps only compare against the stored version.
@@ -562,15 +562,15 @@ namespace Renterel.DataLayer.SQL
 		/// </summary>
 		protected override AdminVersionCheck UpdateDatabase(int required, int current)
 		{
-			AdminVersionCheck result = AdminVersionCheck.UpToDate;
+			AdminVersionCheck result = AdminVersionCheck.OK;
 
 			if (current < 2)
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// create RenterelInstance table, if not yet there
@@ -593,7 +593,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -601,9 +601,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("RenterelInstance", "created"))
@@ -617,7 +617,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -625,9 +625,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("RenterelInstance", "modified"))
@@ -641,7 +641,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -649,9 +649,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("debcred", "extra6"))
@@ -688,7 +688,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -696,9 +696,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("debcred", "type"))
@@ -712,7 +712,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -720,9 +720,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// debcode is copied first, then credcode only where code is still NULL. When a
@@ -736,7 +736,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -744,9 +744,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// Type 1 is set from debcode and type 2 from credcode. Only rows that still
@@ -760,7 +760,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -768,9 +768,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("artikel", "extra1"))
@@ -820,7 +820,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -828,9 +828,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("mutatie", "week"))
@@ -844,7 +844,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -852,9 +852,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("mutatie", "maand"))
@@ -868,7 +868,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -891,7 +891,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -909,7 +909,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -932,7 +932,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -940,9 +940,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("rekeningkaart_subrekeningkaart", "rek"))
@@ -965,7 +965,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -973,9 +973,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					this.database.ExecuteNonQuerySql("update rekeningschema set balansvw=4 where type=99;");
@@ -986,7 +986,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1005,7 +1005,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1013,9 +1013,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 					if (!this.ColumnExists("mutatie", "btwcode"))
 					{
@@ -1037,7 +1037,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1045,9 +1045,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("artikel", "valuta"))
@@ -1066,7 +1066,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1074,9 +1074,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// Catches rows whose currency was stored as an empty string rather than NULL,
@@ -1089,7 +1089,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1097,9 +1097,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// ColumnExists matches the lower-case name, while the column is created as
@@ -1114,7 +1114,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1122,9 +1122,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 					// Left-pads the number with zeros to 32 characters, the width of the
 					// SortNumeriek column, so text sorting gives numeric order. Example: nummer
@@ -1137,7 +1137,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1145,9 +1145,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// Unlike the other table creations this one has no TableExists check, so the
@@ -1160,7 +1160,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1168,9 +1168,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// The fresh, empty collection is passed so the reset is not limited to a
@@ -1184,7 +1184,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1192,9 +1192,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("criteria", "rank"))
@@ -1216,7 +1216,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1224,9 +1224,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 					this.database.ExecuteNonQuerySql("update files set filename=ltrim(filename), directory=ltrim(directory);");
 					current = 30;
@@ -1235,7 +1235,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1253,7 +1253,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1261,9 +1261,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("mutatie", "rektype"))
@@ -1284,7 +1284,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1292,9 +1292,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("boekjaar", "lock"))
@@ -1311,7 +1311,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1319,9 +1319,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("mutatie", "extra"))
@@ -1336,7 +1336,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1344,9 +1344,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("rekeningschema", "defaulttgr"))
@@ -1360,7 +1360,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1368,9 +1368,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					// This repeats the version 34 step. The ColumnExists check makes it do nothing
@@ -1387,7 +1387,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1395,9 +1395,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.TableExists("ShopData"))
@@ -1410,7 +1410,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 			// Versions missing from the sequence, such as 41, are simply passed over. Every step
@@ -1420,9 +1420,9 @@ namespace Renterel.DataLayer.SQL
 			{
 				try
 				{
-					if (result != AdminVersionCheck.Updated)
+					if (result != AdminVersionCheck.Check)
 					{
-						result = AdminVersionCheck.UpToDate;
+						result = AdminVersionCheck.OK;
 					}
 
 					if (!this.ColumnExists("ShopData", "debcode"))
@@ -1440,7 +1440,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1462,7 +1462,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 			if (current < 43)
@@ -1483,7 +1483,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 
@@ -1501,7 +1501,7 @@ namespace Renterel.DataLayer.SQL
 				catch (SqlException se)
 				{
 					this.WriteDBUpdateException(current, se);
-					result = AdminVersionCheck.Failed;
+					result = AdminVersionCheck.No;
 				}
 			}
 			// This step has no try/catch, so an SqlException from index updating or from the
@@ -1518,7 +1518,7 @@ namespace Renterel.DataLayer.SQL
 
 			// Only a stored version above 45 turns an UpToDate result into Updated. Any step that
 			// failed leaves Failed in place, because this line only overrides UpToDate.
-			if (current > 45 && result== AdminVersionCheck.UpToDate) result = AdminVersionCheck.Updated;
+			if (current > 45 && result== AdminVersionCheck.OK) result = AdminVersionCheck.Check;
 			return result;
 		}
 

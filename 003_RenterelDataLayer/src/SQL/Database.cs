@@ -17,7 +17,7 @@ namespace Renterel.DataLayer.SQL
             return new DataAccess(connectionString, log, commandTimeout);
         }
 
-        internal override Renterel.DataLayer.SearchCommand GetSearchCommand(string tableName, SearchCommand.Mode mode, Renterel.DataLayer.Database database)
+        internal override Renterel.DataLayer.SearchCommand GetSearchCommand(string tableName, Mode mode, Renterel.DataLayer.Database database)
         {
             return new SearchCommand(tableName, mode, database);
         }

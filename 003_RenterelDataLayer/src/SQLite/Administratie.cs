@@ -75,7 +75,7 @@ namespace Renterel.DataLayer.SQLite
 			
 			if(IsFileLocked(fullPath))
 			{
-				adminInfo.CheckResult=CheckAdminInfoResult.Locked;
+				adminInfo.CheckResult=CheckAdminInfoResult.FileLocked;
 				return null;
 			}
 
@@ -110,7 +110,7 @@ namespace Renterel.DataLayer.SQLite
 				dl.CloseConnection();
 				if(status == false)
 				{ 
-					adminInfo.CheckResult=CheckAdminInfoResult.NoDatadictionary;
+					adminInfo.CheckResult=CheckAdminInfoResult.NoRenterel;
 				}
 				else
 				{
@@ -128,13 +128,13 @@ namespace Renterel.DataLayer.SQLite
                     // Protocol is grouped with Busy and Locked. Each of them means another process
                     // holds the file, so all three report Locked.
                     case SQLiteErrorCode.Protocol:
-                        adminInfo.CheckResult = CheckAdminInfoResult.Locked;
+                        adminInfo.CheckResult = CheckAdminInfoResult.FileLocked;
 						break; 
 					case SQLiteErrorCode.ReadOnly: 
 						adminInfo.CheckResult = CheckAdminInfoResult.ReadOnly;
 						break; 
 					case SQLiteErrorCode.Perm: 
-                        adminInfo.CheckResult = CheckAdminInfoResult.NoPermission;
+                        adminInfo.CheckResult = CheckAdminInfoResult.NoAccess;
 						break; 
 					case SQLiteErrorCode.Error: 
                     case SQLiteErrorCode.Corrupt: 
@@ -190,7 +190,7 @@ namespace Renterel.DataLayer.SQLite
                 }
 
                 // The template is at RenterelDirectory\\EmptyStructures\\Renterel.db3.
-                File.Copy(Misc.AddBS(Misc.AddBS(adminInfo.SpecialPath.RenterelDirectory) + "EmptyStructures") + "Renterel.db3", fullPath, true);
+                System.IO.File.Copy(Misc.AddBS(Misc.AddBS(adminInfo.SpecialPath.RenterelDirectory) + "EmptyStructures") + "Renterel.db3", fullPath, true);
                 // reset read only flag.
                 FileInfo fi1 = new FileInfo(fullPath);
                 // A template file that was marked read-only keeps that flag after File.Copy.
@@ -317,7 +317,7 @@ namespace Renterel.DataLayer.SQLite
         /// </summary>
         public override CommonTypes.AdminVersionCheck CheckDatabaseVersion()
         {
-            CommonTypes.AdminVersionCheck status = CommonTypes.AdminVersionCheck.Old;
+            CommonTypes.AdminVersionCheck status = CommonTypes.AdminVersionCheck.Check;
             // RequiredDatabaseVersion is set to 1, but the upgrade does not use it. The steps
             // themselves define the target layout.
             RequiredDatabaseVersion = 1;
@@ -328,7 +328,7 @@ namespace Renterel.DataLayer.SQLite
                 ver = Conversions.StringToInt(o.ToString());
 
                 status = UpdateDatabase(RequiredDatabaseVersion, ver);
-                if (status != CommonTypes.AdminVersionCheck.UpgradeFailed)
+                if (status != CommonTypes.AdminVersionCheck.No)
                 {
                     UpdateIndexes(false);
                 }
@@ -338,7 +338,7 @@ namespace Renterel.DataLayer.SQLite
                 database.ExecuteNonQuerySql("INSERT INTO [settings] ([key],[value]) VALUES ('dbversion', '0');");
                 ver = 0;
                 status = UpdateDatabase(RequiredDatabaseVersion,ver);
-                if (status != CommonTypes.AdminVersionCheck.UpgradeFailed)
+                if (status != CommonTypes.AdminVersionCheck.No)
                 {
                     UpdateIndexes(false);
                 }
@@ -421,13 +421,13 @@ namespace Renterel.DataLayer.SQLite
         /// </summary>
         protected override CommonTypes.AdminVersionCheck UpdateDatabase(int required,int current)
         {
-            CommonTypes.AdminVersionCheck status = CommonTypes.AdminVersionCheck.Old;
+            CommonTypes.AdminVersionCheck status = CommonTypes.AdminVersionCheck.Check;
             if (current < 2)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("rapportlink", "code"))
                         database.ExecuteNonQuerySql("ALTER TABLE rapportlink ADD COLUMN [code] bigint;");
                     // Assign the new version before writing it to settings. If the settings update
@@ -438,15 +438,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 3)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("rapport", "filters"))
                         database.ExecuteNonQuerySql("ALTER TABLE [rapport] ADD COLUMN [filters] VARCHAR NULL;");
                     if (!ColumnExists("rapport", "niettotaliseren"))
@@ -457,15 +457,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 4)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("debcred", "extra1"))
                         database.ExecuteNonQuerySql("ALTER TABLE [debcred] ADD COLUMN [extra1] VARCHAR NULL;");
                     if (!ColumnExists("debcred", "extra2"))
@@ -482,15 +482,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 5)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuur", "btwnummer"))
                         database.ExecuteNonQuerySql("ALTER TABLE [factuur] ADD COLUMN [btwnummer] nchar(50) NULL;");
                     current = 5;
@@ -499,15 +499,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 6)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuur", "valuta"))
                         database.ExecuteNonQuerySql("ALTER TABLE [factuur] ADD COLUMN [valuta] nchar(3) NULL;");
                     current = 6;
@@ -516,15 +516,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 7)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuur", "totaalbtw"))
                         database.ExecuteNonQuerySql("ALTER TABLE [factuur] ADD COLUMN [totaalbtw] money;");
                     if (!ColumnExists("factuur", "totaal"))
@@ -541,15 +541,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 8)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuurregel", "btw"))
                         database.ExecuteNonQuerySql("ALTER TABLE [factuurregel] ADD COLUMN [btw] money;");
                     current = 8;
@@ -558,15 +558,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 9)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuurregel", "factuurid"))
                         database.ExecuteNonQuerySql("ALTER TABLE [factuurregel] ADD COLUMN [factuurid] int;");
                     current = 9;
@@ -575,15 +575,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 10)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("adres", "type"))
                         database.ExecuteNonQuerySql("ALTER TABLE [adres] ADD COLUMN [type] int;");
                     current = 10;
@@ -592,15 +592,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 11)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuur", "type"))
                         database.ExecuteNonQuerySql("ALTER TABLE [factuur] ADD COLUMN [type] int;");
                     current = 11;
@@ -609,15 +609,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 12)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("rapportlink", "rank"))
                     {
                         database.ExecuteNonQuerySql("ALTER TABLE [rapportlink] ADD COLUMN [rank] int;");
@@ -629,15 +629,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 13)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuur", "doorgeboekt"))
                     {
                         database.ExecuteNonQuerySql("ALTER TABLE [factuur] ADD COLUMN [doorgeboekt] int;");
@@ -649,15 +649,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 14)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("factuur", "extnummer"))
                         database.ExecuteNonQuerySql("ALTER TABLE [factuur] ADD COLUMN [extnummer] int;");
                     current = 14;
@@ -666,7 +666,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             // The version goes from 14 straight to 17 in this single step. Versions 15 and 16 have
@@ -675,8 +675,8 @@ namespace Renterel.DataLayer.SQLite
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
 					if(!TableExists("files"))
 						database.ExecuteNonQuerySql("CREATE TABLE [files] ([directory] nchar(128), [filename] nchar(128), [created] datetime, [modified] datetime, [data] blob, [npart] int, [nparts] int, [length] int )");
                     current = 17;
@@ -685,15 +685,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 18)
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("mutatie", "guid"))
 						database.ExecuteNonQuerySql("ALTER TABLE [mutatie] ADD COLUMN [guid] nchar(48);");
                     current = 18;
@@ -702,15 +702,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 19)
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
                 	this.UpdateMutatieGuids();
                     current = 19;
                     database.ExecuteNonQuerySql("UPDATE [settings] SET [value] = '" + current.ToString(CultureInfo.InvariantCulture) + "' WHERE [key] = 'dbversion';");
@@ -718,15 +718,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 20)
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
 					if(!TableExists("RenterelInstance"))
 						database.ExecuteNonQuerySql("CREATE TABLE [RenterelInstance]([id] int,[guid] nchar(48), [ip] nchar(48), [port] nchar(6), [lastpoll] datetime)");
 					if(!TableExists("DatabaseEvent"))
@@ -737,15 +737,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 21)
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("RenterelInstance", "created"))
                     	database.ExecuteNonQuerySql("ALTER TABLE [RenterelInstance] ADD COLUMN [created] datetime;");
                     current = 21;
@@ -754,7 +754,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             // Files can reach this point with either of the two earlier table layouts. Creating
@@ -764,8 +764,8 @@ namespace Renterel.DataLayer.SQLite
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
                 	// different database structures, have to make sure both exist
 					if(!TableExists("RenterelInstance"))
 						database.ExecuteNonQuerySql("CREATE TABLE [RenterelInstance]([id] int,[guid] nchar(48), [ip] nchar(48), [port] nchar(6), [lastpoll] datetime,[created] datetime)");
@@ -777,15 +777,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 26)
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
                 	if (!ColumnExists("factuur", "debxml"))
 						database.ExecuteNonQuerySql("ALTER TABLE [factuur] ADD COLUMN [debxml] varchar;");
                     current = 26;
@@ -794,32 +794,32 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 27)
             {
                 try
                 {
-                	if (status != CommonTypes.AdminVersionCheck.Ok)
-                		status = CommonTypes.AdminVersionCheck.Old;
-                    if(!ColumnExists("arproinstance","modified"))
-                    	database.ExecuteNonQuerySql("ALTER TABLE [arproinstance] ADD COLUMN [modified] datetime;");
+                	if (status != CommonTypes.AdminVersionCheck.No)
+                		status = CommonTypes.AdminVersionCheck.Check;
+                    if(!ColumnExists("RenterelInstance","modified"))
+                    	database.ExecuteNonQuerySql("ALTER TABLE [RenterelInstance] ADD COLUMN [modified] datetime;");
                     current = 27;
                     database.ExecuteNonQuerySql("UPDATE [settings] SET [value] = '" + current.ToString(CultureInfo.InvariantCulture) + "' WHERE [key] = 'dbversion';");
                 }
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 28)
             {
 				try
 				{
-					if (status != CommonTypes.AdminVersionCheck.Ok)
-						status = CommonTypes.AdminVersionCheck.Old;
+					if (status != CommonTypes.AdminVersionCheck.No)
+						status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("debcred", "extra6"))
                         database.ExecuteNonQuerySql("ALTER TABLE [debcred] ADD  [extra6] varchar;");
                     if (!ColumnExists("debcred", "extra7"))
@@ -838,15 +838,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 29)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("debcred", "type"))
                         database.ExecuteNonQuerySql("ALTER TABLE [debcred] ADD [type] int;");
                     current = 29;
@@ -855,15 +855,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 30)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     database.ExecuteNonQuerySql("update debcred set [type]=1 where debcode is not null and type is null");
                     database.ExecuteNonQuerySql("update debcred set [type]=2 where credcode is not null and type is null");
                     database.ExecuteNonQuerySql("update debcred set code=debcode where debcode is not null and code is null");
@@ -874,15 +874,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 31)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("artikel", "extra1"))
                         database.ExecuteNonQuerySql("ALTER TABLE [artikel] ADD  [extra1] varchar;");
                     if (!ColumnExists("artikel", "extra2"))
@@ -909,15 +909,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 33)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("mutatie", "week"))
                         database.ExecuteNonQuerySql("ALTER TABLE [mutatie] ADD  [week] int;");
                     current = 33;
@@ -926,15 +926,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 34)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("mutatie", "maand"))
                         database.ExecuteNonQuerySql("ALTER TABLE [mutatie] ADD  [maand] int;");
                     current = 34;
@@ -943,22 +943,22 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 35)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     current = 35;
                     database.ExecuteNonQuerySql("UPDATE [settings] SET [value] = '" + current.ToString(CultureInfo.InvariantCulture) + "' WHERE [key] = 'dbversion';");
                 }
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             // These steps do not reset status to Old, unlike most others. An UpgradeFailed from an
@@ -978,7 +978,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 37)
@@ -993,7 +993,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             // The order of these statements matters. The copies of bedrag and btw select rows by
@@ -1014,15 +1014,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 39)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
 
                     // add ref columns
                     if (!ColumnExists("rekeningkaart_subrekeningkaart", "rek"))
@@ -1038,15 +1038,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 40)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
 
                     // resultaat
                     database.ExecuteNonQuerySql("update rekeningschema set balansvw=4 where type=99;");
@@ -1057,15 +1057,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 41)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // add fields
                     if (!ColumnExists("artikel", "valuta"))
                         database.ExecuteNonQuerySql("ALTER TABLE [artikel] ADD COLUMN [valuta] nchar(3);");
@@ -1075,7 +1075,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
 
@@ -1083,8 +1083,8 @@ namespace Renterel.DataLayer.SQLite
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
 
                     // add fields
                     if (!ColumnExists("artikel", "ivaluta"))
@@ -1100,7 +1100,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 43)
@@ -1116,15 +1116,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 44)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // add colum
                     if (!ColumnExists("mutatie", "btwcode"))
                         database.ExecuteNonQuerySql("ALTER TABLE mutatie ADD COLUMN [btwcode] bigint;");
@@ -1143,7 +1143,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 45)
@@ -1151,8 +1151,8 @@ namespace Renterel.DataLayer.SQLite
                 try
                 {
 
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // add fields
                     if (!ColumnExists("artikel", "sortnumeriek"))
                         database.ExecuteNonQuerySql("ALTER TABLE [artikel] ADD COLUMN [SortNumeriek] nchar(32);");
@@ -1163,15 +1163,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 46)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // Left-pads nummer with zeros to 32 characters, so that text sorting follows
                     // numeric order. For example, nummer 123 becomes 29 zeros followed by "123". A
                     // nummer longer than 32 characters keeps only its last 32 characters.
@@ -1183,15 +1183,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 47)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
 
                     // This CREATE has no existence check, unlike the other table creations. If the
                     // table is already there, the statement throws and the step is marked
@@ -1204,7 +1204,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             // ResetBTWCodes is called through the Mutatie table object. That object must already
@@ -1213,9 +1213,10 @@ namespace Renterel.DataLayer.SQLite
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
-                    Mutatie.ResetBTWCodes(new CommonTypes.Entities.B36Collection());
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
+                    if (ColumnExists("mutatie", "rektype"))
+                        Mutatie.ResetBTWCodes(new CommonTypes.Entities.B36Collection());
 
                     current = 48;
                     database.ExecuteNonQuerySql("UPDATE [settings] SET [value] = '" + current.ToString(CultureInfo.InvariantCulture) + "' WHERE [key] = 'dbversion';");
@@ -1223,15 +1224,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 49)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // add fields
                     if (!ColumnExists("criteria", "rank"))
                         database.ExecuteNonQuerySql("ALTER TABLE [criteria] ADD [rank] int;");
@@ -1247,15 +1248,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 50)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     database.ExecuteNonQuerySql("update files set filename=ltrim(filename), directory=ltrim(directory);");
 
                     current = 50;
@@ -1264,7 +1265,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 51)
@@ -1281,15 +1282,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 52)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // add fields
                     if (!ColumnExists("mutatie", "rektype"))
                         database.ExecuteNonQuerySql("ALTER TABLE [mutatie] ADD COLUMN [rektype] int;");
@@ -1303,15 +1304,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 53)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // add fields
                     if (!ColumnExists("boekjaar", "lock"))
                     {
@@ -1325,15 +1326,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 54)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     // add fields
                     if (!ColumnExists("mutatie", "extra"))
                     {
@@ -1347,15 +1348,15 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             if (current < 55)
             {
                 try
                 {
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
                     if (!ColumnExists("rekeningschema", "defaulttgr"))
                         database.ExecuteNonQuerySql("ALTER TABLE [rekeningschema] ADD  [defaulttgr] bigint;");
 
@@ -1365,7 +1366,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
             // The version jumps from 55 to 58, and from 59 to 61 below. Files stored at one of the
@@ -1374,8 +1375,8 @@ namespace Renterel.DataLayer.SQLite
 			{
 				try 
 				{
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
 					if(!TableExists("ShopData"))
 						database.ExecuteNonQuerySql("CREATE TABLE [ShopData] ([id] int, [cboid] nchar(128),[newcboid] nchar(128), [data] TEXT,[status] int,[table] nchar(128))");
 
@@ -1385,15 +1386,15 @@ namespace Renterel.DataLayer.SQLite
 				catch(SQLiteException e)
 				{
 					WriteDBUpdateException(current,e);
-					status=CommonTypes.AdminVersionCheck.UpgradeFailed;
+					status=CommonTypes.AdminVersionCheck.No;
 				}
 			}
 			if( current < 59)
 			{
 				try 
 				{
-                    if (status != CommonTypes.AdminVersionCheck.Ok)
-                        status = CommonTypes.AdminVersionCheck.Old;
+                    if (status != CommonTypes.AdminVersionCheck.No)
+                        status = CommonTypes.AdminVersionCheck.Check;
 					if(!ColumnExists("ShopData","debcode"))
 						database.ExecuteNonQuerySql("ALTER TABLE ShopData ADD COLUMN [debcode] nchar(128);");
 					if(!ColumnExists("ShopData","date"))
@@ -1405,7 +1406,7 @@ namespace Renterel.DataLayer.SQLite
 				catch(SQLiteException e)
 				{
 					WriteDBUpdateException(current,e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
 				}
 			}
             if (current < 61)
@@ -1426,7 +1427,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
 
@@ -1445,7 +1446,7 @@ namespace Renterel.DataLayer.SQLite
                 catch (SQLiteException e)
                 {
                     WriteDBUpdateException(current, e);
-                    status = CommonTypes.AdminVersionCheck.UpgradeFailed;
+                    status = CommonTypes.AdminVersionCheck.No;
                 }
             }
 
@@ -1453,8 +1454,8 @@ namespace Renterel.DataLayer.SQLite
             // current at exactly 62, so a file upgraded in this call keeps status Old. A file that
             // already reports a version above 62 skips every step, and the status goes straight
             // from Old to Ok.
-            if (current > 62 && status == CommonTypes.AdminVersionCheck.Old)
-                status = CommonTypes.AdminVersionCheck.Ok;
+            if (current > 62 && status == CommonTypes.AdminVersionCheck.Check)
+                status = CommonTypes.AdminVersionCheck.OK;
             return status;
         }
 

@@ -1,7 +1,6 @@
 using CommonTypes.Clauses;
 using CommonTypes.Data;
 using CommonTypes.Entities;
-using CommonTypes.Procedures;
 using MelriNor.Data;
 using System.Collections.Generic;
 using System.Data;

@@ -1,11 +1,9 @@
 using MelriNor.Data;
 using CommonTypes.Entities;
 using CommonTypes.Data;
-using CommonTypes.Procedures;
 using CommonTypes.Clauses;
 using CommonTypes;
 using Renterel.DataLayer;
-using System.Security.Cryptography;
 
 namespace Renterel.DataLayer.Tables
 {

@@ -6,7 +6,7 @@ namespace Renterel.DataLayer.Tables {
         
         /// <summary>Abstract methode, implemented in the descending classes. Selects all records, no encryption used, what so ever. Only used on administratieDatabase</summary>
         /// <returns>Returns a raw datatable with all the records from the database.</returns>
-        public abstract CommonTypes.Data.RawTable SelectAllRaw();
+        public abstract Renterel.DataLayer.RawTable SelectAllRaw();
         
         /// <summary>Abstract methode, implemented in the descending classes. Selects based on a query.</summary>
         /// <param name="q">The query that will be used to search for data.</param>

@@ -2,9 +2,7 @@ using System.Data.OleDb;
 using MelriNor.Data;
 using CommonTypes.Entities;
 using CommonTypes.Data;
-using CommonTypes.Procedures;
 using CommonTypes.Clauses;
-using System.Security.Cryptography;
 using CommonTypes;
 
 namespace Renterel.DataLayer.Tables

@@ -24,8 +24,8 @@ namespace Renterel.DataLayer.Tables
         public void SetFactuurVolgNr(int boekjaar, int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Id, boekjaar, ClauseMatchType.Exacthly));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
                 boekjr.FactuurNummer = nummer;
@@ -40,7 +40,7 @@ namespace Renterel.DataLayer.Tables
         public void SetFactuurVolgNr(int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
                 boekjr.FactuurNummer = nummer;
@@ -54,8 +54,8 @@ namespace Renterel.DataLayer.Tables
         public int GetFactuurVolgNr(int boekjaar)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Id, boekjaar, ClauseMatchType.Exacthly));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             BoekjaarCollection col = this.Select(q, 1);
             if (col.Count > 0) return col[0].FactuurNummer;
 
@@ -68,8 +68,8 @@ namespace Renterel.DataLayer.Tables
         public void SetOrderVolgNr(int boekjaar, int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Id, boekjaar, ClauseMatchType.Exacthly));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
                 boekjr.OrderNummer = nummer;
@@ -83,7 +83,7 @@ namespace Renterel.DataLayer.Tables
         public void SetOrderVolgNr(int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
                 boekjr.OrderNummer = nummer;
@@ -97,8 +97,8 @@ namespace Renterel.DataLayer.Tables
         public int GetOrderVolgNr(int boekjaar)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Id, boekjaar, ClauseMatchType.Exacthly));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             BoekjaarCollection col = this.Select(q, 1);
             if (col.Count == 0) return 1;
             return col[0].OrderNummer;
@@ -113,8 +113,8 @@ namespace Renterel.DataLayer.Tables
         public void SetContantbonVolgNr(int boekjaar, int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Id, boekjaar, ClauseMatchType.Exacthly));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
                 boekjr.BonNummer = nummer;
@@ -128,7 +128,7 @@ namespace Renterel.DataLayer.Tables
         public void SetContantbonVolgNr(int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
                 boekjr.BonNummer = nummer;
@@ -142,8 +142,8 @@ namespace Renterel.DataLayer.Tables
         public int GetContantbonVolgNr(int boekjaar)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Id, boekjaar, ClauseMatchType.Exacthly));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             BoekjaarCollection col = this.Select(q, 1);
             if (col.Count == 0) return 1;
             return col[0].BonNummer;

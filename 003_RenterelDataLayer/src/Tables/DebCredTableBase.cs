@@ -111,8 +111,8 @@ namespace Renterel.DataLayer.Tables
             if (d != null)
             {
                 Query q = new Query();
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentId, d.ID, ClauseMatchType.Exacthly));
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exacthly));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, d.ID, ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
                 foreach (DebCred child in Select(q))
                 {
                     ret.Add(child.ID);

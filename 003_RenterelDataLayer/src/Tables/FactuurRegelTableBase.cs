@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Xml.Serialization;
-using MelriNor.ComponentModel;
 using MelriNor.Data;
 using CommonTypes.Entities;
 using CommonTypes.Data;
-using CommonTypes.Procedures;
 using CommonTypes.Clauses;
 using System.Collections.Generic;
 

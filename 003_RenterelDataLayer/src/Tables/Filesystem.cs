@@ -5,6 +5,7 @@ using MelriNor.Data;
 using CommonTypes.Entities;
 using CommonTypes.Data;
 using Renterel.DataLayer.Tables;
+using DateTime = System.DateTime;
 
 namespace Renterel.DataLayer.Tables
 {

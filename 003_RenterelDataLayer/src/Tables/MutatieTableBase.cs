@@ -6,7 +6,7 @@ namespace Renterel.DataLayer.Tables {
         
         /// <summary>Abstract methode, implemented in the descending classes. Selects all records, no encryption used, what so ever. Only used on administratieDatabase</summary>
         /// <returns>Returns a raw datatable with all the records from the database.</returns>
-        public abstract CommonTypes.Data.RawTable SelectAllRaw();
+        public abstract Renterel.DataLayer.RawTable SelectAllRaw();
         
         /// <summary>Abstract methode, implemented in the descending classes. Selects based on a query.</summary>
         /// <param name="q">The query that will be used to search for data.</param>
@@ -158,10 +158,10 @@ namespace Renterel.DataLayer.Tables {
             CommonTypes.Entities.Mutatie mutatie = this.Select(id, deleted);
             if ((mutatie != null)) {
                 CommonTypes.Clauses.Query q = new CommonTypes.Clauses.Query();
-                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.MutatieParentID, mutatie.ID, CommonTypes.Clauses.ClauseMatchType.Exact));
+                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ParentID, mutatie.ID, CommonTypes.Clauses.ClauseMatchType.Equals));
                 // The children query always filters out deleted rows. The deleted flag only
                 // affects whether the starting record itself is found.
-                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.MutatieDeleted, 0, CommonTypes.Clauses.ClauseMatchType.Exact));
+                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Deleted, 0, CommonTypes.Clauses.ClauseMatchType.Equals));
                 foreach (CommonTypes.Entities.Mutatie child in this.Select(q)) {
                     ids.Add(child.ID);
                     // The method recurses once per child, with one query per level. If parent
@@ -176,10 +176,10 @@ namespace Renterel.DataLayer.Tables {
         /// <returns>A collection of mutations.</returns>
         public CommonTypes.Entities.MutatieCollection SelectNonWeeknum() {
             CommonTypes.Clauses.Query q = new CommonTypes.Clauses.Query();
-            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.MutatieDeleted, 0, CommonTypes.Clauses.ClauseMatchType.Exact));
-            // ExactOrNull matches both a week number of 0 and a NULL week number, so rows that
+            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Deleted, 0, CommonTypes.Clauses.ClauseMatchType.Equals));
+            // ListMatchOrNull matches both a week number of 0 and a NULL week number, so rows that
             // were never filled in are caught as well.
-            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.MutatieWeeknummer, 0, CommonTypes.Clauses.ClauseMatchType.ExactOrNull));
+            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Week, 0, CommonTypes.Clauses.ClauseMatchType.ListMatchOrNull));
             return this.Select(q);
         }
         
@@ -187,9 +187,9 @@ namespace Renterel.DataLayer.Tables {
         /// <returns>A collection of mutations.</returns>
         public CommonTypes.Entities.MutatieCollection SelectNonMaandnum() {
             CommonTypes.Clauses.Query q = new CommonTypes.Clauses.Query();
-            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.MutatieDeleted, 0, CommonTypes.Clauses.ClauseMatchType.Exact));
+            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Deleted, 0, CommonTypes.Clauses.ClauseMatchType.Equals));
             // A month number of 0 and a NULL month number both count as missing.
-            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.MutatieMaandnummer, 0, CommonTypes.Clauses.ClauseMatchType.ExactOrNull));
+            q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Month, 0, CommonTypes.Clauses.ClauseMatchType.ListMatchOrNull));
             return this.Select(q);
         }
         

@@ -8,6 +8,7 @@ using CommonTypes.Data;
 using Renterel.DataLayer;
 using MelriNor;
 using MelriNor.Data;
+using DateTime = System.DateTime;
 using Conv = MelriNor.Conversions;
 
 namespace Renterel.DataLayer.Tables
@@ -125,8 +126,8 @@ namespace Renterel.DataLayer.Tables
 			if (item != null)
 			{
 				Query q = new Query();
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, item.ID, ClauseMatchType.Exact));
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Exact));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, item.ID, ClauseMatchType.Equals));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 				RekeningkaartCollection rcol = this.Select(q);
 				foreach (Rekeningkaart r in rcol)
 				{

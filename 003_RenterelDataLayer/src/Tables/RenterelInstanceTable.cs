@@ -1,4 +1,5 @@
 using System;
+using MelriNor;
 using MelriNor.Data;
 using CommonTypes;
 using System.Data.SqlClient;
@@ -7,6 +8,7 @@ using Renterel.DataLayer;
 using CommonTypes.Clauses;
 using System.Data.Common;
 using System.Globalization;
+using DateTime = System.DateTime;
 
 namespace Renterel.DataLayer.Tables
 {

@@ -3,7 +3,6 @@ using System.Data;
 using MelriNor.Data;
 using CommonTypes.Entities;
 using CommonTypes.Data;
-using CommonTypes.Procedures;
 using CommonTypes.Clauses;
 
 namespace Renterel.DataLayer.Tables

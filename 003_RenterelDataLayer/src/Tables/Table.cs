@@ -9,6 +9,7 @@ using CommonTypes.Data;
 using Renterel.DataLayer;
 using MelriNor.Data;
 using MelriNor;
+using DateTime = System.DateTime;
 using Conv = MelriNor.Conversions;
 
 namespace Renterel.DataLayer.Tables

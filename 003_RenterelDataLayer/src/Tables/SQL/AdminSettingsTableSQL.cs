@@ -2,7 +2,6 @@ using System;
 using CommonTypes;
 using CommonTypes.Entities;
 using MelriNor.Data;
-using MelriNor.Diagnostics;
 using Renterel.DataLayer;
 
 namespace Renterel.DataLayer.Tables.SQL

@@ -16,25 +16,25 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     // The last argument is false for the numeric columns ID and deleted and true
                     // for the text columns; its exact effect depends on WhereClause.
                     return new WhereClause("[administratieinfo].ID", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.AdministratieNaam:
+                case ClauseEntity.Naam:
                     return new WhereClause("[administratieinfo].[naam]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieType:
+                case ClauseEntity.Type:
                     return new WhereClause("[administratieinfo].[type]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieDBNaam:
+                case ClauseEntity.DBNaam:
                     return new WhereClause("[administratieinfo].[dbnaam]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieDBServer:
+                case ClauseEntity.DBServer:
                     return new WhereClause("[administratieinfo].[dbserver]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieUsername:
+                case ClauseEntity.UserName:
                     return new WhereClause("[administratieinfo].[username]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratiePassword:
+                case ClauseEntity.Password:
                     return new WhereClause("[administratieinfo].[password]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieDeleted:
+                case ClauseEntity.Deleted:
                     return new WhereClause("[administratieinfo].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.AdministratieLastFQPath:
+                case ClauseEntity.LastFQPath:
                     return new WhereClause("[administratieinfo].[lastfqpath]", clause.MatchType, clause.Value, true).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -50,31 +50,31 @@ namespace Renterel.DataLayer.Tables.SQL
 
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[administratieinfo].ID" + descending);
                     break;
-                case ClauseEntity.AdministratieNaam:
+                case ClauseEntity.Naam:
                     batchCmd.OrderFields.Add("[administratieinfo].[naam]" + descending);
                     break;
-                case ClauseEntity.AdministratieType:
+                case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[administratieinfo].[type]" + descending);
                     break;
-                case ClauseEntity.AdministratieDBNaam:
+                case ClauseEntity.DBNaam:
                     batchCmd.OrderFields.Add("[administratieinfo].[dbnaam]" + descending);
                     break;
-                case ClauseEntity.AdministratieDBServer:
+                case ClauseEntity.DBServer:
                     batchCmd.OrderFields.Add("[administratieinfo].[dbserver]" + descending);
                     break;
-                case ClauseEntity.AdministratieUsername:
+                case ClauseEntity.UserName:
                     batchCmd.OrderFields.Add("[administratieinfo].[username]" + descending);
                     break;
-                case ClauseEntity.AdministratiePassword:
+                case ClauseEntity.Password:
                     batchCmd.OrderFields.Add("[administratieinfo].[password]" + descending);
                     break;
-                case ClauseEntity.AdministratieDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[administratieinfo].[deleted]" + descending);
                     break;
-                case ClauseEntity.AdministratieLastFQPath:
+                case ClauseEntity.LastFQPath:
                     batchCmd.OrderFields.Add("[administratieinfo].[lastfqpath]" + descending);
                     break;
                 default:
@@ -87,31 +87,31 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[administratieinfo].ID");
                     break;
-                case ClauseEntity.AdministratieNaam:
+                case ClauseEntity.Naam:
                     batchCmd.GroupFields.Add("[administratieinfo].[naam]");
                     break;
-                case ClauseEntity.AdministratieType:
+                case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[administratieinfo].[type]");
                     break;
-                case ClauseEntity.AdministratieDBNaam:
+                case ClauseEntity.DBNaam:
                     batchCmd.GroupFields.Add("[administratieinfo].[dbnaam]");
                     break;
-                case ClauseEntity.AdministratieDBServer:
+                case ClauseEntity.DBServer:
                     batchCmd.GroupFields.Add("[administratieinfo].[dbserver]");
                     break;
-                case ClauseEntity.AdministratieUsername:
+                case ClauseEntity.UserName:
                     batchCmd.GroupFields.Add("[administratieinfo].[username]");
                     break;
-                case ClauseEntity.AdministratiePassword:
+                case ClauseEntity.Password:
                     batchCmd.GroupFields.Add("[administratieinfo].[password]");
                     break;
-                case ClauseEntity.AdministratieDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[administratieinfo].[deleted]");
                     break;
-                case ClauseEntity.AdministratieLastFQPath:
+                case ClauseEntity.LastFQPath:
                     batchCmd.GroupFields.Add("[administratieinfo].[lastfqpath]");
                     break;
                 default:

@@ -268,6 +268,25 @@ namespace Renterel.DataLayer.Tables.SQL
             return cmd.ToString();
         }
 
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+        /// modified columns.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(AdministratieInfo actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> columns = new Dictionary<string, string>();
+            columns.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            columns.Add("[naam]", Database.EscapeString(actualItem.Naam));
+            columns.Add("[type]", ((int)actualItem.Type).ToString(CultureInfo.InvariantCulture));
+            columns.Add("[dbnaam]", Database.EscapeString(actualItem.DBNaam));
+            columns.Add("[dbserver]", Database.EscapeString(actualItem.DBServer));
+            columns.Add("[username]", Database.EscapeString(actualItem.UserName));
+            columns.Add("[password]", Database.EscapeString(actualItem.Password));
+            columns.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            columns.Add("[lastfqpath]", Database.EscapeString(actualItem.LastFQPath));
+            return columns;
+        }
+
         internal override string UpdateCommand(BaseEntity item, bool keepCM)
         {
             StringBuilder cmd = new StringBuilder();

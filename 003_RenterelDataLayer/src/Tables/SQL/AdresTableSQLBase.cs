@@ -351,6 +351,43 @@ namespace Renterel.DataLayer.Tables.SQL
 			return sb.ToString();
 		}
 
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE. Created is written only on insert
+		/// unless keepCM keeps the entity's own stamps.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(Adres actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> columnsAndValues = new Dictionary<string, string>();
+			columnsAndValues.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			columnsAndValues.Add("[naam1]", Database.EscapeString(actualItem.Naam1));
+			columnsAndValues.Add("[naam2]", Database.EscapeString(actualItem.Naam2));
+			columnsAndValues.Add("[adres]", Database.EscapeString(actualItem.Adres));
+			columnsAndValues.Add("[postcode]", Database.EscapeString(actualItem.Postcode));
+			columnsAndValues.Add("[plaats]", Database.EscapeString(actualItem.Plaats));
+			columnsAndValues.Add("[staat]", Database.EscapeString(actualItem.Staat));
+			columnsAndValues.Add("[land]", Database.EscapeString(actualItem.Land));
+			columnsAndValues.Add("[tel]", Database.EscapeString(actualItem.Tel));
+			columnsAndValues.Add("[fax]", Database.EscapeString(actualItem.Fax));
+			columnsAndValues.Add("[mail]", Database.EscapeString(actualItem.Mail));
+			columnsAndValues.Add("[format]", Database.EscapeString(actualItem.Format));
+			columnsAndValues.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			columnsAndValues.Add("[type]", actualItem.Type.ToString(CultureInfo.InvariantCulture));
+			if (keepCM)
+			{
+				columnsAndValues.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Created.Value)));
+				columnsAndValues.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Modified.Value)));
+			}
+			else
+			{
+				if (insert)
+				{
+					columnsAndValues.Add("[created]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+				}
+				columnsAndValues.Add("[modified]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+			}
+			return columnsAndValues;
+		}
+
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -523,31 +560,31 @@ namespace Renterel.DataLayer.Tables.SQL
                     // ID, deleted and type are numeric, so their values are passed with the last
                     // argument false; all text columns pass true.
                     return new WhereClause("[adres].ID",clause.MatchType,clause.Value,false).ToString();
-                case ClauseEntity.AdresNaam1:
+                case ClauseEntity.Naam1:
                     return new WhereClause("[adres].[naam1]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresNaam2:
+                case ClauseEntity.Naam2:
                     return new WhereClause("[adres].[naam2]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresAdres:
+                case ClauseEntity.Adres:
                     return new WhereClause("[adres].[adres]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresPostcode:
+                case ClauseEntity.Postcode:
                     return new WhereClause("[adres].[postcode]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresPlaats:
+                case ClauseEntity.Plaats:
                     return new WhereClause("[adres].[plaats]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresStaat:
+                case ClauseEntity.Staat:
                     return new WhereClause("[adres].[staat]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresLand:
+                case ClauseEntity.Land:
                     return new WhereClause("[adres].[land]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresTel:
+                case ClauseEntity.Tel:
                     return new WhereClause("[adres].[tel]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresFax:
+                case ClauseEntity.Fax:
                     return new WhereClause("[adres].[fax]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresMail:
+                case ClauseEntity.Mail:
                     return new WhereClause("[adres].[mail]",clause.MatchType,clause.Value,true).ToString();
-                case ClauseEntity.AdresFormat:
+                case ClauseEntity.Format:
                     return new WhereClause("[adres].[format]",clause.MatchType,clause.Value,true).ToString();
                 case ClauseEntity.Deleted:
                     return new WhereClause("[adres].[deleted]",clause.MatchType,clause.Value,false).ToString();
-                case ClauseEntity.AdresType:
+                case ClauseEntity.Type:
                     return new WhereClause("[adres].[type]",clause.MatchType,clause.Value,false).ToString();
                 // Entities not handled for this table fall back to the generic processor.
                 default:
@@ -570,43 +607,43 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[adres].ID"+direction);
                     break;
-                case ClauseEntity.AdresNaam1:
+                case ClauseEntity.Naam1:
                     batchCmd.OrderFields.Add("[adres].[naam1]"+direction);
                     break;
-                case ClauseEntity.AdresNaam2:
+                case ClauseEntity.Naam2:
                     batchCmd.OrderFields.Add("[adres].[naam2]"+direction);
                     break;
-                case ClauseEntity.AdresAdres:
+                case ClauseEntity.Adres:
                     batchCmd.OrderFields.Add("[adres].[adres]"+direction);
                     break;
-                case ClauseEntity.AdresPostcode:
+                case ClauseEntity.Postcode:
                     batchCmd.OrderFields.Add("[adres].[postcode]"+direction);
                     break;
-                case ClauseEntity.AdresPlaats:
+                case ClauseEntity.Plaats:
                     batchCmd.OrderFields.Add("[adres].[plaats]"+direction);
                     break;
-                case ClauseEntity.AdresStaat:
+                case ClauseEntity.Staat:
                     batchCmd.OrderFields.Add("[adres].[staat]"+direction);
                     break;
-                case ClauseEntity.AdresLand:
+                case ClauseEntity.Land:
                     batchCmd.OrderFields.Add("[adres].[land]"+direction);
                     break;
-                case ClauseEntity.AdresTel:
+                case ClauseEntity.Tel:
                     batchCmd.OrderFields.Add("[adres].[tel]"+direction);
                     break;
-                case ClauseEntity.AdresFax:
+                case ClauseEntity.Fax:
                     batchCmd.OrderFields.Add("[adres].[fax]"+direction);
                     break;
-                case ClauseEntity.AdresMail:
+                case ClauseEntity.Mail:
                     batchCmd.OrderFields.Add("[adres].[mail]"+direction);
                     break;
-                case ClauseEntity.AdresFormat:
+                case ClauseEntity.Format:
                     batchCmd.OrderFields.Add("[adres].[format]"+direction);
                     break;
                 case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[adres].[deleted]"+direction);
                     break;
-                case ClauseEntity.AdresType:
+                case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[adres].[type]"+direction);
                     break;
                 // Created and modified can be ordered on but have no filter or grouping case here,
@@ -633,43 +670,43 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[adres].ID");
                     break;
-                case ClauseEntity.AdresNaam1:
+                case ClauseEntity.Naam1:
                     batchCmd.GroupFields.Add("[adres].[naam1]");
                     break;
-                case ClauseEntity.AdresNaam2:
+                case ClauseEntity.Naam2:
                     batchCmd.GroupFields.Add("[adres].[naam2]");
                     break;
-                case ClauseEntity.AdresAdres:
+                case ClauseEntity.Adres:
                     batchCmd.GroupFields.Add("[adres].[adres]");
                     break;
-                case ClauseEntity.AdresPostcode:
+                case ClauseEntity.Postcode:
                     batchCmd.GroupFields.Add("[adres].[postcode]");
                     break;
-                case ClauseEntity.AdresPlaats:
+                case ClauseEntity.Plaats:
                     batchCmd.GroupFields.Add("[adres].[plaats]");
                     break;
-                case ClauseEntity.AdresStaat:
+                case ClauseEntity.Staat:
                     batchCmd.GroupFields.Add("[adres].[staat]");
                     break;
-                case ClauseEntity.AdresLand:
+                case ClauseEntity.Land:
                     batchCmd.GroupFields.Add("[adres].[land]");
                     break;
-                case ClauseEntity.AdresTel:
+                case ClauseEntity.Tel:
                     batchCmd.GroupFields.Add("[adres].[tel]");
                     break;
-                case ClauseEntity.AdresFax:
+                case ClauseEntity.Fax:
                     batchCmd.GroupFields.Add("[adres].[fax]");
                     break;
-                case ClauseEntity.AdresMail:
+                case ClauseEntity.Mail:
                     batchCmd.GroupFields.Add("[adres].[mail]");
                     break;
-                case ClauseEntity.AdresFormat:
+                case ClauseEntity.Format:
                     batchCmd.GroupFields.Add("[adres].[format]");
                     break;
                 case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[adres].[deleted]");
                     break;
-                case ClauseEntity.AdresType:
+                case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[adres].[type]");
                     break;
                 default:

@@ -1,12 +1,10 @@
 using System.Data.SqlClient;
-using Renterel.DataLayer.Types;
 using Renterel.DataLayer;
 using Renterel.DataLayer.Tables.SQL;
 using CommonTypes.Entities;
 using MelriNor.Xml;
 using CommonTypes.Clauses;
 using MelriNor.Data;
-using MelriNor.Common;
 
 namespace Renterel.DataLayer.Tables.SQL
 {
@@ -21,7 +19,7 @@ namespace Renterel.DataLayer.Tables.SQL
 		/// Turns one clause into a WHERE fragment for its column; entities not listed here fall
 		/// through to the base processor.
 		/// </summary>
-		public override string ProcessClauseEntity( CommonTypes.Clauses.Clause clause, MelriNor.Data.SearchCommand batchCmd )
+		public override string ProcessClauseEntity( CommonTypes.Clauses.Clause clause, SearchCommand batchCmd )
 		{
 			switch ( clause.Entity )
 			{
@@ -35,11 +33,11 @@ namespace Renterel.DataLayer.Tables.SQL
 					// false for numeric and flag columns, so a new column must pick the flag that
 					// matches its type.
 					return new WhereClause( "[artikel].[nummer]", clause.MatchType, clause.Value, true ).ToString();
-				case ( ClauseEntity.Sortnumeriek ): 
+				case ( ClauseEntity.SortNumeriek ): 
 					return new WhereClause( "[artikel].[sortnumeriek]", clause.MatchType, clause.Value, true ).ToString();
 				case ( ClauseEntity.Omschrijving ): 
 					return new WhereClause( "[artikel].[omschrijving]", clause.MatchType, clause.Value, true ).ToString();
-				case ( ClauseEntity.Verkoopprijs ): 
+				case ( ClauseEntity.VerkoopPrijs ): 
 					// Prices, discount, stock, order quantity, omzetkaart, btwinclusief and
 					// deleted all pass false.
 					return new WhereClause( "[artikel].[verkoopprijs]", clause.MatchType, clause.Value, false ).ToString();
@@ -47,21 +45,21 @@ namespace Renterel.DataLayer.Tables.SQL
 					return new WhereClause( "[artikel].[korting]", clause.MatchType, clause.Value, false ).ToString();
 				case ( ClauseEntity.Eenheid ): 
 					return new WhereClause( "[artikel].[eenheid]", clause.MatchType, clause.Value, true ).ToString();
-				case ( ClauseEntity.Omzetkaart ): 
+				case ( ClauseEntity.OmzetKaartNr ): 
 					return new WhereClause( "[artikel].[omzetkaart]", clause.MatchType, clause.Value, false ).ToString();
 				case ( ClauseEntity.BTWInclusief ): 
 					return new WhereClause( "[artikel].[btwinclusief]", clause.MatchType, clause.Value, false ).ToString();
 				case ( ClauseEntity.Voorraad ): 
 					return new WhereClause( "[artikel].[voorraad]", clause.MatchType, clause.Value, false ).ToString();
-				case ( ClauseEntity.Inkoopprijs ): 
+				case ( ClauseEntity.InkoopPrijs ): 
 					return new WhereClause( "[artikel].[inkoopprijs]", clause.MatchType, clause.Value, false ).ToString();
-				case ( ClauseEntity.Minvoorraad ): 
+				case ( ClauseEntity.MinVoorraad ): 
 					return new WhereClause( "[artikel].[minvoorraad]", clause.MatchType, clause.Value, false ).ToString();
-				case ( ClauseEntity.Bestelaantal ): 
+				case ( ClauseEntity.BestelAantal ): 
 					return new WhereClause( "[artikel].[bestelaantal]", clause.MatchType, clause.Value, false ).ToString();
 				case ( ClauseEntity.Leverancier ): 
 					return new WhereClause( "[artikel].[leverancier]", clause.MatchType, clause.Value, true ).ToString();
-				case ( ClauseEntity.Zoekcode ): 
+				case ( ClauseEntity.ZoekCode ): 
 					return new WhereClause( "[artikel].[zoekcode]", clause.MatchType, clause.Value, true ).ToString();
 				case ( ClauseEntity.Deleted ): 
 					return new WhereClause( "[artikel].[deleted]", clause.MatchType, clause.Value, false ).ToString();
@@ -103,8 +101,8 @@ namespace Renterel.DataLayer.Tables.SQL
 		{
 			// An empty suffix leaves the field in the server's default ascending order.
 			string order = "";
-			// Only Direction.Up adds the " DESC" suffix; any other direction sorts ascending.
-			if ( item.SortingOrder == Direction.Up )
+			// Only Direction.Descending adds the " DESC" suffix; any other direction sorts ascending.
+			if ( item.SortingOrder == Direction.Descending )
 			{
 				order = " DESC";
 			}
@@ -116,13 +114,13 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ( ClauseEntity.Nummer ):
 					batchCmd.OrderFields.Add( "[artikel].[nummer]" + order );
 					break;
-				case ( ClauseEntity.Sortnumeriek ):
+				case ( ClauseEntity.SortNumeriek ):
 					batchCmd.OrderFields.Add( "[artikel].[sortnumeriek]" + order );
 					break;
 				case ( ClauseEntity.Omschrijving ):
 					batchCmd.OrderFields.Add( "[artikel].[omschrijving]" + order );
 					break;
-				case ( ClauseEntity.Verkoopprijs ):
+				case ( ClauseEntity.VerkoopPrijs ):
 					batchCmd.OrderFields.Add( "[artikel].[verkoopprijs]" + order );
 					break;
 				case ( ClauseEntity.Korting ):
@@ -131,7 +129,7 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ( ClauseEntity.Eenheid ):
 					batchCmd.OrderFields.Add( "[artikel].[eenheid]" + order );
 					break;
-				case ( ClauseEntity.Omzetkaart ):
+				case ( ClauseEntity.OmzetKaartNr ):
 					batchCmd.OrderFields.Add( "[artikel].[omzetkaart]" + order );
 					break;
 				case ( ClauseEntity.BTWInclusief ):
@@ -140,19 +138,19 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ( ClauseEntity.Voorraad ):
 					batchCmd.OrderFields.Add( "[artikel].[voorraad]" + order );
 					break;
-				case ( ClauseEntity.Inkoopprijs ):
+				case ( ClauseEntity.InkoopPrijs ):
 					batchCmd.OrderFields.Add( "[artikel].[inkoopprijs]" + order );
 					break;
-				case ( ClauseEntity.Minvoorraad ):
+				case ( ClauseEntity.MinVoorraad ):
 					batchCmd.OrderFields.Add( "[artikel].[minvoorraad]" + order );
 					break;
-				case ( ClauseEntity.Bestelaantal ):
+				case ( ClauseEntity.BestelAantal ):
 					batchCmd.OrderFields.Add( "[artikel].[bestelaantal]" + order );
 					break;
 				case ( ClauseEntity.Leverancier ):
 					batchCmd.OrderFields.Add( "[artikel].[leverancier]" + order );
 					break;
-				case ( ClauseEntity.Zoekcode ):
+				case ( ClauseEntity.ZoekCode ):
 					batchCmd.OrderFields.Add( "[artikel].[zoekcode]" + order );
 					break;
 				case ( ClauseEntity.Deleted ):
@@ -222,13 +220,13 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ( ClauseEntity.Nummer ):
 					batchCmd.GroupFields.Add( "[artikel].[nummer]" );
 					break;
-				case ( ClauseEntity.Sortnumeriek ):
+				case ( ClauseEntity.SortNumeriek ):
 					batchCmd.GroupFields.Add( "[artikel].[sortnumeriek]" );
 					break;
 				case ( ClauseEntity.Omschrijving ):
 					batchCmd.GroupFields.Add( "[artikel].[omschrijving]" );
 					break;
-				case ( ClauseEntity.Verkoopprijs ):
+				case ( ClauseEntity.VerkoopPrijs ):
 					batchCmd.GroupFields.Add( "[artikel].[verkoopprijs]" );
 					break;
 				case ( ClauseEntity.Korting ):
@@ -237,7 +235,7 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ( ClauseEntity.Eenheid ):
 					batchCmd.GroupFields.Add( "[artikel].[eenheid]" );
 					break;
-				case ( ClauseEntity.Omzetkaart ):
+				case ( ClauseEntity.OmzetKaartNr ):
 					batchCmd.GroupFields.Add( "[artikel].[omzetkaart]" );
 					break;
 				case ( ClauseEntity.BTWInclusief ):
@@ -246,19 +244,19 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ( ClauseEntity.Voorraad ):
 					batchCmd.GroupFields.Add( "[artikel].[voorraad]" );
 					break;
-				case ( ClauseEntity.Inkoopprijs ):
+				case ( ClauseEntity.InkoopPrijs ):
 					batchCmd.GroupFields.Add( "[artikel].[inkoopprijs]" );
 					break;
-				case ( ClauseEntity.Minvoorraad ):
+				case ( ClauseEntity.MinVoorraad ):
 					batchCmd.GroupFields.Add( "[artikel].[minvoorraad]" );
 					break;
-				case ( ClauseEntity.Bestelaantal ):
+				case ( ClauseEntity.BestelAantal ):
 					batchCmd.GroupFields.Add( "[artikel].[bestelaantal]" );
 					break;
 				case ( ClauseEntity.Leverancier ):
 					batchCmd.GroupFields.Add( "[artikel].[leverancier]" );
 					break;
-				case ( ClauseEntity.Zoekcode ):
+				case ( ClauseEntity.ZoekCode ):
 					batchCmd.GroupFields.Add( "[artikel].[zoekcode]" );
 					break;
 				case ( ClauseEntity.Deleted ):

@@ -52,8 +52,8 @@ namespace Renterel.DataLayer.Tables.SQL
             if (artikelnummer.Length > 0)
             {
                 Query query = new Query();
-                query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Nummer, artikelnummer, ClauseMatchType.EqualTo));
-                query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.EqualTo));
+                query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Nummer, artikelnummer, ClauseMatchType.Equals));
+                query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
                 ArtikelCollection artL = Select(query, 1);
 

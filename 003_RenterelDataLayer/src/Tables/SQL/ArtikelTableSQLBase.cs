@@ -8,7 +8,6 @@ using MelriNor;
 using MelriNor.Xml;
 using MelriNor.Data;
 
-using Renterel.DataLayer.Facilities;
 using Renterel.DataLayer.Tables;
 
 using CommonTypes;

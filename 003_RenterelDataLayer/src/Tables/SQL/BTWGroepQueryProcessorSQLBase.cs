@@ -18,16 +18,16 @@ namespace Renterel.DataLayer.Tables.SQL
 				//id, code, description, percentage, deleted, extra
 				case ClauseEntity.ID:
 					return new WhereClause("[btwgroep].ID", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.CODE:
+				case ClauseEntity.Code:
 					return new WhereClause("[btwgroep].[code]", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.DESCRIPTION:
+				case ClauseEntity.Description:
 					// The last argument is true only for the text columns description and extra.
 					return new WhereClause("[btwgroep].[description]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.PERCENTAGE:
+				case ClauseEntity.Percentage:
 					return new WhereClause("[btwgroep].[percentage]", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.DELETED:
+				case ClauseEntity.Deleted:
 					return new WhereClause("[btwgroep].[deleted]", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.BTWGROEP_EXTRA:
+				case ClauseEntity.Extra:
 					return new WhereClause("[btwgroep].[extra]", clause.MatchType, clause.Value, true).ToString();
 			}
 			return base.ProcessClauseEntity(clause, batchCmd);
@@ -37,7 +37,7 @@ namespace Renterel.DataLayer.Tables.SQL
 		{
 
 			String dir = "";
-			if (item.SortingOrder == Direction.DESCENDING)
+			if (item.SortingOrder == Direction.Descending)
 				dir = " DESC";
 
 			switch (item.Entity)
@@ -47,26 +47,26 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ClauseEntity.ID:
 					batchCmd.OrderFields.Add("[btwgroep].ID" + dir);
 					break;
-				case ClauseEntity.CODE:
+				case ClauseEntity.Code:
 					batchCmd.OrderFields.Add("[btwgroep].[code]" + dir);
 					break;
-				case ClauseEntity.DESCRIPTION:
+				case ClauseEntity.Description:
 					batchCmd.OrderFields.Add("[btwgroep].[description]" + dir);
 					break;
-				case ClauseEntity.PERCENTAGE:
+				case ClauseEntity.Percentage:
 					batchCmd.OrderFields.Add("[btwgroep].[percentage]" + dir);
 					break;
-				case ClauseEntity.DELETED:
+				case ClauseEntity.Deleted:
 					batchCmd.OrderFields.Add("[btwgroep].[deleted]" + dir);
 					break;
-				case ClauseEntity.BTWGROEP_EXTRA:
+				case ClauseEntity.Extra:
 					batchCmd.OrderFields.Add("[btwgroep].[extra]" + dir);
 					break;
 					// created, modified
-				case ClauseEntity.CREATED:
+				case ClauseEntity.Created:
 					batchCmd.OrderFields.Add("[btwgroep].[created]" + dir);
 					break;
-				case ClauseEntity.MODIFIED:
+				case ClauseEntity.Modified:
 					batchCmd.OrderFields.Add("[btwgroep].[modified]" + dir);
 					break;
 				default:
@@ -84,19 +84,19 @@ namespace Renterel.DataLayer.Tables.SQL
 				case ClauseEntity.ID:
 					batchCmd.GroupFields.Add("[btwgroep].ID");
 					break;
-				case ClauseEntity.CODE:
+				case ClauseEntity.Code:
 					batchCmd.GroupFields.Add("[btwgroep].[code]");
 					break;
-				case ClauseEntity.DESCRIPTION:
+				case ClauseEntity.Description:
 					batchCmd.GroupFields.Add("[btwgroep].[description]");
 					break;
-				case ClauseEntity.PERCENTAGE:
+				case ClauseEntity.Percentage:
 					batchCmd.GroupFields.Add("[btwgroep].[percentage]");
 					break;
-				case ClauseEntity.DELETED:
+				case ClauseEntity.Deleted:
 					batchCmd.GroupFields.Add("[btwgroep].[deleted]");
 					break;
-				case ClauseEntity.BTWGROEP_EXTRA:
+				case ClauseEntity.Extra:
 					batchCmd.GroupFields.Add("[btwgroep].[extra]");
 					break;
 				default:

@@ -240,6 +240,32 @@ namespace Renterel.DataLayer.Tables.SQL
 			return sb.ToString();
 		}
 
+		// column-to-SQL-literal map for insert and update; created only on insert unless keepCM
+		protected override Dictionary<string, string> InsertUpdateValues(BTWGroep actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			fields.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[code]", actualItem.Code == null ? "null" : actualItem.Code.Value.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[description]", Database.EscapeString(actualItem.Description));
+			fields.Add("[percentage]", actualItem.Percentage == null ? "null" : actualItem.Percentage.Value.ToString("g", CultureInfo.InvariantCulture));
+			fields.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[extra]", Database.EscapeString(actualItem.Extra.OuterXml));
+			if (keepCM)
+			{
+				fields.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Created.Value)));
+				fields.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Modified.Value)));
+			}
+			else
+			{
+				if (insert)
+				{
+					fields.Add("[created]", Database.EscapeString(MelriNor.Conversions.ToXmlDate(System.DateTime.UtcNow)));
+				}
+				fields.Add("[modified]", Database.EscapeString(MelriNor.Conversions.ToXmlDate(System.DateTime.UtcNow)));
+			}
+			return fields;
+		}
+
 		// update row
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)
 		{

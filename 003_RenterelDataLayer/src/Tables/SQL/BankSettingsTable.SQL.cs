@@ -5,13 +5,11 @@ using System.Globalization;
 using System.Data.SqlClient;
 using System.Data;
 using System.Text;
-using Renterel.DataLayer.Types;
 using Renterel.DataLayer;
 using Renterel.DataLayer.Tables.SQL;
 using MelriNor.Xml;
 using CommonTypes.Clauses;
 using MelriNor.Data;
-using MelriNor.Common;
 
 #pragma warning disable 1591
 
@@ -261,6 +259,23 @@ namespace Renterel.DataLayer.Tables.SQL
          sql.Append( ");" );
 
          return sql.ToString();
+      }
+
+      /// <summary>
+      /// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+      /// modified columns.
+      /// </summary>
+      protected override Dictionary<string, string> InsertUpdateValues( BankSettings actualItem, bool insert, bool keepCM )
+      {
+         Dictionary<string, string> values = new Dictionary<string, string>();
+         values.Add( "[ID]", actualItem.ID.ToString( CultureInfo.InvariantCulture ) );
+         values.Add( "[name]", Database.EscapeString( actualItem.Name ) );
+         values.Add( "[filetype]", Database.EscapeString( actualItem.FileType ) );
+         values.Add( "[rek]", Database.EscapeString( actualItem.Rek.OuterXml ) );
+         values.Add( "[last]", Database.EscapeString( actualItem.Last.OuterXml ) );
+         values.Add( "[filename]", Database.EscapeString( actualItem.FileName ) );
+         values.Add( "[volgnr]", actualItem.Volgnr.ToString( CultureInfo.InvariantCulture ) );
+         return values;
       }
 
       internal override string UpdateCommand( BaseEntity item, bool keepCM )

@@ -19,7 +19,7 @@ namespace Renterel.DataLayer.Tables.SQL
 			// Entities not listed here fall through to the base processor.
 			switch (clause.Entity)
 			{
-				case ClauseEntity.IDField:
+				case ClauseEntity.ID:
 					return new WhereClause("[banksettings].ID", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Name:
 					return new WhereClause("[banksettings].[name]", clause.MatchType, clause.Value, true).ToString();
@@ -53,7 +53,7 @@ namespace Renterel.DataLayer.Tables.SQL
 			}
 			switch (item.Entity)
 			{
-				case ClauseEntity.IDField:
+				case ClauseEntity.ID:
 					batchCmd.OrderFields.Add("[banksettings].ID" + descending);
 					break;
 				case ClauseEntity.Name:
@@ -88,7 +88,7 @@ namespace Renterel.DataLayer.Tables.SQL
 		{
 			switch (item.Entity)
 			{
-				case ClauseEntity.IDField:
+				case ClauseEntity.ID:
 					batchCmd.GroupFields.Add("[banksettings].ID");
 					break;
 				case ClauseEntity.Name:

@@ -19,7 +19,7 @@ namespace Renterel.DataLayer.Tables.SQL
 			// columns.
 			switch (clause.Entity)
 			{
-				case ClauseEntity.IDField:
+				case ClauseEntity.ID:
 					return new WhereClause("[boekjaar].ID", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Jaar:
 					return new WhereClause("[boekjaar].[jaar]", clause.MatchType, clause.Value, false).ToString();
@@ -59,7 +59,7 @@ namespace Renterel.DataLayer.Tables.SQL
 			}
 			switch (item.Entity)
 			{
-				case ClauseEntity.IDField:
+				case ClauseEntity.ID:
 					batchCmd.OrderFields.Add("[boekjaar].ID" + descending);
 					break;
 				case ClauseEntity.Jaar:
@@ -111,7 +111,7 @@ namespace Renterel.DataLayer.Tables.SQL
 		{
 			switch (item.Entity)
 			{
-				case ClauseEntity.IDField:
+				case ClauseEntity.ID:
 					batchCmd.GroupFields.Add("[boekjaar].ID");
 					break;
 				case ClauseEntity.Jaar:

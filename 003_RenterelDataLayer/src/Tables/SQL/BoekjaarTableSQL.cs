@@ -1,5 +1,4 @@
 using MelriNor.Data;
-using MelriNor.Diagnostics;
 using CommonTypes;
 using CommonTypes.Entities;
 

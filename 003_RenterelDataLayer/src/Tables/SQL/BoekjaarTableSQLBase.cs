@@ -280,6 +280,40 @@ namespace Renterel.DataLayer.Tables.SQL
 			return sb.ToString();
 		}
 
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE. The dates keep only their
+		/// year-month-day part; created is written only on insert unless keepCM is set.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues (Boekjaar actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> iuv = new Dictionary<string, string>();
+			iuv.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			iuv.Add("[jaar]", actualItem.Jaar.ToString(CultureInfo.InvariantCulture));
+			iuv.Add("[description]", Database.EscapeString(actualItem.Description));
+			iuv.Add("[actief]", actualItem.Actief ? "1" : "0");
+			iuv.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			iuv.Add("[startdatum]", actualItem.StartDatum == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.StartDatum.Value).Substring(0, 10)));
+			iuv.Add("[einddatum]", actualItem.EindDatum == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.EindDatum.Value).Substring(0, 10)));
+			iuv.Add("[factuurnummer]", actualItem.FactuurNummer.ToString(CultureInfo.InvariantCulture));
+			iuv.Add("[bonnummer]", actualItem.BonNummer.ToString(CultureInfo.InvariantCulture));
+			iuv.Add("[ordernummer]", actualItem.OrderNummer.ToString(CultureInfo.InvariantCulture));
+			iuv.Add("[lock]", actualItem.Lock ? "1" : "0");
+			if (keepCM)
+			{
+				iuv.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Created.Value)));
+				iuv.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Modified.Value)));
+			}
+			else
+			{
+				if (insert)
+				{
+					iuv.Add("[created]", Database.EscapeString(MelriNor.Conversions.ToXmlDate(System.DateTime.UtcNow)));
+				}
+				iuv.Add("[modified]", Database.EscapeString(MelriNor.Conversions.ToXmlDate(System.DateTime.UtcNow)));
+			}
+			return iuv;
+		}
+
 		internal override string UpdateCommand (BaseEntity item, bool keepCM)
 		{
 			StringBuilder sb = new StringBuilder();

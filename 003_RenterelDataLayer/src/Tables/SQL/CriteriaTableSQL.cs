@@ -1,6 +1,5 @@
 using System;
 using MelriNor.Data;
-using MelriNor.Diagnostics;
 using CommonTypes;
 using CommonTypes.Entities;
 

@@ -204,6 +204,19 @@ namespace Renterel.DataLayer.Tables.SQL
 			return sb.ToString();
 		}
 
+		// column-to-SQL-literal map for insert and update; Name goes to the code column
+		protected override Dictionary<string, string> InsertUpdateValues(Criteria actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			fields.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[code]", Database.EscapeString(actualItem.Name));
+			fields.Add("[criteria]", Database.EscapeString(actualItem.Criteria.OuterXml));
+			fields.Add("[values]", Database.EscapeString(actualItem.Values.OuterXml));
+			fields.Add("[rank]", actualItem.Rank.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[volgnr]", actualItem.Volgnr.ToString(CultureInfo.InvariantCulture));
+			return fields;
+		}
+
 		// update row
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)
 		{

@@ -20,53 +20,53 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.DebCredId:
+                case ClauseEntity.ID:
                     return new WhereClause("[debcred].ID", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredCode:
+                case ClauseEntity.Code:
                     return new WhereClause("[debcred].[code]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredName:
+                case ClauseEntity.Naam:
                     return new WhereClause("[debcred].[naam]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredType:
+                case ClauseEntity.Type:
                     return new WhereClause("[debcred].[type]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredAddressLocationID:
+                case ClauseEntity.AdresVestigingID:
                     return new WhereClause("[debcred].[adresvestigingid]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredAddressFacturatieID:
+                case ClauseEntity.AdresFactuurID:
                     return new WhereClause("[debcred].[adresfactuurid]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredAddressVerzendingID:
+                case ClauseEntity.AdresVerzendID:
                     return new WhereClause("[debcred].[adresverzendid]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredVatNumber:
+                case ClauseEntity.BTWNummer:
                     return new WhereClause("[debcred].[btwnummer]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredAccountNumber:
+                case ClauseEntity.RekeningNr:
                     return new WhereClause("[debcred].[rekeningnr]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredZoekCode:
+                case ClauseEntity.ZoekCode:
                     return new WhereClause("[debcred].[zoekcode]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredParentID:
+                case ClauseEntity.ParentID:
                     return new WhereClause("[debcred].[parentid]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredDeleted:
+                case ClauseEntity.Deleted:
                     return new WhereClause("[debcred].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredDiscountPercentage:
+                case ClauseEntity.KortingPercentage:
                     return new WhereClause("[debcred].[kortingspercentage]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.DebCredMemo:
+                case ClauseEntity.Memo:
                     return new WhereClause("[debcred].[memo]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra1:
+                case ClauseEntity.Extra1:
                     return new WhereClause("[debcred].[extra1]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra2:
+                case ClauseEntity.Extra2:
                     return new WhereClause("[debcred].[extra2]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra3:
+                case ClauseEntity.Extra3:
                     return new WhereClause("[debcred].[extra3]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra4:
+                case ClauseEntity.Extra4:
                     return new WhereClause("[debcred].[extra4]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra5:
+                case ClauseEntity.Extra5:
                     return new WhereClause("[debcred].[extra5]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra6:
+                case ClauseEntity.Extra6:
                     return new WhereClause("[debcred].[extra6]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra7:
+                case ClauseEntity.Extra7:
                     return new WhereClause("[debcred].[extra7]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra8:
+                case ClauseEntity.Extra8:
                     return new WhereClause("[debcred].[extra8]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra9:
+                case ClauseEntity.Extra9:
                     return new WhereClause("[debcred].[extra9]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.DebCredExtra10:
+                case ClauseEntity.Extra10:
                     return new WhereClause("[debcred].[extra10]", clause.MatchType, clause.Value, true).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -89,82 +89,82 @@ namespace Renterel.DataLayer.Tables.SQL
             // ORDER BY.
             switch (item.Entity)
             {
-                case ClauseEntity.DebCredId:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[debcred].ID" + direction);
                     break;
-                case ClauseEntity.DebCredCode:
+                case ClauseEntity.Code:
                     batchCmd.OrderFields.Add("[debcred].[code]" + direction);
                     break;
-                case ClauseEntity.DebCredName:
+                case ClauseEntity.Naam:
                     batchCmd.OrderFields.Add("[debcred].[naam]" + direction);
                     break;
-                case ClauseEntity.DebCredType:
+                case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[debcred].[type]" + direction);
                     break;
-                case ClauseEntity.DebCredAddressLocationID:
+                case ClauseEntity.AdresVestigingID:
                     batchCmd.OrderFields.Add("[debcred].[adresvestigingid]" + direction);
                     break;
-                case ClauseEntity.DebCredAddressFacturatieID:
+                case ClauseEntity.AdresFactuurID:
                     batchCmd.OrderFields.Add("[debcred].[adresfactuurid]" + direction);
                     break;
-                case ClauseEntity.DebCredAddressVerzendingID:
+                case ClauseEntity.AdresVerzendID:
                     batchCmd.OrderFields.Add("[debcred].[adresverzendid]" + direction);
                     break;
-                case ClauseEntity.DebCredVatNumber:
+                case ClauseEntity.BTWNummer:
                     batchCmd.OrderFields.Add("[debcred].[btwnummer]" + direction);
                     break;
-                case ClauseEntity.DebCredAccountNumber:
+                case ClauseEntity.RekeningNr:
                     batchCmd.OrderFields.Add("[debcred].[rekeningnr]" + direction);
                     break;
-                case ClauseEntity.DebCredZoekCode:
+                case ClauseEntity.ZoekCode:
                     batchCmd.OrderFields.Add("[debcred].[zoekcode]" + direction);
                     break;
-                case ClauseEntity.DebCredParentID:
+                case ClauseEntity.ParentID:
                     batchCmd.OrderFields.Add("[debcred].[parentid]" + direction);
                     break;
-                case ClauseEntity.DebCredDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[debcred].[deleted]" + direction);
                     break;
-                case ClauseEntity.DebCredDiscountPercentage:
+                case ClauseEntity.KortingPercentage:
                     batchCmd.OrderFields.Add("[debcred].[kortingspercentage]" + direction);
                     break;
-                case ClauseEntity.DebCredMemo:
+                case ClauseEntity.Memo:
                     batchCmd.OrderFields.Add("[debcred].[memo]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra1:
+                case ClauseEntity.Extra1:
                     batchCmd.OrderFields.Add("[debcred].[extra1]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra2:
+                case ClauseEntity.Extra2:
                     batchCmd.OrderFields.Add("[debcred].[extra2]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra3:
+                case ClauseEntity.Extra3:
                     batchCmd.OrderFields.Add("[debcred].[extra3]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra4:
+                case ClauseEntity.Extra4:
                     batchCmd.OrderFields.Add("[debcred].[extra4]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra5:
+                case ClauseEntity.Extra5:
                     batchCmd.OrderFields.Add("[debcred].[extra5]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra6:
+                case ClauseEntity.Extra6:
                     batchCmd.OrderFields.Add("[debcred].[extra6]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra7:
+                case ClauseEntity.Extra7:
                     batchCmd.OrderFields.Add("[debcred].[extra7]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra8:
+                case ClauseEntity.Extra8:
                     batchCmd.OrderFields.Add("[debcred].[extra8]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra9:
+                case ClauseEntity.Extra9:
                     batchCmd.OrderFields.Add("[debcred].[extra9]" + direction);
                     break;
-                case ClauseEntity.DebCredExtra10:
+                case ClauseEntity.Extra10:
                     batchCmd.OrderFields.Add("[debcred].[extra10]" + direction);
                     break;
-                case ClauseEntity.DebCredCreated:
+                case ClauseEntity.Created:
                     batchCmd.OrderFields.Add("[debcred].[created]" + direction);
                     break;
-                case ClauseEntity.DebCredModified:
+                case ClauseEntity.Modified:
                     batchCmd.OrderFields.Add("[debcred].[modified]" + direction);
                     break;
 
@@ -185,76 +185,76 @@ namespace Renterel.DataLayer.Tables.SQL
 
             switch (item.Entity)
             {
-                case ClauseEntity.DebCredId:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[debcred].ID");
                     break;
-                case ClauseEntity.DebCredCode:
+                case ClauseEntity.Code:
                     batchCmd.GroupFields.Add("[debcred].[code]");
                     break;
-                case ClauseEntity.DebCredName:
+                case ClauseEntity.Naam:
                     batchCmd.GroupFields.Add("[debcred].[naam]");
                     break;
-                case ClauseEntity.DebCredType:
+                case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[debcred].[type]");
                     break;
-                case ClauseEntity.DebCredAddressLocationID:
+                case ClauseEntity.AdresVestigingID:
                     batchCmd.GroupFields.Add("[debcred].[adresvestigingid]");
                     break;
-                case ClauseEntity.DebCredAddressFacturatieID:
+                case ClauseEntity.AdresFactuurID:
                     batchCmd.GroupFields.Add("[debcred].[adresfactuurid]");
                     break;
-                case ClauseEntity.DebCredAddressVerzendingID:
+                case ClauseEntity.AdresVerzendID:
                     batchCmd.GroupFields.Add("[debcred].[adresverzendid]");
                     break;
-                case ClauseEntity.DebCredVatNumber:
+                case ClauseEntity.BTWNummer:
                     batchCmd.GroupFields.Add("[debcred].[btwnummer]");
                     break;
-                case ClauseEntity.DebCredAccountNumber:
+                case ClauseEntity.RekeningNr:
                     batchCmd.GroupFields.Add("[debcred].[rekeningnr]");
                     break;
-                case ClauseEntity.DebCredZoekCode:
+                case ClauseEntity.ZoekCode:
                     batchCmd.GroupFields.Add("[debcred].[zoekcode]");
                     break;
-                case ClauseEntity.DebCredParentID:
+                case ClauseEntity.ParentID:
                     batchCmd.GroupFields.Add("[debcred].[parentid]");
                     break;
-                case ClauseEntity.DebCredDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[debcred].[deleted]");
                     break;
-                case ClauseEntity.DebCredDiscountPercentage:
+                case ClauseEntity.KortingPercentage:
                     batchCmd.GroupFields.Add("[debcred].[kortingspercentage]");
                     break;
-                case ClauseEntity.DebCredMemo:
+                case ClauseEntity.Memo:
                     batchCmd.GroupFields.Add("[debcred].[memo]");
                     break;
-                case ClauseEntity.DebCredExtra1:
+                case ClauseEntity.Extra1:
                     batchCmd.GroupFields.Add("[debcred].[extra1]");
                     break;
-                case ClauseEntity.DebCredExtra2:
+                case ClauseEntity.Extra2:
                     batchCmd.GroupFields.Add("[debcred].[extra2]");
                     break;
-                case ClauseEntity.DebCredExtra3:
+                case ClauseEntity.Extra3:
                     batchCmd.GroupFields.Add("[debcred].[extra3]");
                     break;
-                case ClauseEntity.DebCredExtra4:
+                case ClauseEntity.Extra4:
                     batchCmd.GroupFields.Add("[debcred].[extra4]");
                     break;
-                case ClauseEntity.DebCredExtra5:
+                case ClauseEntity.Extra5:
                     batchCmd.GroupFields.Add("[debcred].[extra5]");
                     break;
-                case ClauseEntity.DebCredExtra6:
+                case ClauseEntity.Extra6:
                     batchCmd.GroupFields.Add("[debcred].[extra6]");
                     break;
-                case ClauseEntity.DebCredExtra7:
+                case ClauseEntity.Extra7:
                     batchCmd.GroupFields.Add("[debcred].[extra7]");
                     break;
-                case ClauseEntity.DebCredExtra8:
+                case ClauseEntity.Extra8:
                     batchCmd.GroupFields.Add("[debcred].[extra8]");
                     break;
-                case ClauseEntity.DebCredExtra9:
+                case ClauseEntity.Extra9:
                     batchCmd.GroupFields.Add("[debcred].[extra9]");
                     break;
-                case ClauseEntity.DebCredExtra10:
+                case ClauseEntity.Extra10:
                     batchCmd.GroupFields.Add("[debcred].[extra10]");
                     break;
                 default:

@@ -1,6 +1,5 @@
 using System;
 using MelriNor.Data;
-using MelriNor.Diagnostics;
 using CommonTypes;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
@@ -93,26 +92,26 @@ namespace Renterel.DataLayer.Tables.SQL
 
             switch (item.Entity)
             {
-                case ClauseEntity.VestigingPlaats:
+                case ClauseEntity.AdresVestigingPlaats:
                     {
                         // An inner join leaves out rows that have no matching location address.
                         batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[plaats]" + dir);
                     }
                     break;
-                case ClauseEntity.VestigingPostcode:
+                case ClauseEntity.AdresVestigingPostcode:
                     {
                         batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[postcode]" + dir);
                     } 
                     break;
-                case ClauseEntity.VestigingAdres:
+                case ClauseEntity.AdresVestigingAdres:
                     {
                         batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[adres]" + dir);
                     } 
                     break;
-                case ClauseEntity.VestigingNaam:
+                case ClauseEntity.AdresVestigingNaam1:
                     {
                         batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[naam]" + dir);
@@ -135,22 +134,22 @@ namespace Renterel.DataLayer.Tables.SQL
 
             switch (clause.Entity)
             {
-                case ClauseEntity.VestigingPlaats:
+                case ClauseEntity.AdresVestigingPlaats:
                     batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].plaats", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.VestigingPostcode:
+                case ClauseEntity.AdresVestigingPostcode:
                     batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].postcode", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.VestigingAdres:
+                case ClauseEntity.AdresVestigingAdres:
                     batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].adres", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.VestigingNaam:
+                case ClauseEntity.AdresVestigingNaam1:
                     batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].naam", clause.MatchType, clause.Value, true);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 
-using Renterel.DataLayer.Data;
 
 using CommonTypes.Clauses;
 using MelriNor;

@@ -19,15 +19,15 @@ namespace Renterel.DataLayer.Tables.SQL
 		{
 			switch (clause.Entity)
 			{
-				case ClauseEntity.ExchangeRateId:
+				case ClauseEntity.ID:
 					return new WhereClause("[ExchangeRate].ID", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.FromCurrencyId:
+				case ClauseEntity.From:
 					return new WhereClause("[ExchangeRate].[from]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.ToCurrencyId:
+				case ClauseEntity.To:
 					return new WhereClause("[ExchangeRate].[to]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.XchgId:
+				case ClauseEntity.Xchg:
 					return new WhereClause("[ExchangeRate].[xchg]", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.ExchangeRateDeleted:
+				case ClauseEntity.Deleted:
 					return new WhereClause("[ExchangeRate].[deleted]", clause.MatchType, clause.Value, false).ToString();
 				default:
 					return base.ProcessClauseEntity(clause, batchCmd);
@@ -49,19 +49,19 @@ namespace Renterel.DataLayer.Tables.SQL
 
 			switch (item.Entity)
 			{
-				case ClauseEntity.ExchangeRateId:
+				case ClauseEntity.ID:
 					batchCmd.OrderFields.Add("[ExchangeRate].ID" + direction);
 					break;
-				case ClauseEntity.FromCurrencyId:
+				case ClauseEntity.From:
 					batchCmd.OrderFields.Add("[ExchangeRate].[from]" + direction);
 					break;
-				case ClauseEntity.ToCurrencyId:
+				case ClauseEntity.To:
 					batchCmd.OrderFields.Add("[ExchangeRate].[to]" + direction);
 					break;
-				case ClauseEntity.XchgId:
+				case ClauseEntity.Xchg:
 					batchCmd.OrderFields.Add("[ExchangeRate].[xchg]" + direction);
 					break;
-				case ClauseEntity.ExchangeRateDeleted:
+				case ClauseEntity.Deleted:
 					batchCmd.OrderFields.Add("[ExchangeRate].[deleted]" + direction);
 					break;
 
@@ -82,19 +82,19 @@ namespace Renterel.DataLayer.Tables.SQL
 
 			switch (item.Entity)
 			{
-				case ClauseEntity.ExchangeRateId:
+				case ClauseEntity.ID:
 					batchCmd.GroupFields.Add("[ExchangeRate].ID");
 					break;
-				case ClauseEntity.FromCurrencyId:
+				case ClauseEntity.From:
 					batchCmd.GroupFields.Add("[ExchangeRate].[from]");
 					break;
-				case ClauseEntity.ToCurrencyId:
+				case ClauseEntity.To:
 					batchCmd.GroupFields.Add("[ExchangeRate].[to]");
 					break;
-				case ClauseEntity.XchgId:
+				case ClauseEntity.Xchg:
 					batchCmd.GroupFields.Add("[ExchangeRate].[xchg]");
 					break;
-				case ClauseEntity.ExchangeRateDeleted:
+				case ClauseEntity.Deleted:
 					batchCmd.GroupFields.Add("[ExchangeRate].[deleted]");
 					break;
 

@@ -39,7 +39,7 @@ namespace Renterel.DataLayer.Tables.SQL
 		{
 			HierarchicalBaseEntityCollection batch = new HierarchicalBaseEntityCollection();
 
-			SearchCommand batchCmd = Database.GetSearchCommand("[ExchangeRate]", Mode.Normal, Database as Administratie);
+			SearchCommand batchCmd = Database.GetSearchCommand("[ExchangeRate]", Mode.Normal, Database);
 
 			batchCmd.Count = count;
 
@@ -74,7 +74,7 @@ namespace Renterel.DataLayer.Tables.SQL
 		{
 			ExchangeRateCollection batch = new ExchangeRateCollection();
 
-			SearchCommand batchCmd = Database.GetSearchCommand("[ExchangeRate]", Mode.Normal, Database as Administratie);
+			SearchCommand batchCmd = Database.GetSearchCommand("[ExchangeRate]", Mode.Normal, Database);
 
 			batchCmd.Count = count;
 
@@ -249,6 +249,23 @@ namespace Renterel.DataLayer.Tables.SQL
 
 			sqlCommand.Append(");");
 			return sqlCommand.ToString();
+		}
+		#endregion
+
+		#region InsertUpdateValues
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE. The rate keeps all its decimals;
+		/// the table has no created or modified columns.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(ExchangeRate actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> values = new Dictionary<string, string>();
+			values.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			values.Add("[from]", Database.EscapeString(actualItem.From));
+			values.Add("[to]", Database.EscapeString(actualItem.To));
+			values.Add("[xchg]", actualItem.Xchg == null ? "null" : actualItem.Xchg.Value.ToString("g", CultureInfo.InvariantCulture));
+			values.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			return values;
 		}
 		#endregion
 

@@ -24,23 +24,23 @@ namespace Renterel.DataLayer.Tables.SQL
                     return new WhereClause("[factuur].ID", clause.MatchType, clause.Value, false).ToString();
                 case ClauseEntity.FactuurNummer:
                     return new WhereClause("[factuur].[nummer]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.FactuurDatum:
+                case ClauseEntity.Datum:
                     return new WhereClause("[factuur].[datum]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.FactuurLock:
+                case ClauseEntity.Lock:
                     return new WhereClause("[factuur].[lock]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.FactuurDeleted:
+                case ClauseEntity.Deleted:
                     return new WhereClause("[factuur].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.FactuurDoorgeboekt:
+                case ClauseEntity.Doorgeboekt:
                     return new WhereClause("[factuur].[doorgeboekt]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.FactuurBoekjaar:
+                case ClauseEntity.Boekjaar:
                     return new WhereClause("[factuur].[boekjaar]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.FactuurType:
+                case ClauseEntity.Type:
                     return new WhereClause("[factuur].[type]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.FactuurExtNummer:
+                case ClauseEntity.ExtNummer:
                     return new WhereClause("[factuur].[extnummer]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.FactuurDebXml:
+                case ClauseEntity.DebXml:
                     return new WhereClause("[factuur].[debxml]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.FactuurSubType:
+                case ClauseEntity.SubType:
                     return new WhereClause("[factuur].[subtype]", clause.MatchType, clause.Value, false).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -67,39 +67,39 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.FactuurNummer:
                     batchCmd.OrderFields.Add("[factuur].[nummer]" + direction);
                     break;
-                case ClauseEntity.FactuurDatum:
+                case ClauseEntity.Datum:
                     batchCmd.OrderFields.Add("[factuur].[datum]" + direction);
                     break;
-                case ClauseEntity.FactuurLock:
+                case ClauseEntity.Lock:
                     batchCmd.OrderFields.Add("[factuur].[lock]" + direction);
                     break;
-                case ClauseEntity.FactuurDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[factuur].[deleted]" + direction);
                     break;
-                case ClauseEntity.FactuurDoorgeboekt:
+                case ClauseEntity.Doorgeboekt:
                     batchCmd.OrderFields.Add("[factuur].[doorgeboekt]" + direction);
                     break;
-                case ClauseEntity.FactuurBoekjaar:
+                case ClauseEntity.Boekjaar:
                     batchCmd.OrderFields.Add("[factuur].[boekjaar]" + direction);
                     break;
-                case ClauseEntity.FactuurType:
+                case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[factuur].[type]" + direction);
                     break;
-                case ClauseEntity.FactuurExtNummer:
+                case ClauseEntity.ExtNummer:
                     batchCmd.OrderFields.Add("[factuur].[extnummer]" + direction);
                     break;
-                case ClauseEntity.FactuurDebXml:
+                case ClauseEntity.DebXml:
                     batchCmd.OrderFields.Add("[factuur].[debxml]" + direction);
                     break;
-                case ClauseEntity.FactuurSubType:
+                case ClauseEntity.SubType:
                     batchCmd.OrderFields.Add("[factuur].[subtype]" + direction);
                     break;
                 // Created and modified can be sorted on, but have no WHERE or GROUP BY case here;
                 // for those, the base processor decides.
-                case ClauseEntity.FactuurCreated:
+                case ClauseEntity.Created:
                     batchCmd.OrderFields.Add("[factuur].[created]" + direction);
                     break;
-                case ClauseEntity.FactuurModified:
+                case ClauseEntity.Modified:
                     batchCmd.OrderFields.Add("[factuur].[modified]" + direction);
                     break;
                 default:
@@ -122,31 +122,31 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.FactuurNummer:
                     batchCmd.GroupFields.Add("[factuur].[nummer]");
                     break;
-                case ClauseEntity.FactuurDatum:
+                case ClauseEntity.Datum:
                     batchCmd.GroupFields.Add("[factuur].[datum]");
                     break;
-                case ClauseEntity.FactuurLock:
+                case ClauseEntity.Lock:
                     batchCmd.GroupFields.Add("[factuur].[lock]");
                     break;
-                case ClauseEntity.FactuurDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[factuur].[deleted]");
                     break;
-                case ClauseEntity.FactuurDoorgeboekt:
+                case ClauseEntity.Doorgeboekt:
                     batchCmd.GroupFields.Add("[factuur].[doorgeboekt]");
                     break;
-                case ClauseEntity.FactuurBoekjaar:
+                case ClauseEntity.Boekjaar:
                     batchCmd.GroupFields.Add("[factuur].[boekjaar]");
                     break;
-                case ClauseEntity.FactuurType:
+                case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[factuur].[type]");
                     break;
-                case ClauseEntity.FactuurExtNummer:
+                case ClauseEntity.ExtNummer:
                     batchCmd.GroupFields.Add("[factuur].[extnummer]");
                     break;
-                case ClauseEntity.FactuurDebXml:
+                case ClauseEntity.DebXml:
                     batchCmd.GroupFields.Add("[factuur].[debxml]");
                     break;
-                case ClauseEntity.FactuurSubType:
+                case ClauseEntity.SubType:
                     batchCmd.GroupFields.Add("[factuur].[subtype]");
                     break;
                 default:

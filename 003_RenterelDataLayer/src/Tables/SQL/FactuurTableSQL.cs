@@ -186,17 +186,17 @@ namespace Renterel.DataLayer.Tables.SQL
 
             switch (item.Entity)
             {
-                case ClauseEntity.DebiteurNaam:
+                case ClauseEntity.Naam:
                     {
                         batchCmd.OrderFields.Add("[factuur].[naam]" + dir);
                     }
                     break;
-                case ClauseEntity.DebiteurZoekcode:
+                case ClauseEntity.DebCode:
                     {
                         batchCmd.OrderFields.Add("[factuur].[debcode]" + dir);
                     } 
                     break;
-                case ClauseEntity.TotaalInclBtw:
+                case ClauseEntity.Totaal:
                     {
                         batchCmd.OrderFields.Add("[factuur].[totaal]" + dir);
                     }
@@ -211,17 +211,17 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (item.Entity)
             {
-                case ClauseEntity.DebiteurNaam:
+                case ClauseEntity.Naam:
                     {
                         batchCmd.GroupFields.Add("[factuur].[naam]");
                     }
                     break;
-                case ClauseEntity.DebiteurZoekcode:
+                case ClauseEntity.DebCode:
                     {
                         batchCmd.GroupFields.Add("[factuur].[debcode]");
                     }
                     break;
-                case ClauseEntity.TotaalInclBtw:
+                case ClauseEntity.Totaal:
                     {
                         batchCmd.GroupFields.Add("[factuur].[totaal]");
                     }
@@ -240,65 +240,65 @@ namespace Renterel.DataLayer.Tables.SQL
             switch (clause.Entity)
             {
                 // for debiteurs
-                case ClauseEntity.DebiteurPlaats:
+                case ClauseEntity.AdresVestigingNaam1:
                     // A left join keeps invoices whose address is deleted or missing; those only
                     // match filters that accept NULL.
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[naam1]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurVia:
+                case ClauseEntity.AdresVestigingNaam2:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[naam2]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurStraat:
+                case ClauseEntity.AdresVestigingAdres:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[adres]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurPostcode:
+                case ClauseEntity.AdresVestigingPostcode:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[postcode]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurWoonplaats:
+                case ClauseEntity.AdresVestigingPlaats:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[plaats]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurProvincie:
+                case ClauseEntity.AdresVestigingStaat:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[staat]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurLand:
+                case ClauseEntity.AdresVestigingLand:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[land]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurTelefoon:
+                case ClauseEntity.Tel:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[tel]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurFax:
+                case ClauseEntity.Fax:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[fax]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurMail:
+                case ClauseEntity.Mail:
                     batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 
                     whereclause = new WhereClause("[adres].[mail]", clause.MatchType, clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurZoekcode:
+                case ClauseEntity.DebCode:
                     whereclause = new WhereClause("[factuur].[debcode]", clause.MatchType,clause.Value, false);
                     break;
-                case ClauseEntity.DebiteurNaam:
+                case ClauseEntity.Naam:
                     whereclause = new WhereClause("[factuur].[naam]", clause.MatchType,clause.Value, true);
                     break;
-                case ClauseEntity.DebiteurBtwNummer:
+                case ClauseEntity.BTWNummer:
                     whereclause = new WhereClause("[factuur].[btwnummer]", clause.MatchType, clause.Value, true);
                     break;
 

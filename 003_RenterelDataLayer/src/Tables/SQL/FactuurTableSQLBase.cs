@@ -287,6 +287,41 @@ namespace Renterel.DataLayer.Tables.SQL
         }
 
         /// <summary>
+        /// Column-to-SQL-literal map for the invoice's own columns; FactuurTableSQL adds the totals,
+        /// currency and customer copy. Datum keeps only its year-month-day part; created is written
+        /// only on insert unless keepCM is set.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(Factuur actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> dict = new Dictionary<string, string>();
+            dict.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            dict.Add("[nummer]", actualItem.Nummer.ToString(CultureInfo.InvariantCulture));
+            dict.Add("[datum]", actualItem.Datum == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Datum.Value).Substring(0, 10)));
+            dict.Add("[lock]", actualItem.Lock ? "1" : "0");
+            dict.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            dict.Add("[doorgeboekt]", actualItem.Doorgeboekt.ToString(CultureInfo.InvariantCulture));
+            dict.Add("[boekjaar]", actualItem.Boekjaar.ToString(CultureInfo.InvariantCulture));
+            dict.Add("[type]", actualItem.Type.ToString(CultureInfo.InvariantCulture));
+            dict.Add("[extnummer]", actualItem.ExtNummer.ToString(CultureInfo.InvariantCulture));
+            dict.Add("[debxml]", Database.EscapeString(actualItem.DebXml));
+            dict.Add("[subtype]", actualItem.SubType.ToString(CultureInfo.InvariantCulture));
+            if (keepCM)
+            {
+                dict.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Created.Value)));
+                dict.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Modified.Value)));
+            }
+            else
+            {
+                if (insert)
+                {
+                    dict.Add("[created]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+                }
+                dict.Add("[modified]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+            }
+            return dict;
+        }
+
+        /// <summary>
         /// Every column the dictionary returns is written, and the row is chosen only by its ID.
         /// </summary>
         internal override string UpdateCommand(BaseEntity item, bool keepCM)

@@ -14,19 +14,19 @@ namespace Renterel.DataLayer.Tables.SQL
         protected override void ProcessOrderEntity(OrderBy item, SearchCommand batchCmd)
         {
             string sortOrder = "";
-            if (item.SortingOrder == Direction.dcDesc)
+            if (item.SortingOrder == Direction.Descending)
                 sortOrder = " DESC";
             switch (item.Entity)
             {
-                case ClauseEntity.ClauseMutatieAbsBedrag:
+                case ClauseEntity.AbsBedrag:
                     // Sorting on ABS puts debits and credits of the same size next to each other,
                     // for example -50 and 50.
                     batchCmd.OrderFields.Add("ABS([mutatie].[bedrag])" + sortOrder);
                     break;
-                case ClauseEntity.ClauseMutatieAbsBTW:
+                case ClauseEntity.AbsBtw:
                     batchCmd.OrderFields.Add("ABS([mutatie].[btw])" + sortOrder);
                     break;
-                case ClauseEntity.ClauseMutatieType:
+                case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[mutatie].[type]" + sortOrder);
                     break;
                 default:
@@ -39,13 +39,13 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (item.Entity)
             {
-                case ClauseEntity.ClauseMutatieType:
+                case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[mutatie].[type]");
                     break;
-                case ClauseEntity.ClauseMutatieAbsBedrag:
+                case ClauseEntity.AbsBedrag:
                     batchCmd.GroupFields.Add("ABS([mutatie].[bedrag])");
                     break;
-                case ClauseEntity.ClauseMutatieAbsBTW:
+                case ClauseEntity.AbsBtw:
                     batchCmd.GroupFields.Add("ABS([mutatie].[btw])");
                     break;
                 default:
@@ -58,14 +58,14 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.ClauseMutatieAbsBedrag:
-                    return new WhereClause("ABS([mutatie].[bedrag])", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.ClauseMutatieBrondatabank:
+                case ClauseEntity.AbsBedrag:
+                    return new WhereClause("ABS([mutatie].[bedrag])", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Rek:
                     // For an in-filter on the source account, the entry is joined to its
                     // subaccount rows so that entries booked on subaccounts of the listed accounts
                     // match too. Other match types fall back to the plain [rek] comparison in the
                     // base class.
-                    if (clause.MatchType == ClauseMatchType.cmtInFilter)
+                    if (clause.MatchType == ClauseMatchType.SubItemMatch)
                     {
                         // The alias rsr must differ from rst below, so that both account filters
                         // can be used in one query.
@@ -73,19 +73,19 @@ namespace Renterel.DataLayer.Tables.SQL
                         return "rsr.rek in (" + ToCodeList(clause.Value) + ")";
                     }
                     break;
-                case ClauseEntity.ClauseMutatieDoeldatabank:
-                    if (clause.MatchType == ClauseMatchType.cmtInFilter)
+                case ClauseEntity.TgrNr:
+                    if (clause.MatchType == ClauseMatchType.SubItemMatch)
                     {
                         batchCmd.Joins.Add("inner join rekeningkaart_subrekeningkaart [rst] on mutatie.tgr=rst.subrek");
                         return "rst.rek in (" + ToCodeList(clause.Value) + ")";
                     }
                     break;
-                case ClauseEntity.ClauseMutatieType:
-                    return new WhereClause("[mutatie].[type]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.ClauseMutatieMaand:
-                    return new WhereClause("[mutatie].[maand]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.ClauseMutatieWeek:
-                    return new WhereClause("[mutatie].[week]", clause.MatchType, clause.Value).ToString();
+                case ClauseEntity.Type:
+                    return new WhereClause("[mutatie].[type]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Month:
+                    return new WhereClause("[mutatie].[maand]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Week:
+                    return new WhereClause("[mutatie].[week]", clause.MatchType, clause.Value, false).ToString();
             }
             return base.ProcessClauseEntity(clause, batchCmd);
         }

@@ -4,9 +4,11 @@ using System.Text;
 using System.Globalization;
 using System.Data;
 
+using CommonTypes;
 using CommonTypes.Entities;
 
 using MelriNor.Data;
+using DateTime = System.DateTime;
 
 namespace Renterel.DataLayer.Tables.SQL
 {

@@ -3,8 +3,6 @@ using CommonTypes;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
 using MelriNor.Data;
-using MelriNor.DataAccessComponents;
-using MelriNor.Search;
 
 namespace Renterel.DataLayer.Tables.SQL
 {
@@ -19,19 +17,19 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.RapportID:
+                case ClauseEntity.ID:
                     return(new WhereClause("[rapport].ID", clause.MatchType, clause.Value, false).ToString());
-                case ClauseEntity.RapportCode:
+                case ClauseEntity.Code:
                     return(new WhereClause("[rapport].[code]", clause.MatchType, clause.Value, false).ToString());
-                case ClauseEntity.RapportDescription:
+                case ClauseEntity.Description:
                     return(new WhereClause("[rapport].[description]", clause.MatchType, clause.Value, true).ToString());
-                case ClauseEntity.RapportDeleted:
+                case ClauseEntity.Deleted:
                     return(new WhereClause("[rapport].[deleted]", clause.MatchType, clause.Value, false).ToString());
-                case ClauseEntity.RapportSystem:
+                case ClauseEntity.System:
                     return(new WhereClause("[rapport].[system]", clause.MatchType, clause.Value, false).ToString());
-                case ClauseEntity.RapportFilters:
+                case ClauseEntity.Filters:
                     return(new WhereClause("[rapport].[filters]", clause.MatchType, clause.Value, true).ToString());
-                case ClauseEntity.RapportNietTotaliseren:
+                case ClauseEntity.NietTotaliseren:
                     return(new WhereClause("[rapport].[niettotaliseren]", clause.MatchType, clause.Value, false).ToString());
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -51,33 +49,33 @@ namespace Renterel.DataLayer.Tables.SQL
             }
             switch (item.Entity)
             {
-                case ClauseEntity.RapportID:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[rapport].ID" + sort);
                     break;
-                case ClauseEntity.RapportCode:
+                case ClauseEntity.Code:
                     batchCmd.OrderFields.Add("[rapport].[code]" + sort);
                     break;
-                case ClauseEntity.RapportDescription:
+                case ClauseEntity.Description:
                     batchCmd.OrderFields.Add("[rapport].[description]" + sort);
                     break;
-                case ClauseEntity.RapportDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[rapport].[deleted]" + sort);
                     break;
-                case ClauseEntity.RapportSystem:
+                case ClauseEntity.System:
                     batchCmd.OrderFields.Add("[rapport].[system]" + sort);
                     break;
-                case ClauseEntity.RapportFilters:
+                case ClauseEntity.Filters:
                     batchCmd.OrderFields.Add("[rapport].[filters]" + sort);
                     break;
-                case ClauseEntity.RapportNietTotaliseren:
+                case ClauseEntity.NietTotaliseren:
                     batchCmd.OrderFields.Add("[rapport].[niettotaliseren]" + sort);
                     break;
                 // Created and modified can be sorted on but are not offered as filter or group
                 // fields.
-                case ClauseEntity.CreatedDate:
+                case ClauseEntity.Created:
                     batchCmd.OrderFields.Add("[rapport].[created]" + sort);
                     break;
-                case ClauseEntity.ModifiedDate:
+                case ClauseEntity.Modified:
                     batchCmd.OrderFields.Add("[rapport].[modified]" + sort);
                     break;
                 default:
@@ -92,25 +90,25 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (item.Entity)
             {
-                case ClauseEntity.RapportID:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[rapport].ID");
                     break;
-                case ClauseEntity.RapportCode:
+                case ClauseEntity.Code:
                     batchCmd.GroupFields.Add("[rapport].[code]");
                     break;
-                case ClauseEntity.RapportDescription:
+                case ClauseEntity.Description:
                     batchCmd.GroupFields.Add("[rapport].[description]");
                     break;
-                case ClauseEntity.RapportDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[rapport].[deleted]");
                     break;
-                case ClauseEntity.RapportSystem:
+                case ClauseEntity.System:
                     batchCmd.GroupFields.Add("[rapport].[system]");
                     break;
-                case ClauseEntity.RapportFilters:
+                case ClauseEntity.Filters:
                     batchCmd.GroupFields.Add("[rapport].[filters]");
                     break;
-                case ClauseEntity.RapportNietTotaliseren:
+                case ClauseEntity.NietTotaliseren:
                     batchCmd.GroupFields.Add("[rapport].[niettotaliseren]");
                     break;
                 default:

@@ -246,6 +246,36 @@ namespace Renterel.DataLayer.Tables.SQL
             return insertCmd.ToString();
         }
 
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE. Created is written only on insert
+        /// unless keepCM keeps the entity's own stamps.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(Rapport actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            values.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            values.Add("[code]", actualItem.Code == null ? "null" : actualItem.Code.Value.ToString(CultureInfo.InvariantCulture));
+            values.Add("[description]", Database.EscapeString(actualItem.Description));
+            values.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            values.Add("[system]", actualItem.System ? "1" : "0");
+            values.Add("[filters]", Database.EscapeString(actualItem.Filters));
+            values.Add("[niettotaliseren]", actualItem.NietTotaliseren.ToString(CultureInfo.InvariantCulture));
+            if (keepCM)
+            {
+                values.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Created.Value)));
+                values.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Modified.Value)));
+            }
+            else
+            {
+                if (insert)
+                {
+                    values.Add("[created]", Database.EscapeString(MelriNor.Conversions.ToXmlDate(System.DateTime.UtcNow)));
+                }
+                values.Add("[modified]", Database.EscapeString(MelriNor.Conversions.ToXmlDate(System.DateTime.UtcNow)));
+            }
+            return values;
+        }
+
         internal override string UpdateCommand(BaseEntity item, bool keepCM)
         {
             StringBuilder updateCmd = new StringBuilder();

@@ -10,8 +10,8 @@ namespace Renterel.DataLayer.Tables.SQL
 {
 	#region RekeningkaartQueryProcessorSQL
 	/// <summary>
-	/// Adds sub-ledger lookups for the balance and result formula clauses; every other clause, and
-	/// these two with any other match type, goes to the base processor.
+	/// Adds the sub-ledger lookup on the account ID (SubItemMatch); every other clause, and the ID
+	/// with any other match type, goes to the base processor.
 	/// </summary>
 	class RekeningkaartQueryProcessorSQL : RekeningkaartQueryProcessorSQLBase
 	{
@@ -19,16 +19,10 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.FORMULEBALANS_ID:
-                    // With SUBLEDGER_QUERY the clause matches accounts linked as sub-accounts of
+                case ClauseEntity.ID:
+                    // With SubItemMatch the clause matches accounts linked as sub-accounts of
                     // any of the given account IDs through Rekeningkaart_SubRekeningKaart.
-                    if (clause.MatchType == ClauseMatchType.SUBLEDGER_QUERY)
-                    {
-                        return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + ToIdList(clause.Value) + ")))";
-                    }
-                    break;
-                case ClauseEntity.FORMULERESULTAAT_ID:
-                    if (clause.MatchType == ClauseMatchType.SUBLEDGER_QUERY)
+                    if (clause.MatchType == ClauseMatchType.SubItemMatch)
                     {
                         return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + ToIdList(clause.Value) + ")))";
                     }

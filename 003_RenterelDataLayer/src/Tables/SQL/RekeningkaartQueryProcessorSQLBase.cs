@@ -1,5 +1,4 @@
 using CommonTypes.Clauses;
-using CommonTypes.Constants;
 
 namespace Renterel.DataLayer.Tables.SQL
 {
@@ -22,9 +21,9 @@ namespace Renterel.DataLayer.Tables.SQL
                     return (new WhereClause("[rekeningschema].[code]", clause.MatchType, clause.Value, false)).ToString();
                 case ClauseEntity.Description:
                     return (new WhereClause("[rekeningschema].[description]", clause.MatchType, clause.Value, true)).ToString();
-                case ClauseEntity.RekeningkaartType:
+                case ClauseEntity.RekType:
                     return (new WhereClause("[rekeningschema].[type]", clause.MatchType, clause.Value, true)).ToString();
-                case ClauseEntity.Subtype:
+                case ClauseEntity.SubType:
                     return (new WhereClause("[rekeningschema].[subtype]", clause.MatchType, clause.Value, true)).ToString();
                 case ClauseEntity.BTWCode:
                     return (new WhereClause("[rekeningschema].[btwcode]", clause.MatchType, clause.Value, false)).ToString();
@@ -53,7 +52,7 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             string applyDesc = "";
             // Any direction other than Decending sorts ascending.
-            if (item.SortingOrder == Direction.Decending)
+            if (item.SortingOrder == Direction.Descending)
                 applyDesc = " DESC";
             switch (item.Entity)
             {
@@ -66,10 +65,10 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.Description:
                     batchCmd.OrderFields.Add("[rekeningschema].[description]" + applyDesc);
                     break;
-                case ClauseEntity.RekeningkaartType:
+                case ClauseEntity.RekType:
                     batchCmd.OrderFields.Add("[rekeningschema].[type]" + applyDesc);
                     break;
-                case ClauseEntity.Subtype:
+                case ClauseEntity.SubType:
                     batchCmd.OrderFields.Add("[rekeningschema].[subtype]" + applyDesc);
                     break;
                 case ClauseEntity.BTWCode:
@@ -120,10 +119,10 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.Description:
                     batchCmd.GroupFields.Add("[rekeningschema].[description]");
                     break;
-                case ClauseEntity.RekeningkaartType:
+                case ClauseEntity.RekType:
                     batchCmd.GroupFields.Add("[rekeningschema].[type]");
                     break;
-                case ClauseEntity.Subtype:
+                case ClauseEntity.SubType:
                     batchCmd.GroupFields.Add("[rekeningschema].[subtype]");
                     break;
                 case ClauseEntity.BTWCode:

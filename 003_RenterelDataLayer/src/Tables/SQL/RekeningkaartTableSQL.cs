@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using CommonTypes.Clauses;
-using CommonTypes.Constants;
 using CommonTypes.Entities;
 using MelriNor.Data;
 using System.Text;
@@ -55,9 +54,9 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             Query query = new Query();
             // Only accounts that are not soft-deleted are linked, in ID order.
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.Order));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.None));
             query.Clauses.InnerClause.Add(new Clause(
-                ClauseEntity.Deleted, 0, ClauseMatchType.Exact));
+                ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             RekeningkaartCollection cC = Select(query);
             Index index = ((RekeningkaartCollection)cC).BuildIndex();
             StringBuilder sb = new StringBuilder();

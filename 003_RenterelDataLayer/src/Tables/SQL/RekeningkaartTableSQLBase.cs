@@ -157,14 +157,14 @@ namespace Renterel.DataLayer.Tables.SQL
             if (dr.Table.Columns.Contains("type"))
             {
                 val = dr["type"];
-                // A null type falls back to Financiele_rekening, and a null subtype falls back to
-                // NotUsed.
-                actualEntity.Type = (RekeningkaartType)(val != DBNull.Value ? (int)((RekeningkaartType)val) : (int)RekeningkaartType.Financiele_rekening);
+                // A null type falls back to Grootboek, and a null subtype falls back to
+                // Binnenland.
+                actualEntity.Type = (RekeningkaartType)(val != DBNull.Value ? (int)((RekeningkaartType)val) : (int)RekeningkaartType.Grootboek);
             }
             if (dr.Table.Columns.Contains("subtype"))
             {
                 val = dr["subtype"];
-                actualEntity.SubType = (RekeningkaartSubtype)(val != DBNull.Value ? (int)((RekeningkaartSubtype)val) : (int)RekeningkaartSubtype.NotUsed);
+                actualEntity.SubType = (RekeningkaartSubtype)(val != DBNull.Value ? (int)((RekeningkaartSubtype)val) : (int)RekeningkaartSubtype.Binnenland);
             }
             if (dr.Table.Columns.Contains("btwcode"))
             {
@@ -182,7 +182,7 @@ namespace Renterel.DataLayer.Tables.SQL
             if (dr.Table.Columns.Contains("balansvw"))
             {
                 val = dr["balansvw"];
-                actualEntity.BalansVW = (BalansVW)(val != DBNull.Value ? (int)((BalansVW)val) : (int)BalansVW.NoBalansVW);
+                actualEntity.BalansVW = (BalansVW)(val != DBNull.Value ? (int)((BalansVW)val) : (int)BalansVW.Anders);
             }
             if (dr.Table.Columns.Contains("parentid"))
             {

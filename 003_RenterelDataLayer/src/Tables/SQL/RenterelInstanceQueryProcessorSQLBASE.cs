@@ -1,5 +1,4 @@
 using CommonTypes.Clauses;
-using CommonTypes.Column;
 using Renterel.DataLayer;
 using MelriNor;
 
@@ -16,18 +15,18 @@ namespace Renterel.DataLayer.Tables.SQL
             switch (clause.Entity)
             {
                 //kolommen afkomstig van directe (recursieve) parent Table
-                case ClauseEntity.RenterelInstanceID:
+                case ClauseEntity.ID:
                     // ID is passed with false and the text columns with true. That flag is the
                     // WhereClause's fourth argument and differs between numeric and string
                     // columns.
                     return new WhereClause("[RenterelInstance].ID", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.RenterelInstanceGuid:
+                case ClauseEntity.Guid:
                     return new WhereClause("[RenterelInstance].[guid]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RenterelInstanceIP:
+                case ClauseEntity.IP:
                     return new WhereClause("[RenterelInstance].[ip]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RenterelInstancePort:
+                case ClauseEntity.Port:
                     return new WhereClause("[RenterelInstance].[port]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RenterelInstanceLastPoll:
+                case ClauseEntity.LastPoll:
                     return new WhereClause("[RenterelInstance].[lastpoll]", clause.MatchType, clause.Value, true).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -48,23 +47,23 @@ namespace Renterel.DataLayer.Tables.SQL
             switch (item.Entity)
             {
                 //kolommen afkomstig van directe (recursieve) parent Table
-                case ClauseEntity.RenterelInstanceID:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[RenterelInstance].ID" + direction);
                     break;
 
-                case ClauseEntity.RenterelInstanceGuid:
+                case ClauseEntity.Guid:
                     batchCmd.OrderFields.Add("[RenterelInstance].[guid]" + direction);
                     break;
 
-                case ClauseEntity.RenterelInstanceIP:
+                case ClauseEntity.IP:
                     batchCmd.OrderFields.Add("[RenterelInstance].[ip]" + direction);
                     break;
 
-                case ClauseEntity.RenterelInstancePort:
+                case ClauseEntity.Port:
                     batchCmd.OrderFields.Add("[RenterelInstance].[port]" + direction);
                     break;
 
-                case ClauseEntity.RenterelInstanceLastPoll:
+                case ClauseEntity.LastPoll:
                     batchCmd.OrderFields.Add("[RenterelInstance].[lastpoll]" + direction);
                     break;
 
@@ -92,23 +91,23 @@ namespace Renterel.DataLayer.Tables.SQL
             switch (item.Entity)
             {
                 //kolommen afkomstig van directe (recursieve) parent Table
-                case ClauseEntity.RenterelInstanceID:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[RenterelInstance].ID");
                     break;
 
-                case ClauseEntity.RenterelInstanceGuid:
+                case ClauseEntity.Guid:
                     batchCmd.GroupFields.Add("[RenterelInstance].[guid]");
                     break;
 
-                case ClauseEntity.RenterelInstanceIP:
+                case ClauseEntity.IP:
                     batchCmd.GroupFields.Add("[RenterelInstance].[ip]");
                     break;
 
-                case ClauseEntity.RenterelInstancePort:
+                case ClauseEntity.Port:
                     batchCmd.GroupFields.Add("[RenterelInstance].[port]");
                     break;
 
-                case ClauseEntity.RenterelInstanceLastPoll:
+                case ClauseEntity.LastPoll:
                     batchCmd.GroupFields.Add("[RenterelInstance].[lastpoll]");
                     break;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using CommonTypes.Column;
 using CommonTypes.Entities;
 using Renterel.DataLayer;
 using CommonTypes.Clauses;

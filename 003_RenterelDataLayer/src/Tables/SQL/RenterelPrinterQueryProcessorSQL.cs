@@ -24,15 +24,15 @@ namespace Renterel.DataLayer.Tables.SQL
             {
                 case ClauseEntity.ID:
                     return new WhereClause("[arproprinter].ID", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.RenterelPrinterName:
+                case ClauseEntity.Naam:
                     return new WhereClause("[arproprinter].[naam]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RenterelPrinterWindowsName:
+                case ClauseEntity.WindowsName:
                     return new WhereClause("[arproprinter].[windowsname]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RenterelPrinterSettings:
+                case ClauseEntity.Settings:
                     return new WhereClause("[arproprinter].[settings]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.Deleted:
                     return new WhereClause("[arproprinter].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.RenterelPrinterRenterelSettings:
+                case ClauseEntity.RenterelSettings:
                     return new WhereClause("[arproprinter].[arprosettings]", clause.MatchType, clause.Value, true).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -47,7 +47,7 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             string sortingorder = "";
             // Ascending is the SQL default, so only DESC needs a suffix.
-            if (item.SortingOrder == Direction.DESC)
+            if (item.SortingOrder == Direction.Descending)
             {
                 sortingorder = " DESC";
             }
@@ -56,19 +56,19 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[arproprinter].ID" + sortingorder);
                     return;
-                case ClauseEntity.RenterelPrinterName:
+                case ClauseEntity.Naam:
                     batchCmd.OrderFields.Add("[arproprinter].[naam]" + sortingorder);
                     return;
-                case ClauseEntity.RenterelPrinterWindowsName:
+                case ClauseEntity.WindowsName:
                     batchCmd.OrderFields.Add("[arproprinter].[windowsname]" + sortingorder);
                     return;
-                case ClauseEntity.RenterelPrinterSettings:
+                case ClauseEntity.Settings:
                     batchCmd.OrderFields.Add("[arproprinter].[settings]" + sortingorder);
                     return;
                 case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[arproprinter].[deleted]" + sortingorder);
                     return;
-                case ClauseEntity.RenterelPrinterRenterelSettings:
+                case ClauseEntity.RenterelSettings:
                     batchCmd.OrderFields.Add("[arproprinter].[arprosettings]" + sortingorder);
                     return;
                 default:
@@ -87,19 +87,19 @@ namespace Renterel.DataLayer.Tables.SQL
                 case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[arproprinter].ID");
                     return;
-                case ClauseEntity.RenterelPrinterName:
+                case ClauseEntity.Naam:
                     batchCmd.GroupFields.Add("[arproprinter].[naam]");
                     return;
-                case ClauseEntity.RenterelPrinterWindowsName:
+                case ClauseEntity.WindowsName:
                     batchCmd.GroupFields.Add("[arproprinter].[windowsname]");
                     return;
-                case ClauseEntity.RenterelPrinterSettings:
+                case ClauseEntity.Settings:
                     batchCmd.GroupFields.Add("[arproprinter].[settings]");
                     return;
                 case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[arproprinter].[deleted]");
                     return;
-                case ClauseEntity.RenterelPrinterRenterelSettings:
+                case ClauseEntity.RenterelSettings:
                     batchCmd.GroupFields.Add("[arproprinter].[arprosettings]");
                     return;
                 default:

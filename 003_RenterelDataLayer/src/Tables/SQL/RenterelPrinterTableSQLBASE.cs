@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using CommonTypes.Column;
 using CommonTypes.Entities;
 using Renterel.DataLayer;
 using CommonTypes.Clauses;
@@ -281,6 +280,22 @@ namespace Renterel.DataLayer.Tables.SQL
             }
             sql.Append(");");
             return sql.ToString();
+        }
+
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+        /// modified columns.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(RenterelPrinter actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> data = new Dictionary<string, string>();
+            data.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            data.Add("[naam]", Database.EscapeString(actualItem.Naam));
+            data.Add("[windowsname]", Database.EscapeString(actualItem.WindowsName));
+            data.Add("[settings]", Database.EscapeString(actualItem.Settings));
+            data.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            data.Add("[arprosettings]", Database.EscapeString(actualItem.RenterelSettings.OuterXml));
+            return data;
         }
         
         /// <summary>

@@ -16,23 +16,23 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (clause.Entity)
             {
-				case ClauseEntity.SHOPDATA_ID:
+				case ClauseEntity.ID:
 					// The last argument is false only for the numeric ID and status columns and
 					// true for the text and date columns.
 					return new WhereClause("[ShopData].ID", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.SHOPDATA_CBOID:
+				case ClauseEntity.CBoID:
 					return new WhereClause("[ShopData].[cboid]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.SHOPDATA_NEWCBOID:
+				case ClauseEntity.NewCBoID:
 					return new WhereClause("[ShopData].[newcboid]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.SHOPDATA_DEBCODE:
+				case ClauseEntity.DebCode:
 					return new WhereClause("[ShopData].[debcode]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.SHOPDATA_DATA:
+				case ClauseEntity.Data:
 					return new WhereClause("[ShopData].[data]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.SHOPDATA_STATUS:
+				case ClauseEntity.Status:
 					return new WhereClause("[ShopData].[status]", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.SHOPDATA_TABLE:
+				case ClauseEntity.Table:
 					return new WhereClause("[ShopData].[table]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.SHOPDATA_DATE:
+				case ClauseEntity.Date:
 					return new WhereClause("[ShopData].[date]", clause.MatchType, clause.Value, true).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -45,34 +45,34 @@ namespace Renterel.DataLayer.Tables.SQL
         protected override void ProcessOrderEntity(OrderBy item, SearchCommand batchCmd)
         {
             string direction = "";
-            if (item.SortingOrder == Direction.DESC)
+            if (item.SortingOrder == Direction.Descending)
             {
                 direction = " DESC";
             }
             switch (item.Entity)
             {
-				case ClauseEntity.SHOPDATA_ID:
+				case ClauseEntity.ID:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].ID{0}", direction));
 					break;
-				case ClauseEntity.SHOPDATA_CBOID:
+				case ClauseEntity.CBoID:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].[cboid]{0}", direction));
 					break;
-				case ClauseEntity.SHOPDATA_NEWCBOID:
+				case ClauseEntity.NewCBoID:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].[newcboid]{0}", direction));
 					break;
-				case ClauseEntity.SHOPDATA_DEBCODE:
+				case ClauseEntity.DebCode:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].[debcode]{0}", direction));
 					break;
-				case ClauseEntity.SHOPDATA_DATA:
+				case ClauseEntity.Data:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].[data]{0}", direction));
 					break;
-				case ClauseEntity.SHOPDATA_STATUS:
+				case ClauseEntity.Status:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].[status]{0}", direction));
 					break;
-				case ClauseEntity.SHOPDATA_TABLE:
+				case ClauseEntity.Table:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].[table]{0}", direction));
 					break;
-				case ClauseEntity.SHOPDATA_DATE:
+				case ClauseEntity.Date:
 					batchCmd.OrderFields.Add(String.Format("[ShopData].[date]{0}", direction));
 					break;
                 default:
@@ -89,28 +89,28 @@ namespace Renterel.DataLayer.Tables.SQL
         {
             switch (item.Entity)
             {
-				case ClauseEntity.SHOPDATA_ID:
+				case ClauseEntity.ID:
 					batchCmd.GroupFields.Add("[ShopData].ID");
 					break;
-				case ClauseEntity.SHOPDATA_CBOID:
+				case ClauseEntity.CBoID:
 					batchCmd.GroupFields.Add("[ShopData].[cboid]");
 					break;
-				case ClauseEntity.SHOPDATA_NEWCBOID:
+				case ClauseEntity.NewCBoID:
 					batchCmd.GroupFields.Add("[ShopData].[newcboid]");
 					break;
-				case ClauseEntity.SHOPDATA_DEBCODE:
+				case ClauseEntity.DebCode:
 					batchCmd.GroupFields.Add("[ShopData].[debcode]");
 					break;
-				case ClauseEntity.SHOPDATA_DATA:
+				case ClauseEntity.Data:
 					batchCmd.GroupFields.Add("[ShopData].[data]");
 					break;
-				case ClauseEntity.SHOPDATA_STATUS:
+				case ClauseEntity.Status:
 					batchCmd.GroupFields.Add("[ShopData].[status]");
 					break;
-				case ClauseEntity.SHOPDATA_TABLE:
+				case ClauseEntity.Table:
 					batchCmd.GroupFields.Add("[ShopData].[table]");
 					break;
-				case ClauseEntity.SHOPDATA_DATE:
+				case ClauseEntity.Date:
 					batchCmd.GroupFields.Add("[ShopData].[date]");
 					break;
                 default:

@@ -10,9 +10,9 @@ using System.Globalization;
 using MelriNor.Data;
 using MelriNor.Xml;
 
-using CommonTypes.Enum;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
+using DateTime = System.DateTime;
 
 namespace Renterel.DataLayer.Tables.SQL
 {
@@ -275,6 +275,26 @@ namespace Renterel.DataLayer.Tables.SQL
             }
             update.Append(");");
             return update.ToString();
+        }
+        #endregion
+
+        #region InsertUpdateValues
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+        /// modified columns.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(ShopData actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            values.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            values.Add("[cboid]", Database.EscapeString(actualItem.CBoID));
+            values.Add("[newcboid]", Database.EscapeString(actualItem.NewCBoID));
+            values.Add("[debcode]", Database.EscapeString(actualItem.DebCode));
+            values.Add("[data]", Database.EscapeString(actualItem.Data.OuterXml));
+            values.Add("[status]", actualItem.Status.ToString(CultureInfo.InvariantCulture));
+            values.Add("[table]", Database.EscapeString(actualItem.Table));
+            values.Add("[date]", actualItem.Date == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Date.Value)));
+            return values;
         }
         #endregion
 

@@ -1,9 +1,7 @@
-using Renterel.DataLayer.Profile;
 using CommonTypes;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
 using CommonTypes.Interfaces;
-using CommonTypes.Lists;
 
 namespace Renterel.DataLayer.Tables.SQL {
     internal abstract class ValutaQueryProcessorSQLBase : QueryProcessor {
@@ -12,11 +10,11 @@ namespace Renterel.DataLayer.Tables.SQL {
             // Maps each currency field onto its column; the last argument is true for the text
             // columns and false for ID and deleted.
             switch (clause.Entity) {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     return new WhereClause("[Valuta].ID", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.Valuta_code3:
+                case ClauseEntity.Code3:
                     return new WhereClause("[Valuta].[code3]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.Valuta_code1:
+                case ClauseEntity.Code1:
                     return new WhereClause("[Valuta].[code1]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.Description:
                     return new WhereClause("[Valuta].[description]", clause.MatchType, clause.Value, true).ToString();
@@ -33,19 +31,19 @@ namespace Renterel.DataLayer.Tables.SQL {
         ProcessOrderEntity(OrderBy item, SearchCommand batchCmd) {
             // Ascending is the SQL default, so only descending order adds a suffix.
             string asc = "";
-            if (item.SortingOrder == Direction.Desc) {
+            if (item.SortingOrder == Direction.Descending) {
                 asc = " DESC";
             }
 			
             // Each call appends one column, so the order of OrderBy items sets sort priority.
             switch (item.Entity) {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[Valuta].ID" + asc);
                     break;
-                case ClauseEntity.Valuta_code3:
+                case ClauseEntity.Code3:
                     batchCmd.OrderFields.Add("[Valuta].[code3]" + asc);
                     break;
-                case ClauseEntity.Valuta_code1:
+                case ClauseEntity.Code1:
                     batchCmd.OrderFields.Add("[Valuta].[code1]" + asc);
                     break;
                 case ClauseEntity.Description:
@@ -66,13 +64,13 @@ namespace Renterel.DataLayer.Tables.SQL {
             // Group columns match the order and where mappings, so the same field groups, sorts
             // and filters on the same column.
             switch (item.Entity) {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
 					batchCmd.GroupFields.Add("[Valuta].ID");
 					break;
-                case ClauseEntity.Valuta_code3:
+                case ClauseEntity.Code3:
 					batchCmd.GroupFields.Add("[Valuta].[code3]");
 					break;
-                case ClauseEntity.Valuta_code1:
+                case ClauseEntity.Code1:
 					batchCmd.GroupFields.Add("[Valuta].[code1]");
 					break;
                 case ClauseEntity.Description:

@@ -1,9 +1,7 @@
-using Renterel.DataLayer.Profile;
 using CommonTypes;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
 using CommonTypes.Interfaces;
-using CommonTypes.Lists;
 using MelriNor.Data;
 
 namespace Renterel.DataLayer.Tables.SQL {

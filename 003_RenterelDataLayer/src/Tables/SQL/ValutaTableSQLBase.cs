@@ -10,7 +10,6 @@ using System.Globalization;
 
 using MelriNor.Data;
 
-using CommonTypes.Enum;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 
@@ -256,6 +255,23 @@ namespace Renterel.DataLayer.Tables.SQL
             }
             update.Append(");");
             return update.ToString();
+        }
+        #endregion
+
+        #region InsertUpdateValues
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+        /// modified columns.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(Valuta actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            values.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            values.Add("[code3]", Database.EscapeString(actualItem.Code3));
+            values.Add("[code1]", Database.EscapeString(actualItem.Code1));
+            values.Add("[description]", Database.EscapeString(actualItem.Description));
+            values.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            return values;
         }
         #endregion
 

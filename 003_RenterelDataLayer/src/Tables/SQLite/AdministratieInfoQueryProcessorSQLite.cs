@@ -15,25 +15,25 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.AdministratieInfoID:
+                case ClauseEntity.ID:
                     // The last argument is false for the numeric columns id and deleted and true
                     // for the text columns; this flag is passed on to WhereClause.
                     return new WhereClause("[administratieinfo].id", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.AdministratieInfoNaam:
+                case ClauseEntity.Naam:
                     return new WhereClause("[administratieinfo].[naam]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieInfoType:
+                case ClauseEntity.Type:
                     return new WhereClause("[administratieinfo].[type]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieInfoDBNaam:
+                case ClauseEntity.DBNaam:
                     return new WhereClause("[administratieinfo].[dbnaam]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieInfoDBServer:
+                case ClauseEntity.DBServer:
                     return new WhereClause("[administratieinfo].[dbserver]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieInfoUserName:
+                case ClauseEntity.UserName:
                     return new WhereClause("[administratieinfo].[username]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieInfoPassword:
+                case ClauseEntity.Password:
                     return new WhereClause("[administratieinfo].[password]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.AdministratieInfoDeleted:
+                case ClauseEntity.Deleted:
                     return new WhereClause("[administratieinfo].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.AdministratieInfoLastFQPath:
+                case ClauseEntity.LastFQPath:
                     return new WhereClause("[administratieinfo].[lastfqpath]", clause.MatchType, clause.Value, true).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -54,31 +54,31 @@ namespace Renterel.DataLayer.Tables.SQLite
 
             switch (item.Entity)
             {
-                case ClauseEntity.AdministratieInfoID:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[administratieinfo].id" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoNaam:
+                case ClauseEntity.Naam:
                     batchCmd.OrderFields.Add("[administratieinfo].[naam] COLLATE NOCASE" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoType:
+                case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[administratieinfo].[type] COLLATE NOCASE" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoDBNaam:
+                case ClauseEntity.DBNaam:
                     batchCmd.OrderFields.Add("[administratieinfo].[dbnaam] COLLATE NOCASE" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoDBServer:
+                case ClauseEntity.DBServer:
                     batchCmd.OrderFields.Add("[administratieinfo].[dbserver] COLLATE NOCASE" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoUserName:
+                case ClauseEntity.UserName:
                     batchCmd.OrderFields.Add("[administratieinfo].[username] COLLATE NOCASE" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoPassword:
+                case ClauseEntity.Password:
                     batchCmd.OrderFields.Add("[administratieinfo].[password] COLLATE NOCASE" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[administratieinfo].[deleted]" + desc);
                     break;
-                case ClauseEntity.AdministratieInfoLastFQPath:
+                case ClauseEntity.LastFQPath:
                     batchCmd.OrderFields.Add("[administratieinfo].[lastfqpath] COLLATE NOCASE" + desc);
                     break;
                 default:
@@ -95,31 +95,31 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (item.Entity)
             {
-                case ClauseEntity.AdministratieInfoID:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[administratieinfo].id");
                     break;
-                case ClauseEntity.AdministratieInfoNaam:
+                case ClauseEntity.Naam:
                     batchCmd.GroupFields.Add("[administratieinfo].[naam]");
                     break;
-                case ClauseEntity.AdministratieInfoType:
+                case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[administratieinfo].[type]");
                     break;
-                case ClauseEntity.AdministratieInfoDBNaam:
+                case ClauseEntity.DBNaam:
                     batchCmd.GroupFields.Add("[administratieinfo].[dbnaam]");
                     break;
-                case ClauseEntity.AdministratieInfoDBServer:
+                case ClauseEntity.DBServer:
                     batchCmd.GroupFields.Add("[administratieinfo].[dbserver]");
                     break;
-                case ClauseEntity.AdministratieInfoUserName:
+                case ClauseEntity.UserName:
                     batchCmd.GroupFields.Add("[administratieinfo].[username]");
                     break;
-                case ClauseEntity.AdministratieInfoPassword:
+                case ClauseEntity.Password:
                     batchCmd.GroupFields.Add("[administratieinfo].[password]");
                     break;
-                case ClauseEntity.AdministratieInfoDeleted:
+                case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[administratieinfo].[deleted]");
                     break;
-                case ClauseEntity.AdministratieInfoLastFQPath:
+                case ClauseEntity.LastFQPath:
                     batchCmd.GroupFields.Add("[administratieinfo].[lastfqpath]");
                     break;
                 default:

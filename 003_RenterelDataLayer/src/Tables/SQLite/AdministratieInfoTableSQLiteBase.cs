@@ -189,7 +189,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 			if (dr.Table.Columns.Contains("type"))
 			{
 				o = dr["type"];
-				temp.Type = o != DBNull.Value ? ((CommonTypes.DatabaseType)o) : CommonTypes.DatabaseType.None;
+				temp.Type = o != DBNull.Value ? ((CommonTypes.DatabaseType)o) : CommonTypes.DatabaseType.Anders;
 			}
 
 			if (dr.Table.Columns.Contains("dbnaam"))
@@ -283,6 +283,25 @@ namespace Renterel.DataLayer.Tables.SQLite
 			sql.Append(");");
 
 			return sql.ToString();
+		}
+
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+		/// modified columns, so insert and keepCM change nothing.
+		/// </summary>
+		protected override System.Collections.Generic.Dictionary<string, string> InsertUpdateValues(AdministratieInfo actualItem, bool insert, bool keepCM)
+		{
+			System.Collections.Generic.Dictionary<string, string> nameValues = new System.Collections.Generic.Dictionary<string, string>();
+			nameValues.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			nameValues.Add("[naam]", Database.EscapeString(actualItem.Naam));
+			nameValues.Add("[type]", ((int)actualItem.Type).ToString(CultureInfo.InvariantCulture));
+			nameValues.Add("[dbnaam]", Database.EscapeString(actualItem.DBNaam));
+			nameValues.Add("[dbserver]", Database.EscapeString(actualItem.DBServer));
+			nameValues.Add("[username]", Database.EscapeString(actualItem.UserName));
+			nameValues.Add("[password]", Database.EscapeString(actualItem.Password));
+			nameValues.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			nameValues.Add("[lastfqpath]", Database.EscapeString(actualItem.LastFQPath));
+			return nameValues;
 		}
 
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)

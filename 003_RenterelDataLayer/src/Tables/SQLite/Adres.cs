@@ -21,43 +21,43 @@ namespace Renterel.DataLayer.Tables.SQLite
 			switch (clause.Entity)
 			{
 					// Id 
-					case ClauseEntity.Id:
+					case ClauseEntity.ID:
 						// The last argument is false for the numeric columns id, deleted and type
 						// and true for the text columns, so numbers and text are put into the
 						// filter differently.
 						return new WhereClause("[adres].id", clause.MatchType, clause.Value, false).ToString();
 					// REF1 
-					case ClauseEntity.Ref1:
+					case ClauseEntity.Naam1:
 						return new WhereClause("[adres].[naam1]", clause.MatchType, clause.Value, true).ToString();
 					// REF2 
-					case ClauseEntity.Ref2:
+					case ClauseEntity.Naam2:
 						return new WhereClause("[adres].[naam2]", clause.MatchType, clause.Value, true).ToString();
 					// REF3 
-					case ClauseEntity.Ref3:
+					case ClauseEntity.Adres:
 						return new WhereClause("[adres].[adres]", clause.MatchType, clause.Value, true).ToString();
 					// REF4 
-					case ClauseEntity.Ref4:
+					case ClauseEntity.Postcode:
 						return new WhereClause("[adres].[postcode]", clause.MatchType, clause.Value, true).ToString();
 					// REF7 
-					case ClauseEntity.Ref7:
+					case ClauseEntity.Plaats:
 						return new WhereClause("[adres].[plaats]", clause.MatchType, clause.Value, true).ToString();
 					// REF8 
-					case ClauseEntity.Ref8:
+					case ClauseEntity.Staat:
 						return new WhereClause("[adres].[staat]", clause.MatchType, clause.Value, true).ToString();
 					// REF9 
-					case ClauseEntity.Ref9:
+					case ClauseEntity.Land:
 						return new WhereClause("[adres].[land]", clause.MatchType, clause.Value, true).ToString();
 					// REF10 
-					case ClauseEntity.Ref10:
+					case ClauseEntity.Tel:
 						return new WhereClause("[adres].[tel]", clause.MatchType, clause.Value, true).ToString();
 					// REF11 
-					case ClauseEntity.Ref11:
+					case ClauseEntity.Fax:
 						return new WhereClause("[adres].[fax]", clause.MatchType, clause.Value, true).ToString();
 					// REF12 
-					case ClauseEntity.Ref12:
+					case ClauseEntity.Mail:
 						return new WhereClause("[adres].[mail]", clause.MatchType, clause.Value, true).ToString();
 					// OMSCH 
-					case ClauseEntity.Oms:
+					case ClauseEntity.Format:
 						return new WhereClause("[adres].[format]", clause.MatchType, clause.Value, true).ToString();
 					// SYSTEM 
 					case ClauseEntity.System:
@@ -65,7 +65,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 						// include or exclude deleted rows.
 						return new WhereClause("[adres].[deleted]", clause.MatchType, clause.Value, false).ToString();
 					// SOORT 
-					case ClauseEntity.Soort:
+					case ClauseEntity.Type:
 						return new WhereClause("[adres].[type]", clause.MatchType, clause.Value, false).ToString();
 
                 default:
@@ -90,53 +90,53 @@ namespace Renterel.DataLayer.Tables.SQLite
 			switch (item.Entity)
 			{
 					// Id 
-					case ClauseEntity.Id:
+					case ClauseEntity.ID:
 						batchCmd.OrderFields.Add("[adres].id" + orderOpt);
 						return;
 					// REF1 
-					case ClauseEntity.Ref1:
+					case ClauseEntity.Naam1:
 						// Text columns are sorted with NOCASE, so upper and lower case sort
 						// together; numeric and date columns use plain comparison.
 						batchCmd.OrderFields.Add("[adres].[naam1] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF2 
-					case ClauseEntity.Ref2:
+					case ClauseEntity.Naam2:
 						batchCmd.OrderFields.Add("[adres].[naam2] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF3 
-					case ClauseEntity.Ref3:
+					case ClauseEntity.Adres:
 						batchCmd.OrderFields.Add("[adres].[adres] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF4 
-					case ClauseEntity.Ref4:
+					case ClauseEntity.Postcode:
 						batchCmd.OrderFields.Add("[adres].[postcode] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF7 
-					case ClauseEntity.Ref7:
+					case ClauseEntity.Plaats:
 						batchCmd.OrderFields.Add("[adres].[plaats] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF8 
-					case ClauseEntity.Ref8:
+					case ClauseEntity.Staat:
 						batchCmd.OrderFields.Add("[adres].[staat] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF9 
-					case ClauseEntity.Ref9:
+					case ClauseEntity.Land:
 						batchCmd.OrderFields.Add("[adres].[land] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF10 
-					case ClauseEntity.Ref10:
+					case ClauseEntity.Tel:
 						batchCmd.OrderFields.Add("[adres].[tel] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF11 
-					case ClauseEntity.Ref11:
+					case ClauseEntity.Fax:
 						batchCmd.OrderFields.Add("[adres].[fax] COLLATE NOCASE" + orderOpt);
 						return;
 					// REF12 
-					case ClauseEntity.Ref12:
+					case ClauseEntity.Mail:
 						batchCmd.OrderFields.Add("[adres].[mail] COLLATE NOCASE" + orderOpt);
 						return;
 					// OMSCH 
-					case ClauseEntity.Oms:
+					case ClauseEntity.Format:
 						batchCmd.OrderFields.Add("[adres].[format] COLLATE NOCASE" + orderOpt);
 						return;
 					// SYSTEM 
@@ -144,7 +144,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 						batchCmd.OrderFields.Add("[adres].[deleted]" + orderOpt);
 						return;
 					// SOORT 
-					case ClauseEntity.Soort:
+					case ClauseEntity.Type:
 						batchCmd.OrderFields.Add("[adres].[type]" + orderOpt);
 						return;
 					// CREATED 
@@ -177,51 +177,51 @@ namespace Renterel.DataLayer.Tables.SQLite
 			switch (item.Entity)
 			{
 					// Id 
-					case ClauseEntity.Id:
+					case ClauseEntity.ID:
 						batchCmd.GroupFields.Add("[adres].id");
 						return;
 					// REF1 
-					case ClauseEntity.Ref1:
+					case ClauseEntity.Naam1:
 						batchCmd.GroupFields.Add("[adres].[naam1]");
 						return;
 					// REF2 
-					case ClauseEntity.Ref2:
+					case ClauseEntity.Naam2:
 						batchCmd.GroupFields.Add("[adres].[naam2]");
 						return;
 					// REF3 
-					case ClauseEntity.Ref3:
+					case ClauseEntity.Adres:
 						batchCmd.GroupFields.Add("[adres].[adres]");
 						return;
 					// REF4 
-					case ClauseEntity.Ref4:
+					case ClauseEntity.Postcode:
 						batchCmd.GroupFields.Add("[adres].[postcode]");
 						return;
 					// REF7 
-					case ClauseEntity.Ref7:
+					case ClauseEntity.Plaats:
 						batchCmd.GroupFields.Add("[adres].[plaats]");
 						return;
 					// REF8 
-					case ClauseEntity.Ref8:
+					case ClauseEntity.Staat:
 						batchCmd.GroupFields.Add("[adres].[staat]");
 						return;
 					// REF9 
-					case ClauseEntity.Ref9:
+					case ClauseEntity.Land:
 						batchCmd.GroupFields.Add("[adres].[land]");
 						return;
 					// REF10 
-					case ClauseEntity.Ref10:
+					case ClauseEntity.Tel:
 						batchCmd.GroupFields.Add("[adres].[tel]");
 						return;
 					// REF11 
-					case ClauseEntity.Ref11:
+					case ClauseEntity.Fax:
 						batchCmd.GroupFields.Add("[adres].[fax]");
 						return;
 					// REF12 
-					case ClauseEntity.Ref12:
+					case ClauseEntity.Mail:
 						batchCmd.GroupFields.Add("[adres].[mail]");
 						return;
 					// OMSCH 
-					case ClauseEntity.Oms:
+					case ClauseEntity.Format:
 						batchCmd.GroupFields.Add("[adres].[format]");
 						return;
 					// SYSTEM 
@@ -229,7 +229,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 						batchCmd.GroupFields.Add("[adres].[deleted]");
 						return;
 					// SOORT 
-					case ClauseEntity.Soort:
+					case ClauseEntity.Type:
 						batchCmd.GroupFields.Add("[adres].[type]");
 						return;
 

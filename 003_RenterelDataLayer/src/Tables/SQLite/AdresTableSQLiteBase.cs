@@ -370,6 +370,43 @@ namespace Renterel.DataLayer.Tables.SQLite
 		}
 		
 		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE. Created is written only on insert
+		/// unless keepCM keeps the entity's own stamps.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(Adres actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> values = new Dictionary<string, string>();
+			values.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			values.Add("[naam1]", Database.EscapeString(actualItem.Naam1));
+			values.Add("[naam2]", Database.EscapeString(actualItem.Naam2));
+			values.Add("[adres]", Database.EscapeString(actualItem.Adres));
+			values.Add("[postcode]", Database.EscapeString(actualItem.Postcode));
+			values.Add("[plaats]", Database.EscapeString(actualItem.Plaats));
+			values.Add("[staat]", Database.EscapeString(actualItem.Staat));
+			values.Add("[land]", Database.EscapeString(actualItem.Land));
+			values.Add("[tel]", Database.EscapeString(actualItem.Tel));
+			values.Add("[fax]", Database.EscapeString(actualItem.Fax));
+			values.Add("[mail]", Database.EscapeString(actualItem.Mail));
+			values.Add("[format]", Database.EscapeString(actualItem.Format));
+			values.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			values.Add("[type]", actualItem.Type.ToString(CultureInfo.InvariantCulture));
+			if (keepCM)
+			{
+				values.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Created.Value)));
+				values.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Modified.Value)));
+			}
+			else
+			{
+				if (insert)
+				{
+					values.Add("[created]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+				}
+				values.Add("[modified]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+			}
+			return values;
+		}
+		
+		/// <summary>
 		/// Generates an SQL statement used for updating an item.
 		/// </summary>
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)

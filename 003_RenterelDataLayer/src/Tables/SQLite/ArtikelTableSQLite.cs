@@ -22,7 +22,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 			string sql = "";
 			// Numeric sort mode orders by the sortnumeriek column, so that, for example, "9" comes
 			// before "10"; otherwise the text order of nummer is used.
-			if (SortMode == SortMode.SortNumeriek)
+			if (SortMode == SortMode.Numeriek)
 			{
 				sql = "SELECT nummer,omschrijving FROM Artikel WHERE deleted=0 ORDER BY sortnumeriek";
 			}
@@ -51,8 +51,8 @@ namespace Renterel.DataLayer.Tables.SQLite
 			if (artikelnummer.Length > 0)
 			{
 				Query query = new Query();
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelArtikelNummer, artikelnummer, ClauseMatchType.Exact));
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelDeleted, 0, ClauseMatchType.Exact)); //Alleen ongedelete artikelen
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelNummer, artikelnummer, ClauseMatchType.Equals));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals)); //Alleen ongedelete artikelen
 				// The limit of 1 means only the first match is used if numbers repeat.
 				ArtikelCollection coll = Select(query, 1);
 				if (coll.Count > 0)
@@ -97,8 +97,8 @@ namespace Renterel.DataLayer.Tables.SQLite
 
 			switch (item.Entity)
 			{
-				case ClauseEntity.ArtikelArtikelNummer:
-					if (SortMode == SortMode.SortNumeriek)
+				case ClauseEntity.ArtikelNummer:
+					if (SortMode == SortMode.Numeriek)
 						batchCmd.OrderFields.Add("[artikel].[sortnumeriek]"+dir);
 					else
 						batchCmd.OrderFields.Add("[artikel].[nummer]" + dir);

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Data;
 using System.Linq;
 using System.Text;
-using Renterel.DataLayer.Entities;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using MelriNor;

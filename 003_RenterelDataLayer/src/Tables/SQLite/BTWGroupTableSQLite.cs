@@ -14,7 +14,6 @@ using MelriNor.Xml;
 using CommonTypes;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
-using CommonTypes.Interfaces.Tables;
 
 using Renterel.DataLayer;
 
@@ -281,6 +280,35 @@ namespace Renterel.DataLayer.Tables.SQLite
 			return sb.ToString();
 		}
 
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE. Created is written only on insert
+		/// unless keepCM keeps the entity's own stamps.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(BTWGroep actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> dic = new Dictionary<string, string>();
+			dic.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			dic.Add("[code]", actualItem.Code == null ? "null" : actualItem.Code.Value.ToString(CultureInfo.InvariantCulture));
+			dic.Add("[description]", Database.EscapeString(actualItem.Description));
+			dic.Add("[percentage]", actualItem.Percentage == null ? "null" : actualItem.Percentage.Value.ToString("g", CultureInfo.InvariantCulture));
+			dic.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			dic.Add("[extra]", Database.EscapeString(actualItem.Extra.OuterXml));
+			if (keepCM)
+			{
+				dic.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Created.Value)));
+				dic.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Modified.Value)));
+			}
+			else
+			{
+				if (insert)
+				{
+					dic.Add("[created]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+				}
+				dic.Add("[modified]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+			}
+			return dic;
+		}
+
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -411,18 +439,18 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch(clause.Entity)
 			{
-				case (ClauseEntity.BTWGroepID):
+				case (ClauseEntity.ID):
 					return new WhereClause("[btwgroep].id", clause.MatchType, clause.Value, false).ToString();
-				case (ClauseEntity.BTWGroepCode):
+				case (ClauseEntity.Code):
 					return new WhereClause("[btwgroep].[code]", clause.MatchType, clause.Value, false).ToString();
-				case (ClauseEntity.BTWGroepDescription):
+				case (ClauseEntity.Description):
 					// The final true is passed only for the text columns description and extra.
 					return new WhereClause("[btwgroep].[description]", clause.MatchType, clause.Value, true).ToString();
-				case (ClauseEntity.BTWGroepPercentage):
+				case (ClauseEntity.Percentage):
 					return new WhereClause("[btwgroep].[percentage]", clause.MatchType, clause.Value, false).ToString();
-				case (ClauseEntity.BTWGroepDeleted):
+				case (ClauseEntity.Deleted):
 					return new WhereClause("[btwgroep].[deleted]", clause.MatchType, clause.Value, false).ToString();
-				case (ClauseEntity.BTWGroepExtra):
+				case (ClauseEntity.Extra):
 					return new WhereClause("[btwgroep].[extra]", clause.MatchType, clause.Value, true).ToString();
 				default:
 					return base.ProcessClauseEntity(clause, batchCmd);
@@ -438,29 +466,29 @@ namespace Renterel.DataLayer.Tables.SQLite
 			}
 			switch(item.Entity)
 			{
-				case (ClauseEntity.BTWGroepID):
+				case (ClauseEntity.ID):
 					batchCmd.OrderFields.Add("[btwgroep].id" + direction);
 					break;
-				case (ClauseEntity.BTWGroepCode):
+				case (ClauseEntity.Code):
 					batchCmd.OrderFields.Add("[btwgroep].[code]" + direction);
 					break;
-				case (ClauseEntity.BTWGroepDescription):
+				case (ClauseEntity.Description):
 					// Text columns are sorted without regard to case.
 					batchCmd.OrderFields.Add("[btwgroep].[description] COLLATE NOCASE" + direction);
 					break;
-				case (ClauseEntity.BTWGroepPercentage):
+				case (ClauseEntity.Percentage):
 					batchCmd.OrderFields.Add("[btwgroep].[percentage]" + direction);
 					break;
-				case (ClauseEntity.BTWGroepDeleted):
+				case (ClauseEntity.Deleted):
 					batchCmd.OrderFields.Add("[btwgroep].[deleted]" + direction);
 					break;
-				case (ClauseEntity.BTWGroepExtra):
+				case (ClauseEntity.Extra):
 					batchCmd.OrderFields.Add("[btwgroep].[extra] COLLATE NOCASE" + direction);
 					break;
-				case (ClauseEntity.BTWGroepCreated):
+				case (ClauseEntity.Created):
 					batchCmd.OrderFields.Add("[btwgroep].[created]" + direction);
 					break;
-				case (ClauseEntity.BTWGroepModified):
+				case (ClauseEntity.Modified):
 					batchCmd.OrderFields.Add("[btwgroep].[modified]" + direction);
 					break;
 				default:
@@ -473,22 +501,22 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch(item.Entity)
 			{
-				case (ClauseEntity.BTWGroepID):
+				case (ClauseEntity.ID):
 					batchCmd.GroupFields.Add("[btwgroep].id");
 					break;
-				case (ClauseEntity.BTWGroepCode):
+				case (ClauseEntity.Code):
 					batchCmd.GroupFields.Add("[btwgroep].[code]");
 					break;
-				case (ClauseEntity.BTWGroepDescription):
+				case (ClauseEntity.Description):
 					batchCmd.GroupFields.Add("[btwgroep].[description]");
 					break;
-				case (ClauseEntity.BTWGroepPercentage):
+				case (ClauseEntity.Percentage):
 					batchCmd.GroupFields.Add("[btwgroep].[percentage]");
 					break;
-				case (ClauseEntity.BTWGroepDeleted):
+				case (ClauseEntity.Deleted):
 					batchCmd.GroupFields.Add("[btwgroep].[deleted]");
 					break;
-				case (ClauseEntity.BTWGroepExtra):
+				case (ClauseEntity.Extra):
 					batchCmd.GroupFields.Add("[btwgroep].[extra]");
 					break;
 				default:

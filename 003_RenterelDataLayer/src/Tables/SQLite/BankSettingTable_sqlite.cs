@@ -21,7 +21,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 			{
 				case CommonTypes.Clauses.ClauseEntity.ID:
 					return new WhereClause(
-						"[banksettings].id", clause.MatchType, clause.Value).ToString();
+						"[banksettings].id", clause.MatchType, clause.Value, false).ToString();
 				case CommonTypes.Clauses.ClauseEntity.Name:
 					return new WhereClause(
 						"[banksettings].[name]", clause.MatchType, clause.Value, true).ToString();
@@ -39,7 +39,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 						"[banksettings].[filename]", clause.MatchType, clause.Value, true).ToString();
 				case CommonTypes.Clauses.ClauseEntity.Volgnr:
 					return new WhereClause(
-						"[banksettings].[volgnr]", clause.MatchType, clause.Value).ToString();
+						"[banksettings].[volgnr]", clause.MatchType, clause.Value, false).ToString();
 			}
 			return base.ProcessClauseEntity(clause, batchCmd);
 		}

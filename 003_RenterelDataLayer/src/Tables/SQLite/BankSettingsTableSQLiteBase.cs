@@ -5,7 +5,6 @@ using System.Text;
 using MelriNor.Data;
 using MelriNor.Xml;
 using CommonTypes;
-using CommonTypes.Auth;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
 
@@ -258,6 +257,23 @@ namespace Renterel.DataLayer.Tables.SQLite
       sbSql.Append(");");
 
       return sbSql.ToString();
+    }
+
+    /// <summary>
+    /// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or modified
+    /// columns.
+    /// </summary>
+    protected override System.Collections.Generic.Dictionary<string, string> InsertUpdateValues(BankSettings actualItem, bool insert, bool keepCM)
+    {
+      System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>();
+      values.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+      values.Add("[name]", Database.EscapeString(actualItem.Name));
+      values.Add("[filetype]", Database.EscapeString(actualItem.FileType));
+      values.Add("[rek]", Database.EscapeString(actualItem.Rek.OuterXml));
+      values.Add("[last]", Database.EscapeString(actualItem.Last.OuterXml));
+      values.Add("[filename]", Database.EscapeString(actualItem.FileName));
+      values.Add("[volgnr]", actualItem.Volgnr.ToString(CultureInfo.InvariantCulture));
+      return values;
     }
 
     internal override string UpdateCommand(BaseEntity item, bool keepCM)

@@ -2,11 +2,11 @@ using System;
 using System.Data;
 using System.Text;
 using System.Globalization;
-using Renterel.MelriNor;
-using Renterel.MelriNor.Data;
-using Renterel.CommonTypes;
-using Renterel.CommonTypes.Entities;
-using Renterel.CommonTypes.Clauses;
+using MelriNor;
+using MelriNor.Data;
+using CommonTypes;
+using CommonTypes.Entities;
+using CommonTypes.Clauses;
 using System.Collections.Generic;
 
 namespace Renterel.DataLayer.Tables.SQLite
@@ -360,6 +360,40 @@ namespace Renterel.DataLayer.Tables.SQLite
 			}
 			sqlText.Append(");");
 			return sqlText.ToString();
+		}
+
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE. The dates keep only their
+		/// year-month-day part; created is written only on insert unless keepCM is set.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(Boekjaar actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> v = new Dictionary<string, string>();
+			v.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			v.Add("[jaar]", actualItem.Jaar.ToString(CultureInfo.InvariantCulture));
+			v.Add("[description]", Database.EscapeString(actualItem.Description));
+			v.Add("[actief]", actualItem.Actief ? "1" : "0");
+			v.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			v.Add("[startdatum]", actualItem.StartDatum == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.StartDatum.Value).Substring(0, 10)));
+			v.Add("[einddatum]", actualItem.EindDatum == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.EindDatum.Value).Substring(0, 10)));
+			v.Add("[factuurnummer]", actualItem.FactuurNummer.ToString(CultureInfo.InvariantCulture));
+			v.Add("[bonnummer]", actualItem.BonNummer.ToString(CultureInfo.InvariantCulture));
+			v.Add("[ordernummer]", actualItem.OrderNummer.ToString(CultureInfo.InvariantCulture));
+			v.Add("[lock]", actualItem.Lock ? "1" : "0");
+			if (keepCM)
+			{
+				v.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Created.Value)));
+				v.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Modified.Value)));
+			}
+			else
+			{
+				if (insert)
+				{
+					v.Add("[created]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+				}
+				v.Add("[modified]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+			}
+			return v;
 		}
 
 		/// <summary>

@@ -18,37 +18,37 @@ namespace Renterel.DataLayer.Tables.SQLite
 			{
 				case CommonTypes.Clauses.ClauseEntity.ID:
 					return new WhereClause(
-						"[boekjaar].id", clause.MatchType, clause.Value).ToString();
+						"[boekjaar].id", clause.MatchType, clause.Value, false).ToString();
 				case CommonTypes.Clauses.ClauseEntity.Jaar:
 					return new WhereClause(
-						"[boekjaar].[jaar]", clause.MatchType, clause.Value).ToString();
+						"[boekjaar].[jaar]", clause.MatchType, clause.Value, false).ToString();
 				case CommonTypes.Clauses.ClauseEntity.Description:
 					return new WhereClause(
 						"[boekjaar].[description]", clause.MatchType, clause.Value, true).ToString();
 				case CommonTypes.Clauses.ClauseEntity.Actief:
 					return new WhereClause(
-						"[boekjaar].[actief]", clause.MatchType, clause.Value).ToString();
+						"[boekjaar].[actief]", clause.MatchType, clause.Value, false).ToString();
 				case CommonTypes.Clauses.ClauseEntity.Deleted:
 					return new WhereClause(
-						"[boekjaar].[deleted]", clause.MatchType, clause.Value).ToString();
-				case CommonTypes.Clauses.ClauseEntity.Startdatum:
+						"[boekjaar].[deleted]", clause.MatchType, clause.Value, false).ToString();
+				case CommonTypes.Clauses.ClauseEntity.StartDatum:
 					return new WhereClause(
 						"[boekjaar].[startdatum]", clause.MatchType, clause.Value, true).ToString();
-				case CommonTypes.Clauses.ClauseEntity.Einddatum:
+				case CommonTypes.Clauses.ClauseEntity.EindDatum:
 					return new WhereClause(
 						"[boekjaar].[einddatum]", clause.MatchType, clause.Value, true).ToString();
-				case CommonTypes.Clauses.ClauseEntity.Factuurnummer:
+				case CommonTypes.Clauses.ClauseEntity.FactuurNummer:
 					return new WhereClause(
-						"[boekjaar].[factuurnummer]", clause.MatchType, clause.Value).ToString();
-				case CommonTypes.Clauses.ClauseEntity.Bonnummer:
+						"[boekjaar].[factuurnummer]", clause.MatchType, clause.Value, false).ToString();
+				case CommonTypes.Clauses.ClauseEntity.BonNummer:
 					return new WhereClause(
-						"[boekjaar].[bonnummer]", clause.MatchType, clause.Value).ToString();
-				case CommonTypes.Clauses.ClauseEntity.Ordernummer:
+						"[boekjaar].[bonnummer]", clause.MatchType, clause.Value, false).ToString();
+				case CommonTypes.Clauses.ClauseEntity.OrderNummer:
 					return new WhereClause(
-						"[boekjaar].[ordernummer]", clause.MatchType, clause.Value).ToString();
+						"[boekjaar].[ordernummer]", clause.MatchType, clause.Value, false).ToString();
 				case CommonTypes.Clauses.ClauseEntity.Lock:
 					return new WhereClause(
-						"[boekjaar].[lock]", clause.MatchType, clause.Value).ToString();
+						"[boekjaar].[lock]", clause.MatchType, clause.Value, false).ToString();
 			}
 			// Created and Modified have no case here, so filtering on them is left to the base
 			// processor, even though sorting on them is handled below.
@@ -86,21 +86,21 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case CommonTypes.Clauses.ClauseEntity.Deleted:
 					batchCmd.OrderFields.Add("[boekjaar].[deleted]" + OrderDirection);
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Startdatum:
+				case CommonTypes.Clauses.ClauseEntity.StartDatum:
 					// The dates sort as text with NOCASE, so their order follows the stored string
 					// format.
 					batchCmd.OrderFields.Add("[boekjaar].[startdatum] COLLATE NOCASE" + OrderDirection);
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Einddatum:
+				case CommonTypes.Clauses.ClauseEntity.EindDatum:
 					batchCmd.OrderFields.Add("[boekjaar].[einddatum] COLLATE NOCASE" + OrderDirection);
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Factuurnummer:
+				case CommonTypes.Clauses.ClauseEntity.FactuurNummer:
 					batchCmd.OrderFields.Add("[boekjaar].[factuurnummer]" + OrderDirection);
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Bonnummer:
+				case CommonTypes.Clauses.ClauseEntity.BonNummer:
 					batchCmd.OrderFields.Add("[boekjaar].[bonnummer]" + OrderDirection);
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Ordernummer:
+				case CommonTypes.Clauses.ClauseEntity.OrderNummer:
 					batchCmd.OrderFields.Add("[boekjaar].[ordernummer]" + OrderDirection);
 					break;
 				case CommonTypes.Clauses.ClauseEntity.Lock:
@@ -142,19 +142,19 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case CommonTypes.Clauses.ClauseEntity.Deleted:
 					batchCmd.GroupFields.Add("[boekjaar].[deleted]");
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Startdatum:
+				case CommonTypes.Clauses.ClauseEntity.StartDatum:
 					batchCmd.GroupFields.Add("[boekjaar].[startdatum]");
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Einddatum:
+				case CommonTypes.Clauses.ClauseEntity.EindDatum:
 					batchCmd.GroupFields.Add("[boekjaar].[einddatum]");
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Factuurnummer:
+				case CommonTypes.Clauses.ClauseEntity.FactuurNummer:
 					batchCmd.GroupFields.Add("[boekjaar].[factuurnummer]");
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Bonnummer:
+				case CommonTypes.Clauses.ClauseEntity.BonNummer:
 					batchCmd.GroupFields.Add("[boekjaar].[bonnummer]");
 					break;
-				case CommonTypes.Clauses.ClauseEntity.Ordernummer:
+				case CommonTypes.Clauses.ClauseEntity.OrderNummer:
 					batchCmd.GroupFields.Add("[boekjaar].[ordernummer]");
 					break;
 				case CommonTypes.Clauses.ClauseEntity.Lock:

@@ -18,29 +18,29 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch (clause.Entity)
 			{
-				case(ClauseEntity.Id):
+				case(ClauseEntity.ID):
 					{
 						// The last WhereClause argument is false for numeric columns (id, rank,
 						// volgnr) and true for the text columns.
 						return new WhereClause("[Criteria].id", clause.MatchType, clause.Value, false).ToString();
 					}//end case;
-				case(ClauseEntity.Criteria_Code):
+				case(ClauseEntity.Code):
 					{
 						return new WhereClause("[Criteria].[Code]", clause.MatchType, clause.Value, true).ToString();
 					}//end case;
-				case(ClauseEntity.Criteria_Criteria):
+				case(ClauseEntity.Criteria):
 					{
 						return new WhereClause("[Criteria].[criteria]", clause.MatchType, clause.Value, true).ToString();
 					}//end case;
-				case(ClauseEntity.Criteria_Values):
+				case(ClauseEntity.Values):
 					{
 						return new WhereClause("[Criteria].[values]", clause.MatchType, clause.Value, true).ToString();
 					}//end case;
-				case(ClauseEntity.Criteria_Rank):
+				case(ClauseEntity.Rank):
 					{
 						return new WhereClause("[Criteria].[rank]", clause.MatchType, clause.Value, false).ToString();
 					}//end case;
-				case(ClauseEntity.Criteria_Volgnr):
+				case(ClauseEntity.Volgnr):
 					{
 						return new WhereClause("[Criteria].[volgnr]", clause.MatchType, clause.Value, false).ToString();
 					}//end case;
@@ -69,34 +69,34 @@ namespace Renterel.DataLayer.Tables.SQLite
 
 			switch (item.Entity)
 			{
-				case(ClauseEntity.Id):
+				case(ClauseEntity.ID):
 					{
 						batchCmd.OrderFields.Add("[Criteria].id" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Code):
+				case(ClauseEntity.Code):
 					{
 						// Text columns sort with COLLATE NOCASE, so "abc" and "ABC" sort together;
 						// numeric columns sort by plain value.
 						batchCmd.OrderFields.Add("[Criteria].[Code] COLLATE NOCASE" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Criteria):
+				case(ClauseEntity.Criteria):
 					{
 						batchCmd.OrderFields.Add("[Criteria].[criteria] COLLATE NOCASE" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Values):
+				case(ClauseEntity.Values):
 					{
 						batchCmd.OrderFields.Add("[Criteria].[values] COLLATE NOCASE" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Rank):
+				case(ClauseEntity.Rank):
 					{
 						batchCmd.OrderFields.Add("[Criteria].[rank]" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Volgnr):
+				case(ClauseEntity.Volgnr):
 					{
 						batchCmd.OrderFields.Add("[Criteria].[volgnr]" + sortOrder);
 						break;
@@ -119,32 +119,32 @@ namespace Renterel.DataLayer.Tables.SQLite
 
 			switch (item.Entity)
 			{
-				case(ClauseEntity.Id):
+				case(ClauseEntity.ID):
 					{
 						batchCmd.GroupFields.Add("[Criteria].id");
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Code):
+				case(ClauseEntity.Code):
 					{
 						batchCmd.GroupFields.Add("[Criteria].[Code]");
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Criteria):
+				case(ClauseEntity.Criteria):
 					{
 						batchCmd.GroupFields.Add("[Criteria].[criteria]");
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Values):
+				case(ClauseEntity.Values):
 					{
 						batchCmd.GroupFields.Add("[Criteria].[values]");
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Rank):
+				case(ClauseEntity.Rank):
 					{
 						batchCmd.GroupFields.Add("[Criteria].[rank]");
 						break;
 					}//end case;
-				case(ClauseEntity.Criteria_Volgnr):
+				case(ClauseEntity.Volgnr):
 					{
 						batchCmd.GroupFields.Add("[Criteria].[volgnr]");
 						break;

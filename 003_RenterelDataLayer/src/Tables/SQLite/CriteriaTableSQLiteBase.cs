@@ -12,7 +12,6 @@ using MelriNor.Xml;
 using CommonTypes;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
-using CommonTypes.Interfaces.Tables;
 
 using Renterel.DataLayer;
 
@@ -239,6 +238,22 @@ namespace Renterel.DataLayer.Tables.SQLite
 			}
 			sb.Append(");");
 			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE; Name is stored in the code column.
+		/// The table has no created or modified columns.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(Criteria actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> dic = new Dictionary<string, string>();
+			dic.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			dic.Add("[code]", Database.EscapeString(actualItem.Name));
+			dic.Add("[criteria]", Database.EscapeString(actualItem.Criteria.OuterXml));
+			dic.Add("[values]", Database.EscapeString(actualItem.Values.OuterXml));
+			dic.Add("[rank]", actualItem.Rank.ToString(CultureInfo.InvariantCulture));
+			dic.Add("[volgnr]", actualItem.Volgnr.ToString(CultureInfo.InvariantCulture));
+			return dic;
 		}
 
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)

@@ -18,25 +18,25 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch (clause.Entity)
 			{
-				case(ClauseEntity.Id):
+				case(ClauseEntity.ID):
 					{
 						return new WhereClause("[DatabaseEvent].id", clause.MatchType, clause.Value, false).ToString();
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_Guid):
+				case(ClauseEntity.Guid):
 					{
 						return new WhereClause("[DatabaseEvent].[guid]", clause.MatchType, clause.Value, true).ToString();
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_Timestamp):
+				case(ClauseEntity.Timestamp):
 					{
 						// The timestamp is compared as text (true flag), so matches depend on the
 						// stored XML date string format.
 						return new WhereClause("[DatabaseEvent].[timestamp]", clause.MatchType, clause.Value, true).ToString();
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_EventCode):
+				case(ClauseEntity.EventCode):
 					{
 						return new WhereClause("[DatabaseEvent].[eventcode]", clause.MatchType, clause.Value, true).ToString();
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_EventData):
+				case(ClauseEntity.EventData):
 					{
 						return new WhereClause("[DatabaseEvent].[eventdata]", clause.MatchType, clause.Value, true).ToString();
 					}//end case;
@@ -59,29 +59,29 @@ namespace Renterel.DataLayer.Tables.SQLite
 
 			switch (item.Entity)
 			{
-				case(ClauseEntity.Id):
+				case(ClauseEntity.ID):
 					{
 						batchCmd.OrderFields.Add("[DatabaseEvent].id" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_Guid):
+				case(ClauseEntity.Guid):
 					{
 						batchCmd.OrderFields.Add("[DatabaseEvent].[guid] COLLATE NOCASE" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_Timestamp):
+				case(ClauseEntity.Timestamp):
 					{
 						// Timestamps sort as text with NOCASE, which gives chronological order
 						// only while all values share one fixed-width format.
 						batchCmd.OrderFields.Add("[DatabaseEvent].[timestamp] COLLATE NOCASE" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_EventCode):
+				case(ClauseEntity.EventCode):
 					{
 						batchCmd.OrderFields.Add("[DatabaseEvent].[eventcode] COLLATE NOCASE" + sortOrder);
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_EventData):
+				case(ClauseEntity.EventData):
 					{
 						batchCmd.OrderFields.Add("[DatabaseEvent].[eventdata] COLLATE NOCASE" + sortOrder);
 						break;
@@ -100,27 +100,27 @@ namespace Renterel.DataLayer.Tables.SQLite
 
 			switch (item.Entity)
 			{
-				case(ClauseEntity.Id):
+				case(ClauseEntity.ID):
 					{
 						batchCmd.GroupFields.Add("[DatabaseEvent].id");
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_Guid):
+				case(ClauseEntity.Guid):
 					{
 						batchCmd.GroupFields.Add("[DatabaseEvent].[guid]");
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_Timestamp):
+				case(ClauseEntity.Timestamp):
 					{
 						batchCmd.GroupFields.Add("[DatabaseEvent].[timestamp]");
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_EventCode):
+				case(ClauseEntity.EventCode):
 					{
 						batchCmd.GroupFields.Add("[DatabaseEvent].[eventcode]");
 						break;
 					}//end case;
-				case(ClauseEntity.DatabaseEvent_EventData):
+				case(ClauseEntity.EventData):
 					{
 						batchCmd.GroupFields.Add("[DatabaseEvent].[eventdata]");
 						break;

@@ -34,7 +34,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 
                 // The id column is written without brackets, while every other column is bracketed
                 // because some names could clash with SQL keywords.
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     return new WhereClause("[debcred].id", clause.MatchType, clause.Value, false).ToString();
                 case ClauseEntity.Code:
                     return new WhereClause("[debcred].[code]", clause.MatchType, clause.Value, false).ToString();
@@ -42,23 +42,23 @@ namespace Renterel.DataLayer.Tables.SQLite
                     return new WhereClause("[debcred].[naam]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.Type:
                     return new WhereClause("[debcred].[type]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.AdresVestigingId:
+                case ClauseEntity.AdresVestigingID:
                     return new WhereClause("[debcred].[adresvestigingid]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.AdresFactuurId:
+                case ClauseEntity.AdresFactuurID:
                     return new WhereClause("[debcred].[adresfactuurid]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.AdresVerzendId:
+                case ClauseEntity.AdresVerzendID:
                     return new WhereClause("[debcred].[adresverzendid]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.BtwNummer:
+                case ClauseEntity.BTWNummer:
                     return new WhereClause("[debcred].[btwnummer]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.RekeningNr:
                     return new WhereClause("[debcred].[rekeningnr]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.ZoekCode:
                     return new WhereClause("[debcred].[zoekcode]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.ParentId:
+                case ClauseEntity.ParentID:
                     return new WhereClause("[debcred].[parentid]", clause.MatchType, clause.Value, false).ToString();
                 case ClauseEntity.Deleted:
                     return new WhereClause("[debcred].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.Kortingspercentage:
+                case ClauseEntity.KortingPercentage:
                     return new WhereClause("[debcred].[kortingspercentage]", clause.MatchType, clause.Value, false).ToString();
                 case ClauseEntity.Memo:
                     return new WhereClause("[debcred].[memo]", clause.MatchType, clause.Value, true).ToString();
@@ -106,7 +106,7 @@ namespace Renterel.DataLayer.Tables.SQLite
             // to break ties.
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[debcred].id" + sortingOrder);
                     break;
                 case ClauseEntity.Code:
@@ -121,16 +121,16 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[debcred].[type]" + sortingOrder);
                     break;
-                case ClauseEntity.AdresVestigingId:
+                case ClauseEntity.AdresVestigingID:
                     batchCmd.OrderFields.Add("[debcred].[adresvestigingid]" + sortingOrder);
                     break;
-                case ClauseEntity.AdresFactuurId:
+                case ClauseEntity.AdresFactuurID:
                     batchCmd.OrderFields.Add("[debcred].[adresfactuurid]" + sortingOrder);
                     break;
-                case ClauseEntity.AdresVerzendId:
+                case ClauseEntity.AdresVerzendID:
                     batchCmd.OrderFields.Add("[debcred].[adresverzendid]" + sortingOrder);
                     break;
-                case ClauseEntity.BtwNummer:
+                case ClauseEntity.BTWNummer:
                     batchCmd.OrderFields.Add("[debcred].[btwnummer] COLLATE NOCASE" + sortingOrder);
                     break;
                 case ClauseEntity.RekeningNr:
@@ -139,13 +139,13 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.ZoekCode:
                     batchCmd.OrderFields.Add("[debcred].[zoekcode] COLLATE NOCASE" + sortingOrder);
                     break;
-                case ClauseEntity.ParentId:
+                case ClauseEntity.ParentID:
                     batchCmd.OrderFields.Add("[debcred].[parentid]" + sortingOrder);
                     break;
                 case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[debcred].[deleted]" + sortingOrder);
                     break;
-                case ClauseEntity.Kortingspercentage:
+                case ClauseEntity.KortingPercentage:
                     batchCmd.OrderFields.Add("[debcred].[kortingspercentage]" + sortingOrder);
                     break;
                 case ClauseEntity.Memo:
@@ -206,7 +206,7 @@ namespace Renterel.DataLayer.Tables.SQLite
             // separate groups even though they sort together.
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[debcred].id");
                     break;
                 case ClauseEntity.Code:
@@ -218,16 +218,16 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[debcred].[type]");
                     break;
-                case ClauseEntity.AdresVestigingId:
+                case ClauseEntity.AdresVestigingID:
                     batchCmd.GroupFields.Add("[debcred].[adresvestigingid]");
                     break;
-                case ClauseEntity.AdresFactuurId:
+                case ClauseEntity.AdresFactuurID:
                     batchCmd.GroupFields.Add("[debcred].[adresfactuurid]");
                     break;
-                case ClauseEntity.AdresVerzendId:
+                case ClauseEntity.AdresVerzendID:
                     batchCmd.GroupFields.Add("[debcred].[adresverzendid]");
                     break;
-                case ClauseEntity.BtwNummer:
+                case ClauseEntity.BTWNummer:
                     batchCmd.GroupFields.Add("[debcred].[btwnummer]");
                     break;
                 case ClauseEntity.RekeningNr:
@@ -236,13 +236,13 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.ZoekCode:
                     batchCmd.GroupFields.Add("[debcred].[zoekcode]");
                     break;
-                case ClauseEntity.ParentId:
+                case ClauseEntity.ParentID:
                     batchCmd.GroupFields.Add("[debcred].[parentid]");
                     break;
                 case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[debcred].[deleted]");
                     break;
-                case ClauseEntity.Kortingspercentage:
+                case ClauseEntity.KortingPercentage:
                     batchCmd.GroupFields.Add("[debcred].[kortingspercentage]");
                     break;
                 case ClauseEntity.Memo:

@@ -8,9 +8,7 @@ using MelriNor.Xml;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using System.Linq;
-using CommonTypes.Annotations;
 using CommonTypes;
-using Renterel.DataLayer.Tables.SQLite.QueryProcessors;
 
 namespace Renterel.DataLayer.Tables.SQLite {
 	public abstract class DebCredTableSQLiteBase : Renterel.DataLayer.Tables.DebCredTable {

@@ -73,22 +73,22 @@ namespace Renterel.DataLayer.Tables.SQLite
 
 			switch (item.Entity)
 			{
-				case ClauseEntity.DebCredVestigingPlaats:
+				case ClauseEntity.AdresVestigingPlaats:
 					// INNER JOIN drops customers or suppliers without a matching branch address
 					// from the result. Sorting and filtering on branch fields in one query both
 					// add this join with the same alias.
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[plaats]" + dir);
 					break;
-				case ClauseEntity.DebCredVestigingPostcode:
+				case ClauseEntity.AdresVestigingPostcode:
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[postcode]" + dir);
 					break;
-				case ClauseEntity.DebCredVestigingAdres:
+				case ClauseEntity.AdresVestigingAdres:
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[adres]" + dir);
 					break;
-				case ClauseEntity.DebCredVestigingNaam:
+				case ClauseEntity.AdresVestigingNaam1:
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[naam]" + dir);
 					break;
@@ -102,18 +102,18 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch (clause.Entity)
 			{
-				case ClauseEntity.DebCredVestigingPlaats:
+				case ClauseEntity.AdresVestigingPlaats:
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					// The true flag is passed for text columns; numeric columns such as debcode
 					// pass false.
 					return new WhereClause("[vestiging].plaats", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.DebCredVestigingPostcode:
+				case ClauseEntity.AdresVestigingPostcode:
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					return new WhereClause("[vestiging].postcode", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.DebCredVestigingAdres:
+				case ClauseEntity.AdresVestigingAdres:
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					return new WhereClause("[vestiging].adres", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.DebCredVestigingNaam:
+				case ClauseEntity.AdresVestigingNaam1:
 					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					return new WhereClause("[vestiging].naam", clause.MatchType, clause.Value, true).ToString();
 				default:

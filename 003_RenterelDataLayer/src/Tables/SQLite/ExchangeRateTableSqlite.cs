@@ -269,6 +269,21 @@ namespace Renterel.DataLayer.Tables.SQLite
             return sql.ToString();
         }
 
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE. The rate keeps all its decimals;
+        /// the table has no created or modified columns.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(ExchangeRate actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> columns = new Dictionary<string, string>();
+            columns.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            columns.Add("[from]", Database.EscapeString(actualItem.From));
+            columns.Add("[to]", Database.EscapeString(actualItem.To));
+            columns.Add("[xchg]", actualItem.Xchg == null ? "null" : actualItem.Xchg.Value.ToString("g", CultureInfo.InvariantCulture));
+            columns.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            return columns;
+        }
+
         internal override string UpdateCommand(BaseEntity item, bool keepCM)
         {
             StringBuilder sql = new StringBuilder();
@@ -422,7 +437,7 @@ namespace Renterel.DataLayer.Tables.SQLite
             switch (clause.Entity)
             {
 
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     return new WhereClause("[ExchangeRate].id", clause.MatchType, clause.Value, false).ToString();
                 case ClauseEntity.From:
                     return new WhereClause("[ExchangeRate].[from]", clause.MatchType, clause.Value, true).ToString();
@@ -449,7 +464,7 @@ namespace Renterel.DataLayer.Tables.SQLite
                 sortingOrder = " desc";
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[ExchangeRate].id" + sortingOrder);
                     break;
                 case ClauseEntity.From:
@@ -480,7 +495,7 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[ExchangeRate].id");
                     break;
                 case ClauseEntity.From:

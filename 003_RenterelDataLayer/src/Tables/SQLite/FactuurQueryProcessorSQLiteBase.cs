@@ -20,27 +20,27 @@ namespace Renterel.DataLayer.Tables.SQLite
 			switch (clause.Entity)
 			{
 				case ClauseEntity.FactuurID:
-					return new WhereClause("[factuur].id", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[factuur].id", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.FactuurNummer:
-					return new WhereClause("[factuur].[nummer]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.FactuurDatum:
+					return new WhereClause("[factuur].[nummer]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Datum:
 					return new WhereClause("[factuur].[datum]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurLock:
-					return new WhereClause("[factuur].[lock]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.FactuurDeleted:
-					return new WhereClause("[factuur].[deleted]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.FactuurDoorgeboekt:
-					return new WhereClause("[factuur].[doorgeboekt]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.FactuurBoekjaar:
-					return new WhereClause("[factuur].[boekjaar]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.FactuurType:
-					return new WhereClause("[factuur].[type]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.FactuurExtNummer:
-					return new WhereClause("[factuur].[extnummer]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.FactuurDebXml:
+				case ClauseEntity.Lock:
+					return new WhereClause("[factuur].[lock]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Deleted:
+					return new WhereClause("[factuur].[deleted]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Doorgeboekt:
+					return new WhereClause("[factuur].[doorgeboekt]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Boekjaar:
+					return new WhereClause("[factuur].[boekjaar]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Type:
+					return new WhereClause("[factuur].[type]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.ExtNummer:
+					return new WhereClause("[factuur].[extnummer]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.DebXml:
 					return new WhereClause("[factuur].[debxml]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurSubType:
-					return new WhereClause("[factuur].[subtype]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.SubType:
+					return new WhereClause("[factuur].[subtype]", clause.MatchType, clause.Value, false).ToString();
 				default:
 					return base.ProcessClauseEntity(clause, batchCmd);
 			}
@@ -53,7 +53,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 		protected override void ProcessOrderEntity(OrderBy item, SearchCommand batchCmd)
 		{
 			string directionValue = "";
-			if (item.SortingOrder == Direction.DescendingOrder)
+			if (item.SortingOrder == Direction.Descending)
 			{
 				directionValue = " desc";
 			}
@@ -65,33 +65,33 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.FactuurNummer:
 					batchCmd.OrderFields.Add("[factuur].[nummer]" + directionValue);
 					break;
-				case ClauseEntity.FactuurDatum:
+				case ClauseEntity.Datum:
 					// Datum and debxml sort with COLLATE NOCASE, so text values compare without
 					// regard to letter case.
 					batchCmd.OrderFields.Add("[factuur].[datum] COLLATE NOCASE" + directionValue);
 					break;
-				case ClauseEntity.FactuurLock:
+				case ClauseEntity.Lock:
 					batchCmd.OrderFields.Add("[factuur].[lock]" + directionValue);
 					break;
-				case ClauseEntity.FactuurDeleted:
+				case ClauseEntity.Deleted:
 					batchCmd.OrderFields.Add("[factuur].[deleted]" + directionValue);
 					break;
-				case ClauseEntity.FactuurDoorgeboekt:
+				case ClauseEntity.Doorgeboekt:
 					batchCmd.OrderFields.Add("[factuur].[doorgeboekt]" + directionValue);
 					break;
-				case ClauseEntity.FactuurBoekjaar:
+				case ClauseEntity.Boekjaar:
 					batchCmd.OrderFields.Add("[factuur].[boekjaar]" + directionValue);
 					break;
-				case ClauseEntity.FactuurType:
+				case ClauseEntity.Type:
 					batchCmd.OrderFields.Add("[factuur].[type]" + directionValue);
 					break;
-				case ClauseEntity.FactuurExtNummer:
+				case ClauseEntity.ExtNummer:
 					batchCmd.OrderFields.Add("[factuur].[extnummer]" + directionValue);
 					break;
-				case ClauseEntity.FactuurDebXml:
+				case ClauseEntity.DebXml:
 					batchCmd.OrderFields.Add("[factuur].[debxml] COLLATE NOCASE" + directionValue);
 					break;
-				case ClauseEntity.FactuurSubType:
+				case ClauseEntity.SubType:
 					batchCmd.OrderFields.Add("[factuur].[subtype]" + directionValue);
 					break;
 				// Created and Modified are shared entities, mapped here to this table's own
@@ -122,31 +122,31 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.FactuurNummer:
 					batchCmd.GroupFields.Add("[factuur].[nummer]");
 					break;
-				case ClauseEntity.FactuurDatum:
+				case ClauseEntity.Datum:
 					batchCmd.GroupFields.Add("[factuur].[datum]");
 					break;
-				case ClauseEntity.FactuurLock:
+				case ClauseEntity.Lock:
 					batchCmd.GroupFields.Add("[factuur].[lock]");
 					break;
-				case ClauseEntity.FactuurDeleted:
+				case ClauseEntity.Deleted:
 					batchCmd.GroupFields.Add("[factuur].[deleted]");
 					break;
-				case ClauseEntity.FactuurDoorgeboekt:
+				case ClauseEntity.Doorgeboekt:
 					batchCmd.GroupFields.Add("[factuur].[doorgeboekt]");
 					break;
-				case ClauseEntity.FactuurBoekjaar:
+				case ClauseEntity.Boekjaar:
 					batchCmd.GroupFields.Add("[factuur].[boekjaar]");
 					break;
-				case ClauseEntity.FactuurType:
+				case ClauseEntity.Type:
 					batchCmd.GroupFields.Add("[factuur].[type]");
 					break;
-				case ClauseEntity.FactuurExtNummer:
+				case ClauseEntity.ExtNummer:
 					batchCmd.GroupFields.Add("[factuur].[extnummer]");
 					break;
-				case ClauseEntity.FactuurDebXml:
+				case ClauseEntity.DebXml:
 					batchCmd.GroupFields.Add("[factuur].[debxml]");
 					break;
-				case ClauseEntity.FactuurSubType:
+				case ClauseEntity.SubType:
 					batchCmd.GroupFields.Add("[factuur].[subtype]");
 					break;
 				default:

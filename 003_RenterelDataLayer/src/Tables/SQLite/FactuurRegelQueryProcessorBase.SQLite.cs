@@ -24,41 +24,41 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.EntityFactuurRegelID:
-                    return new WhereClause("[factuurregel].id", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelFactuurID:
-                    return new WhereClause("[factuurregel].[factuurid]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelRank:
-                    return new WhereClause("[factuurregel].[rank]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelType:
-                    return new WhereClause("[factuurregel].[type]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelArtikelnummer:
+                case ClauseEntity.ID:
+                    return new WhereClause("[factuurregel].id", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.FactuurID:
+                    return new WhereClause("[factuurregel].[factuurid]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Rank:
+                    return new WhereClause("[factuurregel].[rank]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Type:
+                    return new WhereClause("[factuurregel].[type]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.ArtikelNummer:
                     return new WhereClause("[factuurregel].[artikelnummer]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.EntityFactuurRegelOmzetKaartNr:
-                    return new WhereClause("[factuurregel].[OmzetKaartNr]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelOmschrijving:
+                case ClauseEntity.OmzetKaartNr:
+                    return new WhereClause("[factuurregel].[OmzetKaartNr]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Omschrijving:
                     return new WhereClause("[factuurregel].[omschrijving]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.EntityFactuurRegelAantal:
-                    return new WhereClause("[factuurregel].[aantal]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelPrijs:
-                    return new WhereClause("[factuurregel].[prijs]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelPrijsPer:
-                    return new WhereClause("[factuurregel].[prijsper]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelPrijsIncBTW:
-                    return new WhereClause("[factuurregel].[prijsincbtw]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelBTWCode:
-                    return new WhereClause("[factuurregel].[btwcode]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelBTWPercentage:
-                    return new WhereClause("[factuurregel].[btwpercentage]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelKortingsPercentage:
-                    return new WhereClause("[factuurregel].[kortingspercentage]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelKortingsBedrag:
-                    return new WhereClause("[factuurregel].[kortingsbedrag]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelRegelTotaal:
-                    return new WhereClause("[factuurregel].[regeltotaal]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelBTWTotaal:
-                    return new WhereClause("[factuurregel].[btwtotaal]", clause.MatchType, clause.Value).ToString();
-                case ClauseEntity.EntityFactuurRegelExtra:
+                case ClauseEntity.Aantal:
+                    return new WhereClause("[factuurregel].[aantal]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Prijs:
+                    return new WhereClause("[factuurregel].[prijs]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.PrijsPer:
+                    return new WhereClause("[factuurregel].[prijsper]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.PrijsIncBTW:
+                    return new WhereClause("[factuurregel].[prijsincbtw]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.BTWCode:
+                    return new WhereClause("[factuurregel].[btwcode]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.BTWPercentage:
+                    return new WhereClause("[factuurregel].[btwpercentage]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.KortingPercentage:
+                    return new WhereClause("[factuurregel].[kortingspercentage]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.KortingBedrag:
+                    return new WhereClause("[factuurregel].[kortingsbedrag]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.RegelTotaal:
+                    return new WhereClause("[factuurregel].[regeltotaal]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.BTWTotaal:
+                    return new WhereClause("[factuurregel].[btwtotaal]", clause.MatchType, clause.Value, false).ToString();
+                case ClauseEntity.Extra:
                     return new WhereClause("[factuurregel].[extra]", clause.MatchType, clause.Value, true).ToString();
                 default:
                     return base.ProcessClauseEntity(clause, batchCmd);
@@ -71,58 +71,58 @@ namespace Renterel.DataLayer.Tables.SQLite
             if (item.SortingOrder == Direction.Descending) { direction = " desc"; }
             switch (item.Entity)
             {
-                case ClauseEntity.EntityFactuurRegelID:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[factuurregel].id" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelFactuurID:
+                case ClauseEntity.FactuurID:
                     batchCmd.OrderFields.Add("[factuurregel].[factuurid]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelRank:
+                case ClauseEntity.Rank:
                     batchCmd.OrderFields.Add("[factuurregel].[rank]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelType:
+                case ClauseEntity.Type:
                     batchCmd.OrderFields.Add("[factuurregel].[type]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelArtikelnummer:
+                case ClauseEntity.ArtikelNummer:
                     batchCmd.OrderFields.Add("[factuurregel].[artikelnummer] COLLATE NOCASE" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelOmzetKaartNr:
+                case ClauseEntity.OmzetKaartNr:
                     batchCmd.OrderFields.Add("[factuurregel].[OmzetKaartNr]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelOmschrijving:
+                case ClauseEntity.Omschrijving:
                     batchCmd.OrderFields.Add("[factuurregel].[omschrijving] COLLATE NOCASE" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelAantal:
+                case ClauseEntity.Aantal:
                     batchCmd.OrderFields.Add("[factuurregel].[aantal]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelPrijs:
+                case ClauseEntity.Prijs:
                     batchCmd.OrderFields.Add("[factuurregel].[prijs] COLLATE NOCASE" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelPrijsPer:
+                case ClauseEntity.PrijsPer:
                     batchCmd.OrderFields.Add("[factuurregel].[prijsper]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelPrijsIncBTW:
+                case ClauseEntity.PrijsIncBTW:
                     batchCmd.OrderFields.Add("[factuurregel].[prijsincbtw]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelBTWCode:
+                case ClauseEntity.BTWCode:
                     batchCmd.OrderFields.Add("[factuurregel].[btwcode]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelBTWPercentage:
+                case ClauseEntity.BTWPercentage:
                     batchCmd.OrderFields.Add("[factuurregel].[btwpercentage]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelKortingsPercentage:
+                case ClauseEntity.KortingPercentage:
                     batchCmd.OrderFields.Add("[factuurregel].[kortingspercentage]" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelKortingsBedrag:
+                case ClauseEntity.KortingBedrag:
                     batchCmd.OrderFields.Add("[factuurregel].[kortingsbedrag] COLLATE NOCASE" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelRegelTotaal:
+                case ClauseEntity.RegelTotaal:
                     batchCmd.OrderFields.Add("[factuurregel].[regeltotaal] COLLATE NOCASE" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelBTWTotaal:
+                case ClauseEntity.BTWTotaal:
                     batchCmd.OrderFields.Add("[factuurregel].[btwtotaal] COLLATE NOCASE" + direction);
                     break;
-                case ClauseEntity.EntityFactuurRegelExtra:
+                case ClauseEntity.Extra:
                     batchCmd.OrderFields.Add("[factuurregel].[extra] COLLATE NOCASE" + direction);
                     break;
                 default:
@@ -135,58 +135,58 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (item.Entity)
             {
-                case ClauseEntity.EntityFactuurRegelID:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[factuurregel].id");
                     break;
-                case ClauseEntity.EntityFactuurRegelFactuurID:
+                case ClauseEntity.FactuurID:
                     batchCmd.GroupFields.Add("[factuurregel].[factuurid]");
                     break;
-                case ClauseEntity.EntityFactuurRegelRank:
+                case ClauseEntity.Rank:
                     batchCmd.GroupFields.Add("[factuurregel].[rank]");
                     break;
-                case ClauseEntity.EntityFactuurRegelType:
+                case ClauseEntity.Type:
                     batchCmd.GroupFields.Add("[factuurregel].[type]");
                     break;
-                case ClauseEntity.EntityFactuurRegelArtikelnummer:
+                case ClauseEntity.ArtikelNummer:
                     batchCmd.GroupFields.Add("[factuurregel].[artikelnummer]");
                     break;
-                case ClauseEntity.EntityFactuurRegelOmzetKaartNr:
+                case ClauseEntity.OmzetKaartNr:
                     batchCmd.GroupFields.Add("[factuurregel].[OmzetKaartNr]");
                     break;
-                case ClauseEntity.EntityFactuurRegelOmschrijving:
+                case ClauseEntity.Omschrijving:
                     batchCmd.GroupFields.Add("[factuurregel].[omschrijving]");
                     break;
-                case ClauseEntity.EntityFactuurRegelAantal:
+                case ClauseEntity.Aantal:
                     batchCmd.GroupFields.Add("[factuurregel].[aantal]");
                     break;
-                case ClauseEntity.EntityFactuurRegelPrijs:
+                case ClauseEntity.Prijs:
                     batchCmd.GroupFields.Add("[factuurregel].[prijs]");
                     break;
-                case ClauseEntity.EntityFactuurRegelPrijsPer:
+                case ClauseEntity.PrijsPer:
                     batchCmd.GroupFields.Add("[factuurregel].[prijsper]");
                     break;
-                case ClauseEntity.EntityFactuurRegelPrijsIncBTW:
+                case ClauseEntity.PrijsIncBTW:
                     batchCmd.GroupFields.Add("[factuurregel].[prijsincbtw]");
                     break;
-                case ClauseEntity.EntityFactuurRegelBTWCode:
+                case ClauseEntity.BTWCode:
                     batchCmd.GroupFields.Add("[factuurregel].[btwcode]");
                     break;
-                case ClauseEntity.EntityFactuurRegelBTWPercentage:
+                case ClauseEntity.BTWPercentage:
                     batchCmd.GroupFields.Add("[factuurregel].[btwpercentage]");
                     break;
-                case ClauseEntity.EntityFactuurRegelKortingsPercentage:
+                case ClauseEntity.KortingPercentage:
                     batchCmd.GroupFields.Add("[factuurregel].[kortingspercentage]");
                     break;
-                case ClauseEntity.EntityFactuurRegelKortingsBedrag:
+                case ClauseEntity.KortingBedrag:
                     batchCmd.GroupFields.Add("[factuurregel].[kortingsbedrag]");
                     break;
-                case ClauseEntity.EntityFactuurRegelRegelTotaal:
+                case ClauseEntity.RegelTotaal:
                     batchCmd.GroupFields.Add("[factuurregel].[regeltotaal]");
                     break;
-                case ClauseEntity.EntityFactuurRegelBTWTotaal:
+                case ClauseEntity.BTWTotaal:
                     batchCmd.GroupFields.Add("[factuurregel].[btwtotaal]");
                     break;
-                case ClauseEntity.EntityFactuurRegelExtra:
+                case ClauseEntity.Extra:
                     batchCmd.GroupFields.Add("[factuurregel].[extra]");
                     break;
                 default:

@@ -154,13 +154,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 			if (item.SortingOrder == Direction.Descending) dir = " DESC";
 			switch (item.Entity)
 			{
-				case ClauseEntity.FactuurDebNaam:
+				case ClauseEntity.Naam:
 					batchCmd.OrderFields.Add("[factuur].[naam]" + dir);
 					break;
-				case ClauseEntity.FactuurDebiteurNummer:
+				case ClauseEntity.DebCode:
 					batchCmd.OrderFields.Add("[factuur].[debcode]" + dir);
 					break;
-				case ClauseEntity.FactuurTotaal:
+				case ClauseEntity.Totaal:
 					batchCmd.OrderFields.Add("[factuur].[totaal]" + dir);
 					break;
 				default:
@@ -173,13 +173,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch (item.Entity)
 			{
-				case ClauseEntity.FactuurDebNaam:
+				case ClauseEntity.Naam:
 					batchCmd.GroupFields.Add("[factuur].[naam]");
 					break;
-				case ClauseEntity.FactuurDebiteurNummer:
+				case ClauseEntity.DebCode:
 					batchCmd.GroupFields.Add("[factuur].[debcode]");
 					break;
-				case ClauseEntity.FactuurTotaal:
+				case ClauseEntity.Totaal:
 					batchCmd.GroupFields.Add("[factuur].[totaal]");
 					break;
 				default:
@@ -192,52 +192,52 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch (clause.Entity)
 			{
-				case ClauseEntity.FactuurVestigingNaam1:
+				case ClauseEntity.AdresVestigingNaam1:
 					// LEFT JOIN leaves invoices in place when the address is missing or deleted;
 					// its columns are then null, which equality or LIKE conditions do not match.
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[naam1]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingNaam2:
+				case ClauseEntity.AdresVestigingNaam2:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[naam2]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingAdres:
+				case ClauseEntity.AdresVestigingAdres:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[adres]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingPostcode:
+				case ClauseEntity.AdresVestigingPostcode:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[postcode]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingPlaats:
+				case ClauseEntity.AdresVestigingPlaats:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[plaats]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingStaat:
+				case ClauseEntity.AdresVestigingStaat:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[staat]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingLand:
+				case ClauseEntity.AdresVestigingLand:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[land]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingTel:
+				case ClauseEntity.Tel:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[tel]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingFax:
+				case ClauseEntity.Fax:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[fax]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurVestigingMail:
+				case ClauseEntity.Mail:
 					batchCmd.Joins.Add("LEFT JOIN [adres] ON [factuur].[adresid]=[adres].[id] and [adres].[deleted]=0");
 					return new WhereClause("[adres].[mail]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurDebiteurNummer:
+				case ClauseEntity.DebCode:
 					return new WhereClause("[factuur].[debcode]", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.FactuurDebNaam:
+				case ClauseEntity.Naam:
 					return new WhereClause("[factuur].[naam]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurDebiteurBTW:
+				case ClauseEntity.BTWNummer:
 					return new WhereClause("[factuur].[btwnummer]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurRegelAantal:
+				case ClauseEntity.Aantal:
 					// Joining the lines can return an invoice once per matching line.
 					batchCmd.Joins.Add("LEFT JOIN [factuurregel] ON [factuurregel].[factuurid]=[factuur].[id]");
 					return new WhereClause("[factuurregel].[aantal]", clause.MatchType, clause.Value, false).ToString();
-				case ClauseEntity.FactuurRegelArtikelNummer:
+				case ClauseEntity.ArtikelNummer:
 					batchCmd.Joins.Add("LEFT JOIN [factuurregel] ON [factuurregel].[factuurid]=[factuur].[id]");
 					return new WhereClause("[factuurregel].[artikelnummer]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.FactuurRegelOmschrijving:
+				case ClauseEntity.Omschrijving:
 					batchCmd.Joins.Add("LEFT JOIN [factuurregel] ON [factuurregel].[factuurid]=[factuur].[id]");
 					return new WhereClause("[factuurregel].[omschrijving]", clause.MatchType, clause.Value, true).ToString();
 				default:

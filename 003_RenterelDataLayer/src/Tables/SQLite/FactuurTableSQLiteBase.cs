@@ -278,6 +278,41 @@ namespace Renterel.DataLayer.Tables.SQLite
 			return sb.ToString();
 		}
 
+		/// <summary>
+		/// Column-to-SQL-literal map for the invoice's own columns; FactuurTableSQLite adds the
+		/// totals, currency and customer copy. Datum keeps only its year-month-day part; created is
+		/// written only on insert unless keepCM is set.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(Factuur actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> values = new Dictionary<string, string>();
+			values.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			values.Add("[nummer]", actualItem.Nummer.ToString(CultureInfo.InvariantCulture));
+			values.Add("[datum]", actualItem.Datum == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Datum.Value).Substring(0, 10)));
+			values.Add("[lock]", actualItem.Lock ? "1" : "0");
+			values.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			values.Add("[doorgeboekt]", actualItem.Doorgeboekt.ToString(CultureInfo.InvariantCulture));
+			values.Add("[boekjaar]", actualItem.Boekjaar.ToString(CultureInfo.InvariantCulture));
+			values.Add("[type]", actualItem.Type.ToString(CultureInfo.InvariantCulture));
+			values.Add("[extnummer]", actualItem.ExtNummer.ToString(CultureInfo.InvariantCulture));
+			values.Add("[debxml]", Database.EscapeString(actualItem.DebXml));
+			values.Add("[subtype]", actualItem.SubType.ToString(CultureInfo.InvariantCulture));
+			if (keepCM)
+			{
+				values.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Created.Value)));
+				values.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Modified.Value)));
+			}
+			else
+			{
+				if (insert)
+				{
+					values.Add("[created]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+				}
+				values.Add("[modified]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+			}
+			return values;
+		}
+
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)
 		{
 			StringBuilder sb = new StringBuilder();

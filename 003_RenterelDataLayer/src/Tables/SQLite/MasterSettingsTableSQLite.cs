@@ -4,7 +4,6 @@ using System.Data;
 using CommonTypes;
 using CommonTypes.Entities;
 using MelriNor.Data;
-using MelriNor.Diagnostics;
 using Renterel.DataLayer;
 
 namespace Renterel.DataLayer.Tables.SQLite

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Text;
-using Renterel.CommonTypes;
-using Renterel.CommonTypes.Clauses;
-using Renterel.CommonTypes.Entities;
+using CommonTypes;
+using CommonTypes.Clauses;
+using CommonTypes.Entities;
 using MelriNor;
 using MelriNor.Data;
-using Renterel.DataLayer.DAL;
 using Renterel.DataLayer.Tables;
-using B36 = Renterel.CommonTypes.Entities.B36;
+using DateTime = System.DateTime;
+using B36 = CommonTypes.Entities.B36;
 
 namespace Renterel.DataLayer.Tables.SQLite
 {
@@ -25,21 +25,21 @@ namespace Renterel.DataLayer.Tables.SQLite
 			switch (clause.Entity)
 			{
 				case ClauseEntity.ID:
-					return new WhereClause("[mutatie].id", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[mutatie].id", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Rek:
-					return new WhereClause("[mutatie].[rek]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.Tgr:
-					return new WhereClause("[mutatie].[tgr]", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[mutatie].[rek]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.TgrNr:
+					return new WhereClause("[mutatie].[tgr]", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.BoekNr:
-					return new WhereClause("[mutatie].[boeknr]", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[mutatie].[boeknr]", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Bedrag:
-					return new WhereClause("[mutatie].[bedrag]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.BTW:
-					return new WhereClause("[mutatie].[btw]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.OrgBTW:
-					return new WhereClause("[mutatie].[originalbtw]", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[mutatie].[bedrag]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Btw:
+					return new WhereClause("[mutatie].[btw]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.OriginalBtw:
+					return new WhereClause("[mutatie].[originalbtw]", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.ParentID:
-					return new WhereClause("[mutatie].[parentid]", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[mutatie].[parentid]", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Description:
 					// The extra true argument is passed only for text-like columns (description,
 					// datum, valuta, status, guid, files, extra, rektype, tgrtype); numeric
@@ -47,29 +47,29 @@ namespace Renterel.DataLayer.Tables.SQLite
 					return new WhereClause("[mutatie].[description]", clause.MatchType, clause.Value, true).ToString();
 				case ClauseEntity.Datum:
 					return new WhereClause("[mutatie].[datum]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.Afschriftnr:
-					return new WhereClause("[mutatie].[afschriftnr]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.OrgBedrag:
-					return new WhereClause("[mutatie].[originalbedrag]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.OrgValuta:
+				case ClauseEntity.AfschriftNr:
+					return new WhereClause("[mutatie].[afschriftnr]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.OriginalBedrag:
+					return new WhereClause("[mutatie].[originalbedrag]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.OriginalValuta:
 					return new WhereClause("[mutatie].[originalvaluta]", clause.MatchType, clause.Value, true).ToString();
 				case ClauseEntity.Boekjaar:
-					return new WhereClause("[mutatie].[boekjaar]", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[mutatie].[boekjaar]", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Periode:
-					return new WhereClause("[mutatie].[periode]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.MutatieStatus:
+					return new WhereClause("[mutatie].[periode]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Status:
 					return new WhereClause("[mutatie].[status]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.IsDeleted:
-					return new WhereClause("[mutatie].[deleted]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.OpeningsbalansRecord:
-					return new WhereClause("[mutatie].[openingsbalans]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.MutatieGUID:
+				case ClauseEntity.Deleted:
+					return new WhereClause("[mutatie].[deleted]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Openingsbalans:
+					return new WhereClause("[mutatie].[openingsbalans]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Guid:
 					return new WhereClause("[mutatie].[guid]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.BTWcode:
-					return new WhereClause("[mutatie].[btwcode]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.BTWCode:
+					return new WhereClause("[mutatie].[btwcode]", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.MutatieFiles:
 					return new WhereClause("[mutatie].[mutatiefiles]", clause.MatchType, clause.Value, true).ToString();
-				case ClauseEntity.ExtraInfo:
+				case ClauseEntity.Extra:
 					return new WhereClause("[mutatie].[extra]", clause.MatchType, clause.Value, true).ToString();
 				case ClauseEntity.RekType:
 					return new WhereClause("[mutatie].[rektype]", clause.MatchType, clause.Value, true).ToString();
@@ -99,7 +99,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.Rek:
 					batchCmd.OrderFields.Add("[mutatie].[rek]" + direction);
 					break;
-				case ClauseEntity.Tgr:
+				case ClauseEntity.TgrNr:
 					batchCmd.OrderFields.Add("[mutatie].[tgr]" + direction);
 					break;
 				case ClauseEntity.BoekNr:
@@ -111,10 +111,10 @@ namespace Renterel.DataLayer.Tables.SQLite
 					// text, so numeric values still compare as numbers.
 					batchCmd.OrderFields.Add("[mutatie].[bedrag] COLLATE NOCASE" + direction);
 					break;
-				case ClauseEntity.BTW:
+				case ClauseEntity.Btw:
 					batchCmd.OrderFields.Add("[mutatie].[btw] COLLATE NOCASE" + direction);
 					break;
-				case ClauseEntity.OrgBTW:
+				case ClauseEntity.OriginalBtw:
 					batchCmd.OrderFields.Add("[mutatie].[originalbtw] COLLATE NOCASE" + direction);
 					break;
 				case ClauseEntity.ParentID:
@@ -126,13 +126,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.Datum:
 					batchCmd.OrderFields.Add("[mutatie].[datum] COLLATE NOCASE" + direction);
 					break;
-				case ClauseEntity.Afschriftnr:
+				case ClauseEntity.AfschriftNr:
 					batchCmd.OrderFields.Add("[mutatie].[afschriftnr]" + direction);
 					break;
-				case ClauseEntity.OrgBedrag:
+				case ClauseEntity.OriginalBedrag:
 					batchCmd.OrderFields.Add("[mutatie].[originalbedrag] COLLATE NOCASE" + direction);
 					break;
-				case ClauseEntity.OrgValuta:
+				case ClauseEntity.OriginalValuta:
 					batchCmd.OrderFields.Add("[mutatie].[originalvaluta] COLLATE NOCASE" + direction);
 					break;
 				case ClauseEntity.Boekjaar:
@@ -141,25 +141,25 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.Periode:
 					batchCmd.OrderFields.Add("[mutatie].[periode]" + direction);
 					break;
-				case ClauseEntity.MutatieStatus:
+				case ClauseEntity.Status:
 					batchCmd.OrderFields.Add("[mutatie].[status] COLLATE NOCASE" + direction);
 					break;
-				case ClauseEntity.IsDeleted:
+				case ClauseEntity.Deleted:
 					batchCmd.OrderFields.Add("[mutatie].[deleted]" + direction);
 					break;
-				case ClauseEntity.OpeningsbalansRecord:
+				case ClauseEntity.Openingsbalans:
 					batchCmd.OrderFields.Add("[mutatie].[openingsbalans]" + direction);
 					break;
-				case ClauseEntity.MutatieGUID:
+				case ClauseEntity.Guid:
 					batchCmd.OrderFields.Add("[mutatie].[guid] COLLATE NOCASE" + direction);
 					break;
-				case ClauseEntity.BTWcode:
+				case ClauseEntity.BTWCode:
 					batchCmd.OrderFields.Add("[mutatie].[btwcode]" + direction);
 					break;
 				case ClauseEntity.MutatieFiles:
 					batchCmd.OrderFields.Add("[mutatie].[mutatiefiles] COLLATE NOCASE" + direction);
 					break;
-				case ClauseEntity.ExtraInfo:
+				case ClauseEntity.Extra:
 					batchCmd.OrderFields.Add("[mutatie].[extra] COLLATE NOCASE" + direction);
 					break;
 				case ClauseEntity.RekType:
@@ -193,7 +193,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.Rek:
 					batchCmd.GroupFields.Add("[mutatie].[rek]");
 					break;
-				case ClauseEntity.Tgr:
+				case ClauseEntity.TgrNr:
 					batchCmd.GroupFields.Add("[mutatie].[tgr]");
 					break;
 				case ClauseEntity.BoekNr:
@@ -202,10 +202,10 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.Bedrag:
 					batchCmd.GroupFields.Add("[mutatie].[bedrag]");
 					break;
-				case ClauseEntity.BTW:
+				case ClauseEntity.Btw:
 					batchCmd.GroupFields.Add("[mutatie].[btw]");
 					break;
-				case ClauseEntity.OrgBTW:
+				case ClauseEntity.OriginalBtw:
 					batchCmd.GroupFields.Add("[mutatie].[originalbtw]");
 					break;
 				case ClauseEntity.ParentID:
@@ -217,13 +217,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.Datum:
 					batchCmd.GroupFields.Add("[mutatie].[datum]");
 					break;
-				case ClauseEntity.Afschriftnr:
+				case ClauseEntity.AfschriftNr:
 					batchCmd.GroupFields.Add("[mutatie].[afschriftnr]");
 					break;
-				case ClauseEntity.OrgBedrag:
+				case ClauseEntity.OriginalBedrag:
 					batchCmd.GroupFields.Add("[mutatie].[originalbedrag]");
 					break;
-				case ClauseEntity.OrgValuta:
+				case ClauseEntity.OriginalValuta:
 					batchCmd.GroupFields.Add("[mutatie].[originalvaluta]");
 					break;
 				case ClauseEntity.Boekjaar:
@@ -232,25 +232,25 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.Periode:
 					batchCmd.GroupFields.Add("[mutatie].[periode]");
 					break;
-				case ClauseEntity.MutatieStatus:
+				case ClauseEntity.Status:
 					batchCmd.GroupFields.Add("[mutatie].[status]");
 					break;
-				case ClauseEntity.IsDeleted:
+				case ClauseEntity.Deleted:
 					batchCmd.GroupFields.Add("[mutatie].[deleted]");
 					break;
-				case ClauseEntity.OpeningsbalansRecord:
+				case ClauseEntity.Openingsbalans:
 					batchCmd.GroupFields.Add("[mutatie].[openingsbalans]");
 					break;
-				case ClauseEntity.MutatieGUID:
+				case ClauseEntity.Guid:
 					batchCmd.GroupFields.Add("[mutatie].[guid]");
 					break;
-				case ClauseEntity.BTWcode:
+				case ClauseEntity.BTWCode:
 					batchCmd.GroupFields.Add("[mutatie].[btwcode]");
 					break;
 				case ClauseEntity.MutatieFiles:
 					batchCmd.GroupFields.Add("[mutatie].[mutatiefiles]");
 					break;
-				case ClauseEntity.ExtraInfo:
+				case ClauseEntity.Extra:
 					batchCmd.GroupFields.Add("[mutatie].[extra]");
 					break;
 				case ClauseEntity.RekType:
@@ -632,14 +632,14 @@ namespace Renterel.DataLayer.Tables.SQLite
 			}
 			switch (item.Entity)
 			{
-				case ClauseEntity.ParendIDff:
+				case ClauseEntity.AbsBedrag:
 					// ParendIDff sorts on the absolute amount, so -50 and 50 sort together.
 					batchCmd.OrderFields.Add("ABS([mutatie].[bedrag])" + direction);
 					break;
-				case ClauseEntity.ParendIDff1:
+				case ClauseEntity.AbsBtw:
 					batchCmd.OrderFields.Add("ABS([mutatie].[btw])" + direction);
 					break;
-				case ClauseEntity.MutatieType:
+				case ClauseEntity.Type:
 					batchCmd.OrderFields.Add("[mutatie].[type]" + direction);
 					break;
 				default:
@@ -652,13 +652,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch (item.Entity)
 			{
-				case ClauseEntity.ParendIDff:
+				case ClauseEntity.AbsBedrag:
 					batchCmd.GroupFields.Add("ABS([mutatie].[bedrag])");
 					break;
-				case ClauseEntity.ParendIDff1:
+				case ClauseEntity.AbsBtw:
 					batchCmd.GroupFields.Add("ABS([mutatie].[btw])");
 					break;
-				case ClauseEntity.MutatieType:
+				case ClauseEntity.Type:
 					batchCmd.GroupFields.Add("[mutatie].[type]");
 					break;
 				default:
@@ -671,13 +671,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 		{
 			switch (clause.Entity)
 			{
-				case ClauseEntity.ParendIDff:
-					return new WhereClause("abs([mutatie].[bedrag])", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.AbsBedrag:
+					return new WhereClause("abs([mutatie].[bedrag])", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Rek:
-					// An InValues filter on rek is matched through the sub-account link table, so
+					// A SubItemMatch filter on rek is matched through the sub-account link table, so
 					// a listed account also selects entries booked on its sub-accounts. Other
 					// match types fall through to the plain column comparison in the base.
-					if (clause.MatchType == ClauseMatchType.InValues)
+					if (clause.MatchType == ClauseMatchType.SubItemMatch)
 					{
 						// The join adds one row per link, so an entry whose rek has several links
 						// to listed accounts can be returned more than once.
@@ -687,8 +687,8 @@ namespace Renterel.DataLayer.Tables.SQLite
 						return "rsr.rek in (" + clause.Value + ")";
 					}
 					break;
-				case ClauseEntity.Tgr:
-					if (clause.MatchType == ClauseMatchType.InValues)
+				case ClauseEntity.TgrNr:
+					if (clause.MatchType == ClauseMatchType.SubItemMatch)
 					{
 						// Uses its own alias rst so a rek and a tgr filter can be combined in one
 						// query.
@@ -696,12 +696,12 @@ namespace Renterel.DataLayer.Tables.SQLite
 						return "rst.rek in (" + clause.Value + ")";
 					}
 					break;
-				case ClauseEntity.MutatieType:
-					return new WhereClause("[mutatie].[type]", clause.MatchType, clause.Value).ToString();
-				case ClauseEntity.Maand:
-					return new WhereClause("[mutatie].[maand]", clause.MatchType, clause.Value).ToString();
+				case ClauseEntity.Type:
+					return new WhereClause("[mutatie].[type]", clause.MatchType, clause.Value, false).ToString();
+				case ClauseEntity.Month:
+					return new WhereClause("[mutatie].[maand]", clause.MatchType, clause.Value, false).ToString();
 				case ClauseEntity.Week:
-					return new WhereClause("[mutatie].[week]", clause.MatchType, clause.Value).ToString();
+					return new WhereClause("[mutatie].[week]", clause.MatchType, clause.Value, false).ToString();
 			}
 			return base.ProcessClauseEntity(clause, batchCmd);
 		}

@@ -252,11 +252,11 @@ public abstract class MutatieTableSQLiteBase : MutatieTable {
 		}
 		if ( dr.Table.Columns.Contains( "rektype" ) ) {
 			o = dr["rektype"];
-			item.RekType = o != DBNull.Value ? (RekeningkaartType)o : RekeningkaartType.Standaard;
+			item.RekType = o != DBNull.Value ? (RekeningkaartType)o : RekeningkaartType.Grootboek;
 		}
 		if ( dr.Table.Columns.Contains( "tgrtype" ) ) {
 			o = dr["tgrtype"];
-			item.TgrType = o != DBNull.Value ? (RekeningkaartType)o : RekeningkaartType.Standaard;
+			item.TgrType = o != DBNull.Value ? (RekeningkaartType)o : RekeningkaartType.Grootboek;
 		}
 		if ( dr.Table.Columns.Contains( "modified" ) ) {
 			o = dr["modified"];

@@ -266,6 +266,36 @@ namespace Renterel.DataLayer.Tables.SQLite
             return sb.ToString();
         }
 
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE. Created is written only on insert
+        /// unless keepCM keeps the entity's own stamps.
+        /// </summary>
+        protected override System.Collections.Generic.Dictionary<string, string> InsertUpdateValues(Rapport actualItem, bool insert, bool keepCM)
+        {
+            var d = new System.Collections.Generic.Dictionary<string, string>();
+            d.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            d.Add("[code]", actualItem.Code == null ? "null" : actualItem.Code.Value.ToString(CultureInfo.InvariantCulture));
+            d.Add("[description]", Database.EscapeString(actualItem.Description));
+            d.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            d.Add("[system]", actualItem.System ? "1" : "0");
+            d.Add("[filters]", Database.EscapeString(actualItem.Filters));
+            d.Add("[niettotaliseren]", actualItem.NietTotaliseren.ToString(CultureInfo.InvariantCulture));
+            if (keepCM)
+            {
+                d.Add("[created]", actualItem.Created == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Created.Value)));
+                d.Add("[modified]", actualItem.Modified == null ? "null" : Database.EscapeString(Conversions.ToXmlDate(actualItem.Modified.Value)));
+            }
+            else
+            {
+                if (insert)
+                {
+                    d.Add("[created]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+                }
+                d.Add("[modified]", Database.EscapeString(Conversions.ToXmlDate(System.DateTime.UtcNow)));
+            }
+            return d;
+        }
+
         internal override string UpdateCommand(BaseEntity item, bool keepCM)
         {
             var sb = new StringBuilder();
@@ -407,7 +437,7 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     {
                         var wc = new WhereClause("[rapport].id", clause.MatchType, clause.Value, false);
                         return wc.ToString();
@@ -473,7 +503,7 @@ namespace Renterel.DataLayer.Tables.SQLite
             }
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                 {
                     batchCmd.OrderFields.Add(@"[rapport].id" + direction);
                     return;
@@ -537,7 +567,7 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                 {
                     batchCmd.GroupFields.Add(@"[rapport].id");
                     return;

@@ -9,16 +9,12 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.RekSubIds:
-                    if (clause.MatchType == ClauseMatchType.In)
-                        return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + clause.Value.ToString() + ")))";
-                    break;
-                case ClauseEntity.RekSubSubIds:
-                    if (clause.MatchType == ClauseMatchType.In)
+                case ClauseEntity.ID:
+                    if (clause.MatchType == ClauseMatchType.SubItemMatch)
                         return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + clause.Value.ToString() + ")))";
                     break;
             }
-            // Other match types for these two entities fall through to the base processor.
+            // Other match types for this entity fall through to the base processor.
             return base.ProcessClauseEntity(clause, batchCmd);
         }
     }

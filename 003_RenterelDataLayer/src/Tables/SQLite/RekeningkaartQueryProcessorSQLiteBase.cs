@@ -9,7 +9,7 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     // The fourth argument is true for text-like columns and false for numeric
                     // ones; it is passed on to WhereClause as given.
                     return new WhereClause("[rekeningschema].id", clause.MatchType, clause.Value, false).ToString();
@@ -19,21 +19,21 @@ namespace Renterel.DataLayer.Tables.SQLite
                     return new WhereClause("[rekeningschema].[description]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.RekType:
                     return new WhereClause("[rekeningschema].[type]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RekSubType:
+                case ClauseEntity.SubType:
                     return new WhereClause("[rekeningschema].[subtype]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RekBTWCode:
+                case ClauseEntity.BTWCode:
                     return new WhereClause("[rekeningschema].[btwcode]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.RekDefaultDesc:
+                case ClauseEntity.DefaultDesc:
                     return new WhereClause("[rekeningschema].[defaultdesc]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.RekBalansVW:
+                case ClauseEntity.BalansVW:
                     return new WhereClause("[rekeningschema].[balansvw]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.ParentID:
                     return new WhereClause("[rekeningschema].[parentid]", clause.MatchType, clause.Value, false).ToString();
                 case ClauseEntity.Deleted:
                     return new WhereClause("[rekeningschema].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.RekDefaultTgr:
+                case ClauseEntity.DefaultTgr:
                     return new WhereClause("[rekeningschema].[defaulttgr]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.RekExtra:
+                case ClauseEntity.Extra:
                     return new WhereClause("[rekeningschema].[extra]", clause.MatchType, clause.Value, true).ToString();
 
                 default:
@@ -53,7 +53,7 @@ namespace Renterel.DataLayer.Tables.SQLite
                 dir = " desc";
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add("[rekeningschema].id" + dir);
                     break; 
                 case ClauseEntity.Code:
@@ -66,16 +66,16 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.RekType:
                     batchCmd.OrderFields.Add("[rekeningschema].[type] COLLATE NOCASE" + dir);
                     break; 
-                case ClauseEntity.RekSubType:
+                case ClauseEntity.SubType:
                     batchCmd.OrderFields.Add("[rekeningschema].[subtype] COLLATE NOCASE" + dir);
                     break; 
-                case ClauseEntity.RekBTWCode:
+                case ClauseEntity.BTWCode:
                     batchCmd.OrderFields.Add("[rekeningschema].[btwcode]" + dir);
                     break; 
-                case ClauseEntity.RekDefaultDesc:
+                case ClauseEntity.DefaultDesc:
                     batchCmd.OrderFields.Add("[rekeningschema].[defaultdesc] COLLATE NOCASE" + dir);
                     break;
-                case ClauseEntity.RekBalansVW:
+                case ClauseEntity.BalansVW:
                     batchCmd.OrderFields.Add("[rekeningschema].[balansvw] COLLATE NOCASE" + dir);
                     break; 
                 case ClauseEntity.ParentID:
@@ -84,10 +84,10 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[rekeningschema].[deleted]" + dir);
                     break; 
-                case ClauseEntity.RekDefaultTgr:
+                case ClauseEntity.DefaultTgr:
                     batchCmd.OrderFields.Add("[rekeningschema].[defaulttgr]" + dir);
                     break; 
-                case ClauseEntity.RekExtra:
+                case ClauseEntity.Extra:
                     batchCmd.OrderFields.Add("[rekeningschema].[extra] COLLATE NOCASE" + dir);
                     break;
                 case ClauseEntity.Created:
@@ -112,7 +112,7 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add("[rekeningschema].id");
                     break;
                 case ClauseEntity.Code:
@@ -124,16 +124,16 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.RekType:
                     batchCmd.GroupFields.Add("[rekeningschema].[type]");
                     break;
-                case ClauseEntity.RekSubType:
+                case ClauseEntity.SubType:
                     batchCmd.GroupFields.Add("[rekeningschema].[subtype]");
                     break;
-                case ClauseEntity.RekBTWCode:
+                case ClauseEntity.BTWCode:
                     batchCmd.GroupFields.Add("[rekeningschema].[btwcode]");
                     break;
-                case ClauseEntity.RekDefaultDesc:
+                case ClauseEntity.DefaultDesc:
                     batchCmd.GroupFields.Add("[rekeningschema].[defaultdesc]");
                     break;
-                case ClauseEntity.RekBalansVW:
+                case ClauseEntity.BalansVW:
                     batchCmd.GroupFields.Add("[rekeningschema].[balansvw]");
                     break;
                 case ClauseEntity.ParentID:
@@ -142,10 +142,10 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[rekeningschema].[deleted]");
                     break;
-                case ClauseEntity.RekDefaultTgr:
+                case ClauseEntity.DefaultTgr:
                     batchCmd.GroupFields.Add("[rekeningschema].[defaulttgr]");
                     break;
-                case ClauseEntity.RekExtra:
+                case ClauseEntity.Extra:
                     batchCmd.GroupFields.Add("[rekeningschema].[extra]");
                     break;
                 default:

@@ -78,7 +78,7 @@ namespace Renterel.DataLayer.Tables.SQLite
 			Query q = new Query();
 			// Only active accounts, ordered by id, take part in the rebuild.
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
-			q.OrderBy.Add(new OrderBy(ClauseEntity.Id));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.ID));
 			RekeningkaartCollection coll = Select(q);
 
             // build index collection

@@ -237,13 +237,13 @@ namespace Renterel.DataLayer.Tables.SQLite
             if (dr.Table.Columns.Contains("Type"))
             {
                 val = dr["Type"];
-                // NULL falls back to type R; any other value is unboxed directly into the enum.
-                item.Type = (val != DBNull.Value) ? (RekeningkaartType)val : RekeningkaartType.R;
+                // NULL falls back to type Grootboek; any other value is unboxed directly into the enum.
+                item.Type = (val != DBNull.Value) ? (RekeningkaartType)val : RekeningkaartType.Grootboek;
             }
             if (dr.Table.Columns.Contains("SubType"))
             {
                 val = dr["SubType"];
-                item.SubType = (val != DBNull.Value) ? (RekeningkaartSubtype)val : RekeningkaartSubtype.N;
+                item.SubType = (val != DBNull.Value) ? (RekeningkaartSubtype)val : RekeningkaartSubtype.Binnenland;
             }
             if (dr.Table.Columns.Contains("BTWCode"))
             {
@@ -266,7 +266,7 @@ namespace Renterel.DataLayer.Tables.SQLite
             if (dr.Table.Columns.Contains("BalansVW"))
             {
                 val = dr["BalansVW"];
-                item.BalansVW = (val != DBNull.Value) ? (BalansVW)val : BalansVW.None;
+                item.BalansVW = (val != DBNull.Value) ? (BalansVW)val : BalansVW.Anders;
             }
             if (dr.Table.Columns.Contains("ParentId"))
             {

@@ -12,16 +12,16 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (clause.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     // id is compared without the flag passed as true for the text columns below.
                     return new WhereClause("[RenterelInstance].id", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.ArproinstanceGuid:
+                case ClauseEntity.Guid:
                     return new WhereClause("[RenterelInstance].[guid]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.ArproinstanceIP:
+                case ClauseEntity.IP:
                     return new WhereClause("[RenterelInstance].[ip]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.ArproinstancePort:
+                case ClauseEntity.Port:
                     return new WhereClause("[RenterelInstance].[port]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.ArproinstanceLastpoll:
+                case ClauseEntity.LastPoll:
                     return new WhereClause("[RenterelInstance].[lastpoll]", clause.MatchType, clause.Value, true).ToString();
             }
 
@@ -41,21 +41,21 @@ namespace Renterel.DataLayer.Tables.SQLite
 
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.OrderFields.Add(@"[RenterelInstance].id" + dir);
                     break;
-                case ClauseEntity.ArproinstanceGuid:
+                case ClauseEntity.Guid:
                     // Text columns sort case-insensitively through COLLATE NOCASE, while id,
                     // created and modified sort by their stored value.
                     batchCmd.OrderFields.Add(@"[RenterelInstance].[guid] COLLATE NOCASE" + dir);
                     break;
-                case ClauseEntity.ArproinstanceIP:
+                case ClauseEntity.IP:
                     batchCmd.OrderFields.Add(@"[RenterelInstance].[ip] COLLATE NOCASE" + dir);
                     break;
-                case ClauseEntity.ArproinstancePort:
+                case ClauseEntity.Port:
                     batchCmd.OrderFields.Add(@"[RenterelInstance].[port] COLLATE NOCASE" + dir);
                     break;
-                case ClauseEntity.ArproinstanceLastpoll:
+                case ClauseEntity.LastPoll:
                     batchCmd.OrderFields.Add(@"[RenterelInstance].[lastpoll] COLLATE NOCASE" + dir);
                     break;
                 // created and modified can be sorted on but have no WHERE or GROUP BY mapping
@@ -80,19 +80,19 @@ namespace Renterel.DataLayer.Tables.SQLite
         {
             switch (item.Entity)
             {
-                case ClauseEntity.Id:
+                case ClauseEntity.ID:
                     batchCmd.GroupFields.Add(@"[RenterelInstance].id");
                     break;
-                case ClauseEntity.ArproinstanceGuid:
+                case ClauseEntity.Guid:
                     batchCmd.GroupFields.Add(@"[RenterelInstance].[guid]");
                     break;
-                case ClauseEntity.ArproinstanceIP:
+                case ClauseEntity.IP:
                     batchCmd.GroupFields.Add(@"[RenterelInstance].[ip]");
                     break;
-                case ClauseEntity.ArproinstancePort:
+                case ClauseEntity.Port:
                     batchCmd.GroupFields.Add(@"[RenterelInstance].[port]");
                     break;
-                case ClauseEntity.ArproinstanceLastpoll:
+                case ClauseEntity.LastPoll:
                     batchCmd.GroupFields.Add(@"[RenterelInstance].[lastpoll]");
                     break;
 

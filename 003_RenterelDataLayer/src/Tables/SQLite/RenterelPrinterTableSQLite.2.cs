@@ -1,4 +1,3 @@
-using Renterel.DataLayer.Entities;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using MelriNor.Data;
@@ -31,11 +30,11 @@ namespace Renterel.DataLayer.Tables.SQLite
                     return new WhereClause("[arproprinter].[naam]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.WindowsName:
                     return new WhereClause("[arproprinter].[windowsname]", clause.MatchType, clause.Value, true).ToString();
-                case ClauseEntity.PrinterSettings:
+                case ClauseEntity.Settings:
                     return new WhereClause("[arproprinter].[settings]", clause.MatchType, clause.Value, true).ToString();
                 case ClauseEntity.Deleted:
                     return new WhereClause("[arproprinter].[deleted]", clause.MatchType, clause.Value, false).ToString();
-                case ClauseEntity.Arprosettings:
+                case ClauseEntity.RenterelSettings:
                     return new WhereClause("[arproprinter].[arprosettings]", clause.MatchType, clause.Value, true).ToString();
                 // Any entity not listed here is passed to the base processor, so an unknown entity
                 // gets whatever generic handling QueryProcessor gives it.
@@ -73,13 +72,13 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.WindowsName:
                     batchCmd.OrderFields.Add("[arproprinter].[windowsname] COLLATE NOCASE" + direction);
                     break;
-                case ClauseEntity.PrinterSettings:
+                case ClauseEntity.Settings:
                     batchCmd.OrderFields.Add("[arproprinter].[settings] COLLATE NOCASE" + direction);
                     break;
                 case ClauseEntity.Deleted:
                     batchCmd.OrderFields.Add("[arproprinter].[deleted]" + direction);
                     break;
-                case ClauseEntity.Arprosettings:
+                case ClauseEntity.RenterelSettings:
                     batchCmd.OrderFields.Add("[arproprinter].[arprosettings] COLLATE NOCASE" + direction);
                     break;
                 default:
@@ -108,13 +107,13 @@ namespace Renterel.DataLayer.Tables.SQLite
                 case ClauseEntity.WindowsName:
                     batchCmd.GroupFields.Add("[arproprinter].[windowsname]");
                     break;
-                case ClauseEntity.PrinterSettings:
+                case ClauseEntity.Settings:
                     batchCmd.GroupFields.Add("[arproprinter].[settings]");
                     break;
                 case ClauseEntity.Deleted:
                     batchCmd.GroupFields.Add("[arproprinter].[deleted]");
                     break;
-                case ClauseEntity.Arprosettings:
+                case ClauseEntity.RenterelSettings:
                     batchCmd.GroupFields.Add("[arproprinter].[arprosettings]");
                     break;
                 default:

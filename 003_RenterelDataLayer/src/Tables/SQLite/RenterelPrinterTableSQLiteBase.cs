@@ -331,6 +331,24 @@ namespace Renterel.DataLayer.Tables.SQLite
         }
         #endregion
 
+        #region InsertUpdateValues
+        /// <summary>
+        /// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+        /// modified columns.
+        /// </summary>
+        protected override Dictionary<string, string> InsertUpdateValues(RenterelPrinter actualItem, bool insert, bool keepCM)
+        {
+            Dictionary<string, string> insertValues = new Dictionary<string, string>();
+            insertValues.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+            insertValues.Add("[naam]", Database.EscapeString(actualItem.Naam));
+            insertValues.Add("[windowsname]", Database.EscapeString(actualItem.WindowsName));
+            insertValues.Add("[settings]", Database.EscapeString(actualItem.Settings));
+            insertValues.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+            insertValues.Add("[arprosettings]", Database.EscapeString(actualItem.RenterelSettings.OuterXml));
+            return insertValues;
+        }
+        #endregion
+
         #region UpdateCommand
         /// <summary>
         /// Writes every column from InsertUpdateValues for the row with the entity's id.

@@ -7,6 +7,7 @@ using CommonTypes.Clauses;
 using CommonTypes.Entities;
 using MelriNor.Data;
 using MelriNor.Xml;
+using DateTime = System.DateTime;
 
 
 namespace Renterel.DataLayer.Tables.SQLite
@@ -282,6 +283,24 @@ namespace Renterel.DataLayer.Tables.SQLite
 		}		
 
 		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+		/// modified columns.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(ShopData actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			fields.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[cboid]", Database.EscapeString(actualItem.CBoID));
+			fields.Add("[newcboid]", Database.EscapeString(actualItem.NewCBoID));
+			fields.Add("[debcode]", Database.EscapeString(actualItem.DebCode));
+			fields.Add("[data]", Database.EscapeString(actualItem.Data.OuterXml));
+			fields.Add("[status]", actualItem.Status.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[table]", Database.EscapeString(actualItem.Table));
+			fields.Add("[date]", actualItem.Date == null ? "null" : Database.EscapeString(MelriNor.Conversions.ToXmlDate(actualItem.Date.Value)));
+			return fields;
+		}
+
+		/// <summary>
 		/// Builds "UPDATE ... SET k = v,..." for the single row that has the entity's id.
 		/// </summary>
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)
@@ -422,25 +441,25 @@ namespace Renterel.DataLayer.Tables.SQLite
 					// true for the text and date columns.
 					return new WhereClause("[ShopData].id", clause.MatchType, clause.Value, false).ToString();
 				
-				case ClauseEntity.ShopDataCBoID:
+				case ClauseEntity.CBoID:
 					return new WhereClause("[ShopData].[cboid]", clause.MatchType, clause.Value, true).ToString();
 				
-				case ClauseEntity.ShopDataNewCBoID:
+				case ClauseEntity.NewCBoID:
 					return new WhereClause("[ShopData].[newcboid]", clause.MatchType, clause.Value, true).ToString();
 				
-				case ClauseEntity.ShopDataDebCode:
+				case ClauseEntity.DebCode:
 					return new WhereClause("[ShopData].[debcode]", clause.MatchType, clause.Value, true).ToString();
 				
-				case ClauseEntity.ShopDataData:
+				case ClauseEntity.Data:
 					return new WhereClause("[ShopData].[data]", clause.MatchType, clause.Value, true).ToString();
 				
 				case ClauseEntity.Status:
 					return new WhereClause("[ShopData].[status]", clause.MatchType, clause.Value, false).ToString();
 				
-				case ClauseEntity.ShopDataTable:
+				case ClauseEntity.Table:
 					return new WhereClause("[ShopData].[table]", clause.MatchType, clause.Value, true).ToString();
 				
-				case ClauseEntity.ShopDataDate:
+				case ClauseEntity.Date:
 					return new WhereClause("[ShopData].[date]", clause.MatchType, clause.Value, true).ToString();
 				default:
 					return base.ProcessClauseEntity(clause, batchCmd);
@@ -468,25 +487,25 @@ namespace Renterel.DataLayer.Tables.SQLite
 					break;
 				}
 				
-				case ClauseEntity.ShopDataCBoID:
+				case ClauseEntity.CBoID:
 				{
 					batchCmd.OrderFields.Add("[ShopData].[cboid] COLLATE NOCASE" + orderString);
 					break;
 				}
 				
-				case ClauseEntity.ShopDataNewCBoID:
+				case ClauseEntity.NewCBoID:
 				{
 					batchCmd.OrderFields.Add("[ShopData].[newcboid] COLLATE NOCASE" + orderString);
 					break;
 				}
 				
-				case ClauseEntity.ShopDataDebCode:
+				case ClauseEntity.DebCode:
 				{
 					batchCmd.OrderFields.Add("[ShopData].[debcode] COLLATE NOCASE" + orderString);
 					break;
 				}
 				
-				case ClauseEntity.ShopDataData:
+				case ClauseEntity.Data:
 				{
 					batchCmd.OrderFields.Add("[ShopData].[data] COLLATE NOCASE" + orderString);
 					break;
@@ -498,13 +517,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 					break;
 				}
 				
-				case ClauseEntity.ShopDataTable:
+				case ClauseEntity.Table:
 				{
 					batchCmd.OrderFields.Add("[ShopData].[table] COLLATE NOCASE" + orderString);
 					break;
 				}
 				
-				case ClauseEntity.ShopDataDate:
+				case ClauseEntity.Date:
 				{
 					batchCmd.OrderFields.Add("[ShopData].[date] COLLATE NOCASE" + orderString);
 					break;
@@ -529,25 +548,25 @@ namespace Renterel.DataLayer.Tables.SQLite
 					break;
 				}
 				
-				case ClauseEntity.ShopDataCBoID:
+				case ClauseEntity.CBoID:
 				{
 					batchCmd.GroupFields.Add("[ShopData].[cboid]");
 					break;
 				}
 				
-				case ClauseEntity.ShopDataNewCBoID:
+				case ClauseEntity.NewCBoID:
 				{
 					batchCmd.GroupFields.Add("[ShopData].[newcboid]");
 					break;
 				}
 				
-				case ClauseEntity.ShopDataDebCode:
+				case ClauseEntity.DebCode:
 				{
 					batchCmd.GroupFields.Add("[ShopData].[debcode]");
 					break;
 				}
 				
-				case ClauseEntity.ShopDataData:
+				case ClauseEntity.Data:
 				{
 					batchCmd.GroupFields.Add("[ShopData].[data]");
 					break;
@@ -559,13 +578,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 					break;
 				}
 				
-				case ClauseEntity.ShopDataTable:
+				case ClauseEntity.Table:
 				{
 					batchCmd.GroupFields.Add("[ShopData].[table]");
 					break;
 				}
 				
-				case ClauseEntity.ShopDataDate:
+				case ClauseEntity.Date:
 				{
 					batchCmd.GroupFields.Add("[ShopData].[date]");
 					break;

@@ -238,6 +238,21 @@ namespace Renterel.DataLayer.Tables.SQLite
 			return sb.ToString();
 		}		
 
+		/// <summary>
+		/// Column-to-SQL-literal map shared by INSERT and UPDATE; the table has no created or
+		/// modified columns.
+		/// </summary>
+		protected override Dictionary<string, string> InsertUpdateValues(Valuta actualItem, bool insert, bool keepCM)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			fields.Add("[id]", actualItem.ID.ToString(CultureInfo.InvariantCulture));
+			fields.Add("[code3]", Database.EscapeString(actualItem.Code3));
+			fields.Add("[code1]", Database.EscapeString(actualItem.Code1));
+			fields.Add("[description]", Database.EscapeString(actualItem.Description));
+			fields.Add("[deleted]", actualItem.Deleted.ToString(CultureInfo.InvariantCulture));
+			return fields;
+		}
+
 		internal override string UpdateCommand(BaseEntity item, bool keepCM)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -360,10 +375,10 @@ namespace Renterel.DataLayer.Tables.SQLite
 				case ClauseEntity.ID:
 					return new WhereClause("[Valuta].id", clause.MatchType, clause.Value, false).ToString();
 				
-				case ClauseEntity.ValutaCode3:
+				case ClauseEntity.Code3:
 					return new WhereClause("[Valuta].[code3]", clause.MatchType, clause.Value, true).ToString();
 				
-				case ClauseEntity.ValutaCode1:
+				case ClauseEntity.Code1:
 					return new WhereClause("[Valuta].[code1]", clause.MatchType, clause.Value, true).ToString();
 				
 				case ClauseEntity.Description:
@@ -395,13 +410,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 					break;
 				}
 				
-				case ClauseEntity.ValutaCode3:
+				case ClauseEntity.Code3:
 				{
 					batchCmd.OrderFields.Add("[Valuta].[code3] COLLATE NOCASE" + orderString);
 					break;
 				}
 				
-				case ClauseEntity.ValutaCode1:
+				case ClauseEntity.Code1:
 				{
 					batchCmd.OrderFields.Add("[Valuta].[code1] COLLATE NOCASE" + orderString);
 					break;
@@ -434,13 +449,13 @@ namespace Renterel.DataLayer.Tables.SQLite
 					break;
 				}
 				
-				case ClauseEntity.ValutaCode3:
+				case ClauseEntity.Code3:
 				{
 					batchCmd.GroupFields.Add("[Valuta].[code3]");
 					break;
 				}
 				
-				case ClauseEntity.ValutaCode1:
+				case ClauseEntity.Code1:
 				{
 					batchCmd.GroupFields.Add("[Valuta].[code1]");
 					break;
