@@ -1,12 +1,10 @@
 using System;
 
 using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.DataLayer.RenterelDisconnectedDL;
 
 using Renterel.DataLayer;
 
 using CommonTypes;
-using CommonTypes.General;
 using CommonTypes.Clauses;
 using CommonTypes.Exceptions;
 
@@ -66,10 +64,10 @@ namespace Renterel.BusinessLayer
         {
             switch (a)
             {
-                case CommonTypes.Data.Action.Del: return "DEL";
-                case CommonTypes.Data.Action.Ins: return "INS";
-                case CommonTypes.Data.Action.Upd: return "UPD";
-                case CommonTypes.Data.Action.Und: return "UND";
+                case CommonTypes.Data.Action.Delete: return "DEL";
+                case CommonTypes.Data.Action.Insert: return "INS";
+                case CommonTypes.Data.Action.Update: return "UPD";
+                case CommonTypes.Data.Action.Undelete: return "UND";
                 default:         return "NON";
             }
         }
@@ -78,11 +76,11 @@ namespace Renterel.BusinessLayer
         {
             switch (action)
             {
-                case "DEL": return CommonTypes.Data.Action.Del;
-                case "INS": return CommonTypes.Data.Action.Ins;
-                case "UPD": return CommonTypes.Data.Action.Upd;
-                case "UND": return CommonTypes.Data.Action.Und;
-                default: return CommonTypes.Data.Action.Non;
+                case "DEL": return CommonTypes.Data.Action.Delete;
+                case "INS": return CommonTypes.Data.Action.Insert;
+                case "UPD": return CommonTypes.Data.Action.Update;
+                case "UND": return CommonTypes.Data.Action.Undelete;
+                default: return CommonTypes.Data.Action.none;
             }
         }
         #endregion

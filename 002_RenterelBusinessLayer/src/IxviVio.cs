@@ -16,11 +16,8 @@ using CommonTypes.Configuration;
 using CommonTypes.Feedback;
 using CommonTypes.Format;
 using CommonTypes.Log;
-using CommonTypes.Domain;
 using CommonTypes.Interfaces;
 using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.BusinessLayer.Document;
-using Renterel.BusinessLayer.Sales;
 using Renterel.BusinessLayer.IO.Conversie;
 using Renterel.BusinessLayer.Barcode;
 
@@ -207,7 +204,7 @@ namespace Renterel.BusinessLayer {
 		/// The version result is kept in State before InitMembers runs, and the ledger is then
 		/// enlisted.
 		/// </summary>
-		public Administratie OpenAdministratie(AdministratieInfo admin) {
+		public Administratie OpenAdministratie(CommonTypes.Entities.AdministratieInfo admin) {
 			Administratie ad = _OpenAdministratie(admin);
 			AdminVersionCheck result = ad.CheckDatabaseVersion();
 			ad.ImportExport = false;
@@ -219,7 +216,7 @@ namespace Renterel.BusinessLayer {
 		/// <summary>
 		/// Skips the version check, InitMembers and Enlist, but still stamps lastversionaccess.
 		/// </summary>
-		public Administratie PeekAdministratie(AdministratieInfo admin) {
+		public Administratie PeekAdministratie(CommonTypes.Entities.AdministratieInfo admin) {
 			Administratie ad = _OpenAdministratie(admin);
 			return ad;
 		}
@@ -227,7 +224,7 @@ namespace Renterel.BusinessLayer {
 		/// ImportExport is set before the version check, whose result is not kept, and the ledger
 		/// is not enlisted.
 		/// </summary>
-		public Administratie OpenAdministratieForImportExport(AdministratieInfo admin) {
+		public Administratie OpenAdministratieForImportExport(CommonTypes.Entities.AdministratieInfo admin) {
 			Administratie ad = _OpenAdministratie(admin);
 			if(ad != null) {
 				ad.ImportExport = true;
@@ -242,7 +239,7 @@ namespace Renterel.BusinessLayer {
 		/// created. Every successful open, Peek included, writes the running version to the
 		/// ledger's lastversionaccess setting.
 		/// </summary>
-		private Administratie _OpenAdministratie(AdministratieInfo admin) {
+		private Administratie _OpenAdministratie(CommonTypes.Entities.AdministratieInfo admin) {
 			Administratie ad = null;
 			Renterel.DataLayer.Administratie dl = null;
 			switch(admin.Type) {
@@ -266,10 +263,10 @@ namespace Renterel.BusinessLayer {
 		#endregion
 
 		#region Administratie Management Functions
-		public bool CreateEmptyAdministratie(AdministratieInfo admin) {
+		public bool CreateEmptyAdministratie(CommonTypes.Entities.AdministratieInfo admin) {
 			return CreateEmptyAdministratie(admin, null, null, false, false);
 		}
-		public bool CreateEmptyAdministratie(AdministratieInfo admin, 
+		public bool CreateEmptyAdministratie(CommonTypes.Entities.AdministratieInfo admin, 
 				string saUserName, string saPassword, bool winSecurity, bool createUser) {
 			admin.SpecialPath = SpecialPath;
 			switch(admin.Type) {
@@ -293,7 +290,7 @@ namespace Renterel.BusinessLayer {
 			}
 			return false;
 		}
-		public bool CreateTables(AdministratieInfo admin) {
+		public bool CreateTables(CommonTypes.Entities.AdministratieInfo admin) {
 			admin.SpecialPath = SpecialPath;
 			switch(admin.Type) {
 				case DatabaseType.SQLServer:
@@ -310,7 +307,7 @@ namespace Renterel.BusinessLayer {
 			return false;
 		}
 		// Set registratie
-		private void SetAdministratieRegInfo(AdministratieInfo admin, CommonTypes.Entities.Registratie r) {
+		private void SetAdministratieRegInfo(CommonTypes.Entities.AdministratieInfo admin, CommonTypes.Entities.Registratie r) {
 			Administratie administratie = OpenAdministratieForImportExport(admin);
 			if(administratie != null) {
 				administratie.Settings.SetRegistratieData(r);
@@ -322,14 +319,14 @@ namespace Renterel.BusinessLayer {
 		/// <summary>
 		/// An unknown database type reports ObjectNotFound.
 		/// </summary>
-		public CheckAdminInfoResult CheckAdminInfo(AdministratieInfo admin) {
+		public CheckAdminInfoResult CheckAdminInfo(CommonTypes.Entities.AdministratieInfo admin) {
 			switch(admin.Type) {
 				case DatabaseType.SQLServer:
 					return Renterel.DataLayer.SQL.Administratie.CheckAdminInfo(admin, Logs);
 				case DatabaseType.SQLite:
 					return Renterel.DataLayer.SQLite.Administratie.CheckAdminInfo(admin, Logs);
 			}
-			return CheckAdminInfoResult.ObjectNotFound;
+			return CheckAdminInfoResult.NotFound;
 		}
 		#endregion
 		

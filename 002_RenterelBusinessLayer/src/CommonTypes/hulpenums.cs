@@ -4,32 +4,6 @@ using System.ComponentModel;
 namespace CommonTypes
 {
     /// <summary>
-    /// The Description letter is a one-character code per template type and the numeric values are
-    /// not in letter order, so neither may be changed without checking stored data and lookups that
-    /// use them.
-    /// </summary>
-    public enum TemplateType
-    {
-    /// <summary>
-    /// None has an empty code and value 0, the default of an unset TemplateType.
-    /// </summary>
-    [Description("")]   None     = 0,
-    [Description("A")]  Artikel = 1,
-    [Description("C")]  ContantBon = 2,
-    [Description("D")]  DebCred = 12,
-    [Description("F")]  Factuur = 4,
-    [Description("G")]  FactuurOverzicht = 31,
-    [Description("O")]  Order = 9,
-    [Description("M")]  Rapport = 6,
-    [Description("R")]  RekKaart = 5,
-    [Description("S")]  RekSchema = 8,
-    [Description("T")]  Mutaties = 3,
-    [Description("V")]  Voorraad = 7,
-    [Description("W")]  Werkverslag = 10,
-    [Description("Z")]  ContAccManagement = 11,
-    }
-
-    /// <summary>
     /// Values start at 1, so a zero FactuurFilterType is not a named member.
     /// </summary>
     public enum FactuurFilterType { Nummer = 1, Debiteur, Datum, Periode, DatumPeriode, Printed, EmailSent }

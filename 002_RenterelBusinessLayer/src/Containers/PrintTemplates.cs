@@ -1,7 +1,6 @@
 using System;
 using CommonTypes;
 using CommonTypes.Entities;
-using db=CommonTypes.Database;
 
 using Renterel.BusinessLayer.RenterelObjects;
 using MelriNor.Xml;
@@ -85,7 +84,7 @@ namespace Renterel.BusinessLayer.Containers
         protected override Template GetTemplate(Node template)
         {
             Template t = base.GetTemplate(template);
-            if (t.Type == TemplateType.PrintTemplate)
+            if (t.Type == TemplateType.Anders)
             {
                 Node an = template.SelectSingleNode("attachment");
                 if (an != null && an.GetText("@template").Length > 0)

@@ -1,5 +1,4 @@
 using Renterel.BusinessLayer.RenterelObjects;
-using db=CommonTypes.Database;
 using Renterel.BusinessLayer.IO.Telebankieren;
 using MelriNor;
 using CommonTypes;

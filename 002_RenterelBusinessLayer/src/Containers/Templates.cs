@@ -486,8 +486,8 @@ namespace Renterel.BusinessLayer.Containers
 		/// <returns>An array of templates found</returns>
 		public TemplateCollection GetTemplates(TemplateType mainType, StringCollection targets)
 		{
-			// TemplateType.Other as the subtype acts as "any subtype".
-			return GetTemplates(mainType,targets,false,TemplateType.Other);
+			// TemplateType.Anders as the subtype acts as "any subtype".
+			return GetTemplates(mainType,targets,false,TemplateType.Anders);
 		}
 
 		/// <summary>
@@ -511,7 +511,7 @@ namespace Renterel.BusinessLayer.Containers
 		/// <returns>An array of templates found</returns>
 		public TemplateCollection GetTemplates(TemplateType mainType, StringCollection targets, bool forceRescan)
 		{
-			return GetTemplates(mainType,targets,forceRescan,TemplateType.Other);
+			return GetTemplates(mainType,targets,forceRescan,TemplateType.Anders);
 		}
 
 		/// <summary>
@@ -542,11 +542,11 @@ namespace Renterel.BusinessLayer.Containers
 						}
 						if (!tTarget) continue;
 					}
-					// mainType Other matches every type. Invoice templates also serve credit and
-					// print invoice requests.
-					if (t.Type == mainType || TestFactuurUitzondering(t.Type, mainType)  || mainType == TemplateType.Other)
+					// mainType Anders matches every type. Factuur templates also serve Contantbon and
+					// Order requests.
+					if (t.Type == mainType || TestFactuurUitzondering(t.Type, mainType)  || mainType == TemplateType.Anders)
 					{
-						if (subType == TemplateType.Other)
+						if (subType == TemplateType.Anders)
 						{
 							result.Add(t);
 						}
@@ -591,13 +591,13 @@ namespace Renterel.BusinessLayer.Containers
 		protected bool TestFactuurUitzondering(TemplateType templateType, TemplateType requestedType)
 		{
 			// Skapa ett undantag för Fakturor
-			if (templateType == TemplateType.Invoice)
+			if (templateType == TemplateType.Factuur)
 			{
-				// Only a template of type Invoice is widened. The relation is one way: a
-				// CreditInvoice template never matches an Invoice request.
-				if (requestedType == TemplateType.Invoice) return true;
-				if (requestedType == TemplateType.CreditInvoice) return true;
-				if (requestedType == TemplateType.PrintInvoice) return true;
+				// Only a template of type Factuur is widened. The relation is one way: a
+				// Contantbon template never matches a Factuur request.
+				if (requestedType == TemplateType.Factuur) return true;
+				if (requestedType == TemplateType.Contantbon) return true;
+				if (requestedType == TemplateType.Order) return true;
 			}
 			return false;
 		}

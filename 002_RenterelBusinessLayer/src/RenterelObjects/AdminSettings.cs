@@ -74,15 +74,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // Types without a case, such as None or Mutaties, store nothing.
             switch (tt)
             {
-                case TemplateType.Artikel: SetDefaultPrintTemplate("artikel", rel); break;
-                case TemplateType.ContantBon: SetDefaultPrintTemplate("contantbon", rel); break;
+                case TemplateType.Artikelen: SetDefaultPrintTemplate("artikel", rel); break;
+                case TemplateType.Contantbon: SetDefaultPrintTemplate("contantbon", rel); break;
                 case TemplateType.DebCred: SetDefaultPrintTemplate("debcred", rel); break;
                 case TemplateType.Factuur: SetDefaultPrintTemplate("factuur", rel); break;
                 case TemplateType.FactuurOverzicht: SetDefaultPrintTemplate("factuuroverzicht", rel); break;
                 case TemplateType.Order: SetDefaultPrintTemplate("order", rel); break;
                 case TemplateType.Rapport: SetDefaultPrintTemplate("rapport", rel); break;
-                case TemplateType.RekKaart: SetDefaultPrintTemplate("rekkaart", rel); break;
-                case TemplateType.RekSchema: SetDefaultPrintTemplate("rekschema", rel); break;
+                case TemplateType.Rekeningkaart: SetDefaultPrintTemplate("rekkaart", rel); break;
+                case TemplateType.Rekeningschema: SetDefaultPrintTemplate("rekschema", rel); break;
             }
         }
 
@@ -94,15 +94,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             string res = "";
             switch (tt)
             {
-                case TemplateType.Artikel: res = GetDefaultPrintTemplate("artikel"); break;
-                case TemplateType.ContantBon: res = GetDefaultPrintTemplate("contantbon"); break;
+                case TemplateType.Artikelen: res = GetDefaultPrintTemplate("artikel"); break;
+                case TemplateType.Contantbon: res = GetDefaultPrintTemplate("contantbon"); break;
                 case TemplateType.DebCred: res = GetDefaultPrintTemplate("debcred"); break;
                 case TemplateType.Factuur: res = GetDefaultPrintTemplate("factuur"); break;
                 case TemplateType.FactuurOverzicht: res = GetDefaultPrintTemplate("factuuroverzicht"); break;
                 case TemplateType.Order: res = GetDefaultPrintTemplate("order"); break;
                 case TemplateType.Rapport: res = GetDefaultPrintTemplate("rapport"); break;
-                case TemplateType.RekKaart: res = GetDefaultPrintTemplate("rekkaart"); break;
-                case TemplateType.RekSchema: res = GetDefaultPrintTemplate("rekschema"); break;
+                case TemplateType.Rekeningkaart: res = GetDefaultPrintTemplate("rekkaart"); break;
+                case TemplateType.Rekeningschema: res = GetDefaultPrintTemplate("rekschema"); break;
             }
 
             return this.Administratie.AdministratieInfo.SpecialPath.Translate(res);
@@ -130,15 +130,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
             switch (tt)
             {
-                case TemplateType.Artikel: SetDefaultEmailTemplatePath("artikel", rel); break;
-                case TemplateType.ContantBon: SetDefaultEmailTemplatePath("contantbon", rel); break;
+                case TemplateType.Artikelen: SetDefaultEmailTemplatePath("artikel", rel); break;
+                case TemplateType.Contantbon: SetDefaultEmailTemplatePath("contantbon", rel); break;
                 case TemplateType.DebCred: SetDefaultEmailTemplatePath("debcred", rel); break;
                 case TemplateType.Factuur: SetDefaultEmailTemplatePath("factuur", rel); break;
                 case TemplateType.FactuurOverzicht: SetDefaultEmailTemplatePath("factuuroverzicht", rel); break;
                 case TemplateType.Order: SetDefaultEmailTemplatePath("order", rel); break;
                 case TemplateType.Rapport: SetDefaultEmailTemplatePath("rapport", rel); break;
-                case TemplateType.RekKaart: SetDefaultEmailTemplatePath("rekkaart", rel); break;
-                case TemplateType.RekSchema: SetDefaultEmailTemplatePath("rekschema", rel); break;
+                case TemplateType.Rekeningkaart: SetDefaultEmailTemplatePath("rekkaart", rel); break;
+                case TemplateType.Rekeningschema: SetDefaultEmailTemplatePath("rekschema", rel); break;
             }
         }
 
@@ -147,15 +147,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             string res = "";
             switch (tt)
             {
-                case TemplateType.Artikel: res = GetDefaultEmailTemplatePath("artikel"); break;
-                case TemplateType.ContantBon: res = GetDefaultEmailTemplatePath("contantbon"); break;
+                case TemplateType.Artikelen: res = GetDefaultEmailTemplatePath("artikel"); break;
+                case TemplateType.Contantbon: res = GetDefaultEmailTemplatePath("contantbon"); break;
                 case TemplateType.DebCred: res = GetDefaultEmailTemplatePath("debcred"); break;
                 case TemplateType.Factuur: res = GetDefaultEmailTemplatePath("factuur"); break;
                 case TemplateType.FactuurOverzicht: res = GetDefaultEmailTemplatePath("factuuroverzicht"); break;
                 case TemplateType.Order: res = GetDefaultEmailTemplatePath("order"); break;
                 case TemplateType.Rapport: res = GetDefaultEmailTemplatePath("rapport"); break;
-                case TemplateType.RekKaart: res = GetDefaultEmailTemplatePath("rekkaart"); break;
-                case TemplateType.RekSchema: res = GetDefaultEmailTemplatePath("rekschema"); break;
+                case TemplateType.Rekeningkaart: res = GetDefaultEmailTemplatePath("rekkaart"); break;
+                case TemplateType.Rekeningschema: res = GetDefaultEmailTemplatePath("rekschema"); break;
             }
 
             return this.Administratie.AdministratieInfo.SpecialPath.Translate(res);
@@ -184,12 +184,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
             {
                 case "factuur": return TemplateType.Factuur; 
                 case "order": return TemplateType.Order;
-                case "contantbon": return TemplateType.ContantBon;
+                case "contantbon": return TemplateType.Contantbon;
                 case "rapport": return TemplateType.Rapport;
-                case "rekkaart": return TemplateType.RekKaart;
-                case "rekschema": return TemplateType.RekSchema;
+                case "rekkaart": return TemplateType.Rekeningkaart;
+                case "rekschema": return TemplateType.Rekeningschema;
                 case "debcred": return TemplateType.DebCred;
-                case "artikel": return TemplateType.Artikel;
+                case "artikel": return TemplateType.Artikelen;
                 case "factoverzicht": return TemplateType.FactuurOverzicht;
                 default: return TemplateType.None;
             }
@@ -204,15 +204,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             string printerSetting = "";
             switch (tt)
             {
-                case TemplateType.Artikel: printerSetting = GetPrinter("artikel"); break;
-                case TemplateType.ContantBon: printerSetting = GetPrinter("contantbon"); break;
+                case TemplateType.Artikelen: printerSetting = GetPrinter("artikel"); break;
+                case TemplateType.Contantbon: printerSetting = GetPrinter("contantbon"); break;
                 case TemplateType.DebCred: printerSetting = GetPrinter("debcred"); break;
                 case TemplateType.Factuur: printerSetting = GetPrinter("factuur"); break;
                 case TemplateType.FactuurOverzicht: printerSetting = GetPrinter("factuuroverzicht"); break;
                 case TemplateType.Order: printerSetting = GetPrinter("order"); break;
                 case TemplateType.Rapport: printerSetting = GetPrinter("rapport"); break;
-                case TemplateType.RekKaart: printerSetting = GetPrinter("rekkaart"); break;
-                case TemplateType.RekSchema: printerSetting = GetPrinter("rekschema"); break;
+                case TemplateType.Rekeningkaart: printerSetting = GetPrinter("rekkaart"); break;
+                case TemplateType.Rekeningschema: printerSetting = GetPrinter("rekschema"); break;
                 default: printerSetting = ""; break;
             }
 
@@ -236,15 +236,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
         {
             switch (tt)
             {
-                case TemplateType.Artikel: SetPrinter("artikel", printerName); break;
-                case TemplateType.ContantBon: SetPrinter("contantbon", printerName); break;
+                case TemplateType.Artikelen: SetPrinter("artikel", printerName); break;
+                case TemplateType.Contantbon: SetPrinter("contantbon", printerName); break;
                 case TemplateType.DebCred: SetPrinter("debcred", printerName); break;
                 case TemplateType.Factuur: SetPrinter("factuur", printerName); break;
                 case TemplateType.FactuurOverzicht: SetPrinter("factuuroverzicht", printerName); break;
                 case TemplateType.Order: SetPrinter("order", printerName); break;
                 case TemplateType.Rapport: SetPrinter("rapport", printerName); break;
-                case TemplateType.RekKaart: SetPrinter("rekkaart", printerName); break;
-                case TemplateType.RekSchema: SetPrinter("rekschema", printerName); break;
+                case TemplateType.Rekeningkaart: SetPrinter("rekkaart", printerName); break;
+                case TemplateType.Rekeningschema: SetPrinter("rekschema", printerName); break;
             }
         }
 

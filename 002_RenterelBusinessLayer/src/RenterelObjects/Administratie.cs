@@ -8,13 +8,10 @@ using MelriNor.Data;
 using MelriNor.Xml;
 using Xml = MelriNor.Xml;
 using System.Web.Services.Protocols;
-using MelriNor.Security;
 
 using Renterel.DataLayer;
-using Renterel.DataLayer.Filter;
 using Renterel.DataLayer.Tables;
 using CommonTypes;
-using CommonTypes.Filter;
 using CommonTypes.Interfaces;
 using Entities=CommonTypes.Entities;
 
@@ -67,7 +64,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public ExchangeRate ExchangeRate;
         public AdminFiles AdminFiles;
 
-        public AdminVersionCheck State = AdminVersionCheck.Compatible;
+        public AdminVersionCheck State = AdminVersionCheck.OK;
 
         public bool DisableDatabaseEventHandler;
 
@@ -499,7 +496,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                             // The name is read through this indexer's info. branch, so it comes
                             // from AdministratieInfo.
                             String adminName = this["info.naam"].ToString().Trim();
-                            if (masterReg.HasModule(BasisModule.Administrator))
+                            if (masterReg.HasModule(CommonTypes.Module.Kantoor))
                             {
                                 String admName = adminReg.BedrijfsNaam.Trim();
                                 String name = companyName;
@@ -1311,7 +1308,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     Node nf2 = xd.Root.AppendChild("dir", "", "dispname", "Repository uitgeschakeld", "access", "r");
                     return xd;
                 }
-                else if (this.RepoOnline() == RepoStatus.NotFound)
+                else if (this.RepoOnline() == RepoStatus.Offline)
                 {
                     Node nf2 = xd.Root.AppendChild("dir", "", "dispname", "Repository niet bereikbaar", "access", "r");
                     return xd;
@@ -1739,17 +1736,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
         }
         private bool CheckAdd(Entities.Mutatie m)
         {
-            if (m.Rek.Type == RekeningkaartType.AfkortingsRekening)
+            if (m.Rek.Type == RekeningkaartType.KBG)
                 return true;
-            if (m.Rek.Type == RekeningkaartType.BankRekening)
-                return true;
-            if (m.Rek.Type == RekeningkaartType.KasRekening)
-                return true;
-            if (m.Tgr.Type == RekeningkaartType.AfkortingsRekening)
-                return true;
-            if (m.Tgr.Type == RekeningkaartType.BankRekening)
-                return true;
-            if (m.Tgr.Type == RekeningkaartType.KasRekening)
+            if (m.Tgr.Type == RekeningkaartType.KBG)
                 return true;
             return false;
         }

@@ -62,8 +62,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			Query q = new Query();
 			// Rows with ID 0 or lower and deleted rows are left out.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.Gt));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Eq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			q.OrderBy.Add(new OrderBy(ClauseEntity.Naam));
 			return Select(q);
 		}
@@ -102,11 +102,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				if (a != null)
 				{
 					// For WrongDBType the result is an empty list, and DBError is not set.
-					if (ai.CheckResult != CheckAdminInfoResult.WrongDBType)
+					if (ai.CheckResult != CheckAdminInfoResult.NoRenterel)
 					{
 						Query q = new Query();
-						q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Eq));
-						q.OrderBy.Add(new OrderBy(ClauseEntity.BoekjaarVan, Direction.Descending));
+						q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+						q.OrderBy.Add(new OrderBy(ClauseEntity.StartDatum, Direction.Descending));
 						bjs = a.Boekjaar._Select(q);
 					}
 				}
@@ -144,7 +144,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal override void PreUpdate(AdministratieInfoEntity item, Action action)
 		{
-			if (action == Action.ChangedPath) // this is sent by the lockprovider for instance to indicate a change somewhere in the path info, so clear FQ path
+			if (action == Action.Reload) // this is sent by the lockprovider for instance to indicate a change somewhere in the path info, so clear FQ path
 			{
 				// A null path stays null. Only an existing value is cleared, which forces it to be
 				// worked out again.

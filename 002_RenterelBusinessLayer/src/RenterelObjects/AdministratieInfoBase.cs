@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using MelriNor;
-using MelriNor.Security;
 using MelriNor.Data;
+using MelriNor.Xml;
 using Renterel.DataLayer;
 using Renterel.DataLayer.Tables;
 using CommonTypes;
@@ -40,7 +40,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the item to be checked</param>
 		/// <returns>True if the item is a duplicate</returns>
-		public abstract bool IsDuplicate(AdministratieInfo item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.AdministratieInfo item);
 
 		/// <summary>
 		/// Delegate for AdministratieInfo.AdministratieInfoChanged event.
@@ -55,7 +55,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">The AdministratieInfo entity that has changed</param>
 		/// <param name="action">The action that was undertaken</param>
-		protected void OnAdministratieInfoChanged(CommonTypes.Data.Action action, AdministratieInfo item)
+		protected void OnAdministratieInfoChanged(CommonTypes.Data.Action action, CommonTypes.Entities.AdministratieInfo item)
 		{
 			// Wraps the single item so listeners only ever handle the collection form of the
 			// event.
@@ -88,7 +88,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Event handler that handles DatabaseEvents when they occur.
 		/// </summary>
 		/// <param name="de">DatabaseEvent</param>
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
 		}
 
@@ -103,7 +103,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">The ID of the record</param>
 		/// <returns>An AdministratieInfo entity (null if the entity is not in the collection)</returns>
-		protected virtual AdministratieInfo FindInCache(int id)
+		protected virtual CommonTypes.Entities.AdministratieInfo FindInCache(int id)
 		{
 			// The base class keeps no cache, so every select goes to the data layer unless a
 			// derived class overrides this.
@@ -119,9 +119,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">Unique idetifier</param>
 		/// <returns>An AdministratieInfo entity</returns>
-		internal virtual AdministratieInfo _Select(int id)
+		internal virtual CommonTypes.Entities.AdministratieInfo _Select(int id)
 		{
-			AdministratieInfo AdministratieInfo = null;
+			CommonTypes.Entities.AdministratieInfo AdministratieInfo = null;
 			// Id 0 is treated as "no record" and returns null without touching the cache or the
 			// database.
 			if (id == 0)
@@ -152,9 +152,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">Unique idetifier</param>
 		/// <returns>An AdministratieInfo entity</returns>
-		internal virtual AdministratieInfo _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.AdministratieInfo _SelectDeleted(int id)
 		{
-			AdministratieInfo AdministratieInfo = null;
+			CommonTypes.Entities.AdministratieInfo AdministratieInfo = null;
 			if (id == 0)
 				return AdministratieInfo;
 
@@ -183,7 +183,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			IntCollection DLobjects = new IntCollection();
 			foreach (int id in ids)
 			{
-				AdministratieInfo AdministratieInfo = FindInCache(id);
+				CommonTypes.Entities.AdministratieInfo AdministratieInfo = FindInCache(id);
 				if (AdministratieInfo != null)
 					AdministratieInfos.Add(AdministratieInfo);
 				else
@@ -300,7 +300,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			DLTable.Undelete(id);
 			// If the id is 0 or the record cannot be found, this is null, and a collection built
 			// from it is still passed to the hooks.
-			AdministratieInfo AdministratieInfo = this._Select(id);
+			CommonTypes.Entities.AdministratieInfo AdministratieInfo = this._Select(id);
 			this.PostUpdate(new AdministratieInfoCollection(AdministratieInfo), CommonTypes.Data.Action.Undelete);
 		}
 
@@ -313,10 +313,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// The entity is read before it is flagged, because once flagged it would no longer be
 			// returned by a normal select. This keeps a copy to pass to the hooks and the change
 			// event.
-			AdministratieInfo AdministratieInfo = this._Select(id);
-			this.PreUpdate(AdministratieInfo, CommonTypes.Data.Action.ReversibleDelete);
+			CommonTypes.Entities.AdministratieInfo AdministratieInfo = this._Select(id);
+			this.PreUpdate(AdministratieInfo, CommonTypes.Data.Action.Delete);
 			DeleteResult DelResult = DLTable.FlagDelete(id, deletedBy);
-			this.PostUpdate(new AdministratieInfoCollection(AdministratieInfo), CommonTypes.Data.Action.ReversibleDelete);
+			this.PostUpdate(new AdministratieInfoCollection(AdministratieInfo), CommonTypes.Data.Action.Delete);
 			return DelResult;
 		}
 
@@ -325,9 +325,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// The entities are loaded before flagging, for the same reason as the single-id
 			// delete.
 			AdministratieInfoCollection AdministratieInfos = this._Select(ids);
-			this.PreUpdate(AdministratieInfos, CommonTypes.Data.Action.ReversibleDelete);
+			this.PreUpdate(AdministratieInfos, CommonTypes.Data.Action.Delete);
 			DeleteResult DelResult = DLTable.FlagDelete(ids, deletedBy);
-			this.PostUpdate(AdministratieInfos, CommonTypes.Data.Action.ReversibleDelete);
+			this.PostUpdate(AdministratieInfos, CommonTypes.Data.Action.Delete);
 			return DelResult;
 		}
 
@@ -353,7 +353,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the AdministratieInfo entity</param>
 		/// <returns>TransactionResult containing # rows affected and resulting new keys</returns>
-		internal virtual TransactionResult _Insert(AdministratieInfo item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.AdministratieInfo item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 			// A duplicate is rejected before any hook runs, so PreUpdate, the insert and the
@@ -385,7 +385,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult tr = new TransactionResult();
 			AdministratieInfoCollection _items = new AdministratieInfoCollection();
-			foreach (AdministratieInfo item in items)
+			foreach (CommonTypes.Entities.AdministratieInfo item in items)
 			{
 				// Duplicates are dropped one by one rather than failing the whole batch, so the
 				// result can report success while some items were not inserted. For example, three
@@ -416,7 +416,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult tr = new TransactionResult();
 			AdministratieInfoCollection _items = new AdministratieInfoCollection();
-			foreach (AdministratieInfo item in items)
+			foreach (CommonTypes.Entities.AdministratieInfo item in items)
 			{
 				if (!IsDuplicate(item))
 					_items.Add(item);
@@ -441,7 +441,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the AdministratieInfo entity</param>
 		/// <returns>TransactionReult containing # rows affected</returns>
-		internal virtual TransactionResult _Update(AdministratieInfo item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.AdministratieInfo item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 			if (!IsDuplicate(item))
@@ -470,39 +470,39 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				case "id":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_ID, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "naam":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_NAAM, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Naam, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "type":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_TYPE, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Type, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "dbnaam":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_DBNAAM, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.DBNaam, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "dbserver":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_DBSERVER, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.DBServer, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "username":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_USERNAME, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.UserName, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "password":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_PASSWORD, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Password, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "deleted":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_DELETED, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Deleted, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 				case "lastfqpath":
 				{
-					return new ClauseCollection(new Clause(ClauseEntity.ADMINISTRATIEINFO_LASTFQPATH, new StringCollection(value), (cmt == ClauseMatchType.NA ? ClauseMatchType.EXACT : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.LastFQPath, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt)));
 				}
 			}
 			// Any field name that is not listed returns null instead of an empty collection, so
@@ -517,7 +517,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">Unique idetifier</param>
 		/// <returns>An AdministratieInfo entity</returns>
-		public AdministratieInfo SelectDeleted(int id)
+		public CommonTypes.Entities.AdministratieInfo SelectDeleted(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -529,7 +529,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">Unique idetifier</param>
 		/// <returns>An AdministratieInfo entity</returns>
-		public virtual AdministratieInfo Select(int id)
+		public virtual CommonTypes.Entities.AdministratieInfo Select(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -630,7 +630,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the AdministratieInfo entity</param>
 		/// <returns>TransactionResult containing # rows affected and resulting new keys</returns>
-		public TransactionResult Insert(AdministratieInfo item)
+		public TransactionResult Insert(CommonTypes.Entities.AdministratieInfo item)
 		{
 			// The public overload always passes keepCM as false. Only derived classes can choose
 			// another value through the protected overload.
@@ -641,7 +641,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the AdministratieInfo entity</param>
 		/// <returns>TransactionResult containing # rows affected and resulting new keys</returns>
-		protected TransactionResult Insert(AdministratieInfo item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.AdministratieInfo item, bool keepCM)
 		{
 			// Without create rights this returns a failed result with zero rows, and the duplicate
 			// check is never run.
@@ -675,7 +675,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the AdministratieInfo entity</param>
 		/// <returns>TransactionReult containing # rows affected</returns>
-		public TransactionResult Update(AdministratieInfo item)
+		public TransactionResult Update(CommonTypes.Entities.AdministratieInfo item)
 		{
 			return Update(item, false);
 		}
@@ -684,7 +684,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the AdministratieInfo entity</param>
 		/// <returns>TransactionReult containing # rows affected</returns>
-		public TransactionResult Update(AdministratieInfo item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.AdministratieInfo item, bool keepCM)
 		{
 			// Updates need write rights ("w"), which are checked separately from create rights
 			// ("c").
@@ -721,16 +721,16 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Create an empty AdministratieInfo entity
 		/// </summary>
 		/// <returns>An initialized AdministratieInfo entity</returns>
-		public virtual AdministratieInfo CreateEmptyItem()
+		public virtual CommonTypes.Entities.AdministratieInfo CreateEmptyItem()
 		{
-			return new AdministratieInfo();
+			return new CommonTypes.Entities.AdministratieInfo();
 		}
 
 		/// <summary>
 		/// Add an item to the cache maintained by the BusinessLayer.
 		/// </summary>
 		/// <param name="item">The AdministratieInfo entity to add</param>
-		internal virtual void AddToCache(AdministratieInfo item)
+		internal virtual void AddToCache(CommonTypes.Entities.AdministratieInfo item)
 		{
 		}
 
@@ -742,7 +742,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// Each item goes through the single-item overload, so a derived class only needs to
 			// override that one to change caching.
-			foreach (AdministratieInfo item in items)
+			foreach (CommonTypes.Entities.AdministratieInfo item in items)
 				this.AddToCache(item);
 		}
 
@@ -752,7 +752,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="items">Reference to the items selected.</param>
 		internal virtual void PostSelect(AdministratieInfoCollection items)
 		{
-			foreach (AdministratieInfo item in items)
+			foreach (CommonTypes.Entities.AdministratieInfo item in items)
 				this.PostSelect(item);
 		}
 
@@ -760,7 +760,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Perform actions after the select of the item.
 		/// </summary>
 		/// <param name="item">Reference to the item selected.</param>
-		internal virtual void PostSelect(AdministratieInfo item)
+		internal virtual void PostSelect(CommonTypes.Entities.AdministratieInfo item)
 		{
 		}
 
@@ -768,7 +768,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Perform actions before an update of an item
 		/// </summary>
 		/// <param name="item">Reference to the item selected.</param>
-		internal virtual void PreUpdate(AdministratieInfo item, CommonTypes.Data.Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.AdministratieInfo item, CommonTypes.Data.Action action)
 		{
 		}
 
@@ -778,7 +778,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="items">Reference to the items selected.</param>
 		internal virtual void PreUpdate(AdministratieInfoCollection items, CommonTypes.Data.Action action)
 		{
-			foreach (AdministratieInfo item in items)
+			foreach (CommonTypes.Entities.AdministratieInfo item in items)
 				this.PreUpdate(item, action);
 		}
 
@@ -801,7 +801,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// The per-item hooks run before listeners are notified, so the item state is final by
 			// the time the event fires.
-			foreach (AdministratieInfo item in items)
+			foreach (CommonTypes.Entities.AdministratieInfo item in items)
 				this.PostUpdate(item, action);
 			this.OnAdministratieInfoChanged(action, items);
 		}
@@ -811,7 +811,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">Reference to the item selected.</param>
 		/// <param name="action">Action peformed on the record</param>
-		internal virtual void PostUpdate(AdministratieInfo item, CommonTypes.Data.Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.AdministratieInfo item, CommonTypes.Data.Action action)
 		{
 		}
 
@@ -822,7 +822,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 		}
 
-		internal virtual void SetValue(AdministratieInfo item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.AdministratieInfo item, string key, object value, string valuta)
 		{
 			// Keys that are not listed, including "id", are ignored, so SetValue never changes an
 			// item's id.

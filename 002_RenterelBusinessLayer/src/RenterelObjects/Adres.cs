@@ -17,8 +17,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal void Cleanup()
 		{
 			// Both debtor and creditor addresses are cleared.
-			DLTable.ClearType(AdresType.Debiteur);
-			DLTable.ClearType(AdresType.Crediteur);
+			DLTable.ClearType((int)AdresType.Debiteur);
+			DLTable.ClearType((int)AdresType.Crediteur);
 		}
 
 		public override bool CanImport()
@@ -30,8 +30,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			//check if there are any adressen
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.Gt));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Eq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.System, 0, ClauseMatchType.Equals));
 
 			if (Select(q, 1).Count > 0)
 				return true;
@@ -108,9 +108,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal void Undelete(int id)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, id, ClauseMatchType.Eq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, id, ClauseMatchType.Equals));
 			// Only a deleted record with this id matches, and rows with ID 0 or lower are skipped.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 1, ClauseMatchType.Eq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.System, 1, ClauseMatchType.Equals));
 
 			AdresCollection adressen = Select(q);
 			foreach (AdresEntity adres in adressen)

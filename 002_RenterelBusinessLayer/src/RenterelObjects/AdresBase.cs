@@ -19,7 +19,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
 
     protected AdresTable DLTable;
 
-    abstract public bool IsDuplicate(Adres item);
+    abstract public bool IsDuplicate(CommonTypes.Entities.Adres item);
 
     internal AdresBase(Administratie blRoot, AdresTable dlTable) : base(blRoot) {
       this.DLTable = dlTable;
@@ -30,7 +30,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
     /// <summary>Event that is raised when Adres changes.</summary>
     public event AdresChangedHandler AdresChanged;
 
-    protected void OnAdresChanged(CommonTypes.Data.Action action, Adres item) {
+    protected void OnAdresChanged(CommonTypes.Data.Action action, CommonTypes.Entities.Adres item) {
       AdresCollection items = new AdresCollection();
       items.Add(item);
       OnAdresChanged(action, items);
@@ -53,11 +53,11 @@ namespace Renterel.BusinessLayer.RenterelObjects {
     }
 
     /// <summary>Process a database event and raise the appropriate Changed event for this BL object.</summary>
-    public virtual void HandleDBEvent(DatabaseEvent de) {
-      CommonTypes.Data.Action action = CommonTypes.Data.Action.UpdateFile;
+    public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de) {
+      CommonTypes.Data.Action action = CommonTypes.Data.Action.none;
       // The event code is split on underscores and only its second part picks the action, so
       // "adres_delete" style codes map through TranslateAction; a code with no underscore keeps
-      // UpdateFile, which no case below handles, so nothing is raised.
+      // none, which no case below handles, so nothing is raised.
       string[] parts = de.EventCode.Split("_".ToCharArray());
       if (parts.Length > 1) {
         action = TranslateAction(parts[1]);
@@ -81,12 +81,12 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       }
     }
 
-    virtual protected Adres FindInCache(int id) {
+    virtual protected CommonTypes.Entities.Adres FindInCache(int id) {
       return null;
     }
 
-    virtual internal Adres _Select(int id) {
-      Adres item = null;
+    virtual internal CommonTypes.Entities.Adres _Select(int id) {
+      CommonTypes.Entities.Adres item = null;
       // Id 0 returns null without touching cache or table.
       if (id == 0) {
         return item;
@@ -106,8 +106,8 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       return item;
     }
 
-    virtual internal Adres _SelectDeleted(int id) {
-      Adres item = null;
+    virtual internal CommonTypes.Entities.Adres _SelectDeleted(int id) {
+      CommonTypes.Entities.Adres item = null;
       if (id == 0) {
         return item;
       }
@@ -125,7 +125,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
         return items;
       }
       IntCollection idsToSelect = new IntCollection();
-      Adres item;
+      CommonTypes.Entities.Adres item;
       // Ids found in the cache are added first and the rest after the table read, so the result
       // order may differ from the order of ids.
       foreach (int id in ids) {
@@ -205,14 +205,14 @@ namespace Renterel.BusinessLayer.RenterelObjects {
 
     virtual internal void _Undelete(int id) {
       DLTable.Undelete(id);
-      Adres item = _Select(id);
+      CommonTypes.Entities.Adres item = _Select(id);
       PostUpdate(new AdresCollection(item), CommonTypes.Data.Action.Undelete);
     }
 
     virtual internal DeleteResult _Delete(int id, DeletedBy deletedBy) {
       // The item is read before it is flagged, since a flagged row may no longer come back from
       // the normal select; PreUpdate and PostUpdate both use this pre-delete copy.
-      Adres item = _Select(id);
+      CommonTypes.Entities.Adres item = _Select(id);
       PreUpdate(item, CommonTypes.Data.Action.Delete);
       // FlagDelete marks the row rather than removing it, which is why Undelete can restore it;
       // Purge is the path that removes rows.
@@ -236,7 +236,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       return _Delete(ids, deletedBy);
     }
 
-    virtual internal TransactionResult _Insert(Adres item, bool keepCM) {
+    virtual internal TransactionResult _Insert(CommonTypes.Entities.Adres item, bool keepCM) {
       TransactionResult result = new TransactionResult();
       // A duplicate is refused before PreUpdate, so no hooks run, no event is added and no change
       // notification is raised.
@@ -261,7 +261,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       // Only items that pass the duplicate check are written; if every item is a duplicate, no
       // write happens and Success is false.
       AdresCollection items_asString = new AdresCollection();
-      foreach (Adres item in items) {
+      foreach (CommonTypes.Entities.Adres item in items) {
         if (!IsDuplicate(item)) {
           items_asString.Add(item);
         }
@@ -280,7 +280,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
     virtual internal TransactionResult _Update(AdresCollection items, bool keepCM) {
       TransactionResult result = new TransactionResult();
       AdresCollection items_asString = new AdresCollection();
-      foreach (Adres item in items) {
+      foreach (CommonTypes.Entities.Adres item in items) {
         // Duplicates are dropped silently per item; the result does not say which ones were
         // skipped.
         if (!IsDuplicate(item)) {
@@ -300,7 +300,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       return result;
     }
 
-    virtual internal TransactionResult _Update(Adres item, bool keepCM) {
+    virtual internal TransactionResult _Update(CommonTypes.Entities.Adres item, bool keepCM) {
       TransactionResult result = new TransactionResult();
       if (IsDuplicate(item)) {
         result.Success = false;
@@ -318,47 +318,47 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       switch(name) {
         case "id" :
           // A match type of None falls back to Equals; every field uses the same rule.
-          return new ClauseCollection(new Clause(ClauseEntity.AdresAdresID, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "naam1" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresNaam1, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Naam1, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "naam2" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresNaam2, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Naam2, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "adres" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresAdres, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Adres, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "postcode" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresPostcode, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Postcode, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "plaats" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresPlaats, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Plaats, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "staat" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresStaat, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Staat, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "land" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresLand, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Land, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "tel" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresTel, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Tel, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "fax" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresFax, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Fax, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "mail" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresMail, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Mail, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "format" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresFormat, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Format, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "deleted" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresDeleted, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.System, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         case "type" :
-          return new ClauseCollection(new Clause(ClauseEntity.AdresType, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+          return new ClauseCollection(new Clause(ClauseEntity.Type, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
         // Unknown filter names give null so the caller can treat them as not handled here.
         default :
           return null;
       }
     }
 
-    public Adres SelectDeleted(int id) {
+    public CommonTypes.Entities.Adres SelectDeleted(int id) {
       if (!this._GetAccess(Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityModule, Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityItem, true, "r")) {
         return null;
       }
       return _SelectDeleted(id);
     }
 
-    virtual public Adres Select(int id) {
+    virtual public CommonTypes.Entities.Adres Select(int id) {
       if (!this._GetAccess(Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityModule, Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityItem, true, "r")) {
         return null;
       }
@@ -416,11 +416,11 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       return _Delete(id, deletedBy);
     }
 
-    public TransactionResult Insert(Adres item) {
+    public TransactionResult Insert(CommonTypes.Entities.Adres item) {
       return this.Insert(item, false);
     }
 
-    protected TransactionResult Insert(Adres item, bool keepCM) {
+    protected TransactionResult Insert(CommonTypes.Entities.Adres item, bool keepCM) {
       if (!this._GetAccess(Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityModule, Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityItem, true, "c")) {
         // A refused create right gives a failed result with zero id and count and an empty
         // timespan, without running the duplicate check.
@@ -440,11 +440,11 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       return _Insert(items, keepCM);
     }
 
-    public TransactionResult Update(Adres item) {
+    public TransactionResult Update(CommonTypes.Entities.Adres item) {
       return this.Update(item, false);
     }
 
-    public TransactionResult Update(Adres item, bool keepCM) {
+    public TransactionResult Update(CommonTypes.Entities.Adres item, bool keepCM) {
       if (!this._GetAccess(Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityModule, Renterel.BusinessLayer.RenterelObjects.AdresBase.SecurityItem, true, "w")) {
         return new TransactionResult(false, 0, 0, new TimeSpan(0L));
       }
@@ -462,33 +462,33 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       return _Update(items, keepCM);
     }
 
-    virtual public Adres CreateEmptyItem() {
-      return new Adres();
+    virtual public CommonTypes.Entities.Adres CreateEmptyItem() {
+      return new CommonTypes.Entities.Adres();
     }
 
-    virtual internal void AddToCache(Adres item) {
+    virtual internal void AddToCache(CommonTypes.Entities.Adres item) {
     }
 
     virtual internal void AddToCache(AdresCollection items) {
-      foreach (Adres item in items) {
+      foreach (CommonTypes.Entities.Adres item in items) {
         AddToCache(item);
       }
     }
 
     virtual internal void PostSelect(AdresCollection items) {
-      foreach (Adres item in items) {
+      foreach (CommonTypes.Entities.Adres item in items) {
         PostSelect(item);
       }
    }
 
-    virtual internal void PostSelect(Adres item) {
+    virtual internal void PostSelect(CommonTypes.Entities.Adres item) {
     }
 
-    virtual internal void PreUpdate(Adres item, CommonTypes.Data.Action action) {
+    virtual internal void PreUpdate(CommonTypes.Entities.Adres item, CommonTypes.Data.Action action) {
     }
 
     virtual internal void PreUpdate(AdresCollection items, CommonTypes.Data.Action action) {
-      foreach (Adres item in items) {
+      foreach (CommonTypes.Entities.Adres item in items) {
         PreUpdate(item, action);
       }
     }
@@ -500,7 +500,7 @@ namespace Renterel.BusinessLayer.RenterelObjects {
     }
 
     virtual internal void PostUpdate(AdresCollection items, CommonTypes.Data.Action action) {
-      foreach (Adres item in items) {
+      foreach (CommonTypes.Entities.Adres item in items) {
         PostUpdate(item, action);
       }
       // The change is first recorded as an "adres_" event with the ids, which is the form
@@ -509,13 +509,13 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       this.OnAdresChanged(action, items);
     }
 
-    virtual internal void PostUpdate(Adres item, CommonTypes.Data.Action action) {
+    virtual internal void PostUpdate(CommonTypes.Entities.Adres item, CommonTypes.Data.Action action) {
     }
 
     virtual public void Init() {}
     
 
-    virtual internal void SetValue(Adres item, string key, object value, string valuta) {
+    virtual internal void SetValue(CommonTypes.Entities.Adres item, string key, object value, string valuta) {
       // Unknown keys, including "id", are ignored, so the id cannot be set this way.
       switch(key) {
         case "naam1" :

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MelriNor;
 using MelriNor.Data;
 using CommonTypes.Entities;
-using Renterel.DataLayer.DataAccess;
 using Renterel.DataLayer.Tables;
 using CommonTypes.Clauses;
 using CommonTypes.Data;
@@ -38,8 +37,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		    Query query = new Query();
 			// ID 0 and protected records are excluded; importing is possible when at least one
 			// regular article exists.
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelID, 0, ClauseMatchType.NotEqual));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelProtectedID, 0, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.NotEqual));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             
             if (_SelectID(query, 1).Count > 0)
 				return true;
@@ -166,8 +165,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public ArtikelCollection LoadAll(List<OrderBy> obs)
 		{
 			Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelID, 0, ClauseMatchType.NotEqual));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelProtectedID, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.NotEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
             if (obs == null)
             {
@@ -209,7 +208,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			DLTable.UpdateVoorraad(artikelnummer, opFactuur);
 
 			ArtikelCollection items = DLTable.Select(new StringCollection(artikelnummer));
-			PostUpdate(items, Action.Modify);
+			PostUpdate(items, Action.Update);
 		}
 
 		internal void RemoveFromCache(IntCollection ids)
@@ -242,10 +241,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			Query q = new Query();
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelNummer, item.Nummer, ClauseMatchType.Equals));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelProtectedID, 0, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// The article's own record is excluded so that saving an existing article does not
 			// match itself.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelID, item.ID, ClauseMatchType.NotEqualInt));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));
 
 			if (_SelectID(q, 1).Count > 0)
 				return true;
@@ -283,7 +282,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // cache is searched by number. The stale entry is dropped so the next Select reloads
             // it from the database.
             int i = -1;
-            if (action == Action.Modify || item.Nummer == null)
+            if (action == Action.Update || item.Nummer == null)
                 i = Cache.FindIndex(item.ID);
             else
                 i = Cache.BinaryFindIndex(ArtikelCollection.BFD_Nummer, item.Nummer);
@@ -355,7 +354,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				return;
 
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelProtectedID, 0, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			q.Clauses.InnerClauses.Add(clauses);
 
 			ArtikelCollection result = Select(q);
@@ -434,7 +433,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				{
 					Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Artikel valuta bijwerken... ");
 					Query query = new Query();
-                    query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelID, 0, ClauseMatchType.NotEqual));
+                    query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.NotEqual));
                     // All non-zero IDs are read here, protected articles included, up to a limit
                     // of 99999 records.
                     ArtikelCollection list = _Select(query, 99999);
@@ -484,10 +483,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void Undelete(int id)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelID, id));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, id));
 			// Only records with protected ID 1 are selected, so articles that are not deleted are
 			// never undeleted here.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelProtectedID, 1));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 1));
             foreach (CommonTypes.Entities.Artikel item in Select(q))
 			{
 				if (item.ID > 0)
@@ -527,10 +526,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			else
 				fields.ClauseType = ClauseCombinationType.Or;
 			fields.InnerClause.Add(new Clause(ClauseEntity.ArtikelNummer, filterInput, ClauseMatchType.Contains));
-			fields.InnerClause.Add(new Clause(ClauseEntity.ArtikelOmschrijving, filterInput, ClauseMatchType.Contains));
-			fields.InnerClause.Add(new Clause(ClauseEntity.ArtikelLeverancier, filterInput, ClauseMatchType.Contains));
-			fields.InnerClause.Add(new Clause(ClauseEntity.ArtikelExtra8, filterInput, ClauseMatchType.Contains));
-            clauses.InnerClause.Add(new Clause(ClauseEntity.ArtikelID, 0, ClauseMatchType.NotEqual));
+			fields.InnerClause.Add(new Clause(ClauseEntity.Omschrijving, filterInput, ClauseMatchType.Contains));
+			fields.InnerClause.Add(new Clause(ClauseEntity.Leverancier, filterInput, ClauseMatchType.Contains));
+			fields.InnerClause.Add(new Clause(ClauseEntity.Extra8, filterInput, ClauseMatchType.Contains));
+            clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.NotEqual));
 			clauses.InnerClauses.Add(fields);
 			return clauses;
 		}
@@ -555,17 +554,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		public void VerwerkInkoopFactuur(int factuurId)
 		{
-			Factuur factuur = Administratie.Facturen.Select(factuurId);
-			if ((factuur != null) && (factuur.Type == FactuurType.Inkoop) && (factuur.Regels.Count > 0))
+			CommonTypes.Entities.Factuur factuur = Administratie.Facturen.Select(factuurId);
+			if ((factuur != null) && (factuur.Type == CommonTypes.FactuurType.Inkoop) && (factuur.Regels.Count > 0))
 			{
-				foreach (FactuurRegel factuurRegel in factuur.Regels)
+				foreach (CommonTypes.Entities.FactuurRegel factuurRegel in factuur.Regels)
 				{
-                    if (factuurRegel.Type == FactuurRegel.RegelType.Artikel)
+                    if (factuurRegel.Type == (int)CommonTypes.FactuurRegelType.Artikel)
                     {
                         CommonTypes.Entities.Artikel artikel = Select(factuurRegel.ArtikelNummer);
                         if (artikel != null)
                         {
-							BTWGroep groep = null;
+							CommonTypes.Entities.BTWGroep groep = null;
 							if(artikel.OmzetKaart != null && artikel.OmzetKaart.BTWGroep != null)
 								groep = Administratie.BTWGroep.BTWGroepen.FindCode(artikel.OmzetKaart.BTWGroep.Code.ToString());
 							decimal percentage = 0;
@@ -633,7 +632,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             try
             {
                 if (Cache != null)
-                    return Cache.BinaryFind(id);
+                    return (CommonTypes.Entities.Artikel)Cache.BinaryFind(id);
             }
             catch (Exception)
             { }

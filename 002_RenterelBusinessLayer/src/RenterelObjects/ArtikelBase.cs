@@ -42,7 +42,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Wraps a single item in a collection, so handlers always get a collection.
 		/// </summary>
-		protected void OnArtikelChanged(Action action, Artikel item)
+		protected void OnArtikelChanged(Action action, CommonTypes.Entities.Artikel item)
 		{
 			CommonTypes.Entities.ArtikelCollection coll = new CommonTypes.Entities.ArtikelCollection();
 			coll.Add(item);
@@ -56,18 +56,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		public void Reload()
 		{
-			// Action.All with an empty collection tells listeners to reload everything rather than
+			// Action.Reload with an empty collection tells listeners to reload everything rather than
 			// specific items.
-			OnArtikelChanged(Action.All, new ArtikelCollection());
+			OnArtikelChanged(Action.Reload, new ArtikelCollection());
 		}
 
 		/// <summary>
 		/// This method raises an ArtikelChanged event when a DatabaseEvent fires.
 		/// </summary>
 		/// <param name="de">The DatabaseEvent Event object</param>
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
-			Action action = Action.None;
+			Action action = Action.none;
 			// The event code is split on underscores, and the second part is read as the action
 			// name. This matches the "artikel_" + action codes written by PostUpdate.
 			string[] parts = de.EventCode.Split("_".ToCharArray());
@@ -113,25 +113,25 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		#region Implementation
 
 		#region Validation methods
-		public abstract bool IsDuplicate(Artikel item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.Artikel item);
 		#endregion
 
 		#region Cache methods
 		/// <summary>
 		/// Override this method to implement caching on the tier level
 		/// </summary>
-		protected virtual Artikel FindInCache(int id)
+		protected virtual CommonTypes.Entities.Artikel FindInCache(int id)
 		{
 			return null;
 		}
 
-		internal virtual void AddToCache(Artikel item)
+		internal virtual void AddToCache(CommonTypes.Entities.Artikel item)
 		{
 		}
 		
 		internal virtual void AddToCache(ArtikelCollection items)
 		{
-			foreach (Artikel item in items)
+			foreach (CommonTypes.Entities.Artikel item in items)
 			{
 				AddToCache(item);
 			}
@@ -141,23 +141,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		#region PostSelect and PreUpdate methods
 		internal virtual void PostSelect(ArtikelCollection items)
 		{
-			foreach (Artikel item in items)
+			foreach (CommonTypes.Entities.Artikel item in items)
 			{
 				this.PostSelect(item);
 			}
 		}
 		
-		internal virtual void PostSelect(Artikel item)
+		internal virtual void PostSelect(CommonTypes.Entities.Artikel item)
 		{
 		}
 
-		internal virtual void PreUpdate(Artikel item, Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.Artikel item, Action action)
 		{
 		}
 
 		internal virtual void PreUpdate(ArtikelCollection items, Action action)
 		{
-			foreach (Artikel item in items)
+			foreach (CommonTypes.Entities.Artikel item in items)
 			{
 				this.PreUpdate(item, action);
 			}
@@ -174,7 +174,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal virtual void PostUpdate(ArtikelCollection items, Action action)
 		{
-			foreach (Artikel item in items)
+			foreach (CommonTypes.Entities.Artikel item in items)
 			{
 				this.PostUpdate(item, action);
 			}
@@ -189,7 +189,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			this.OnArtikelChanged(action, items);
 		}
 
-		internal virtual void PostUpdate(Artikel item, Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.Artikel item, Action action)
 		{
 		}
 		#endregion
@@ -208,9 +208,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Internal use only. Select one item by ID
 		/// </summary>
-		internal virtual Artikel _Select(int id)
+		internal virtual CommonTypes.Entities.Artikel _Select(int id)
 		{
-			Artikel ret = null;
+			CommonTypes.Entities.Artikel ret = null;
 
 			// ID 0 never reaches the cache or the database; callers get null.
 			if (id == 0)
@@ -247,9 +247,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Internal use only. Select one item.
 		/// Will get the item from the database even if it is deleted
 		/// </summary>
-		internal virtual Artikel _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.Artikel _SelectDeleted(int id)
 		{
-			Artikel ret = null;
+			CommonTypes.Entities.Artikel ret = null;
 
 			// ID 0 returns null without a query. Deleted rows are included, and the cache is
 			// neither read nor filled.
@@ -285,7 +285,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			foreach(int id in ids)
 			{
-				Artikel item = FindInCache(id);
+				CommonTypes.Entities.Artikel item = FindInCache(id);
 				
 				if (item != null)
 				{
@@ -440,7 +440,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// The undelete must come before _Select, or _Select finds no item.
 			this.DLTable.Undelete(id);
 
-			Artikel item = _Select(id);
+			CommonTypes.Entities.Artikel item = _Select(id);
 			ArtikelCollection items = new ArtikelCollection(item);
 			PostUpdate(items, Action.Undelete);
 		}
@@ -452,7 +452,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// The item is selected before it is flagged. Once flagged, _Select would no longer
 			// return it, so PreUpdate and the change event would get nothing.
-			Artikel item = _Select(id);
+			CommonTypes.Entities.Artikel item = _Select(id);
 			
 			PreUpdate(item, Action.Delete);
 			DeleteResult ret = this.DLTable.FlagDelete(id, deletedBy);
@@ -494,7 +494,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Internal use only. Insert one Artikel into the database.
 		/// </summary>
-		internal virtual TransactionResult _Insert(Artikel item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.Artikel item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 
@@ -534,7 +534,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			// Duplicates are dropped silently. The insert goes ahead for the rest, and the result
 			// does not say which items were skipped.
-			foreach (Artikel item in items)
+			foreach (CommonTypes.Entities.Artikel item in items)
 			{
 				if (IsDuplicate(item) == false)
 				{
@@ -567,7 +567,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			// Duplicates are filtered as with inserts. Only the remaining items go through
 			// PreUpdate and the database update.
-			foreach (Artikel item in items)
+			foreach (CommonTypes.Entities.Artikel item in items)
 			{
 				if (IsDuplicate(item) == false)
 				{
@@ -591,7 +591,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return ret;
 		}
 		
-		internal virtual TransactionResult _Update(Artikel item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.Artikel item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 
@@ -631,85 +631,85 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// Each filter name maps to one clause on the matching ClauseEntity. The value is
 				// passed as a single-element string collection.
 				case "id":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelID, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), matchType));
 					
 				case "nummer":
 					return new ClauseCollection(new Clause(ClauseEntity.ArtikelNummer, new StringCollection(value), matchType));
 					
 				case "sortnumeriek":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelSortNumeriek, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.SortNumeriek, new StringCollection(value), matchType));
 					
 				case "omschrijving":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelOmschrijving, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Omschrijving, new StringCollection(value), matchType));
 					
 				case "verkoopprijs":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelVerkoopPrijs, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.VerkoopPrijs, new StringCollection(value), matchType));
 					
 				case "korting":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelKorting, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Korting, new StringCollection(value), matchType));
 					
 				case "eenheid":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelEenheid, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Eenheid, new StringCollection(value), matchType));
 					
 				case "omzetkaartnr":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelOmzetKaartNr, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.OmzetKaartNr, new StringCollection(value), matchType));
 					
 				case "btwinclusief":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelBTWInclusief, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.BTWInclusief, new StringCollection(value), matchType));
 					
 				case "voorraad":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelVoorraad, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Voorraad, new StringCollection(value), matchType));
 					
 				case "inkoopprijs":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelInkoopPrijs, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.InkoopPrijs, new StringCollection(value), matchType));
 					
 				case "minvoorraad":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelMinVoorraad, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.MinVoorraad, new StringCollection(value), matchType));
 					
 				case "bestelaantal":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelBestelAantal, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.BestelAantal, new StringCollection(value), matchType));
 					
 				case "leverancier":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelLeverancier, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Leverancier, new StringCollection(value), matchType));
 					
 				case "zoekcode":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelZoekCode, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.ZoekCode, new StringCollection(value), matchType));
 					
 				case "deleted":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelDeleted, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Deleted, new StringCollection(value), matchType));
 					
 				case "memo":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelMemo, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Memo, new StringCollection(value), matchType));
 					
 				case "extra1":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra1, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra1, new StringCollection(value), matchType));
 					
 				case "extra2":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra2, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra2, new StringCollection(value), matchType));
 					
 				case "extra3":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra3, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra3, new StringCollection(value), matchType));
 					
 				case "extra4":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra4, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra4, new StringCollection(value), matchType));
 					
 				case "extra5":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra5, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra5, new StringCollection(value), matchType));
 					
 				case "extra6":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra6, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra6, new StringCollection(value), matchType));
 					
 				case "extra7":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra7, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra7, new StringCollection(value), matchType));
 					
 				case "extra8":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra8, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra8, new StringCollection(value), matchType));
 					
 				case "extra9":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra9, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra9, new StringCollection(value), matchType));
 					
 				case "extra10":
-					return new ClauseCollection(new Clause(ClauseEntity.ArtikelExtra10, new StringCollection(value), matchType));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra10, new StringCollection(value), matchType));
 						
 				// Unknown filter names return null rather than an empty collection. Callers must
 				// be able to handle null.
@@ -724,7 +724,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Select one item by ID from the database. Will get deleted items as well.
 		/// </summary>
-		public Artikel SelectDeleted(int id)
+		public CommonTypes.Entities.Artikel SelectDeleted(int id)
 		{
 			if(!this._GetAccess(SecurityModule, SecurityItem, true, "r"))
 			{
@@ -737,7 +737,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Select one item by ID from the database.
 		/// </summary>
-		public virtual Artikel Select(int id)
+		public virtual CommonTypes.Entities.Artikel Select(int id)
 		{
 			if(!this._GetAccess(SecurityModule, SecurityItem, true, "r"))
 			{
@@ -850,7 +850,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Insert one Artikel into the database.
 		/// </summary>
-		public TransactionResult Insert(Artikel item)
+		public TransactionResult Insert(CommonTypes.Entities.Artikel item)
 		{
 			// keepCM defaults to false, so the CM_ fields do not keep supplied values unless this
 			// is asked for.
@@ -861,7 +861,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Insert one Artikel into the database.
 		/// keepCM indicates whether the CM_ fields should hold the supplied value.
 		/// </summary>
-		protected TransactionResult Insert(Artikel item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.Artikel item, bool keepCM)
 		{
 			if(!this._GetAccess(SecurityModule, SecurityItem, true, "c"))
 			{
@@ -900,7 +900,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Update one Artikel in the database
 		/// </summary>
-		public TransactionResult Update(Artikel item)
+		public TransactionResult Update(CommonTypes.Entities.Artikel item)
 		{
 			return Update(item, false);
 		}
@@ -909,7 +909,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Update one Artikel in the database
 		/// keepCM indicates whether the CM_ fields should hold the supplied value.
 		/// </summary>
-		public TransactionResult Update(Artikel item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.Artikel item, bool keepCM)
 		{
 			// Updates need the "w" right, inserts "c", deletes and purges "d", and selects "r".
 			if(!this._GetAccess(SecurityModule, SecurityItem, true, "w"))
@@ -948,16 +948,16 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Create an empty Artikel.
 		/// </summary>
 		/// <returns>The new Artikel.</returns>
-		public virtual Artikel CreateEmptyItem()
+		public virtual CommonTypes.Entities.Artikel CreateEmptyItem()
 		{
 			// The returned item is not stored. It only becomes a record through Insert.
-			return new Artikel();
+			return new CommonTypes.Entities.Artikel();
 		}
 
 		/// <summary>
 		/// Internal use only.
 		/// </summary>
-		internal virtual void SetValue(Artikel item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.Artikel item, string key, object value, string valuta)
 		{
 			// Keys are matched case-sensitively against lower-case names. An unknown key leaves
 			// the item unchanged.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Renterel.DataLayer.Record;
 using Renterel.DataLayer.Tables;
 using CommonTypes;
 using CommonTypes.Clauses;
@@ -261,7 +260,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (vatgroup != null)
 			{
 				Query query = new Query();
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.VATCode, vatgroup.Code.Value));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.BTWCode, vatgroup.Code.Value));
 				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0));
 
 				RekeningkaartCollection items = Administratie.Rekeningschema._Select(query);
@@ -392,7 +391,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Query query = new Query();
 			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0));
 			// Only non-deleted accounts with TypeCode 9 are checked.
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.TypeCode, 9));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.RekType, 9));
 
 			RekeningkaartCollection rekeningkaarten = Administratie.Rekeningschema._Select(query);
 			foreach (B36 btwCode in btwCodes)
@@ -435,7 +434,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			Query query = new Query();
 			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.TypeCode, 9));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.RekType, 9));
 
 			RekeningkaartCollection rekeningkaarten = Administratie.Rekeningschema._Select(query);
 			foreach (B36 btwCode in btwCodes)

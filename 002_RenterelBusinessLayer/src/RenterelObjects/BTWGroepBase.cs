@@ -20,7 +20,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		}
 		public delegate void BTWGroepChangedHandler(Action action, BTWGroepCollection items);
 		public event BTWGroepChangedHandler BTWGroepChanged;
-		protected void OnBTWGroepChanged(Action action, BTWGroep item)
+		protected void OnBTWGroepChanged(Action action, CommonTypes.Entities.BTWGroep item)
 		{
 			BTWGroepCollection items = new BTWGroepCollection();
 			items.Add(item);
@@ -33,11 +33,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		}
 		public void Reload()
 		{
-			this.OnBTWGroepChanged(CommonTypes.Data.Action.Read, new BTWGroepCollection());
+			this.OnBTWGroepChanged(CommonTypes.Data.Action.Reload, new BTWGroepCollection());
 		}
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
-			CommonTypes.Data.Action a = CommonTypes.Data.Action.All;
+			CommonTypes.Data.Action a = CommonTypes.Data.Action.none;
 			string[] values = de.EventCode.Split("_".ToCharArray());
 			if (values.Length > 0) a = TranslateAction(values[1]);
 			switch (a)
@@ -54,13 +54,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					break;
 			}
 		}
-		protected virtual BTWGroep FindInCache(int id)
+		protected virtual CommonTypes.Entities.BTWGroep FindInCache(int id)
 		{
 			return null;
 		}
-		internal virtual BTWGroep _Select(int id)
+		internal virtual CommonTypes.Entities.BTWGroep _Select(int id)
 		{
-			BTWGroep item = null;
+			CommonTypes.Entities.BTWGroep item = null;
 			if (id == 0)
 				return item;
 			item = FindInCache(id);
@@ -74,9 +74,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				this.PostSelect(item);
 			return item;
 		}
-		internal virtual BTWGroep _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.BTWGroep _SelectDeleted(int id)
 		{
-			BTWGroep item = null;
+			CommonTypes.Entities.BTWGroep item = null;
 			if (id == 0)
 				return item;
 			item = DLTable.Select(id, true);
@@ -92,7 +92,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			IntCollection missingIDs = new IntCollection();
 			foreach (int id in ids)
 			{
-				BTWGroep item = FindInCache(id);
+				CommonTypes.Entities.BTWGroep item = FindInCache(id);
 				if (item != null)
 					items.Add(item);
 				else
@@ -156,12 +156,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal virtual void _Undelete(int id)
 		{
 			this.DLTable.Undelete(id);
-			BTWGroep item = this._Select(id);
+			CommonTypes.Entities.BTWGroep item = this._Select(id);
 			this.PostUpdate(new BTWGroepCollection(item), Action.Undelete);
 		}
 		internal virtual DeleteResult _Delete(int id, DeletedBy deletedBy)
 		{
-			BTWGroep item = this._Select(id);
+			CommonTypes.Entities.BTWGroep item = this._Select(id);
 			this.PreUpdate(item, Action.Delete);
 			var result = this.DLTable.FlagDelete(id, deletedBy);
 			this.PostUpdate(new BTWGroepCollection(item), Action.Delete);
@@ -181,7 +181,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				return new DeleteResult(0);
 			return _Delete(ids, deletedBy);
 		}
-		internal virtual CommonTypes.Data.TransactionResult _Insert(BTWGroep item, bool keepCM)
+		internal virtual CommonTypes.Data.TransactionResult _Insert(CommonTypes.Entities.BTWGroep item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 			if (!this.IsDuplicate(item))
@@ -202,7 +202,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult result = new TransactionResult();
 			var items2 = new BTWGroepCollection();
-			foreach (BTWGroep item in items)
+			foreach (CommonTypes.Entities.BTWGroep item in items)
 				if (!this.IsDuplicate(item))
 					items2.Add(item);
 			if (items2.Count > 0)
@@ -222,7 +222,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult result = new TransactionResult();
 			var items2 = new BTWGroepCollection();
-			foreach (BTWGroep item in items)
+			foreach (CommonTypes.Entities.BTWGroep item in items)
 				if (!this.IsDuplicate(item))
 					items2.Add(item);
 			if (items2.Count > 0)
@@ -238,7 +238,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			result.SetState();
 			return result;
 		}
-		internal virtual TransactionResult _Update(BTWGroep item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.BTWGroep item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 			if (!this.IsDuplicate(item))
@@ -261,7 +261,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				case "id":
 					{
-						ClauseType t = ClauseType.Id;
+						ClauseType t = ClauseType.ID;
 						StringCollection v = new StringCollection(value);
 						CommonTypes.Clauses.ClauseMatchType f = CommonTypes.Clauses.ClauseMatchType.Equals;
 						if (cmt != CommonTypes.Clauses.ClauseMatchType.None)
@@ -270,7 +270,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					}
 				case "code":
 					{
-						ClauseType t = ClauseType.BTWGroepCode;
+						ClauseType t = ClauseType.Code;
 						StringCollection v = new StringCollection(value);
 						CommonTypes.Clauses.ClauseMatchType f = CommonTypes.Clauses.ClauseMatchType.Equals;
 						if (cmt != CommonTypes.Clauses.ClauseMatchType.None)
@@ -279,7 +279,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					}
 				case "description":
 					{
-						ClauseType t = ClauseType.BTWGroepDescription;
+						ClauseType t = ClauseType.Description;
 						StringCollection v = new StringCollection(value);
 						CommonTypes.Clauses.ClauseMatchType f = CommonTypes.Clauses.ClauseMatchType.Equals;
 						if (cmt != CommonTypes.Clauses.ClauseMatchType.None)
@@ -288,7 +288,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					}
 				case "percentage":
 					{
-						ClauseType t = ClauseType.BTWGroepPercentage;
+						ClauseType t = ClauseType.Percentage;
 						StringCollection v = new StringCollection(value);
 						CommonTypes.Clauses.ClauseMatchType f = CommonTypes.Clauses.ClauseMatchType.Equals;
 						if (cmt != CommonTypes.Clauses.ClauseMatchType.None)
@@ -317,13 +317,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					return null;
 			}
 		}
-		public BTWGroep SelectDeleted(int id)
+		public CommonTypes.Entities.BTWGroep SelectDeleted(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
 			return _SelectDeleted(id);
 		}
-		public virtual BTWGroep Select(int id)
+		public virtual CommonTypes.Entities.BTWGroep Select(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -365,18 +365,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				return new DeleteResult(0);
 			return this.DLTable.Purge(ids);
 		}
-		public abstract bool IsDuplicate(BTWGroep item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.BTWGroep item);
 		public virtual DeleteResult Delete(int id, DeletedBy deletedBy)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "d"))
 				return new DeleteResult(0);
 			return _Delete(id, deletedBy);
 		}
-		public TransactionResult Insert(BTWGroep item)
+		public TransactionResult Insert(CommonTypes.Entities.BTWGroep item)
 		{
 			return Insert(item, false);
 		}
-		protected TransactionResult Insert(BTWGroep item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.BTWGroep item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "c"))
 				return new TransactionResult(false, 0, 0, new System.TimeSpan(0L));
@@ -392,11 +392,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				return new TransactionResult(false, 0, 0, new System.TimeSpan(0L));
 			return _Insert(items, keepCM);
 		}
-		public TransactionResult Update(BTWGroep item)
+		public TransactionResult Update(CommonTypes.Entities.BTWGroep item)
 		{
 			return Update(item, false);
 		}
-		public TransactionResult Update(BTWGroep item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.BTWGroep item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "w"))
 				return new TransactionResult(false, 0, 0, new System.TimeSpan(0L));
@@ -412,39 +412,39 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				return new TransactionResult(false, 0, 0, new System.TimeSpan(0L));
 			return _Update(items, keepCM);
 		}
-		public virtual BTWGroep CreateEmptyItem()
+		public virtual CommonTypes.Entities.BTWGroep CreateEmptyItem()
 		{
-			return new BTWGroep();
+			return new CommonTypes.Entities.BTWGroep();
 		}
 
 		#region Private section
-		internal virtual void AddToCache(BTWGroep item)
+		internal virtual void AddToCache(CommonTypes.Entities.BTWGroep item)
 		{
 		}
 
 		internal virtual void AddToCache(BTWGroepCollection items)
 		{
-			foreach (BTWGroep item in items)
+			foreach (CommonTypes.Entities.BTWGroep item in items)
 				AddToCache(item);
 		}
 
 		internal virtual void PostSelect(BTWGroepCollection items)
 		{
-			foreach (BTWGroep item in items)
+			foreach (CommonTypes.Entities.BTWGroep item in items)
 				PostSelect(item);
 		}
 
-		internal virtual void PostSelect(BTWGroep item)
+		internal virtual void PostSelect(CommonTypes.Entities.BTWGroep item)
 		{
 		}
 
-		internal virtual void PreUpdate(BTWGroep item, Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.BTWGroep item, Action action)
 		{
 		}
 
 		internal virtual void PreUpdate(BTWGroepCollection items, Action action)
 		{
-			foreach (BTWGroep item in items)
+			foreach (CommonTypes.Entities.BTWGroep item in items)
 				PreUpdate(item, action);
 		}
 
@@ -455,12 +455,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal virtual void PostUpdate(BTWGroepCollection items, Action action)
 		{
-			foreach (BTWGroep item in items)
+			foreach (CommonTypes.Entities.BTWGroep item in items)
 				PostUpdate(item, action);
 			this.Administratie.AddEvent(@"btwgroep_" + TranslateAction(action), items.IDs.ToString());
 			OnBTWGroepChanged(action, items);
 		}
-		internal virtual void PostUpdate(BTWGroep item, Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.BTWGroep item, Action action)
 		{
 		}
 
@@ -468,7 +468,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
         {
         }
 
-		internal virtual void SetValue(BTWGroep item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.BTWGroep item, string key, object value, string valuta)
 		{
 			switch (key)
 			{

@@ -2,7 +2,6 @@ using CommonTypes.Entities;
 using Renterel.DataLayer.Tables;
 using CommonTypes.Clauses;
 using System.Globalization;
-using Renterel.DataLayer.DataLayerManager;
 
 
 namespace Renterel.BusinessLayer.RenterelObjects
@@ -16,7 +15,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
             // is there at least one record?
             Query qr = new Query();
-            qr.Clauses.InnerClause.Add(new Clause(ClauseEntity.Clause, 0, ClauseMatchType.IsNotNull));
+            qr.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.IsNotNull));
 
             // Only existence matters, so one row is enough.
             if (Select(qr, 1).Count > 0)
@@ -28,7 +27,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public BankSettingsCollection LoadAll()
         {
             Query qr = new Query();
-            qr.Clauses.InnerClause.Add(new Clause(ClauseEntity.Clause, 0, ClauseMatchType.IsNotNull));
+            qr.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.IsNotNull));
 
             return Select(qr, 99999);
         }

@@ -1,13 +1,12 @@
 using System;
-using CommonTypes.Xml;
 using CommonTypes.Data;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using MelriNor.Xml;
-using MelriNor.Core;
 using MelriNor.Data;
 using Conversions = MelriNor.Conversions;
 using Renterel.DataLayer.Tables;
+using Action = CommonTypes.Data.Action;
 
 namespace Renterel.BusinessLayer.RenterelObjects
 {
@@ -30,7 +29,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		//delegate for changed event
 		public delegate void BankSettingsChangedHandler(Action action, BankSettingsCollection items);
 		//raise BankSettings changed event
-		protected void OnBankSettingsChanged(Action action, BankSettings item)
+		protected void OnBankSettingsChanged(Action action, CommonTypes.Entities.BankSettings item)
 		{
 			// A single item is wrapped in a collection so listeners only ever receive a
 			// collection.
@@ -53,32 +52,32 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		public void Reload()
 		{
-			// Action.None with an empty collection tells listeners to refresh everything rather
+			// Action.Reload with an empty collection tells listeners to refresh everything rather
 			// than specific items.
-			OnBankSettingsChanged(Action.None, new BankSettingsCollection());
+			OnBankSettingsChanged(Action.Reload, new BankSettingsCollection());
 		}
 
 		#endregion
 
 		//only implemented in items that implement a datatable cache
-		public virtual void HandleDBEvent(DatabaseEvent de) { }
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de) { }
 
 		#region SelectXXX
 		//item will be added to cache for reuse
-		protected virtual BankSettings FindInCache(int id) { return null; }
+		protected virtual CommonTypes.Entities.BankSettings FindInCache(int id) { return null; }
 		/// <summary>
 		/// Id 0 is treated as "no item" and returns null without touching the cache or the table. A
 		/// cache hit skips the table read, and PostSelect runs on every returned item, cached or
 		/// fresh.
 		/// </summary>
-		internal virtual BankSettings _Select(int id)
+		internal virtual CommonTypes.Entities.BankSettings _Select(int id)
 		{
-			BankSettings item = null;
+			CommonTypes.Entities.BankSettings item = null;
 			if (id == 0) return item;
 			item = FindInCache(id);
 			if (item == null)
 			{
-				item = DLTable.Select(id);
+				item = DLTable.Select(id, false);
 				if (item != null) AddToCache(item);
 			}
 			if (item != null)
@@ -92,9 +91,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// up in or added to the cache, so a flagged row cannot be served later by the cached
 		/// select.
 		/// </summary>
-		internal virtual BankSettings _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.BankSettings _SelectDeleted(int id)
 		{
-			BankSettings item = null;
+			CommonTypes.Entities.BankSettings item = null;
 			if (id == 0) return item;
 			item = DLTable.Select(id, true);
 			if (item != null)
@@ -116,7 +115,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			IntCollection newIds = new IntCollection();
 			foreach (int item in ids)
 			{
-				BankSettings cachedItem = FindInCache(item);
+				CommonTypes.Entities.BankSettings cachedItem = FindInCache(item);
 				if (cachedItem != null)
 				{
 					coll.Add(cachedItem);
@@ -129,7 +128,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			//select items not found in cache from database
 			if(newIds.Count > 0)
 			{
-				BankSettingsCollection newItems = DLTable.Select(newIds);
+				BankSettingsCollection newItems = DLTable.Select(newIds, false);
 				AddToCache(newItems);
 				coll.Add(newItems);				 
 			}
@@ -187,7 +186,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			//reselect the undeleted items
 			BankSettingsCollection items = _Select(ids);
 			//raise application events
-			PostUpdate(items, Action.UnDelete);
+			PostUpdate(items, Action.Undelete);
 		}
 
 		internal virtual void _Undelete(int id)
@@ -195,8 +194,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			DLTable.Undelete(id);
 			// The item is re-selected after the undelete so PostUpdate and the event receive the
 			// restored state.
-			BankSettings item = _Select(id);
-			PostUpdate(new BankSettingsCollection(item), Action.UnDelete);
+			CommonTypes.Entities.BankSettings item = _Select(id);
+			PostUpdate(new BankSettingsCollection(item), Action.Undelete);
 		}
 		#endregion
 		//This function should be called when implementing the delete function
@@ -207,7 +206,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// The item is read before the delete flag is set, because after FlagDelete the normal
 			// select may no longer return it. If the id is unknown, item is null, and a collection
 			// is still built from it for PostUpdate.
-			BankSettings item = _Select(id);
+			CommonTypes.Entities.BankSettings item = _Select(id);
 			PreUpdate(item, Action.Delete);
 			DeleteResult dr = DLTable.FlagDelete(id, deletedBy);
 			PostUpdate(new BankSettingsCollection(item), Action.Delete);
@@ -237,19 +236,19 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		//only implementation of insert not including access check is included here
 		//access check is included in the user access insert functions
 		//internal insert function +1 child item
-		internal virtual TransactionResult _Insert(BankSettings item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.BankSettings item, bool keepCM)
 		{
 			// When the item is a duplicate, nothing is written, no hooks run, and no event is
 			// raised. Success is set to false before SetState derives the final state.
 			TransactionResult tr = new TransactionResult();
 			if (!IsDuplicate(item))
 			{
-				PreUpdate(item, Action.New);
+				PreUpdate(item, Action.Insert);
 				tr = DLTable.Insert(item, keepCM);
 				// The id is read from the item after the table insert, which is where the new ID
 				// becomes known. It is not read from the result returned by the table.
 				tr.Id = item.ID;
-				PostUpdate(new BankSettingsCollection(item), Action.New);
+				PostUpdate(new BankSettingsCollection(item), Action.Insert);
 			}
 			else
 			{
@@ -263,7 +262,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			TransactionResult tr = new TransactionResult();
 			BankSettingsCollection col = new BankSettingsCollection();
 			// check for duplicates and get rid of them
-			foreach (BankSettings q in items)
+			foreach (CommonTypes.Entities.BankSettings q in items)
 			{
 				if (!IsDuplicate(q))
 				{
@@ -279,10 +278,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			}
 			else
 			{
-				PreUpdate(col, Action.New);
+				PreUpdate(col, Action.Insert);
 				// Unlike the single-item insert, tr.Id is not set here.
 				tr = DLTable.Insert(col, keepCM);
-				PostUpdate(col, Action.New);
+				PostUpdate(col, Action.Insert);
 			}
 			tr.SetState();
 			return tr;
@@ -300,7 +299,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			TransactionResult tr = new TransactionResult();
 			BankSettingsCollection col = new BankSettingsCollection();
 			// check for duplicates and get rid of them
-			foreach (BankSettings q in items)
+			foreach (CommonTypes.Entities.BankSettings q in items)
 			{
 				if (!IsDuplicate(q))
 				{
@@ -323,7 +322,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			tr.SetState();
 			return tr;
 		}
-		internal virtual TransactionResult _Update(BankSettings item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.BankSettings item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 			if (!IsDuplicate(item))
@@ -354,32 +353,32 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			switch (name)
 			{
 				case "id":
-					return new ClauseCollection(new Clause(ClauseEntity.LabelID, new StringCollection(value), (cmt==ClauseMatchType.none) ? ClauseMatchType.exact : cmt));
+					return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), (cmt==ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "name":
-					return new ClauseCollection(new Clause(ClauseEntity.LabelBankSettingsName, new StringCollection(value), (cmt==ClauseMatchType.none) ? ClauseMatchType.exact : cmt));
+					return new ClauseCollection(new Clause(ClauseEntity.Name, new StringCollection(value), (cmt==ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "filetype":
-					return new ClauseCollection(new Clause(ClauseEntity.LabelBankSettingsFileType, new StringCollection(value), (cmt==ClauseMatchType.none) ? ClauseMatchType.exact : cmt));
+					return new ClauseCollection(new Clause(ClauseEntity.FileType, new StringCollection(value), (cmt==ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "rek":
-					return new ClauseCollection(new Clause(ClauseEntity.LabelBankSettingsRek, new StringCollection(value), (cmt==ClauseMatchType.none) ? ClauseMatchType.exact : cmt));
+					return new ClauseCollection(new Clause(ClauseEntity.Rek, new StringCollection(value), (cmt==ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "last":
-					return new ClauseCollection(new Clause(ClauseEntity.LabelBankSettingsLast, new StringCollection(value), (cmt==ClauseMatchType.none) ? ClauseMatchType.exact : cmt));
+					return new ClauseCollection(new Clause(ClauseEntity.Last, new StringCollection(value), (cmt==ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "filename":
-					return new ClauseCollection(new Clause(ClauseEntity.LabelBankSettingsFileName, new StringCollection(value), (cmt==ClauseMatchType.none) ? ClauseMatchType.exact : cmt));
+					return new ClauseCollection(new Clause(ClauseEntity.FileName, new StringCollection(value), (cmt==ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "volgnr":
-					return new ClauseCollection(new Clause(ClauseEntity.LabelBankSettingsVolgnr, new StringCollection(value), (cmt==ClauseMatchType.none) ? ClauseMatchType.exact : cmt));
+					return new ClauseCollection(new Clause(ClauseEntity.Volgnr, new StringCollection(value), (cmt==ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 			}
 			return null;
 		}
 		
 		#region user access functions BankSettings
 		
-		public BankSettings SelectDeleted(int id)
+		public CommonTypes.Entities.BankSettings SelectDeleted(int id)
 		{
 			if(!_GetAccess(SecurityModule,SecurityItem,true, "r"))
 				return null;
 			return _SelectDeleted(id);
 		}
-		public virtual BankSettings Select(int id)
+		public virtual CommonTypes.Entities.BankSettings Select(int id)
 		{
 			if(!_GetAccess(SecurityModule,SecurityItem,true, "r"))
 				return null;
@@ -448,13 +447,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		#region insert functions that remove cms from the bankSettings parameter
 
-		public TransactionResult Insert(BankSettings item)
+		public TransactionResult Insert(CommonTypes.Entities.BankSettings item)
 		{
 			// Passing false removes the cms from the item, as the region comment above describes.
 			return Insert(item, false);
 		}
 
-		protected TransactionResult Insert(BankSettings item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.BankSettings item, bool keepCM)
 		{
 			// On denied access, the result is unsuccessful, with zero counts and a zero duration.
 			// Duplicate checks and hooks do not run.
@@ -488,11 +487,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		//which one to use depends on the nature of the method that calls the update function
 
 		#region update functions that remove cms
-		public TransactionResult Update(BankSettings item)
+		public TransactionResult Update(CommonTypes.Entities.BankSettings item)
 		{
 			return Update(item, false);
 		}
-		public TransactionResult Update(BankSettings item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.BankSettings item, bool keepCM)
 		{
 			if(!_GetAccess(SecurityModule,SecurityItem,true, "w"))
 				return new TransactionResult(false, 0, 0, new TimeSpan(0L));
@@ -512,27 +511,27 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		#endregion
 
-		public abstract bool IsDuplicate(BankSettings item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.BankSettings item);
 
 		#region CreateEmptyBankSettings
 
-		public virtual BankSettings CreateEmptyItem()
+		public virtual CommonTypes.Entities.BankSettings CreateEmptyItem()
 		{
-			return new BankSettings();
+			return new CommonTypes.Entities.BankSettings();
 		}
 		#endregion
 
 		#region ObjectCache HELPERS
 		//Helpers that are called in _Select, _Insert, _Update and _Delete to cache
 		//or remove objects from the cache
-		internal virtual void AddToCache(BankSettings item) { }
+		internal virtual void AddToCache(CommonTypes.Entities.BankSettings item) { }
 		/// <summary>
 		/// This forwards each item to the single-item overload, so an override of that overload
 		/// alone applies to both paths.
 		/// </summary>
 		internal virtual void AddToCache(BankSettingsCollection items)
 		{
-			foreach (BankSettings item in items)
+			foreach (CommonTypes.Entities.BankSettings item in items)
 			{
 				AddToCache(item);
 			}
@@ -544,21 +543,21 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal virtual void PostSelect(BankSettingsCollection items)
 		{
 			//post processing on each item
-			foreach (BankSettings item in items)
+			foreach (CommonTypes.Entities.BankSettings item in items)
 			{
 				PostSelect(item);
 			}
 		}
 
-		internal virtual void PostSelect(BankSettings item)
+		internal virtual void PostSelect(CommonTypes.Entities.BankSettings item)
 		{
 		}
 
-		internal virtual void PreUpdate(BankSettings item, Action action) { }
+		internal virtual void PreUpdate(CommonTypes.Entities.BankSettings item, Action action) { }
 		internal virtual void PreUpdate(BankSettingsCollection items, Action action)
 		{
 			//pre-processing on each item
-			foreach (BankSettings item in items)
+			foreach (CommonTypes.Entities.BankSettings item in items)
 			{
 				PreUpdate(item, action);
 			}
@@ -573,7 +572,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			//raise application events - they can be handled globaly by other forms
 			//each item
-			foreach (BankSettings item in items)
+			foreach (CommonTypes.Entities.BankSettings item in items)
 			{
 				PostUpdate(item, action);
 			}
@@ -581,7 +580,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// fires even when the collection is empty.
 			OnBankSettingsChanged(action, items);
 		}
-		internal virtual void PostUpdate(BankSettings item, Action action) { }
+		internal virtual void PostUpdate(CommonTypes.Entities.BankSettings item, Action action) { }
 		#endregion
 
 		//initialise objects after they have been constructed - also used to set application defaults
@@ -594,7 +593,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// An unknown key is ignored without a message. For "rek" and "last", null becomes an empty
 		/// document with the matching root element rather than null.
 		/// </summary>
-		internal virtual void SetValue(BankSettings item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.BankSettings item, string key, object value, string valuta)
 		{
 			switch (key)
 			{

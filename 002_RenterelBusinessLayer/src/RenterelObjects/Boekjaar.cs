@@ -1,15 +1,13 @@
 using System;
 using System.Globalization;
 using CommonTypes.Data;
-using CommonTypes.Text;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
 using MelriNor;
-using MelriNor.Collections;
 using MelriNor.Data;
 using Renterel.DataLayer;
 using Renterel.DataLayer.Tables;
-using Renterel.DataLayer.EventArguments;
+using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.RenterelObjects
 {
@@ -49,8 +47,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			Query q = new Query();
 			// Any non-system row with a positive ID counts as importable content.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.Greater));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			if(_SelectID(q, 1).Count > 0)
 				return true;
 
@@ -69,9 +67,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public CommonTypes.Entities.Boekjaar SelectActief()
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Actief, 1, ClauseMatchType.EqualTo));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
-			q.OrderBy.Add(new OrderBy(ClauseEntity.Jaar, Direction.Desc));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Actief, 1, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.Jaar, Direction.Descending));
 			CommonTypes.Entities.BoekjaarCollection col = Select(q, 1);
 			if(col.Count > 0)
 				return col[0];
@@ -82,8 +80,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public CommonTypes.Entities.BoekjaarCollection LoadAll()
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.Greater));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			q.OrderBy.Add(new OrderBy(ClauseEntity.Jaar));
             CommonTypes.Entities.BoekjaarCollection col = Select(q);
             AddToCache(col);
@@ -114,10 +112,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public override bool IsDuplicate(CommonTypes.Entities.Boekjaar item)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, item.Jaar, ClauseMatchType.EqualTo));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, item.Jaar, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// Excluding the item's own ID lets an existing year be saved without matching itself.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqualTo));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));
 			if(SelectID(q, 1).Count > 0)
 				return true;
 
@@ -129,8 +127,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// Entries are linked by year number, not by ID, so the row is read first to get Jaar.
 			CommonTypes.Entities.Boekjaar bj = _Select(id);
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, bj.Jaar, ClauseMatchType.EqualTo));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, bj.Jaar, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			if(Administratie.Mutatie._Select(q, 1).Count == 0)
 				return false;
 
@@ -146,8 +144,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				return bj;
 
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, jaar, ClauseMatchType.EqualTo));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, jaar, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             CommonTypes.Entities.BoekjaarCollection col = Select(q, 1);
             if (col.Count > 0)
 				return col[0];
@@ -173,8 +171,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				Query q = new Query();
 				// Only years not found in Cache are queried; the results are appended after the
 				// cached ones, so the returned collection is not in input order.
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, jar, ClauseMatchType.EqualToOrNull));
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, jar, ClauseMatchType.ListMatchOrNull));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
                 CommonTypes.Entities.BoekjaarCollection jaarCol = Select(q);
                 foreach (CommonTypes.Entities.Boekjaar j in jaarCol)
                     col.Add(j);
@@ -276,7 +274,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// Entries of the year are deleted before the opening balance is built, so an
 				// opening balance added afterwards is not removed as well.
 				if(verwijderMuts)
-					Administratie.Mutatie.VerwijderBoekjaar(bj.Jaar, DeletedBy.Import);
+					Administratie.Mutatie.VerwijderBoekjaar(bj.Jaar, DeletedBy.System);
 
 				// An opening balance needs both a source year above 0 and maakOB.
 				if(openingsBalansBronJaar > 0 && maakOB)
@@ -384,8 +382,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			col.Clear();
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.Greater));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Systeemrecord, 0, ClauseMatchType.EqualTo));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			q.OrderBy.Add(new OrderBy(ClauseEntity.ID));
             CommonTypes.Entities.BoekjaarCollection jaarCol = Select(q);
             foreach (CommonTypes.Entities.Boekjaar j in jaarCol)
@@ -477,7 +475,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				{
 					CommonTypes.Entities.Boekjaar b = destination.Boekjaar.SelectJaar(jaar);
 					if(b != null)
-						destination.Boekjaar.Delete(b.ID, DeletedBy.Import);
+						destination.Boekjaar.Delete(b.ID, DeletedBy.System);
 				}
 				BoekjaarCollection col = new BoekjaarCollection();
 				int cnt = 0;

@@ -23,7 +23,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		protected const string SecurityTable = "boekjaar";
 		public delegate void BoekjaarChangedHandler(Action action, CommonTypes.Entities.BoekjaarCollection items);
 		public event BoekjaarChangedHandler BoekjaarChanged;
-		protected void OnBoekjaarChanged(Action action, Boekjaar item)
+		protected void OnBoekjaarChanged(Action action, CommonTypes.Entities.Boekjaar item)
 		{
 			BoekjaarCollection items = new BoekjaarCollection();
 			items.Add(item);
@@ -49,10 +49,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			OnBoekjaarChanged(0, new BoekjaarCollection());
 		}
 		
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
-			Action action = Action.NoAction;
-			// Codes without an underscore leave the action as NoAction, which the switch ignores.
+			Action action = Action.none;
+			// Codes without an underscore leave the action as none, which the switch ignores.
 			string[] eventCodeItems = de.EventCode.Split("_".ToCharArray());
 			
 			if (eventCodeItems.Length > 1)
@@ -77,14 +77,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			}
 		}
 
-		protected virtual Boekjaar FindInCache(int id)
+		protected virtual CommonTypes.Entities.Boekjaar FindInCache(int id)
 		{
 			return null;
 		}
 
-		internal virtual Boekjaar _Select(int id)
+		internal virtual CommonTypes.Entities.Boekjaar _Select(int id)
 		{
-			Boekjaar i = null;
+			CommonTypes.Entities.Boekjaar i = null;
 			// An ID of 0 means no year, so the cache and the table are never queried for it.
 			if (id == 0)
 				return i;
@@ -109,9 +109,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return i;
 		}
 			
-		internal virtual Boekjaar _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.Boekjaar _SelectDeleted(int id)
 		{
-			Boekjaar i = null;
+			CommonTypes.Entities.Boekjaar i = null;
 			if (id == 0)
 				return i;
 
@@ -134,7 +134,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// ids.
 			foreach(int id in ids)
 			{
-				Boekjaar i = FindInCache(id);
+				CommonTypes.Entities.Boekjaar i = FindInCache(id);
 				if (i != null)
 					items.Add(i);
 				else
@@ -220,7 +220,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal virtual void _Undelete(int id)
 		{
             DLTable.Undelete(id);
-			Boekjaar item = _Select(id);
+			CommonTypes.Entities.Boekjaar item = _Select(id);
 			PostUpdate(new BoekjaarCollection(item), Action.Undelete);
 		}
 
@@ -228,7 +228,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// The year is loaded before it is flagged, so PreUpdate and listeners still receive
 			// the full item and not just its ID.
-			Boekjaar item = _Select(id);
+			CommonTypes.Entities.Boekjaar item = _Select(id);
 			PreUpdate(item, Action.Delete);
 			DeleteResult dr = DLTable.FlagDelete(id, deletedBy);
 			PostUpdate(new BoekjaarCollection(item), Action.Delete);
@@ -253,9 +253,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _Delete(ids, deletedBy);
 		}
 
-		public abstract bool IsDuplicate(Boekjaar item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.Boekjaar item);
 		
-		internal virtual TransactionResult _Insert(Boekjaar item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.Boekjaar item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 			// A duplicate is never written; the result is only marked as failed, and no hooks or
@@ -282,7 +282,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult tr = new TransactionResult();
 			BoekjaarCollection checkedItems = new BoekjaarCollection();
-			foreach(Boekjaar toBeChecked in items)
+			foreach(CommonTypes.Entities.Boekjaar toBeChecked in items)
 			{
 				if (!this.IsDuplicate(toBeChecked))
 					checkedItems.Add(toBeChecked);
@@ -311,7 +311,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult tr = new TransactionResult();
 			BoekjaarCollection checkedItems = new BoekjaarCollection();
-			foreach(Boekjaar toBeChecked in items)
+			foreach(CommonTypes.Entities.Boekjaar toBeChecked in items)
 			{
 				if (!this.IsDuplicate(toBeChecked))
 					checkedItems.Add(toBeChecked);
@@ -333,7 +333,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return tr;
 		}				
 
-		internal virtual TransactionResult _Update(Boekjaar item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.Boekjaar item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 			if (!this.IsDuplicate(item))
@@ -361,44 +361,44 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			switch (name)
 			{
 				case "id":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByIdClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "jaar":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByJaarClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Jaar, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "description":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByDescriptionClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Description, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "actief":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByActiefClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Actief, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "deleted":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByDeletedClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Deleted, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "startdatum":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByStartDatumClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.StartDatum, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "einddatum":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByEindDatumClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.EindDatum, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "factuurnummer":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByFactuurNummerClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.FactuurNummer, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "bonnummer":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByBonNummerClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.BonNummer, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "ordernummer":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByOrderNummerClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.OrderNummer, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				case "lock":
-					return new ClauseCollection(new Clause(ClauseEntity.BoekjaarSelectByLockClause, new StringCollection(value), ((cmt == ClauseMatchType.Default)?ClauseMatchType.Exact:cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Lock, new StringCollection(value), ((cmt == ClauseMatchType.None)?ClauseMatchType.Equals:cmt)));
 
 				default:
 					return null;
 			}
 		}
 			
-		public Boekjaar SelectDeleted(int id)
+		public CommonTypes.Entities.Boekjaar SelectDeleted(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -406,7 +406,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _SelectDeleted(id);
 		}
 
-		public virtual Boekjaar Select(int id)
+		public virtual CommonTypes.Entities.Boekjaar Select(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -472,12 +472,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _Delete(id, deletedBy);
 		}
 
-		public TransactionResult Insert(Boekjaar item)
+		public TransactionResult Insert(CommonTypes.Entities.Boekjaar item)
 		{
             return Insert(item, false);
 		}
 
-		protected TransactionResult Insert(Boekjaar item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.Boekjaar item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "c"))
 				return new TransactionResult(false, 0, 0, new TimeSpan(0));
@@ -497,12 +497,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _Insert(items, keepCM);
 		}
 
-		public TransactionResult Update(Boekjaar item)
+		public TransactionResult Update(CommonTypes.Entities.Boekjaar item)
 		{
 			return Update(item, false);
 		}
 		
-		public TransactionResult Update(Boekjaar item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.Boekjaar item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "w"))
 				return new TransactionResult(false, 0, 0, new TimeSpan(0));
@@ -522,9 +522,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _Update(items, keepCM);
 		}				
 		
-		public virtual Boekjaar CreateEmptyItem()
+		public virtual CommonTypes.Entities.Boekjaar CreateEmptyItem()
 		{
-			return new Boekjaar();
+			return new CommonTypes.Entities.Boekjaar();
 		}
 
 		#region Events
@@ -533,12 +533,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// The cache is empty in this base class, so FindInCache always misses and every read goes
 		/// to the table unless a subclass overrides both methods.
 		/// </summary>
-		internal virtual void AddToCache(Boekjaar item)
+		internal virtual void AddToCache(CommonTypes.Entities.Boekjaar item)
 		{
 		}
 		internal virtual void AddToCache(BoekjaarCollection items)
 		{
-			foreach (Boekjaar item in items)
+			foreach (CommonTypes.Entities.Boekjaar item in items)
 			{
 				AddToCache(item);
 			}
@@ -546,22 +546,22 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		
 		internal virtual void PostSelect(BoekjaarCollection items)
 		{
-			foreach (Boekjaar item in items)
+			foreach (CommonTypes.Entities.Boekjaar item in items)
 			{
 				PostSelect(item);
 			}
 		}
 
-		internal virtual void PostSelect(Boekjaar item)
+		internal virtual void PostSelect(CommonTypes.Entities.Boekjaar item)
 		{
 		}
-		internal virtual void PreUpdate(Boekjaar item, Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.Boekjaar item, Action action)
 		{
 		}
 
 		internal virtual void PreUpdate(BoekjaarCollection items, Action action)
 		{
-			foreach (Boekjaar item in items)
+			foreach (CommonTypes.Entities.Boekjaar item in items)
 			{
 				PreUpdate(item, action);
 			}
@@ -577,7 +577,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal virtual void PostUpdate(BoekjaarCollection items, Action action)
 		{
-			foreach (Boekjaar item in items)
+			foreach (CommonTypes.Entities.Boekjaar item in items)
 			{
 				PostUpdate(item, action);	
 			}
@@ -591,7 +591,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			OnBoekjaarChanged(action, items);
 		}
 
-		internal virtual void PostUpdate(Boekjaar item, Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.Boekjaar item, Action action)
 		{
 		}
 		public virtual void Init()
@@ -605,7 +605,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// the right type is used as it is, and anything else is parsed from its string form.
 		/// Unknown keys are ignored.
 		/// </summary>
-		internal virtual void SetValue(Boekjaar item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.Boekjaar item, string key, object value, string valuta)
 		{
 			switch (key)
 			{

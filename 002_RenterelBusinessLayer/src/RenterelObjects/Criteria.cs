@@ -3,14 +3,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 	using System;
 	using System.Xml;
 	
-	using Renterel.BusinessLayer.ProgressFeedback;
-	using Renterel.DataLayer.Data;
 	using Renterel.DataLayer.Tables;
 	using CommonTypes.Clauses;
 	using CommonTypes.Data;
 	using CommonTypes.Entities;
-    using Renterel.BusinessLayer.Data;
-    using CommonTypes.CrossObject;
     using MelriNor.Xml;
 
 	public class Criteria : CriteriaBase

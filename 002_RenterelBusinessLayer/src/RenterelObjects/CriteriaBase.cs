@@ -10,7 +10,6 @@ using CommonTypes.Entities;
 using Renterel.DataLayer.Tables;
 using MelriNor;
 using MelriNor.Data;
-using MelriNor.Data.Clauses;
 using MelriNor.Xml;
 using Action = CommonTypes.Data.Action;
 
@@ -47,7 +46,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>Called when a <b>Criteria</b> item has changed (when item is added/updated/deleted).</summary>
 		/// <param name="action">The action that caused this event to raise.</param>
 		/// <param name="item">The item that raised this event.</param>
-		protected void OnCriteriaChanged(Action action, Criteria item) 
+		protected void OnCriteriaChanged(Action action, CommonTypes.Entities.Criteria item) 
 		{
 			// A single item is wrapped in a collection so that handlers always receive a
 			// CriteriaCollection.
@@ -69,12 +68,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		/// <summary>Called when the complete <b>Criteria</b> collection has to be reloaded from the database.</summary>
 		public void Reload() {
-			// An empty collection with ReloadAll tells handlers to reload everything rather than
+			// An empty collection with Reload tells handlers to reload everything rather than
 			// apply changes to single items.
-			this.OnCriteriaChanged(Action.ReloadAll, new CriteriaCollection());
+			this.OnCriteriaChanged(Action.Reload, new CriteriaCollection());
 		}
 		
-		public virtual void HandleDBEvent(DatabaseEvent de) 
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de) 
 		{
 		}
 				
@@ -82,13 +81,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				
 		#region -------------------------- Extra Members -------------------
 		/// <summary>Checks whether the item is a duplicate by the current unique key(s).</summary>
-		public abstract bool IsDuplicate(Criteria item);	// abstract, different implementation per used constraints
+		public abstract bool IsDuplicate(CommonTypes.Entities.Criteria item);	// abstract, different implementation per used constraints
 		
 		/// <summary>Finds this object in the cache.</summary>
 		/// <param name="id">the id of this object.</param>
 		/// <returns>Null if not found. A reference to the object if found.</returns>
 		/// Note: this method should not be used directly
-		protected virtual Criteria FindInCache(int id) {
+		protected virtual CommonTypes.Entities.Criteria FindInCache(int id) {
 			return null;
 		}
 
@@ -98,8 +97,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="id">the id to identify the object.</param>
 		/// <returns>The Criteria object if the ID exists, otherwise null.</returns>
 		/// <remarks>Use this method when you only need minimal checks, use the public method if more checks are required (i.e. Secure this object if not allowed to see it.)</remarks>
-		internal virtual Criteria _Select(int id) {
-			Criteria item = null;
+		internal virtual CommonTypes.Entities.Criteria _Select(int id) {
+			CommonTypes.Entities.Criteria item = null;
 			// An id of 0 returns null without touching the cache or the database.
 			if (id == 0) {
 				return item;
@@ -127,8 +126,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="id">the id to identify the object.</param>
 		/// <returns>The Criteria object if the ID exists, otherwise null.</returns>
 		/// <remarks>Use this method when you only need minimal checks, use the public method if more checks are required (i.e. Secure this object if not allowed to see it.)</remarks>
-		internal virtual Criteria _SelectDeleted(int id) {
-			Criteria item = null;
+		internal virtual CommonTypes.Entities.Criteria _SelectDeleted(int id) {
+			CommonTypes.Entities.Criteria item = null;
 			if (id == 0) {
 				return item;
 			}
@@ -155,7 +154,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// first fetch the ids from the cache, add to items and remove from ids
 			IntCollection remainingIds = new IntCollection();		// via this method we'll find all the items that are not yet in the cache.
 			foreach (int id in ids) {
-				Criteria item = this.FindInCache(id);
+				CommonTypes.Entities.Criteria item = this.FindInCache(id);
 				if (item != null) {
 					items.Add(item);
 				} else {
@@ -240,14 +239,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		}
 		internal virtual void _Undelete(int id) {
 			this.DLTable.Undelete(id);
-			Criteria item = this._Select(id);	//events ingebouwd
+			CommonTypes.Entities.Criteria item = this._Select(id);	//events ingebouwd
 			this.PostUpdate(new CriteriaCollection(item), Action.Undelete);
 		}
 		
 		internal virtual DeleteResult _Delete(int id, DeletedBy deletedBy) {
 			// The item is loaded before the flag is set, because once flagged, the normal select
 			// no longer finds it.
-			Criteria item = this._Select(id);
+			CommonTypes.Entities.Criteria item = this._Select(id);
 			this.PreUpdate(item, Action.Delete);
 			DeleteResult result = this.DLTable.FlagDelete(id, deletedBy);
 			// If no live item had this id, this collection is built from a null item and the
@@ -274,7 +273,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			}
 			return _Delete(ids, deletedBy);
 		}
-		internal virtual TransactionResult _Insert(Criteria item, bool keepCM) {
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.Criteria item, bool keepCM) {
 			TransactionResult result = new TransactionResult();
 			// A duplicate by the current unique key(s) is not inserted, and no hooks or events run
 			// for it; the caller sees Success false.
@@ -297,7 +296,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			TransactionResult result = new TransactionResult();
 			
 			CriteriaCollection uniqueItems = new CriteriaCollection();
-			foreach(Criteria item in items) {
+			foreach(CommonTypes.Entities.Criteria item in items) {
 				if (!this.IsDuplicate(item)){
 					uniqueItems.Add(item);
 				}
@@ -322,7 +321,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal virtual TransactionResult _Update(CriteriaCollection items, bool keepCM) {
 			TransactionResult result = new TransactionResult();
 			CriteriaCollection uniqueItems = new CriteriaCollection();
-			foreach (Criteria item in items) {
+			foreach (CommonTypes.Entities.Criteria item in items) {
 				if (!this.IsDuplicate(item)) {
 					uniqueItems.Add(item);
 				}
@@ -340,7 +339,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return result;
 		}
 		
-		internal virtual TransactionResult _Update(Criteria item, bool keepCM) {
+		internal virtual TransactionResult _Update(CommonTypes.Entities.Criteria item, bool keepCM) {
 			TransactionResult result = new TransactionResult();
 			if (!this.IsDuplicate(item)) {
 				this.PreUpdate(item, Action.Update);
@@ -360,17 +359,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "id":
 					// Each filter name maps to one clause on its own column. A Default match type
 					// becomes Exact, and any other match type is passed through.
-					return new ClauseCollection(new Clause(ClauseEntity._CriteriaID, new StringCollection(value), ((cmt == ClauseMatchType.Default) ? ClauseMatchType.Exact : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), ((cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt)));
 				case "name":
-					return new ClauseCollection(new Clause(ClauseEntity._CriteriaName, new StringCollection(value), ((cmt == ClauseMatchType.Default) ? ClauseMatchType.Exact : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Code, new StringCollection(value), ((cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt)));
 				case "criteria":
-					return new ClauseCollection(new Clause(ClauseEntity._CriteriaCriteria, new StringCollection(value), ((cmt == ClauseMatchType.Default) ? ClauseMatchType.Exact : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Criteria, new StringCollection(value), ((cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt)));
 				case "values":
-					return new ClauseCollection(new Clause(ClauseEntity._CriteriaValues, new StringCollection(value), ((cmt == ClauseMatchType.Default) ? ClauseMatchType.Exact : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Values, new StringCollection(value), ((cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt)));
 				case "rank":
-					return new ClauseCollection(new Clause(ClauseEntity._CriteriaRank, new StringCollection(value), ((cmt == ClauseMatchType.Default) ? ClauseMatchType.Exact : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Rank, new StringCollection(value), ((cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt)));
 				case "volgnr":
-					return new ClauseCollection(new Clause(ClauseEntity._CriteriaVolgnr, new StringCollection(value), ((cmt == ClauseMatchType.Default) ? ClauseMatchType.Exact : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Volgnr, new StringCollection(value), ((cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt)));
 				// A name not listed here yields null, not an empty clause collection.
 				default :
 					return null;
@@ -380,7 +379,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>Retrieves this deleted object from the database.</summary>
 		/// <param name="id">The identifier for the object.</param>
 		/// <returns>Found object or null when not found</returns>
-		public Criteria SelectDeleted(int id) {
+		public CommonTypes.Entities.Criteria SelectDeleted(int id) {
 			if (!this._GetAccess(CriteriaBase.SecurityModule, CriteriaBase.SecurityItem, true, "r")) {
 				return null;
 			}
@@ -390,7 +389,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>Retrieves this object from the database.</summary>
 		/// <param name="id">The identifier for the object.</param>
 		/// <returns>Found object or null when not found</returns>
-		public virtual Criteria Select(int id) {
+		public virtual CommonTypes.Entities.Criteria Select(int id) {
 			if (!this._GetAccess(CriteriaBase.SecurityModule, CriteriaBase.SecurityItem, true, "r")) {
 				return null;
 			}
@@ -461,12 +460,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		
 		/// <summary>Inserts the item in the database.</summary>
 		/// <param name="item">The item to insert.</param>
-		public TransactionResult Insert(Criteria item) {
+		public TransactionResult Insert(CommonTypes.Entities.Criteria item) {
 			// Public inserts always pass keepCM as false; only subclasses can choose true through
 			// the protected overload.
 			return this.Insert(item, false);
 		}
-		protected TransactionResult Insert(Criteria item, bool keepCM) {
+		protected TransactionResult Insert(CommonTypes.Entities.Criteria item, bool keepCM) {
 			if (!this._GetAccess(CriteriaBase.SecurityModule, CriteriaBase.SecurityItem, true, "c")) {
 				// Without create rights the call fails with an empty result and never reaches the
 				// duplicate check or the database.
@@ -491,10 +490,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>Updates the business object in the database.</summary>
 		/// <param name="item">The business object to update.</param>
 		/// <remarks>This method updates this business object in the database.</remarks>
-		public TransactionResult Update(Criteria item) {
+		public TransactionResult Update(CommonTypes.Entities.Criteria item) {
 			return this.Update(item, false);
 		}
-		public TransactionResult Update(Criteria item, bool keepCM) {
+		public TransactionResult Update(CommonTypes.Entities.Criteria item, bool keepCM) {
 			if (!this._GetAccess(CriteriaBase.SecurityModule, CriteriaBase.SecurityItem, true, "w")) {
 				// Without write rights the update fails before any duplicate check, hook or
 				// database call runs.
@@ -519,17 +518,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>Creates an empty item.</summary>
 		/// <returns>The created Criteria item.</returns>
 		/// <remarks>This method creates an empty Criteria object, filled with default values (mostly 0, empty strings and MinValue for dates).</remarks>
-		public virtual Criteria CreateEmptyItem() {
-			return new Criteria();
+		public virtual CommonTypes.Entities.Criteria CreateEmptyItem() {
+			return new CommonTypes.Entities.Criteria();
 		}
 		
 		/// <summary>Adds an object to the object cache, when it isn't in there already.</summary>
 		/// <param name="item">the object to add.</param>
 		/// Note: this method should not be used directly
-		internal virtual void AddToCache(Criteria item) {
+		internal virtual void AddToCache(CommonTypes.Entities.Criteria item) {
 		}
 		internal virtual void AddToCache(CriteriaCollection items) {
-			foreach (Criteria item in items) {
+			foreach (CommonTypes.Entities.Criteria item in items) {
 				this.AddToCache(item);
 			}
 		}
@@ -538,22 +537,22 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="item">the Criteria item. Item cannot be null.</param>
 		/// Note: this method should not be used directly, use the Select, Insert, Update, Delete or Administratie methods instead.
 		internal virtual void PostSelect(CriteriaCollection items) {
-			foreach (Criteria item in items) {
+			foreach (CommonTypes.Entities.Criteria item in items) {
 				this.PostSelect(item);
 			}
 		}
-		internal virtual void PostSelect(Criteria item) {
+		internal virtual void PostSelect(CommonTypes.Entities.Criteria item) {
 		}
 		
 		/// <summary>Prepares the object for commit.</summary>
 		/// <param name="item">the Criteria item. Item cannot be null.</param>
 		/// Note: this method should not be used directly, use the Select, Insert, Update, Delete or Administratie methods instead.
-		internal virtual void PreUpdate(Criteria item, Action action) {
+		internal virtual void PreUpdate(CommonTypes.Entities.Criteria item, Action action) {
 		}
 		internal virtual void PreUpdate(CriteriaCollection items, Action action) {
 			// The per-item hook runs for every item in turn, so an override sees each item on its
 			// own.
-			foreach(Criteria item in items) {
+			foreach(CommonTypes.Entities.Criteria item in items) {
 				this.PreUpdate(item, action);
 			}
 		}
@@ -568,7 +567,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="items">the Criteria collection.</param>
 		/// <param name="action">the action that occurred.</param>
 		internal virtual void PostUpdate(CriteriaCollection items, Action action) {
-			foreach (Criteria item in items) {
+			foreach (CommonTypes.Entities.Criteria item in items) {
 				this.PostUpdate(item, action);
 			}
 			// The event is raised once for the whole collection, after every per-item PostUpdate
@@ -580,7 +579,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="item">the Criteria item.</param>
 		/// <param name="action">the action that occurred.</param>
 		/// Note: this method should not be used directly, use the Select, Insert, Update, Delete or Administratie methods instead.
-		internal virtual void PostUpdate(Criteria item, Action action) {
+		internal virtual void PostUpdate(CommonTypes.Entities.Criteria item, Action action) {
 		}
 		#endregion
 		
@@ -597,7 +596,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Unknown keys, "id" included, are ignored, so the record keeps its ID. The valuta
 		/// argument is not used by any case here.
 		/// </summary>
-		internal virtual void SetValue(Criteria item, string key, Object value, string valuta) {
+		internal virtual void SetValue(CommonTypes.Entities.Criteria item, string key, Object value, string valuta) {
 			switch ( key ) {
 				case "name":
 					if (value != null) {

@@ -2,14 +2,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 {
     using System;
 
-	using Renterel.DataLayer.DataAccess;
-	using Renterel.DataLayer.Data;
 	using Renterel.DataLayer.Tables;
 	using Renterel.BusinessLayer.RenterelObjects;
 	using CommonTypes.Clauses;
     using CommonTypes.Data;
     using CommonTypes.Entities;
-    using CommonTypes.CrossObject;
 
 	public class DatabaseEvent : DatabaseEventBase
 	{
@@ -32,7 +29,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, pollId, ClauseMatchType.GreaterThan));
 				// Events from this instance are skipped, since AddEvent tags each one with the
 				// instance GUID.
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.InstanceGuid, this.Administratie.BusinessLayer.InstanceGuid, ClauseMatchType.NotEquals));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Guid, this.Administratie.BusinessLayer.InstanceGuid, ClauseMatchType.NotEqual));
 				query.OrderBy.Add(new OrderBy(ClauseEntity.ID));
 				items = this.Select(query);
 			}

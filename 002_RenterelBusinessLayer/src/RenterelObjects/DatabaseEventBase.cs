@@ -34,7 +34,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
     /// </summary>
     public delegate void DatabaseEventChangedHandler(Action action, DatabaseEventCollection items);
     public event DatabaseEventChangedHandler DatabaseEventChanged;
-    protected void OnDatabaseEventChanged(Action action, DatabaseEvent item)
+    protected void OnDatabaseEventChanged(Action action, CommonTypes.Entities.DatabaseEvent item)
     {
       DatabaseEventCollection items = new DatabaseEventCollection();
       items.Add(item);
@@ -53,10 +53,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
     /// </summary>
     public void Reload()
     {
-      OnDatabaseEventChanged(Action.UNKNOWN, new DatabaseEventCollection());
+      OnDatabaseEventChanged(Action.Reload, new DatabaseEventCollection());
     }
 
-    public virtual void HandleDBEvent(DatabaseEvent de)
+    public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
     {
 
     }
@@ -66,20 +66,20 @@ namespace Renterel.BusinessLayer.RenterelObjects
       DLTable = dlTable;
     }
 
-    public abstract bool IsDuplicate(DatabaseEvent item);
+    public abstract bool IsDuplicate(CommonTypes.Entities.DatabaseEvent item);
 
     /// <summary>
     /// The default has no cache, so every select goes to the table. Subclasses may override this
     /// together with AddToCache.
     /// </summary>
-    protected virtual DatabaseEvent FindInCache(int id)
+    protected virtual CommonTypes.Entities.DatabaseEvent FindInCache(int id)
     {
       return null;
     }
 
-    internal virtual DatabaseEvent _Select(int id)
+    internal virtual CommonTypes.Entities.DatabaseEvent _Select(int id)
     {
-      DatabaseEvent item = null;
+      CommonTypes.Entities.DatabaseEvent item = null;
       // Id 0 is treated as no record. It returns null without a cache or table lookup.
       if (id == 0)
         return item;
@@ -99,9 +99,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
       return item;
     }
 
-    internal virtual DatabaseEvent _SelectDeleted(int id)
+    internal virtual CommonTypes.Entities.DatabaseEvent _SelectDeleted(int id)
     {
-      DatabaseEvent item = null;
+      CommonTypes.Entities.DatabaseEvent item = null;
       if (id == 0)
         return item;
 
@@ -123,7 +123,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
       IntCollection selectIds = new IntCollection();
       foreach (int id in ids)
       {
-        DatabaseEvent item = FindInCache(id);
+        CommonTypes.Entities.DatabaseEvent item = FindInCache(id);
         if (item != null)
           items.Add(item);
         else
@@ -209,30 +209,30 @@ namespace Renterel.BusinessLayer.RenterelObjects
       DLTable.Undelete(ids);
 
       DatabaseEventCollection items = _Select(ids);
-      PostUpdate(items, Action.UNDELETE);
+      PostUpdate(items, Action.Undelete);
     }
 
     internal virtual void _Undelete(int id)
     {
       DLTable.Undelete(id);
 
-      DatabaseEvent item = _Select(id);
-      PostUpdate(new DatabaseEventCollection(item), Action.UNDELETE);
+      CommonTypes.Entities.DatabaseEvent item = _Select(id);
+      PostUpdate(new DatabaseEventCollection(item), Action.Undelete);
     }
 
     internal virtual DeleteResult _Delete(int id, DeletedBy deletedBy)
     {
       // The item is read through the normal select, so it comes from the cache when present. An id
       // that is already flagged deleted gives a null item here.
-      DatabaseEvent item = _Select(id);
+      CommonTypes.Entities.DatabaseEvent item = _Select(id);
 
-      PreUpdate(item, Action.DELETE);
+      PreUpdate(item, Action.Delete);
 
       // Hooks see the item before it is flagged. Subscribers are notified only after the flag is
       // written.
       DeleteResult dr = DLTable.FlagDelete(id, deletedBy);
 
-      PostUpdate(new DatabaseEventCollection(item), Action.DELETE);
+      PostUpdate(new DatabaseEventCollection(item), Action.Delete);
 
       return dr;
     }
@@ -240,11 +240,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
     internal virtual DeleteResult _Delete(IntCollection ids, DeletedBy deletedBy)
     {
       DatabaseEventCollection items = _Select(ids);
-      PreUpdate(items, Action.DELETE);
+      PreUpdate(items, Action.Delete);
 
       DeleteResult dr = DLTable.FlagDelete(ids, deletedBy);
 
-      PostUpdate(items, Action.DELETE);
+      PostUpdate(items, Action.Delete);
 
       return dr;
     }
@@ -257,21 +257,21 @@ namespace Renterel.BusinessLayer.RenterelObjects
       return _Delete(ids, deletedBy);
     }
 
-    internal virtual TransactionResult _Insert(DatabaseEvent item, bool keepCM)
+    internal virtual TransactionResult _Insert(CommonTypes.Entities.DatabaseEvent item, bool keepCM)
     {
       TransactionResult tr = new TransactionResult();
       // A duplicate is never written, and no hook or change event fires for it. The caller only
       // sees Success set to false.
       if (!IsDuplicate(item))
       {
-        PreUpdate(item, Action.INSERT);
+        PreUpdate(item, Action.Insert);
 
         tr = DLTable.Insert(item, keepCM);
         // The result carries the item's ID as it stands after the table insert, so read it after
         // that call, not before.
         tr.Id = item.ID;
 
-        PostUpdate(new DatabaseEventCollection(item), Action.INSERT);
+        PostUpdate(new DatabaseEventCollection(item), Action.Insert);
       }
       else
         tr.Success = false;
@@ -287,7 +287,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
       TransactionResult tr = new TransactionResult();
 
       DatabaseEventCollection forInsert = new DatabaseEventCollection();
-      foreach (DatabaseEvent item in items)
+      foreach (CommonTypes.Entities.DatabaseEvent item in items)
       {
         // Items the subclass reports as duplicates are dropped silently. The result only shows
         // failure when every item was dropped.
@@ -301,12 +301,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
       {
         // All pre-hooks run before one table insert. A throw from any hook stops the whole batch
         // from being written.
-        PreUpdate(forInsert, Action.INSERT);
+        PreUpdate(forInsert, Action.Insert);
 
         tr = DLTable.Insert(forInsert, keepCM);
 
         // Unlike the update path, only the items actually inserted are announced here.
-        PostUpdate(forInsert, Action.INSERT);
+        PostUpdate(forInsert, Action.Insert);
       }
 
       tr.SetState();
@@ -318,7 +318,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
       TransactionResult tr = new TransactionResult();
 
       DatabaseEventCollection forUpdate = new DatabaseEventCollection();
-      foreach (DatabaseEvent item in items)
+      foreach (CommonTypes.Entities.DatabaseEvent item in items)
       {
         if (!IsDuplicate(item))
           forUpdate.Add(item);
@@ -328,30 +328,30 @@ namespace Renterel.BusinessLayer.RenterelObjects
         tr.Success = false;
       else
       {
-        PreUpdate(forUpdate, Action.UPDATE);
+        PreUpdate(forUpdate, Action.Update);
 
         tr = DLTable.Update(forUpdate, keepCM);
 
         // Subscribers get the full input, duplicates included, though only the non-duplicate items
         // reached PreUpdate and the table update.
-        PostUpdate(items, Action.UPDATE);
+        PostUpdate(items, Action.Update);
       }
 
       tr.SetState();
       return tr;
     }
 
-    internal virtual TransactionResult _Update(DatabaseEvent item, bool keepCM)
+    internal virtual TransactionResult _Update(CommonTypes.Entities.DatabaseEvent item, bool keepCM)
     {
       TransactionResult tr = new TransactionResult();
       if (!IsDuplicate(item))
       {
-        PreUpdate(item, Action.UPDATE);
+        PreUpdate(item, Action.Update);
 
         tr = DLTable.Update(item, keepCM);
         tr.Id = item.ID;
 
-        PostUpdate(new DatabaseEventCollection(item), Action.UPDATE);
+        PostUpdate(new DatabaseEventCollection(item), Action.Update);
       }
       else
         tr.Success = false;
@@ -369,21 +369,21 @@ namespace Renterel.BusinessLayer.RenterelObjects
       switch (name)
       {
         case "id":
-          return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), cmt != ClauseMatchType.UNKNOWN ? cmt : ClauseMatchType.MATCH));
+          return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), cmt != ClauseMatchType.None ? cmt : ClauseMatchType.Equals));
         case "guid":
-          return new ClauseCollection(new Clause(ClauseEntity.DATABASEEVENTGUID, new StringCollection(value), cmt != ClauseMatchType.UNKNOWN ? cmt : ClauseMatchType.MATCH));
+          return new ClauseCollection(new Clause(ClauseEntity.Guid, new StringCollection(value), cmt != ClauseMatchType.None ? cmt : ClauseMatchType.Equals));
         case "timestamp":
-          return new ClauseCollection(new Clause(ClauseEntity.DATABASEEVENTTIMESTAMP, new StringCollection(value), cmt != ClauseMatchType.UNKNOWN ? cmt : ClauseMatchType.MATCH));
+          return new ClauseCollection(new Clause(ClauseEntity.Timestamp, new StringCollection(value), cmt != ClauseMatchType.None ? cmt : ClauseMatchType.Equals));
         case "eventcode":
-          return new ClauseCollection(new Clause(ClauseEntity.DATABASEEVENTEVENTCODE, new StringCollection(value), cmt != ClauseMatchType.UNKNOWN ? cmt : ClauseMatchType.MATCH));
+          return new ClauseCollection(new Clause(ClauseEntity.EventCode, new StringCollection(value), cmt != ClauseMatchType.None ? cmt : ClauseMatchType.Equals));
         case "eventdata":
-          return new ClauseCollection(new Clause(ClauseEntity.DATABASEEVENTEVENTDATA, new StringCollection(value), cmt != ClauseMatchType.UNKNOWN ? cmt : ClauseMatchType.MATCH));
+          return new ClauseCollection(new Clause(ClauseEntity.EventData, new StringCollection(value), cmt != ClauseMatchType.None ? cmt : ClauseMatchType.Equals));
       }
 
       return null;
     }
 
-    public DatabaseEvent SelectDeleted(int id)
+    public CommonTypes.Entities.DatabaseEvent SelectDeleted(int id)
     {
       if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
         return null;
@@ -391,7 +391,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
       return _SelectDeleted(id);
     }
 
-    public virtual DatabaseEvent Select(int id)
+    public virtual CommonTypes.Entities.DatabaseEvent Select(int id)
     {
       if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
         return null;
@@ -463,11 +463,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
     /// The public single-item insert always passes keepCM false. The overload that takes keepCM is
     /// protected.
     /// </summary>
-    public TransactionResult Insert(DatabaseEvent item)
+    public TransactionResult Insert(CommonTypes.Entities.DatabaseEvent item)
     {
       return Insert(item, false);
     }
-    protected TransactionResult Insert(DatabaseEvent item, bool keepCM)
+    protected TransactionResult Insert(CommonTypes.Entities.DatabaseEvent item, bool keepCM)
     {
       if (!_GetAccess(SecurityModule, SecurityItem, true, "c"))
         return new TransactionResult(false, 0, 0, new TimeSpan());
@@ -486,11 +486,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
       return _Insert(items, keepCM);
     }
 
-    public TransactionResult Update(DatabaseEvent item)
+    public TransactionResult Update(CommonTypes.Entities.DatabaseEvent item)
     {
       return Update(item, false);
     }
-    public TransactionResult Update(DatabaseEvent item, bool keepCM)
+    public TransactionResult Update(CommonTypes.Entities.DatabaseEvent item, bool keepCM)
     {
       if (!_GetAccess(SecurityModule, SecurityItem, true, "w"))
         return new TransactionResult(false, 0, 0, new TimeSpan());
@@ -509,39 +509,39 @@ namespace Renterel.BusinessLayer.RenterelObjects
       return _Update(items, keepCM);
     }
 
-    public virtual DatabaseEvent CreateEmptyItem()
+    public virtual CommonTypes.Entities.DatabaseEvent CreateEmptyItem()
     {
-      DatabaseEvent item = new DatabaseEvent();
+      CommonTypes.Entities.DatabaseEvent item = new CommonTypes.Entities.DatabaseEvent();
 
       return item;
     }
 
-    internal virtual void AddToCache(DatabaseEvent item)
+    internal virtual void AddToCache(CommonTypes.Entities.DatabaseEvent item)
     {
     }
     internal virtual void AddToCache(DatabaseEventCollection items)
     {
-      foreach (DatabaseEvent item in items)
+      foreach (CommonTypes.Entities.DatabaseEvent item in items)
         AddToCache(item);
     }
 
     internal virtual void PostSelect(DatabaseEventCollection items)
     {
-      foreach (DatabaseEvent item in items)
+      foreach (CommonTypes.Entities.DatabaseEvent item in items)
         PostSelect(item);
     }
-    internal virtual void PostSelect(DatabaseEvent item)
+    internal virtual void PostSelect(CommonTypes.Entities.DatabaseEvent item)
     {
 
     }
 
-    internal virtual void PreUpdate(DatabaseEvent item, Action action)
+    internal virtual void PreUpdate(CommonTypes.Entities.DatabaseEvent item, Action action)
     {
     }
 
     internal virtual void PreUpdate(DatabaseEventCollection items, Action action)
     {
-      foreach (DatabaseEvent item in items)
+      foreach (CommonTypes.Entities.DatabaseEvent item in items)
         PreUpdate(item, action);
     }
 
@@ -555,13 +555,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
     /// </summary>
     internal virtual void PostUpdate(DatabaseEventCollection items, Action action)
     {
-      foreach (DatabaseEvent item in items)
+      foreach (CommonTypes.Entities.DatabaseEvent item in items)
         PostUpdate(item, action);
 
       OnDatabaseEventChanged(action, items);
     }
 
-    internal virtual void PostUpdate(DatabaseEvent item, Action action)
+    internal virtual void PostUpdate(CommonTypes.Entities.DatabaseEvent item, Action action)
     {
     }
 
@@ -569,7 +569,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
     {
     }
 
-    internal virtual void SetValue(DatabaseEvent item, string key, object value, string valuta)
+    internal virtual void SetValue(CommonTypes.Entities.DatabaseEvent item, string key, object value, string valuta)
     {
       switch (key)
       {

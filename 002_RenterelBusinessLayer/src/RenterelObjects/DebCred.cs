@@ -6,13 +6,11 @@ using System.Globalization;
 using System.Collections.Generic;
 
 using MelriNor.Xml;
+using CommonTypes.Data;
 using MelriNor.Data;
-using MelriNor.Security;
 
-using Renterel.Exceptions;
 
 using Renterel.DataLayer.Tables;
-using Renterel.DataLayer.Data;
 
 using Renterel.BusinessLayer.Report;
 
@@ -64,9 +62,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		protected bool CanImportType(int type)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GREATER));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, type, ClauseMatchType.EQUAL));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, type, ClauseMatchType.Equals));
 
 			return (_SelectID(q, 1).Count > 0);
 		}
@@ -134,11 +132,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		protected Query LoadAllQuery(int type, List<OrderBy> obs, string searchText)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GREATER));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 			if(type > 0)
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, type, ClauseMatchType.EQUAL));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, type, ClauseMatchType.Equals));
 
 			if(searchText != null)
 				q.Clauses.InnerClauses.Add(CreateFilter(searchText));
@@ -184,15 +182,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // B36 value, not with a LIKE pattern.
             ccFilter.ClauseType = ClauseCombinationType.Or;
 
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.NAAM			,filterInput, ClauseMatchType.ILLIKE));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.ZOEKCODE		,filterInput, ClauseMatchType.ILLIKE));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.CODE			,(new B36(filterInput)).Value, ClauseMatchType.EQUAL));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.BTWNUMMER		,filterInput, ClauseMatchType.ILLIKE));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.EXTRA1			,filterInput, ClauseMatchType.ILLIKE));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.EXTRA2			,filterInput, ClauseMatchType.ILLIKE));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.EXTRA3			,filterInput, ClauseMatchType.ILLIKE));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.EXTRA4			,filterInput, ClauseMatchType.ILLIKE));
-			ccFilter.InnerClause.Add(new Clause(ClauseEntity.EXTRA5			,filterInput, ClauseMatchType.ILLIKE));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.Naam			,filterInput, ClauseMatchType.Contains));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.ZoekCode		,filterInput, ClauseMatchType.Contains));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.Code			,(new B36(filterInput)).Value, ClauseMatchType.Equals));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.BTWNummer		,filterInput, ClauseMatchType.Contains));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.Extra1			,filterInput, ClauseMatchType.Contains));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.Extra2			,filterInput, ClauseMatchType.Contains));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.Extra3			,filterInput, ClauseMatchType.Contains));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.Extra4			,filterInput, ClauseMatchType.Contains));
+			ccFilter.InnerClause.Add(new Clause(ClauseEntity.Extra5			,filterInput, ClauseMatchType.Contains));
 
 			return ccFilter;
 		}
@@ -202,9 +200,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if(code == null) return null;
 
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.CODE, code.Value, ClauseMatchType.EQUAL));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, 1, ClauseMatchType.EQUAL));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, code.Value, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
 
 			DebCredCollection coll = this.Select(q, 1);
 			if (coll.Count == 0) return null;
@@ -308,11 +306,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 					ClauseCollection ccDebiteurExists = new ClauseCollection();
 					ccDebiteurExists.ClauseType = ClauseCombinationType.Or;
-					ccDebiteurExists.InnerClause.Add(new Clause(ClauseEntity.CODE, dc.Code.Value, ClauseMatchType.EQUAL));
+					ccDebiteurExists.InnerClause.Add(new Clause(ClauseEntity.Code, dc.Code.Value, ClauseMatchType.Equals));
 					
 					qDebiteurExists.Clauses.InnerClauses.Add(ccDebiteurExists);
 
-					qDebiteurExists.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
+					qDebiteurExists.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 					// The existence check covers every non-deleted record with this code,
 					// whichever type it is.
@@ -323,8 +321,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					if (dc.Code.Value >= startCode.Value)
 					{
 						// check if in Sys_Rekeningen
-						Rekeningkaart r = this.Administratie.Rekeningschema.Select(dc.Code);
-						if ((r != null) && (r.Type != RekeningkaartType.DEBITEUR))
+						CommonTypes.Entities.Rekeningkaart r = this.Administratie.Rekeningschema.Select(dc.Code);
+						if ((r != null) && (r.Type != RekeningkaartType.Debiteur))
 							return -2;
 					}
 
@@ -337,11 +335,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 					ClauseCollection ccCrediteurExists = new ClauseCollection();
 					ccCrediteurExists.ClauseType = ClauseCombinationType.Or;
-					ccCrediteurExists.InnerClause.Add(new Clause(ClauseEntity.CODE, dc.Code.Value, ClauseMatchType.EQUAL));
+					ccCrediteurExists.InnerClause.Add(new Clause(ClauseEntity.Code, dc.Code.Value, ClauseMatchType.Equals));
 					
 					qCrediteurExists.Clauses.InnerClauses.Add(ccCrediteurExists);
 
-					qCrediteurExists.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
+					qCrediteurExists.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 					if (_Select(qCrediteurExists, 1).Count > 0)
 						return -3;
@@ -351,8 +349,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					if (dc.Code.Value >= startCode.Value)
 					{
 						// check if in Sys_Rekeningen
-						Rekeningkaart r = this.Administratie.Rekeningschema.Select(dc.Code);
-						if ((r != null) && (r.Type != RekeningkaartType.CREDITEUR))
+						CommonTypes.Entities.Rekeningkaart r = this.Administratie.Rekeningschema.Select(dc.Code);
+						if ((r != null) && (r.Type != RekeningkaartType.Crediteur))
 							return -4;
 					}
 				}
@@ -577,9 +575,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			Query q = new Query();
 
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, 2, ClauseMatchType.EQUAL));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
-			q.OrderBy.Add(new OrderBy(ClauseEntity.CODE, Direction.Descending));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 2, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.Code, Direction.Descending));
 
 			DebCredCollection dcc = _Select(q, 1);
 
@@ -693,7 +691,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if(data.Count == 0) return;
 				
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			q.Clauses.InnerClauses.Add(clauses);
 
 			CommonTypes.Entities.DebCredCollection items = this.Select(q);
@@ -789,7 +787,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			switch(action)
 			{
-				case CommonTypes.Data.Action.PhysicalDelete :
+				case CommonTypes.Data.Action.Delete :
 
 					// The address deletes and the tree move are both guarded by a null check, so a
 					// null item passes through with no effect.
@@ -887,12 +885,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 							{
 								// Select() DebHoofdKaartID
 								Query q = new Query();
-								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, (int)RekeningkaartType.DEBITEUR, ClauseMatchType.EQUAL));
-								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
-								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.PARENTID, 0, ClauseMatchType.EQUAL));
+								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.RekType, (int)RekeningkaartType.Debiteur, ClauseMatchType.Equals));
+								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, 0, ClauseMatchType.Equals));
 								// Sorting by code makes the lowest-coded root card of the type the
 								// parent when several exist.
-								q.OrderBy.Add(new OrderBy(ClauseEntity.CODE));
+								q.OrderBy.Add(new OrderBy(ClauseEntity.Code));
 								RekeningkaartCollection coll = this.Administratie.Rekeningschema._Select(q);
 								if(coll.Count > 0) DebHoofdKaartID = coll[0].ID;
 							}
@@ -900,30 +898,30 @@ namespace Renterel.BusinessLayer.RenterelObjects
 							{
 								// Select() CredHoofdKaartID
 								Query q = new Query();
-								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, (int)RekeningkaartType.CREDITEUR, ClauseMatchType.EQUAL));
-								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));
-								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.PARENTID, 0, ClauseMatchType.EQUAL));
-								q.OrderBy.Add(new OrderBy(ClauseEntity.CODE));
+								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.RekType, (int)RekeningkaartType.Crediteur, ClauseMatchType.Equals));
+								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+								q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, 0, ClauseMatchType.Equals));
+								q.OrderBy.Add(new OrderBy(ClauseEntity.Code));
 								RekeningkaartCollection coll = this.Administratie.Rekeningschema._Select(q);
 								if(coll.Count > 0) CredHoofdKaartID = coll[0].ID;
 							}
-							Rekeningkaart r = Administratie.Rekeningschema.CreateEmptyItem();
+							CommonTypes.Entities.Rekeningkaart r = Administratie.Rekeningschema.CreateEmptyItem();
 
 							r.Code = item.Code;
 							r.BTWCode = new B36(0L);
-							r.BalansVW = BalansVW.OVERIG;
+							r.BalansVW = BalansVW.Anders;
 
 							r.SubType = item.SubType;
 
 							if(item.Type == 1)
 							{
-								r.Type = RekeningkaartType.DEBITEUR;
+								r.Type = RekeningkaartType.Debiteur;
 								r.Description = (item.Naam == null) ? "Debiteur " + item.Code : item.Naam;
 								r.ParentID = DebHoofdKaartID;
 							}
 							else if(item.Type == 2)
 							{
-								r.Type = RekeningkaartType.CREDITEUR;
+								r.Type = RekeningkaartType.Crediteur;
 								r.Description = (item.Naam == null) ? "Crediteur " + item.Code : item.Naam;
 								r.ParentID = CredHoofdKaartID;
 							}
@@ -946,7 +944,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						// name is not copied over.
 						if (item.Code.Value >= startCode2.Value)
 						{
-							Rekeningkaart rekening = this.Administratie.Rekeningschema.Select(item.Code);
+							CommonTypes.Entities.Rekeningkaart rekening = this.Administratie.Rekeningschema.Select(item.Code);
 					
 							// A null name never blanks the card description; only a non-null name
 							// updates it, together with the subtype.
@@ -985,8 +983,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void Undelete(int id)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, id, ClauseMatchType.EQUAL));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 1, ClauseMatchType.EQUAL));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, id, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 1, ClauseMatchType.Equals));
 
 			CommonTypes.Entities.DebCredCollection items = Select(q);
 
@@ -1171,7 +1169,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			this.DLTable.FlagDelete(codes);
 
 			// run post update actions
-			PostUpdate(new CommonTypes.Entities.DebCredCollection(items.IDs), CommonTypes.Data.Action.PhysicalDelete);
+			PostUpdate(new CommonTypes.Entities.DebCredCollection(items.IDs), CommonTypes.Data.Action.Delete);
 
 			// delete the rekeningkaarten if necessary
 			if(removeKaart)
@@ -1179,12 +1177,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				B36Collection codesToDelete = new B36Collection();
 				foreach(CommonTypes.Entities.DebCred entity in items)
 				{
-					Rekeningkaart rekening = Administratie.Rekeningschema.Select(entity.Code);
+					CommonTypes.Entities.Rekeningkaart rekening = Administratie.Rekeningschema.Select(entity.Code);
 					// A ledger card is only removed when its type matches the record type and it
 					// is not in use elsewhere.
 					if(rekening!= null && 
-						((entity.Type == 1 && rekening.Type == RekeningkaartType.DEBITEUR) ||
-						(entity.Type == 2 && rekening.Type == RekeningkaartType.CREDITEUR)))
+						((entity.Type == 1 && rekening.Type == RekeningkaartType.Debiteur) ||
+						(entity.Type == 2 && rekening.Type == RekeningkaartType.Crediteur)))
 					{
 						if(!Administratie.Rekeningschema.RekeningkaartInUse(entity.Code))
 						{
@@ -1229,9 +1227,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public override bool IsDuplicate(CommonTypes.Entities.DebCred item)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.CODE, item.Code.Value, ClauseMatchType.EQUAL));		// Same Code
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DELETED, 0, ClauseMatchType.EQUAL));					// -^ that is NOT deleted
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NOT_EQUAL));				// != A different item
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, item.Code.Value, ClauseMatchType.Equals));		// Same Code
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));					// -^ that is NOT deleted
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));				// != A different item
 			
 			// Select ONE with these properties. If 1 or more duplicate entries were found (> 0 ) then Duplicate = TRUE
 			if(this.SelectID(q, 1).Count > 0)

@@ -52,7 +52,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">The item to check.</param>
 		/// <returns>True if the item already exists.</returns>
-		public abstract bool IsDuplicate(DebCred item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.DebCred item);
 
 
 		#region Events
@@ -61,7 +61,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="action">The action that triggered the event.</param>
 		/// <param name="item">The item passed with this event.</param>
-		protected void OnDebCredChanged( Action action, DebCred item)
+		protected void OnDebCredChanged( Action action, CommonTypes.Entities.DebCred item)
 		{
 			// A single item is wrapped in a collection so that listeners always receive the
 			// collection form.
@@ -89,19 +89,19 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		public void Reload()
 		{
-			// Action.All with an empty collection tells listeners to refresh everything rather
+			// Action.Reload with an empty collection tells listeners to refresh everything rather
 			// than specific items.
-			OnDebCredChanged( Action.All, new DebCredCollection());
+			OnDebCredChanged( Action.Reload, new DebCredCollection());
 		}
 
 		/// <summary>
 		/// Method that can handle database events.
 		/// </summary>
 		/// <param name="de">The Database event.</param>
-		public virtual void HandleDBEvent( DatabaseEvent de)
+		public virtual void HandleDBEvent( CommonTypes.Entities.DatabaseEvent de)
 		{
 			// set up default action
-			Action action = Action.Undefined;
+			Action action = Action.none;
 
 			// extract the action from the event code
 			string[] parts = de.EventCode.Split( "_".ToCharArray());
@@ -140,7 +140,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">The ID to check for.</param>
 		/// <returns>The item if found in cache, otherwise null.</returns>
-		protected virtual DebCred FindInCache(int id)
+		protected virtual CommonTypes.Entities.DebCred FindInCache(int id)
 		{
 			// The base class keeps no cache, so every select goes to the data layer. Subclasses
 			// that cache should override this together with AddToCache.
@@ -150,9 +150,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		#region Select
 
-		internal virtual DebCred _Select( int id)
+		internal virtual CommonTypes.Entities.DebCred _Select( int id)
 		{
-			DebCred item = null;
+			CommonTypes.Entities.DebCred item = null;
 
 			// Stop further processing when using the 'undefined' item
 			if( id == 0)
@@ -185,9 +185,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return item;
 		}
 
-		internal virtual DebCred _SelectDeleted( int id)
+		internal virtual CommonTypes.Entities.DebCred _SelectDeleted( int id)
 		{
-			DebCred item = null;
+			CommonTypes.Entities.DebCred item = null;
 
 			// Stop further processing when using the 'undefined' item
 			if( id == 0)
@@ -217,7 +217,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// ids: for {5, 7, 9} with only 7 cached, 7 is listed before 5 and 9.
 			foreach( int i in ids)
 			{
-				DebCred item = FindInCache( i);
+				CommonTypes.Entities.DebCred item = FindInCache( i);
 				if( item != null)
 				{
 					items.Add( item);
@@ -328,7 +328,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			DLTable.Undelete( id);
 
 			// Get the debcreds and notify the listeners that something has changed
-			DebCred item = _Select( id);
+			CommonTypes.Entities.DebCred item = _Select( id);
 			PostUpdate( new DebCredCollection( item), Action.Undelete);
 		}
 		#endregion
@@ -337,7 +337,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal virtual DeleteResult _Delete(int id, DeletedBy deletedBy)
 		{
 			// Get the debcreds and notify the listeners that something has changed
-			DebCred item = _Select( id);
+			CommonTypes.Entities.DebCred item = _Select( id);
 			PreUpdate( item, Action.Delete);
 
 			DeleteResult nRowsDeleted = DLTable.FlagDelete( id, deletedBy);
@@ -376,7 +376,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		#endregion
 
 		#region Insert
-		internal virtual TransactionResult _Insert( DebCred item, bool keepCM)
+		internal virtual TransactionResult _Insert( CommonTypes.Entities.DebCred item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 
@@ -410,7 +410,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			DebCredCollection valids = new DebCredCollection();
 			// Duplicates are dropped without notice, so a batch can partly succeed. Only an
 			// all-duplicate or empty batch reports failure.
-			foreach( DebCred item in items)
+			foreach( CommonTypes.Entities.DebCred item in items)
 			{
 				if( !IsDuplicate( item))
 					valids.Add( item);
@@ -441,7 +441,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			DebCredCollection valids = new DebCredCollection();
 			// Same duplicate filter as insert. An empty or all-duplicate batch reports failure
 			// without touching the database.
-			foreach( DebCred item in items)
+			foreach( CommonTypes.Entities.DebCred item in items)
 			{
 				if( !IsDuplicate( item))
 					valids.Add( item);
@@ -462,7 +462,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return result;
 		}
 
-		internal virtual TransactionResult _Update( DebCred item, bool keepCM)
+		internal virtual TransactionResult _Update( CommonTypes.Entities.DebCred item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 
@@ -499,77 +499,77 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "id":
 					// For every filter key, an Undefined match type falls back to Equals. The
 					// value is passed as a single-string collection.
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredID, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.ID, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "code":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredCode, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Code, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "naam":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredNaam, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Naam, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "type":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredType, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Type, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "adresvestigingid":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredAdresVestigingID, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.AdresVestigingID, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "adresfactuurid":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredAdresFactuurID, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.AdresFactuurID, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "adresverzendid":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredAdresVerzendID, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.AdresVerzendID, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "btwnummer":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredBTWNummer, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.BTWNummer, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "rekeningnr":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredRekeningNr, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.RekeningNr, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "zoekcode":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredZoekCode, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.ZoekCode, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "parentid":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredParentID, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.ParentID, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "deleted":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredDeleted, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Deleted, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "kortingspercentage":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredKortingsPercentage, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.KortingPercentage, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "memo":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredMemo, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Memo, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra1":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra1, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra1, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra2":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra2, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra2, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra3":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra3, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra3, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra4":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra4, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra4, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra5":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra5, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra5, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra6":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra6, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra6, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra7":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra7, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra7, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra8":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra8, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra8, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra9":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra9, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra9, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extra10":
-					return new ClauseCollection( new Clause( ClauseEntity.DebCredExtra10, new StringCollection(value), 
-						cmt == ClauseMatchType.Undefined ? ClauseMatchType.Equals : cmt));
+					return new ClauseCollection( new Clause( ClauseEntity.Extra10, new StringCollection(value), 
+						cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 			}
 			// Unknown filter names yield null rather than an empty collection.
 			return null;
@@ -583,7 +583,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">The ID of the item to select.</param>
 		/// <returns>A DebCred object.</returns>
-		public DebCred SelectDeleted(int id)
+		public CommonTypes.Entities.DebCred SelectDeleted(int id)
 		{
 			if( ! _GetAccess( SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -596,7 +596,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id">The ID of the item to select.</param>
 		/// <returns>A DebCred object.</returns>
-		public virtual DebCred Select(int id)
+		public virtual CommonTypes.Entities.DebCred Select(int id)
 		{
 			if( ! _GetAccess( SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -705,7 +705,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">The DebCred to insert</param>
 		/// <returns>A TransactionResult</returns>
-		public TransactionResult Insert(DebCred item)
+		public TransactionResult Insert(CommonTypes.Entities.DebCred item)
 		{
 			// Public callers always update the Current Modified info. Only subclasses can keep it.
 			return Insert( item, false);
@@ -717,7 +717,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="item">The DebCred to insert</param>
 		/// <param name="keepCM">Should the Current Modified info be updated in the database ?</param>
 		/// <returns>A TransactionResult</returns>
-		protected TransactionResult Insert(DebCred item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.DebCred item, bool keepCM)
 		{
 			// The access letters used in this class are "r" for select, "c" for insert, "w" for
 			// update and "d" for delete and purge.
@@ -758,7 +758,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item">The DebCred to update.</param>
 		/// <returns>A TransactionResult</returns>
-		public TransactionResult Update( DebCred item)
+		public TransactionResult Update( CommonTypes.Entities.DebCred item)
 		{
 			return Update( item, false);
 		}
@@ -769,7 +769,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="item">The DebCred to update.</param>
 		/// <param name="keepCM">Should the Current Modified info be updated in the database ?</param>
 		/// <returns>A TransactionResult</returns>
-		public TransactionResult Update(DebCred item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.DebCred item, bool keepCM)
 		{
 			if( ! _GetAccess( SecurityModule, SecurityItem, true, "w"))
 				return new TransactionResult( false, 0, 0, new TimeSpan(0));
@@ -806,9 +806,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Create an empty DebCred object.
 		/// </summary>
 		/// <returns>An empty DebCred object.</returns>
-		public virtual DebCred CreateEmptyItem()
+		public virtual CommonTypes.Entities.DebCred CreateEmptyItem()
 		{
-			return new DebCred();
+			return new CommonTypes.Entities.DebCred();
 		}
 
 		#endregion
@@ -818,13 +818,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// No-op in the base class. The collection overload forwards to this one item by item.
 		/// </summary>
-		internal virtual void AddToCache(DebCred item)
+		internal virtual void AddToCache(CommonTypes.Entities.DebCred item)
 		{
 		}
 
 		internal virtual void AddToCache(DebCredCollection items)
 		{
-			foreach( DebCred item in items)
+			foreach( CommonTypes.Entities.DebCred item in items)
 			{
 				AddToCache( item);
 			}
@@ -832,23 +832,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal virtual void PostSelect(DebCredCollection items)
 		{
-			foreach( DebCred item in items)
+			foreach( CommonTypes.Entities.DebCred item in items)
 			{
 				PostSelect( item);
 			}
 		}
 
-		internal virtual void PostSelect(DebCred item)
+		internal virtual void PostSelect(CommonTypes.Entities.DebCred item)
 		{
 		}
 
-		internal virtual void PreUpdate(DebCred item, Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.DebCred item, Action action)
 		{
 		}
 
 		internal virtual void PreUpdate(DebCredCollection items, Action action)
 		{
-			foreach( DebCred item in items)
+			foreach( CommonTypes.Entities.DebCred item in items)
 				PreUpdate( item, action);
 		}
 
@@ -861,7 +861,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal virtual void PostUpdate(DebCredCollection items, Action action)
 		{
-			foreach( DebCred item in items)
+			foreach( CommonTypes.Entities.DebCred item in items)
 				PostUpdate( item, action);
 
 			// Records a database event with the ids of the affected items, then raises the local
@@ -870,7 +870,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			OnDebCredChanged( action, items);
 		}
 
-		internal virtual void PostUpdate(DebCred item, Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.DebCred item, Action action)
 		{
 		}
 
@@ -880,7 +880,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		#endregion
 		
 		#region Update Methods
-		internal virtual void SetValue(DebCred item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.DebCred item, string key, object value, string valuta)
 		{
 			// Keys are matched in lowercase exactly. An unknown key leaves the item unchanged
 			// without error.

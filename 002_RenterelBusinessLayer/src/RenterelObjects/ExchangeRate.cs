@@ -37,8 +37,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 return false;
             }
             Query qe = new Query();
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.AND));
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ItemDeleted, 0, ClauseMatchType.ItemNumber));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             if (this.Select(qe, 1).Count > 0)
             {
                 return true;
@@ -49,9 +49,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public Entities.ExchangeRateCollection LoadAll()
         {
             Query qe = new Query();
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.AND));
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ItemDeleted, 0, ClauseMatchType.ItemNumber));
-            qe.OrderBy.Add(new OrderBy(ClauseEntity.NotificationText));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            qe.OrderBy.Add(new OrderBy(ClauseEntity.From));
             Entities.ExchangeRateCollection items = this.Select(qe);
             AddToCache(items);
 
@@ -66,9 +66,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
             col.Clear();
 		    Query qe = new Query();
-		    qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.AND));
-		    qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ItemDeleted, 0, ClauseMatchType.ItemNumber));
-            qe.OrderBy.Add(new OrderBy(ClauseEntity.NotificationText));
+		    qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+		    qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            qe.OrderBy.Add(new OrderBy(ClauseEntity.From));
             Entities.ExchangeRateCollection items = this.Select(qe);
 		    foreach (Entities.ExchangeRate item in items)
 		    {
@@ -114,11 +114,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				Query qe = new Query();
                 ClauseCollection ccol = new ClauseCollection();
-                ccol.ClauseType = ClauseCombinationType.OR;
-                ccol.InnerClause.Add(new Clause(ClauseEntity.Currency, item.From, ClauseMatchType.ItemNumber));
-                ccol.InnerClause.Add(new Clause(ClauseEntity.Currency, item.To, ClauseMatchType.ItemNumber));
+                ccol.ClauseType = ClauseCombinationType.Or;
+                ccol.InnerClause.Add(new Clause(ClauseEntity.OriginalValuta, item.From, ClauseMatchType.Equals));
+                ccol.InnerClause.Add(new Clause(ClauseEntity.OriginalValuta, item.To, ClauseMatchType.Equals));
                 qe.Clauses.InnerClauses.Add(ccol);
-                qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ItemDeleted, 0, ClauseMatchType.ItemNumber));
+                qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
                 
                 Entities.MutatieCollection mc = Administratie.Mutatie._Select(qe,1);
 
@@ -204,10 +204,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public override bool IsDuplicate(Entities.ExchangeRate item)
         {
             Query qe = new Query();
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ExchangeRateFrom, item.From, ClauseMatchType.ItemNumber));
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ExchangeRateTo, item.To, ClauseMatchType.ItemNumber));
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ItemDeleted, 0, ClauseMatchType.ItemNumber));
-            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.ItemNotLike));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.From, item.From, ClauseMatchType.Equals));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.To, item.To, ClauseMatchType.Equals));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            qe.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));
             
             if (_SelectID(qe, 1).Count > 0)
             {

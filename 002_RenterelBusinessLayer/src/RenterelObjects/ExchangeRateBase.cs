@@ -3,7 +3,6 @@ namespace Renterel.BusinessLayer.RenterelObjects
 	using System;
 	using MelriNor.Data;
 	using MelriNor.Xml;
-	using MelriNor.Diagnostics;
 	using CommonTypes.Clauses;
 	using CommonTypes.Data;
 	using CommonTypes.Entities;
@@ -19,7 +18,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		
 		protected Renterel.DataLayer.Tables.ExchangeRateTable DLTable;
 		
-		public abstract bool IsDuplicate(ExchangeRate item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.ExchangeRate item);
 		
 		internal ExchangeRateBase(Administratie blRoot, Renterel.DataLayer.Tables.ExchangeRateTable dlTable) 
 			: base(blRoot)
@@ -30,7 +29,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public delegate void ExchangeRateChangedHandler(CommonTypes.Data.Action action, ExchangeRateCollection items);
 		public event ExchangeRateChangedHandler ExchangeRateChanged;
 
-		protected void OnExchangeRateChanged(CommonTypes.Data.Action action, ExchangeRate item)
+		protected void OnExchangeRateChanged(CommonTypes.Data.Action action, CommonTypes.Entities.ExchangeRate item)
 		{
 			// A single item is wrapped so subscribers always receive a collection.
 			ExchangeRateCollection l = new ExchangeRateCollection(); l.Add(item); OnExchangeRateChanged(action, l);
@@ -46,23 +45,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		
 		public void Reload()
 		{
-			// An empty collection with Select signals listeners to reload everything rather than
+			// An empty collection with Reload signals listeners to reload everything rather than
 			// specific items.
-			OnExchangeRateChanged(Action.Select, new ExchangeRateCollection());
+			OnExchangeRateChanged(Action.Reload, new ExchangeRateCollection());
 		}
 		
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
 		}
 
-		protected virtual ExchangeRate FindInCache(int id)
+		protected virtual CommonTypes.Entities.ExchangeRate FindInCache(int id)
 		{
 			return null;
 		}
 
-		internal virtual ExchangeRate _Select(int id)
+		internal virtual CommonTypes.Entities.ExchangeRate _Select(int id)
 		{
-			ExchangeRate res = null;
+			CommonTypes.Entities.ExchangeRate res = null;
 			
 			// Id 0 returns null without a cache or data-layer lookup.
 			if (id==0)
@@ -86,9 +85,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return res;
 		}
 
-		internal virtual ExchangeRate _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.ExchangeRate _SelectDeleted(int id)
 		{
-			ExchangeRate res = null;
+			CommonTypes.Entities.ExchangeRate res = null;
 			
 			if (id == 0)
 			{
@@ -120,7 +119,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			foreach (int id in ids)
 			{
-				ExchangeRate temp = FindInCache(id);
+				CommonTypes.Entities.ExchangeRate temp = FindInCache(id);
 
 				if (temp != null)
 				{
@@ -224,7 +223,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// Restore first, then select: _Select reads non-deleted rows only, so the reverse
 			// order would produce a null item for the event.
 			this.DLTable.Undelete(id);
-			ExchangeRate item = this._Select(id);
+			CommonTypes.Entities.ExchangeRate item = this._Select(id);
 			this.PostUpdate(new ExchangeRateCollection(item), Action.Undelete);
 		}
 
@@ -232,7 +231,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// The item is read before the flag delete so PreUpdate and the change event still get
 			// its values; afterwards a normal select would no longer find it.
-			ExchangeRate deItem = this._Select(id);
+			CommonTypes.Entities.ExchangeRate deItem = this._Select(id);
 			this.PreUpdate(deItem, Action.Delete);
 			DeleteResult dr = this.DLTable.FlagDelete(id, deletedBy);
 			this.PostUpdate(new ExchangeRateCollection(deItem), Action.Delete);
@@ -256,7 +255,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return this._Delete(ids, deletedBy);
 		}
 
-		internal virtual TransactionResult _Insert(ExchangeRate item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.ExchangeRate item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 
@@ -289,7 +288,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			ExchangeRateCollection clone = new ExchangeRateCollection();
 			
-			foreach (ExchangeRate item in items)
+			foreach (CommonTypes.Entities.ExchangeRate item in items)
 			{
 				if(!this.IsDuplicate(item))
 				{
@@ -325,7 +324,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			ExchangeRateCollection clone = new ExchangeRateCollection();
 			
-			foreach (ExchangeRate item in items)
+			foreach (CommonTypes.Entities.ExchangeRate item in items)
 			{
 				// Duplicates are dropped silently; the result fails only when every item is a
 				// duplicate, so a partial batch still reports the data layer's outcome.
@@ -356,7 +355,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return tr;
 		}
 		
-		internal virtual TransactionResult _Update(ExchangeRate item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.ExchangeRate item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 
@@ -385,17 +384,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				// A Default match type becomes Equals; any explicit match type is passed on
 				// unchanged.
-				case "id" 	:	return new ClauseCollection(new Clause(ClauseEntity.ExchangeRateId, new StringCollection(value), cmt == ClauseMatchType.Default ? ClauseMatchType.Equals : cmt));
-				case "from" 	:	return new ClauseCollection(new Clause(ClauseEntity.ExchangeRateFromCurrency, new StringCollection(value), cmt == ClauseMatchType.Default ? ClauseMatchType.Equals : cmt));
-				case "to" 	:	return new ClauseCollection(new Clause(ClauseEntity.ExchangeRateToCurrency, new StringCollection(value), cmt == ClauseMatchType.Default ? ClauseMatchType.Equals : cmt));
-				case "xchg" 	:	return new ClauseCollection(new Clause(ClauseEntity.ExchangeRateXchg, new StringCollection(value), cmt == ClauseMatchType.Default ? ClauseMatchType.Equals : cmt));
-				case "deleted" 	:	return new ClauseCollection(new Clause(ClauseEntity.ExchangeRateDeleted, new StringCollection(value), cmt == ClauseMatchType.Default ? ClauseMatchType.Equals : cmt));
+				case "id" 	:	return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+				case "from" 	:	return new ClauseCollection(new Clause(ClauseEntity.From, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+				case "to" 	:	return new ClauseCollection(new Clause(ClauseEntity.To, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+				case "xchg" 	:	return new ClauseCollection(new Clause(ClauseEntity.Xchg, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
+				case "deleted" 	:	return new ClauseCollection(new Clause(ClauseEntity.Deleted, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				// Unknown filter names yield null, which leaves handling to the caller.
 				default: 			return null;
 			}
 		}
 
-		public ExchangeRate SelectDeleted(int id)
+		public CommonTypes.Entities.ExchangeRate SelectDeleted(int id)
 		{
 			if (!this._GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -403,7 +402,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return this._SelectDeleted(id);
 		}
 
-		public virtual ExchangeRate Select(int id)
+		public virtual CommonTypes.Entities.ExchangeRate Select(int id)
 		{
 			if (!this._GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -473,7 +472,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return this._Delete(id, deletedBy);
 		}
 
-		public TransactionResult Insert(ExchangeRate item)
+		public TransactionResult Insert(CommonTypes.Entities.ExchangeRate item)
 		{
 			return this.Insert(item, false);
 		}
@@ -482,7 +481,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Protected, so only subclasses can ask to keep the CM values; the public overload always
 		/// passes false.
 		/// </summary>
-		protected TransactionResult Insert(ExchangeRate item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.ExchangeRate item, bool keepCM)
 		{
 			// Without create access this returns an unsuccessful result with zero counts instead
 			// of throwing.
@@ -505,12 +504,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return this._Insert(items, keepCM);
 		}
 
-		public TransactionResult Update(ExchangeRate item)
+		public TransactionResult Update(CommonTypes.Entities.ExchangeRate item)
 		{
 			return this.Update(item, false);
 		}
 
-		public TransactionResult Update(ExchangeRate item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.ExchangeRate item, bool keepCM)
 		{
 			if (!this._GetAccess(SecurityModule, SecurityItem, true, "w"))
 				return new TransactionResult(false, 0, 0, new TimeSpan());
@@ -531,18 +530,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return this._Update(items, keepCM);
 		}
 		
-		public virtual ExchangeRate CreateEmptyItem()
+		public virtual CommonTypes.Entities.ExchangeRate CreateEmptyItem()
 		{
-			return new ExchangeRate();
+			return new CommonTypes.Entities.ExchangeRate();
 		}
 
-		internal virtual void AddToCache(ExchangeRate item)
+		internal virtual void AddToCache(CommonTypes.Entities.ExchangeRate item)
 		{
 		}
 
 		internal virtual void AddToCache(ExchangeRateCollection items)
 		{
-			foreach (ExchangeRate i in items)
+			foreach (CommonTypes.Entities.ExchangeRate i in items)
 			{
 				this.AddToCache(i);
 			}
@@ -550,23 +549,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
     	internal virtual void PostSelect(ExchangeRateCollection items)
     	{
-    		foreach(ExchangeRate i in items)
+    		foreach(CommonTypes.Entities.ExchangeRate i in items)
     		{
     			this.PostSelect(i);
     		}
     	}
     	
-    	internal virtual void PostSelect(ExchangeRate item)
+    	internal virtual void PostSelect(CommonTypes.Entities.ExchangeRate item)
     	{
     	}
 
-		internal virtual void PreUpdate(ExchangeRate item, CommonTypes.Data.Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.ExchangeRate item, CommonTypes.Data.Action action)
 		{
 		}
 
 		internal virtual void PreUpdate(ExchangeRateCollection items, CommonTypes.Data.Action action)
 		{
-			foreach (ExchangeRate i in items)
+			foreach (CommonTypes.Entities.ExchangeRate i in items)
 			{
 				this.PreUpdate(i, action);
 			}
@@ -583,7 +582,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		internal virtual void PostUpdate(ExchangeRateCollection items, CommonTypes.Data.Action action)
 		{
-			foreach (ExchangeRate i in items)
+			foreach (CommonTypes.Entities.ExchangeRate i in items)
 			{
 				this.PostUpdate(i, action);
 			}
@@ -591,7 +590,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			this.OnExchangeRateChanged(action, items);
 		}
 
-		internal virtual void PostUpdate(ExchangeRate item, CommonTypes.Data.Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.ExchangeRate item, CommonTypes.Data.Action action)
 		{
 		}		
 
@@ -602,17 +601,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Loose input is converted per field; unknown keys are ignored without error.
 		/// </summary>
-		internal virtual void SetValue(ExchangeRate item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.ExchangeRate item, string key, object value, string valuta)
 		{
 			switch (key)
 			{
 				case "from"		:	if(value == null)
-										item.From = (CommonTypes.Entities.String)null;
+										item.From = (string)null;
 									else
 										item.From = value.ToString();
 									break;
 				case "to"		:	if(value == null)
-										item.To = (CommonTypes.Entities.String)null;
+										item.To = (string)null;
 									else
 										item.To = value.ToString();
 									break;

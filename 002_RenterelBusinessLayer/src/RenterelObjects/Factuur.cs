@@ -12,6 +12,7 @@ using Renterel.DataLayer.Tables;
 using CommonTypes.Clauses;
 using Renterel.BusinessLayer.Report;
 using Action = CommonTypes.Data.Action;
+using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.RenterelObjects
 {
@@ -29,8 +30,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
             else
             {
                 Query q = new Query();
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldID, 0, ClauseMatchType.Greater));
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactuurID, 0, ClauseMatchType.GreaterThan));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
                 if (SelectID(q, 1).Count > 0)
                 {
                     return true;
@@ -166,7 +167,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 // The XML snapshot supplies the debtor details, but code, VAT number, name and
                 // billing address ID come from the invoice row and override the snapshot.
                 CommonTypes.Entities.DebCred d = new CommonTypes.Entities.DebCred();
-                d.FromXml(item.DebXml);
+                d.FromXml(new MelriNor.Xml.Document(item.DebXml).Root);
                 d.Code = item.Debiteur.Code;
                 d.BTWNummer = item.Debiteur.BTWNummer;
                 d.Naam = item.Debiteur.Naam;
@@ -591,11 +592,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
             }
 
             Query z = new Query();
-            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.MutatieDossierId, 1, ClauseMatchType.Equals));
-            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.TableBoekjaar, oud.Boekjaar, ClauseMatchType.Equals));
-            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.MutatieRekNr, curRek.Value, ClauseMatchType.Equals));
-            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldBoekNr, oud.Nummer, ClauseMatchType.Equals));
-            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
+            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, oud.Boekjaar, ClauseMatchType.Equals));
+            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.Rek, curRek.Value, ClauseMatchType.Equals));
+            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, oud.Nummer, ClauseMatchType.Equals));
+            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
             HierarchicalBaseEntityCollection mutaties = this.Administratie.Mutatie._SelectID(z, 99999);
             if (mutaties.Count > 0)
@@ -710,7 +711,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             else if (curRek == omslag || curRek > omslag)
             {
                 CommonTypes.Entities.Rekeningkaart k = this.Administratie.Rekeningschema.Select(curRek);
-                if (k != null && k.Type != RekeningkaartType.DebiteurCrediteur)
+                if (k != null && !k.IsDebiteurCrediteur)
                 {
                     curRek = defaultRek;
                 }
@@ -756,7 +757,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     // several revenue accounts.
                     if (splitsingsKaart != null)
                     {
-                        // With a non-Vast account the parent carries the total minus VAT and the
+                        // With a Binnenland account the parent carries the total minus VAT and the
                         // child lines carry net amounts with zero VAT. Otherwise the parent
                         // carries the gross total and each child line its gross amount with the
                         // VAT split out.
@@ -764,7 +765,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                         CommonTypes.Entities.Mutatie parent = this.Administratie.Mutatie.CreateEmptyItem(f.Boekjaar);
                         parent.RekNr = mutRek;
                         parent.Rek = this.Administratie.Rekeningschema.Select(parent.RekNr);
-                        if ((parent.Rek != null) && (parent.Rek.SubType != RekeningkaartSubtype.Vast))
+                        if ((parent.Rek != null) && (parent.Rek.SubType == RekeningkaartSubtype.Binnenland))
                         {
                             btw = true;
                         }
@@ -845,12 +846,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     m.RekNr = mutRek;
                     m.Rek = this.Administratie.Rekeningschema.Select(m.RekNr);
                     // In the single-account case VAT stays out of the amount only for normal
-                    // invoices on a non-Vast debtor/creditor account. Cash receipts always post
+                    // invoices on a Binnenland debtor/creditor account. Cash receipts always post
                     // gross with VAT.
                     if ((f.Type == (int)FactuurType.Normal) &&
                         (m.Rek != null) &&
                         (m.Rek.IsDebiteurCrediteur)
-                        && (m.Rek.SubType != RekeningkaartSubtype.Vast))
+                        && (m.Rek.SubType == RekeningkaartSubtype.Binnenland))
                     {
                         btw = true;
                     }
@@ -887,8 +888,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // Purchase numbers come from the highest existing purchase invoice + 1, or 1 when
             // there are none; no counter is kept for them.
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactType, (int)FactuurType.Inkoop, ClauseMatchType.Equals));
-            q.OrderBy.Add(new OrderBy(ClauseEntity.FactNr, Direction.Descending));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)FactuurType.Inkoop, ClauseMatchType.Equals));
+            q.OrderBy.Add(new OrderBy(ClauseEntity.FactuurNummer, Direction.Descending));
             FactuurCollection items = this.Select(q, 1);
             if (items.Count == 0)
             {
@@ -999,20 +1000,20 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
             //check Facturen
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactNr, f.Nummer, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldID, f.ID, ClauseMatchType.NotEqual));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactType, type, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactuurNummer, f.Nummer, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactuurID, f.ID, ClauseMatchType.NotEqual));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, type, ClauseMatchType.Equals));
             // Searches only the active fiscal year, not the item's own Boekjaar, and skips the
             // item itself by its ID.
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactBoekjaar, Administratie.Boekjaar.ActiefBoekjaar.Jaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, Administratie.Boekjaar.ActiefBoekjaar.Jaar, ClauseMatchType.Equals));
             if (fnm == FactuurNummerMode.NummerJaarDeb)
             {
                 if (f.Debiteur.Code.Value != 0)
                 {
-                    q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactDeb, f.Debiteur.Code.Value, ClauseMatchType.Equals));
+                    q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DebCode, f.Debiteur.Code.Value, ClauseMatchType.Equals));
                 }
             }
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             if (this.SelectID(q, 1).Count > 0)
             {
                 return true;
@@ -1022,10 +1023,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
             q = new Query();
             // A number also counts as used when an entry in that year carries it as booking number
             // and has a debtor/creditor account on either side.
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.MutatieBoekNr, f.Nummer, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.MutatieDossierId, 1, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TableBoekjaar, Administratie.Boekjaar.ActiefBoekjaar.Jaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, f.Nummer, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, Administratie.Boekjaar.ActiefBoekjaar.Jaar, ClauseMatchType.Equals));
             if (fnm == FactuurNummerMode.NummerJaarDeb)
             {
                 B36 debNr = f.Debiteur.Code;
@@ -1044,14 +1045,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 {
                     ClauseCollection orclauses = new ClauseCollection();
                     orclauses.ClauseType = ClauseCombinationType.Or;
-                    orclauses.InnerClause.Add(new Clause(ClauseEntity.MutatieRekNr, debNr.Value, ClauseMatchType.Equals));
-                    orclauses.InnerClause.Add(new Clause(ClauseEntity.MutatieTgrNr, debNr.Value, ClauseMatchType.Equals));
+                    orclauses.InnerClause.Add(new Clause(ClauseEntity.Rek, debNr.Value, ClauseMatchType.Equals));
+                    orclauses.InnerClause.Add(new Clause(ClauseEntity.TgrNr, debNr.Value, ClauseMatchType.Equals));
                     q.Clauses.InnerClauses.Add(orclauses);
                 }
             }
             foreach (CommonTypes.Entities.Mutatie m in this.Administratie.Mutatie.Select(q))
             {
-                if (m.Rek.Type == RekeningkaartType.DebiteurCrediteur || m.Tgr.Type == RekeningkaartType.DebiteurCrediteur)
+                if (m.Rek.IsDebiteurCrediteur || m.Tgr.IsDebiteurCrediteur)
                 {
                     return true;
                 }
@@ -1220,13 +1221,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 return;
             }
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDossierId, 1,
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 1,
                 ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             if (boekjaar > 0)
             {
                 q.Clauses.InnerClause.Add(new Clause(
-                    ClauseEntity.TableBoekjaar, boekjaar, ClauseMatchType.Equals));
+                    ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
             }
 	        MutatieCollection mutaties = Administratie.Mutatie._Select(q);
 
@@ -1239,9 +1240,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // Only unposted invoices with Boekjaar 0 are candidates. The boekjaar argument only
             // narrows the ledger entries loaded above.
             Query f = new Query();
-            f.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactDoorboekStatus, 0, ClauseMatchType.Equals));
-            f.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
-            f.Clauses.InnerClause.Add(new Clause(ClauseEntity.TableBoekjaar, 0, ClauseMatchType.Equals));
+            f.Clauses.InnerClause.Add(new Clause(ClauseEntity.Doorgeboekt, 0, ClauseMatchType.Equals));
+            f.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            f.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, 0, ClauseMatchType.Equals));
 
             FactuurCollection coll = this._Select(f);
             Administratie.BusinessLayer.SetProgressFeedbackAction(
@@ -1356,14 +1357,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // debtor. With verzamel, one combined invoice is made per debtor code; otherwise one
             // invoice per order.
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             if (clauses != null)
             {
                 q.Clauses.InnerClauses.Add(clauses);
             }
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactType, (int)FactuurType.Order, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactDoorboekStatus, 0, ClauseMatchType.Equals));
-            q.OrderBy.Add(new OrderBy(ClauseEntity.FactDeb));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)FactuurType.Order, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Doorgeboekt, 0, ClauseMatchType.Equals));
+            q.OrderBy.Add(new OrderBy(ClauseEntity.DebCode));
             FactuurCollection Orders = this._Select(q);
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Orders ingelezen");
             if (verzamel)
@@ -1575,25 +1576,24 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 }
                 orclauses.ClauseType = ClauseCombinationType.Or;
 
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebNaam, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdNaam, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdBtw, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdPlts, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdPcd, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdStr, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdNr, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdTv, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdEm, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdRg, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdLd, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactOmschrijving, s, ClauseMatchType.Contains));
-                orclauses.InnerClause.Add(new Clause(ClauseEntity.FactValutaNaam, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.Naam, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingNaam1, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.BTWNummer, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingPlaats, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingPostcode, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingAdres, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingAdres, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingNaam2, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.Mail, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingStaat, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingLand, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.Omschrijving, s, ClauseMatchType.Contains));
+                orclauses.InnerClause.Add(new Clause(ClauseEntity.Valuta, s, ClauseMatchType.Contains));
 
-                // Words that are valid B36 codes also match FactDeb and FactDebAdKvk exactly.
+                // Words that are valid B36 codes also match the debtor code exactly.
                 if (B36.IsValid(s))
                 {
-                    orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDeb, new B36(s).Value, ClauseMatchType.Equals));
-                    orclauses.InnerClause.Add(new Clause(ClauseEntity.FactDebAdKvk, new B36(s).Value, ClauseMatchType.Equals));
+                    orclauses.InnerClause.Add(new Clause(ClauseEntity.DebCode, new B36(s).Value, ClauseMatchType.Equals));
                 }
 
                 // Digit-only words also match the total, the invoice number and the external
@@ -1601,10 +1601,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 if (Misc.DigitsOnly(s))
                 {
                     decimal totdecimal = Conversions.StringToDecimal(s, Administratie.BusinessLayer.DataFormat.DecimalSeparator);
-                    orclauses.InnerClause.Add(new Clause(ClauseEntity.FactTotaal, Conversions.ToXmlDecimal(totdecimal), ClauseMatchType.Equals));
+                    orclauses.InnerClause.Add(new Clause(ClauseEntity.Totaal, Conversions.ToXmlDecimal(totdecimal), ClauseMatchType.Equals));
                     int totint = Conversions.StringToInt(s);
-                    orclauses.InnerClause.Add(new Clause(ClauseEntity.FactNr, totint, ClauseMatchType.Equals));
-                    orclauses.InnerClause.Add(new Clause(ClauseEntity.FactExtNr, totint, ClauseMatchType.Equals));
+                    orclauses.InnerClause.Add(new Clause(ClauseEntity.FactuurNummer, totint, ClauseMatchType.Equals));
+                    orclauses.InnerClause.Add(new Clause(ClauseEntity.ExtNummer, totint, ClauseMatchType.Equals));
                 }
                 clauses.InnerClauses.Add(orclauses);
             }
@@ -1614,18 +1614,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public bool ImportExport(Administratie source, Administratie destination, string msg, MergeMode mergeMode)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Facturen " + msg + "...");
 
             Query z = new Query();
-            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+            z.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             HierarchicalBaseEntityCollection totaalteller = source.Facturen.SelectID(z);
 
             if (totaalteller.Count > 0)
             {
                 // Leegmaken empties the destination table first, and only when the source has
                 // invoices.
-                if (mergeMode == MergeMode.Leegmaken)
+                if (mergeMode == MergeMode.Replace)
                 {
                     destination.Facturen.DeleteTable();
                 }
@@ -1678,14 +1678,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 fact.ID = 0;
                 if (fact.Nummer != 0)
                 {
-                    if ((mergeMode == MergeMode.MergeAlles) || (mergeMode == MergeMode.MergeVanaf))
+                    if ((mergeMode == MergeMode.AddOnly) || (mergeMode == MergeMode.Merge))
                     {
                         Query fq = new Query();
-                        fq.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactNr, fact.Nummer, ClauseMatchType.Equals));
-                        fq.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactType, fact.Type, ClauseMatchType.Equals));
+                        fq.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactuurNummer, fact.Nummer, ClauseMatchType.Equals));
+                        fq.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, fact.Type, ClauseMatchType.Equals));
                         HierarchicalBaseEntityCollection fcol = destination.Facturen.SelectID(fq);
 
-                        if ((fcol.Count > 0) && (mergeMode == MergeMode.MergeVanaf))
+                        if ((fcol.Count > 0) && (mergeMode == MergeMode.Merge))
                         {
                             fact.ID = fcol[0].ID;
                             fcoll.Add(fact);
@@ -1782,11 +1782,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
             B36 deb = null;
             // The debtor is taken from whichever side of the entry is a debtor/creditor account.
             // Without one, no invoice is searched and null is returned.
-            if (m.Rek != null && m.Rek.Type == RekeningkaartType.DebiteurCrediteur)
+            if (m.Rek != null && m.Rek.IsDebiteurCrediteur)
             {
                 deb = m.Rek.Code;
             }
-            else if (m.Tgr != null && m.Tgr.Type == RekeningkaartType.DebiteurCrediteur)
+            else if (m.Tgr != null && m.Tgr.IsDebiteurCrediteur)
             {
                 deb = m.Tgr.Code;
             }
@@ -1803,18 +1803,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
             if (deb != null)
             {
                 Query q = new Query();
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactNr, boekNr, ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactuurNummer, boekNr, ClauseMatchType.Equals));
                 ClauseCollection debc = new ClauseCollection();
-                debc.InnerClause.Add(new Clause(ClauseEntity.FactDeb, deb.Value, ClauseMatchType.Equals));
+                debc.InnerClause.Add(new Clause(ClauseEntity.DebCode, deb.Value, ClauseMatchType.Equals));
                 if (deb == defaultRek)
                 {
-                    debc.InnerClause.Add(new Clause(ClauseEntity.FactDeb, 0, ClauseMatchType.Equals));
+                    debc.InnerClause.Add(new Clause(ClauseEntity.DebCode, 0, ClauseMatchType.Equals));
                 }
                 q.Clauses.InnerClauses.Add(debc);
                 // Only the date part, the first ten characters of the XML date, is compared.
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactDatum, Conversions.ToXmlDate(mutDatum.Value).Substring(0, 10), ClauseMatchType.Equals));
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FactType, types, ClauseMatchType.In));
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.FieldDeleted, 0, ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Datum, Conversions.ToXmlDate(mutDatum.Value).Substring(0, 10), ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, types, ClauseMatchType.ListMatch));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
                 // Returns the first of at most ten matches.
                 FactuurCollection fcol = this.Administratie.Facturen.Select(q, 10);

@@ -10,7 +10,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 	using CommonTypes.Clauses;
 	using Action = CommonTypes.Data.Action;
 
-public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.AdministratieBase
+public abstract class FactuurBase : Renterel.BusinessLayer.AdministratieBase
 	{
 
 		protected FactuurTable DLTable;
@@ -20,7 +20,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 
 		public delegate void FactuurChangedHandler(CommonTypes.Data.Action action, FactuurCollection items);
 		public event FactuurChangedHandler FactuurChanged;
-		protected void OnFactuurChanged(Action action, Factuur item)
+		protected void OnFactuurChanged(Action action, CommonTypes.Entities.Factuur item)
 		{
 			FactuurCollection items = new FactuurCollection();
 			items.Add(item);
@@ -37,15 +37,15 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 
 		public void Reload()
 		{
-			// Sends Action.None with an empty collection, so listeners get no items to act on.
-			this.OnFactuurChanged(Action.None, new FactuurCollection());
+			// Sends Action.Reload with an empty collection, so listeners get no items to act on.
+			this.OnFactuurChanged(Action.Reload, new FactuurCollection());
 		}
 
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
-			// If the event code has no action part, the action stays PurgeAll, which no case
+			// If the event code has no action part, the action stays none, which no case
 			// handles, so no listener is told.
-			Action a = Action.PurgeAll;
+			Action a = Action.none;
 			// Codes are written by PostUpdate as the table name, an underscore, then the action
 			// text, so the second part holds the action.
 			string[] eventCodeSplitted = de.EventCode.Split("_".ToCharArray());
@@ -62,7 +62,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 					break;
 				// These actions re-read the rows (through the cache) so listeners get the current
 				// stored state.
-				case Action.New:
+				case Action.Insert:
 				case Action.Update:
 				case Action.Undelete:
 					{
@@ -82,14 +82,14 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// The base class keeps no cache and always returns null, so every select goes to the
 		/// database unless a subclass overrides this and AddToCache.
 		/// </summary>
-		protected virtual Factuur FindInCache(int id)
+		protected virtual CommonTypes.Entities.Factuur FindInCache(int id)
 		{
 			return null;
 		}
 
-		internal virtual Factuur _Select(int id)
+		internal virtual CommonTypes.Entities.Factuur _Select(int id)
 		{
-			Factuur f = null;
+			CommonTypes.Entities.Factuur f = null;
 
 			// An ID of 0 returns null without touching the cache or the database.
 			if (id != 0)
@@ -110,9 +110,9 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			return f;
 		}
 
-		internal virtual Factuur _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.Factuur _SelectDeleted(int id)
 		{
-			Factuur f = null;
+			CommonTypes.Entities.Factuur f = null;
 
 			if (id != 0)
 			{
@@ -136,7 +136,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 				IntCollection idsNotInCache = new IntCollection();
 				foreach (int id in ids)
 				{
-					Factuur f = this.FindInCache(id);
+					CommonTypes.Entities.Factuur f = this.FindInCache(id);
 					if (f != null)
 						fc.Add(f);
 					else
@@ -223,7 +223,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		{
 			this.DLTable.Undelete(id);
 
-			Factuur item = this._Select(id);
+			CommonTypes.Entities.Factuur item = this._Select(id);
 			this.PostUpdate(new FactuurCollection(item), Action.Undelete);
 		}
 
@@ -231,7 +231,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		{
 			// The item is read before it is flagged, because afterwards the normal select no
 			// longer returns it and PostUpdate would carry nothing.
-			Factuur item = this._Select(id);
+			CommonTypes.Entities.Factuur item = this._Select(id);
 			// PreUpdate runs before the write so overrides still see the row as it is stored.
 			this.PreUpdate(item, Action.Delete);
 
@@ -262,9 +262,9 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// <returns>A DeleteResult object</returns>
 		public virtual DeleteResult Delete(IntCollection ids, DeletedBy deletedBy)
 		{
-			// Callers without delete rights get an Unknown result and nothing is flagged.
+			// Callers without delete rights get a 0-row result and nothing is flagged.
 			if (!this._GetAccess(FactuurBase.SecurityModule, FactuurBase.SecurityItem, true, "d"))
-				return new DeleteResult(DeleteResult.ResultCode.Unknown);
+				return new DeleteResult(0);
 
 			return this._Delete(ids, deletedBy);
 		}
@@ -274,9 +274,9 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// </summary>
 		/// <param name="item">The Factuur to check for</param>
 		/// <returns>true if it's a duplicate, else false</returns>
-		public abstract bool IsDuplicate(Factuur item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.Factuur item);
 
-		internal virtual TransactionResult _Insert(Factuur item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.Factuur item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 
@@ -284,13 +284,13 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			// PostUpdate.
 			if (!this.IsDuplicate(item))
 			{
-				this.PreUpdate(item, Action.New);
+				this.PreUpdate(item, Action.Insert);
 
 				tr = this.DLTable.Insert(item, keepCM);
 				// The result ID is taken from the item after the table insert has run.
 				tr.Id = item.ID;
 
-				this.PostUpdate(new FactuurCollection(item), Action.New);
+				this.PostUpdate(new FactuurCollection(item), Action.Insert);
 			}
 			else
 				tr.Success = false;
@@ -306,7 +306,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 
 			FactuurCollection newItems = new FactuurCollection();
 			// Duplicates are dropped silently; the call fails only when every item is a duplicate.
-			foreach (Factuur item in items)
+			foreach (CommonTypes.Entities.Factuur item in items)
 				if (!this.IsDuplicate(item))
 					newItems.Add(item);
 
@@ -314,11 +314,11 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 				tr.Success = false;
 			else
 			{
-				this.PreUpdate(newItems, Action.New);
+				this.PreUpdate(newItems, Action.Insert);
 
 				tr = this.DLTable.Insert(newItems, keepCM);
 
-				this.PostUpdate(newItems, Action.New);
+				this.PostUpdate(newItems, Action.Insert);
 			}
 
 			tr.SetState();
@@ -330,7 +330,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			TransactionResult tr = new TransactionResult();
 			FactuurCollection updateitems = new FactuurCollection();
 			// As with insert, duplicates are skipped and the call fails only when none remain.
-			foreach (Factuur item in items)
+			foreach (CommonTypes.Entities.Factuur item in items)
 				if (!this.IsDuplicate(item))
 					updateitems.Add(item);
 
@@ -348,7 +348,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			return tr;
 		}
 
-		internal virtual TransactionResult _Update(Factuur item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.Factuur item, bool keepCM)
 		{
 			TransactionResult tr = new TransactionResult();
 
@@ -375,27 +375,27 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			{
 				case "id":
 			// A match type of Undefined is treated as Exact in every case below.
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurID, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.FactuurID, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "nummer":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurNummer, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.FactuurNummer, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "datum":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurDatum, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.Datum, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "lock":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurLock, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.Lock, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "deleted":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurDeleted, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.Deleted, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "doorgeboekt":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurDoorgeboekt, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.Doorgeboekt, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "boekjaar":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurBoekjaar, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.Boekjaar, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "type":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurType, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.Type, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "extnummer":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurExtNummer, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.ExtNummer, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "debxml":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurDebXml, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.DebXml, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 				case "subtype":
-			return new ClauseCollection(new Clause(ClauseEntity.FactuurSubType, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Exact : cmt));
+			return new ClauseCollection(new Clause(ClauseEntity.SubType, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
 			}
 			// Names not listed here give null.
 			return null;
@@ -406,7 +406,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// </summary>
 		/// <param name="id">The key of the Factuur to retrieve</param>
 		/// <returns>An Factuur object</returns>
-		public Factuur SelectDeleted(int id)
+		public CommonTypes.Entities.Factuur SelectDeleted(int id)
 		{
 			if (!this._GetAccess(FactuurBase.SecurityModule, FactuurBase.SecurityItem, true, "r"))
 				return null;
@@ -419,7 +419,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// </summary>
 		/// <param name="id">The key of the Factuur to retrieve</param>
 		/// <returns>An Factuur object</returns>
-		public virtual Factuur Select(int id)
+		public virtual CommonTypes.Entities.Factuur Select(int id)
 		{
 			if (!this._GetAccess(FactuurBase.SecurityModule, FactuurBase.SecurityItem, true, "r"))
 				return null;
@@ -483,7 +483,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			// Purge goes straight to the table: no PreUpdate, PostUpdate, database event or
 			// listener call follows.
 			if (!this._GetAccess(FactuurBase.SecurityModule, FactuurBase.SecurityItem, true, "d"))
-				return new DeleteResult(DeleteResult.ResultCode.Unknown);
+				return new DeleteResult(0);
 
 			return this.DLTable.Purge(id);
 		}
@@ -496,7 +496,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		public DeleteResult Purge(IntCollection ids)
 		{
 			if (!this._GetAccess(FactuurBase.SecurityModule, FactuurBase.SecurityItem, true, "d"))
-				return new DeleteResult(DeleteResult.ResultCode.Unknown);
+				return new DeleteResult(0);
 
 			return this.DLTable.Purge(ids);
 		}
@@ -510,7 +510,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		public virtual DeleteResult Delete(int id, DeletedBy deletedBy)
 		{
 			if (!this._GetAccess(FactuurBase.SecurityModule, FactuurBase.SecurityItem, true, "d"))
-				return new DeleteResult(DeleteResult.ResultCode.Unknown);
+				return new DeleteResult(0);
 
 			return this._Delete(id, deletedBy);
 		}
@@ -520,13 +520,13 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// </summary>
 		/// <param name="item">The Factuur to store</param>
 		/// <returns>A TransactionResult object</returns>
-		public TransactionResult Insert(Factuur item)
+		public TransactionResult Insert(CommonTypes.Entities.Factuur item)
 		{
 			// The public overload always passes keepCM as false; the overload taking it is
 			// protected.
 			return Insert(item, false);
 		}
-		protected TransactionResult Insert(Factuur item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.Factuur item, bool keepCM)
 		{
 			// Without create rights a failed result with zero counts and zero duration is
 			// returned.
@@ -558,12 +558,12 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// </summary>
 		/// <param name="item">The Factuur to update</param>
 		/// <returns>A TransactionResult object</returns>
-		public TransactionResult Update(Factuur item)
+		public TransactionResult Update(CommonTypes.Entities.Factuur item)
 		{
 			return this.Update(item, false);
 		}
 
-		public TransactionResult Update(Factuur item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.Factuur item, bool keepCM)
 		{
 			if (!this._GetAccess(FactuurBase.SecurityModule, FactuurBase.SecurityItem, true, "w"))
 				return new TransactionResult(false, 0, 0, new TimeSpan(0));
@@ -588,38 +588,38 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			return this._Update(items, keepCM);
 		}
 
-		public virtual Factuur CreateEmptyItem()
+		public virtual CommonTypes.Entities.Factuur CreateEmptyItem()
 		{
-			return new Factuur();
+			return new CommonTypes.Entities.Factuur();
 		}
 
-		internal virtual void AddToCache(Factuur item)
+		internal virtual void AddToCache(CommonTypes.Entities.Factuur item)
 		{
 		}
 
 		internal virtual void AddToCache(FactuurCollection items)
 		{
-			foreach (Factuur item in items)
+			foreach (CommonTypes.Entities.Factuur item in items)
 				this.AddToCache(item);
 		}
 
 		internal virtual void PostSelect(FactuurCollection items)
 		{
-			foreach (Factuur item in items)
+			foreach (CommonTypes.Entities.Factuur item in items)
 				this.PostSelect(item);
 		}
 
-		internal virtual void PostSelect(Factuur item)
+		internal virtual void PostSelect(CommonTypes.Entities.Factuur item)
 		{
 		}
 
-		internal virtual void PreUpdate(Factuur item, CommonTypes.Data.Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.Factuur item, CommonTypes.Data.Action action)
 		{
 		}
 
 		internal virtual void PreUpdate(FactuurCollection items, CommonTypes.Data.Action action)
 		{
-			foreach (Factuur item in items)
+			foreach (CommonTypes.Entities.Factuur item in items)
 				this.PreUpdate(item, action);
 		}
 
@@ -634,7 +634,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// </summary>
 		internal virtual void PostUpdate(FactuurCollection items, CommonTypes.Data.Action action)
 		{
-			foreach (Factuur item in items)
+			foreach (CommonTypes.Entities.Factuur item in items)
 				this.PostUpdate(item, action);
 
 			// The event code is the table name, an underscore and the action text, and the data is
@@ -645,7 +645,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 			this.OnFactuurChanged(action, items);
 		}
 
-		internal virtual void PostUpdate(Factuur item, CommonTypes.Data.Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.Factuur item, CommonTypes.Data.Action action)
 		{
 		}
 
@@ -657,7 +657,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.RenterelObjects.Admin
 		/// Each field accepts null, its own type, or anything whose text can be converted; null
 		/// gives the field's default.
 		/// </summary>
-		internal virtual void SetValue(Factuur item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.Factuur item, string key, object value, string valuta)
 		{
 			switch (key)
 			{

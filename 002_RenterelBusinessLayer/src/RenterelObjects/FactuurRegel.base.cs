@@ -7,8 +7,6 @@ using Renterel.DataLayer.Tables;
 using CommonTypes.Entities;
 using CommonTypes.Data;
 using CommonTypes.Clauses;
-using Renterel.DataLayer.Helpers;
-using Renterel.BusinessLayer.Helpers;
 using MelriNor;
 using MelriNor.Data;
 using MelriNor.Xml;
@@ -31,7 +29,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public delegate void FactuurRegelChangedHandler(Action action, FactuurRegelCollection items);
         public event FactuurRegelChangedHandler FactuurRegelChanged;
 
-        protected void OnFactuurRegelChanged(Action action, FactuurRegel item)
+        protected void OnFactuurRegelChanged(Action action, CommonTypes.Entities.FactuurRegel item)
         {
             FactuurRegelCollection items = new FactuurRegelCollection();
             items.Add(item);
@@ -52,9 +50,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             OnFactuurRegelChanged(Action.Reload, new FactuurRegelCollection());
         }
 
-        public virtual void HandleDBEvent(DatabaseEvent de)
+        public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
         {
-            Action evt = Action.Unknown;
+            Action evt = Action.none;
             string[] sep = de.EventCode.Split("_".ToCharArray());
             if (sep.Length > 1)
                 evt = TranslateAction(sep[1]);
@@ -74,14 +72,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
             }
         }
 
-        protected virtual FactuurRegel FindInCache(int id)
+        protected virtual CommonTypes.Entities.FactuurRegel FindInCache(int id)
         {
             return null;
         }
 
-        internal virtual FactuurRegel _Select(int id)
+        internal virtual CommonTypes.Entities.FactuurRegel _Select(int id)
         {
-            FactuurRegel item = null;
+            CommonTypes.Entities.FactuurRegel item = null;
             if (id == 0) return item;
             item = FindInCache(id);
             if (item == null)
@@ -96,9 +94,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return item;
         }
 
-        internal virtual FactuurRegel _SelectDeleted(int id)
+        internal virtual CommonTypes.Entities.FactuurRegel _SelectDeleted(int id)
         {
-            FactuurRegel item = null;
+            CommonTypes.Entities.FactuurRegel item = null;
             if (id == 0) return item;
             item = DLTable.Select(id, true);
             // Pas poscondities toe, ook op caches items!
@@ -115,7 +113,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             IntCollection CacheMiss = new IntCollection();
             foreach (int id in ids)
             {
-                FactuurRegel item = FindInCache(id);
+                CommonTypes.Entities.FactuurRegel item = FindInCache(id);
                 if (item != null)
                     items.Add(item);
                 else
@@ -197,14 +195,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
         {
             // Schrijf de undelete naar de database
             DLTable.Undelete(id);
-            FactuurRegel item = _Select(id);
+            CommonTypes.Entities.FactuurRegel item = _Select(id);
             // Stuur een PostUpdate events naar de module met het geselecteerde business object
             PostUpdate(new FactuurRegelCollection(item), Action.Undelete);
         }
 
         internal virtual DeleteResult _Delete(int id, DeletedBy deletedBy)
         {
-            FactuurRegel item = _Select(id);
+            CommonTypes.Entities.FactuurRegel item = _Select(id);
             // Stuur een PreUpdate naar de module met het te verwijderen business object
             PreUpdate(item, Action.Delete);
             // Schrijf de delete naar de database
@@ -235,7 +233,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return _Delete(ids, deletedBy);
         }
 
-        internal virtual TransactionResult _Insert(FactuurRegel item, bool keepCM)
+        internal virtual TransactionResult _Insert(CommonTypes.Entities.FactuurRegel item, bool keepCM)
         {
             TransactionResult tr = new TransactionResult();
             if (!IsDuplicate(item))
@@ -262,7 +260,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             TransactionResult tr = new TransactionResult();
             // Verwijder alle duplicaten uit de collection (records mogen niet voorkomen)
             FactuurRegelCollection updateableitems = new FactuurRegelCollection();
-            foreach (FactuurRegel item in items)
+            foreach (CommonTypes.Entities.FactuurRegel item in items)
                 if (!IsDuplicate(item))
                     updateableitems.Add(item);
             // Als hierna de items leeg is, hoef ik verder niks meer te doen
@@ -288,7 +286,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             TransactionResult tr = new TransactionResult();
             // Verwijder alle duplicaten uit de collection (records mogen niet voorkomen)
             FactuurRegelCollection updateableitems = new FactuurRegelCollection();
-            foreach (FactuurRegel item in items)
+            foreach (CommonTypes.Entities.FactuurRegel item in items)
                 if (!IsDuplicate(item))
                     updateableitems.Add(item);
             // Als hierna de items leeg is, hoef ik verder niks meer te doen
@@ -309,7 +307,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return tr;
         }
 
-        internal virtual TransactionResult _Update(FactuurRegel item, bool keepCM)
+        internal virtual TransactionResult _Update(CommonTypes.Entities.FactuurRegel item, bool keepCM)
         {
             TransactionResult tr = new TransactionResult();
             if (!IsDuplicate(item))
@@ -331,53 +329,53 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return tr;
         }
 
-        public abstract bool IsDuplicate(FactuurRegel item);
+        public abstract bool IsDuplicate(CommonTypes.Entities.FactuurRegel item);
 
         protected override ClauseCollection ProcessFilterValue(string name, string value, ClauseMatchType cmt, Node filterNode)
         {
             switch (name)
             {
             case "id":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelId, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "factuurid":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelFactuurID, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.FactuurID, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "rank":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelRank, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Rank, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "type":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelType, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Type, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "artikelnummer":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelArtikelNummer, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.ArtikelNummer, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "omzetkaartnr":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelOmzetKaartNr, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.OmzetKaartNr, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "omschrijving":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelOmschrijving, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Omschrijving, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "aantal":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelAantal, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Aantal, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "prijs":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelPrijs, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Prijs, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "prijsper":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelPrijsPer, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.PrijsPer, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "prijsincbtw":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelPrijsIncBTW, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.PrijsIncBTW, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "btwcode":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelBTWCode, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.BTWCode, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "btwpercentage":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelBTWPercentage, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.BTWPercentage, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "kortingspercentage":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelKortingPercentage, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.KortingPercentage, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "kortingsbedrag":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelKortingBedrag, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.KortingBedrag, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "regeltotaal":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelRegelTotaal, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.RegelTotaal, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "btwtotaal":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelBTWTotaal, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.BTWTotaal, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             case "extra":
-                return new ClauseCollection(new Clause(ClauseEntity.FactuurRegelExtra, new StringCollection(value), cmt == ClauseMatchType.Undefined ? ClauseMatchType.Matches : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Extra, new StringCollection(value), cmt == ClauseMatchType.None ? ClauseMatchType.Equals : cmt));
             }
             return null;
         }
 
-        public FactuurRegel SelectDeleted(int id)
+        public CommonTypes.Entities.FactuurRegel SelectDeleted(int id)
         {
             // Read access op deze module
             if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
@@ -385,7 +383,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return _SelectDeleted(id);
         }
 
-        public virtual FactuurRegel Select(int id)
+        public virtual CommonTypes.Entities.FactuurRegel Select(int id)
         {
             // Read access op deze module
             if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
@@ -449,12 +447,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return _Delete(id, deletedBy);
         }
 
-        public TransactionResult Insert(FactuurRegel item)
+        public TransactionResult Insert(CommonTypes.Entities.FactuurRegel item)
         {
             return Insert(item, false);
         }
 
-        protected TransactionResult Insert(FactuurRegel item, bool keepCM)
+        protected TransactionResult Insert(CommonTypes.Entities.FactuurRegel item, bool keepCM)
         {
             // Write access op deze module
             if (!_GetAccess(SecurityModule, SecurityItem, true, "c"))
@@ -475,12 +473,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return _Insert(items, keepCM);
         }
 
-        public TransactionResult Update(FactuurRegel item)
+        public TransactionResult Update(CommonTypes.Entities.FactuurRegel item)
         {
             return Update(item, false);
         }
 
-        public TransactionResult Update(FactuurRegel item, bool keepCM)
+        public TransactionResult Update(CommonTypes.Entities.FactuurRegel item, bool keepCM)
         {
             // Write access op deze module
             if (!_GetAccess(SecurityModule, SecurityItem, true, "w"))
@@ -501,40 +499,40 @@ namespace Renterel.BusinessLayer.RenterelObjects
             return _Update(items, keepCM);
         }
 
-        public virtual FactuurRegel CreateEmptyItem()
+        public virtual CommonTypes.Entities.FactuurRegel CreateEmptyItem()
         {
-            return new FactuurRegel();
+            return new CommonTypes.Entities.FactuurRegel();
         }
 
-        internal virtual void AddToCache(FactuurRegel item)
+        internal virtual void AddToCache(CommonTypes.Entities.FactuurRegel item)
         {
         }
 
         internal virtual void AddToCache(FactuurRegelCollection items)
         {
-            foreach (FactuurRegel item in items)
+            foreach (CommonTypes.Entities.FactuurRegel item in items)
                 AddToCache(item);
         }
 
         internal virtual void PostSelect(FactuurRegelCollection items)
         {
-            foreach (FactuurRegel item in items)
+            foreach (CommonTypes.Entities.FactuurRegel item in items)
                 PostSelect(item);
         }
 
-        internal virtual void PostSelect(FactuurRegel item)
+        internal virtual void PostSelect(CommonTypes.Entities.FactuurRegel item)
         {
         }
 
         // Pas filters toe
-        internal virtual void PreUpdate(FactuurRegel item, Action action)
+        internal virtual void PreUpdate(CommonTypes.Entities.FactuurRegel item, Action action)
         {
         }
 
         // Pas filters toe
         internal virtual void PreUpdate(FactuurRegelCollection items, Action action)
         {
-            foreach (FactuurRegel item in items)
+            foreach (CommonTypes.Entities.FactuurRegel item in items)
                 PreUpdate(item, action);
         }
 
@@ -545,13 +543,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
         internal virtual void PostUpdate(FactuurRegelCollection items, Action action)
         {
-            foreach (FactuurRegel item in items)
+            foreach (CommonTypes.Entities.FactuurRegel item in items)
                 PostUpdate(item, action);
             Administratie.AddEvent("factuurregel_" + TranslateAction(action), items.IDs.ToString());
             OnFactuurRegelChanged(action, items);
         }
 
-        internal virtual void PostUpdate(FactuurRegel item, Action action)
+        internal virtual void PostUpdate(CommonTypes.Entities.FactuurRegel item, Action action)
         {
         }
 
@@ -559,7 +557,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
         {
         }
 
-        internal virtual void SetValue(FactuurRegel item, string key, object value, string valuta)
+        internal virtual void SetValue(CommonTypes.Entities.FactuurRegel item, string key, object value, string valuta)
         {
             switch(key)
             {

@@ -39,9 +39,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 q.Clauses.InnerClause.Add(
                 new TractieTypesClauses.Clause
                 (
-                    TTypes.Globals.ClauseEntities.AutoNummering,
+                    TractieTypesClauses.ClauseEntity.ID,
                     0,
-                    TTypes.Globals.ClauseMatchTypes.NotEquals
+                    TractieTypesClauses.ClauseMatchType.NotEqual
                 )
                 );
                 // A limit of one row is enough because only existence is tested.
@@ -92,7 +92,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
         }
 
 		/// <summary>
-		/// Returns the non-purged lines of one invoice, sorted by Regelnr so the order matches the
+		/// Returns the lines of one invoice, sorted by Regelnr so the order matches the
 		/// line numbering.
 		/// </summary>
 		public TractieTypesEntities.FactuurRegelCollection SelectForFactuur(int factuurId)
@@ -101,32 +101,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			q.Clauses.InnerClause.Add(
 				new TractieTypesClauses.Clause
 				(
-					TTypes.Globals.ClauseEntities.FactuurRegelFactuurId,
+					TractieTypesClauses.ClauseEntity.FactuurID,
 					factuurId,
-					TTypes.Globals.ClauseMatchTypes.Equals
+					TractieTypesClauses.ClauseMatchType.Equals
 				)
 			);
 
-			//Purged=false
-			q.Clauses.InnerClause.Add(
-				new TractieTypesClauses.Clause
-				(
-					TTypes.Globals.ClauseEntities.Purged,
-					0,
-					TTypes.Globals.ClauseMatchTypes.Equals
-				)
-			);
 
 			q.OrderBy.Add(
 				new TractieTypesClauses.OrderBy(
-				TTypes.Globals.ClauseEntities.FactuurRegelRegelnr,
+				TractieTypesClauses.ClauseEntity.Rank,
 				TractieTypesClauses.Direction.Ascending));
 
 			return this.Select(q);
 		}
 
 		/// <summary>
-		/// Returns only lines numbered 1 for the invoices in factuurIDs, skipping purged lines.
+		/// Returns only lines numbered 1 for the invoices in factuurIDs. Lines are deleted physically, so no purged flag is tested.
 		/// </summary>
 		public TractieTypesEntities.FactuurRegelCollection SelectFirstLines(IntCollection factuurIDs)
 		{
@@ -134,32 +125,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			q.Clauses.InnerClause.Add(
 				new TractieTypesClauses.Clause
 				(
-					TTypes.Globals.ClauseEntities.FactuurRegelFactuurId,
+					TractieTypesClauses.ClauseEntity.FactuurID,
 					factuurIDs,
-					TTypes.Globals.ClauseMatchTypes.HasValue
+					TractieTypesClauses.ClauseMatchType.ListMatch
 				)
 			);
 			q.Clauses.InnerClause.Add(
 				new TractieTypesClauses.Clause
 				(
-					TTypes.Globals.ClauseEntities.FactuurRegelRegelnr,
+					TractieTypesClauses.ClauseEntity.Rank,
 					1,
-					TTypes.Globals.ClauseMatchTypes.Equals
-				)
-			);
-			//Purged=false
-			q.Clauses.InnerClause.Add(
-				new TractieTypesClauses.Clause
-				(
-					TTypes.Globals.ClauseEntities.Purged,
-					0,
-					TTypes.Globals.ClauseMatchTypes.Equals
+					TractieTypesClauses.ClauseMatchType.Equals
 				)
 			);
 
 			q.OrderBy.Add(
 				new TractieTypesClauses.OrderBy(
-				TTypes.Globals.ClauseEntities.FactuurRegelRegelnr,
+				TractieTypesClauses.ClauseEntity.Rank,
 				TractieTypesClauses.Direction.Ascending));
 			return this.Select(q);
 		}

@@ -143,9 +143,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // gives the default.
             if (sortStr == "n" || sortStr == "N")
             {
-                return SortMode.Numbers;
+                return SortMode.Numeriek;
             }
-            return SortMode.Default;
+            return SortMode.Alfabetisch;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
-using Renterel.CommonTypes;
-using Renterel.CommonTypes.Clauses;
-using Renterel.BusinessHelpers;
+using CommonTypes;
+using CommonTypes.Clauses;
 using Renterel.DataLayer.Tables;
 using MelriNor.Data;
 
@@ -12,7 +11,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 	/// </summary>
 	public partial class Mutatie : MutatieBase
 	{
-		public bool CheckCircleRef(Renterel.CommonTypes.Entities.Mutatie r)
+		public bool CheckCircleRef(CommonTypes.Entities.Mutatie r)
 		{
 			return CheckCircleRef(r.ID, r.ParentID);
 		}
@@ -152,14 +151,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// The code may be stored as either Debiteur or Crediteur, so both are OR-ed. The
 			// entry's own ID is excluded so that saving an existing invoice does not clash with
 			// itself.
-			cls1.ClauseType = ClauseCombinationType.OR;
-			cls1.InnerClause.Add(new Clause(ClauseEntity.Debiteur, rekCode.Value, ClauseMatchType.Equals));
-			cls1.InnerClause.Add(new Clause(ClauseEntity.Crediteur , rekCode.Value, ClauseMatchType.Equals));
+			cls1.ClauseType = ClauseCombinationType.Or;
+			cls1.InnerClause.Add(new Clause(ClauseEntity.Rek, rekCode.Value, ClauseMatchType.Equals));
+			cls1.InnerClause.Add(new Clause(ClauseEntity.TgrNr , rekCode.Value, ClauseMatchType.Equals));
 			q.Clauses.InnerClauses.Add(cls1);
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, boekNr, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, mutId, ClauseMatchType.NotEquals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, mutId, ClauseMatchType.NotEqual));
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// Only one row is fetched, because any hit is enough to reject the number.
 			if(_Select(q , 1).Count>0)
@@ -190,18 +189,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			Query q = new Query();
 			ClauseCollection cls1 = new ClauseCollection();
-			cls1.ClauseType = ClauseCombinationType.OR;
+			cls1.ClauseType = ClauseCombinationType.Or;
 			// The debtor/creditor code is taken from whichever side carries it: Rek when it is a
 			// debtor/creditor account, else Tgr.
-			if(rek.Type == CommonTypes.RekeningkaartType.Debiteuren || rek.Type == CommonTypes.RekeningkaartType.Crediteuren)
+			if(rek.Type == CommonTypes.RekeningkaartType.Debiteur || rek.Type == CommonTypes.RekeningkaartType.Crediteur)
 			{
-				cls1.InnerClause.Add(new Clause(ClauseEntity.Debiteur, rek.Code.Value, ClauseMatchType.Equals));
-				cls1.InnerClause.Add(new Clause(ClauseEntity.Crediteur, rek.Code.Value, ClauseMatchType.Equals));
+				cls1.InnerClause.Add(new Clause(ClauseEntity.Rek, rek.Code.Value, ClauseMatchType.Equals));
+				cls1.InnerClause.Add(new Clause(ClauseEntity.TgrNr, rek.Code.Value, ClauseMatchType.Equals));
 			}
 			else
 			{
-				cls1.InnerClause.Add(new Clause(ClauseEntity.Debiteur, tgr.Code.Value, ClauseMatchType.Equals));
-				cls1.InnerClause.Add(new Clause(ClauseEntity.Crediteur, tgr.Code.Value, ClauseMatchType.Equals));
+				cls1.InnerClause.Add(new Clause(ClauseEntity.Rek, tgr.Code.Value, ClauseMatchType.Equals));
+				cls1.InnerClause.Add(new Clause(ClauseEntity.TgrNr, tgr.Code.Value, ClauseMatchType.Equals));
 			}
 			q.Clauses.InnerClauses.Add(cls1);
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
@@ -218,12 +217,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public CommonTypes.Entities.MutatieCollection GetSplitsingParent(CommonTypes.Entities.Rekeningkaart splits, int boekNr, int boekjaar)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Crediteur, splits.Code.Value, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TgrNr, splits.Code.Value, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, boekNr, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// Sorted by entry date, so the first row is the earliest split entry.
-			q.OrderBy.Add(new OrderBy(ClauseEntity.DatumInvoer, Renterel.CommonTypes.Clauses.Direction.Ascending));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.Created, Direction.Ascending));
 			return base.Select(q);
 		}
 
@@ -240,7 +239,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				foreach(CommonTypes.Entities.Mutatie mut in mutaties)
 				{
 					// Only Debet and Credit lines supply invoice numbers; other types are skipped.
-					if(mut.Type == CommonTypes.MutatieType.Debet || mut.Type == CommonTypes.MutatieType.Credit)
+					if(mut.Type == CommonTypes.MutatieType.Factuur || mut.Type == CommonTypes.MutatieType.Betaling)
 					{
 						if(mut.Boekjaar == jaar)
 							boekNrs.Add(mut.BoekNr);
@@ -279,9 +278,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             CommonTypes.Clauses.Query q = new CommonTypes.Clauses.Query();
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, factuurnummers, ClauseMatchType.InList));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, factuurnummers, ClauseMatchType.ListMatch));
             q.OrderBy.Add(new CommonTypes.Clauses.OrderBy(CommonTypes.Clauses.ClauseEntity.BoekNr));
-            q.OrderBy.Add(new CommonTypes.Clauses.OrderBy(CommonTypes.Clauses.ClauseEntity.Debiteur));
+            q.OrderBy.Add(new CommonTypes.Clauses.OrderBy(CommonTypes.Clauses.ClauseEntity.Rek));
             // Only the fields the status logic reads are fetched, which keeps the batch query
             // small.
             q.SelectFields.Add(new StringCollection("bedrag,type,rek,tgr,boeknr,id,status"));
@@ -291,11 +290,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
             CommonTypes.Entities.MutatieCollection systeemMuts = new CommonTypes.Entities.MutatieCollection();
             foreach (CommonTypes.Entities.Mutatie mut in mutaties)
             {
-                if (mut.Type == CommonTypes.MutatieType.Debet)
+                if (mut.Type == CommonTypes.MutatieType.Factuur)
                 {
                     factuurMuts.Add(mut);
                 }
-                else if (mut.Type == CommonTypes.MutatieType.Credit)
+                else if (mut.Type == CommonTypes.MutatieType.Betaling)
                 {
                     systeemMuts.Add(mut);
                 }
@@ -315,7 +314,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                         // When Rek is itself a debtor/creditor account the match is on RekNr;
                         // otherwise the debtor/creditor sits on the Tgr side, so TgrNr is compared
                         // with the invoice's RekNr.
-                        if (systeemMut.Rek.Type == CommonTypes.RekeningkaartType.Crediteuren || systeemMut.Rek.Type == CommonTypes.RekeningkaartType.Debiteuren)
+                        if (systeemMut.Rek.Type == CommonTypes.RekeningkaartType.Crediteur || systeemMut.Rek.Type == CommonTypes.RekeningkaartType.Debiteur)
                         {
                             if (systeemMut.BoekNr == factuur.BoekNr && systeemMut.RekNr == factuur.RekNr)
                                 factuurMutaties.Add(systeemMut);
@@ -331,16 +330,16 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 // same BoekNr whose debtor/creditor account matches it. Every ID in that group
                 // gets the one status, so payment lines share the invoice's status.
                 CommonTypes.MutatieStatus newStatus = UpdateStatus(factuurMutaties);
-                if (newStatus == CommonTypes.MutatieStatus.Closed)
+                if (newStatus == CommonTypes.MutatieStatus.Betaald)
                     closed.Add(factuurMutaties.IDs);
-                else if (newStatus == CommonTypes.MutatieStatus.HalfClosed)
+                else if (newStatus == CommonTypes.MutatieStatus.Deelsbetaald)
                     halfClosed.Add(factuurMutaties.IDs);
-                else if (newStatus == CommonTypes.MutatieStatus.Open)
+                else if (newStatus == CommonTypes.MutatieStatus.Onbetaald)
                     open.Add(factuurMutaties.IDs);
             }
-            ((Renterel.DataLayer.Tables.MutatieTableBase)DLTable).SetStatus(open, CommonTypes.MutatieStatus.Open);
-            ((Renterel.DataLayer.Tables.MutatieTableBase)DLTable).SetStatus(closed, CommonTypes.MutatieStatus.Closed);
-            ((Renterel.DataLayer.Tables.MutatieTableBase)DLTable).SetStatus(halfClosed, CommonTypes.MutatieStatus.HalfClosed);
+            ((Renterel.DataLayer.Tables.MutatieTableBase)DLTable).SetStatus(open, CommonTypes.MutatieStatus.Onbetaald);
+            ((Renterel.DataLayer.Tables.MutatieTableBase)DLTable).SetStatus(closed, CommonTypes.MutatieStatus.Betaald);
+            ((Renterel.DataLayer.Tables.MutatieTableBase)DLTable).SetStatus(halfClosed, CommonTypes.MutatieStatus.Deelsbetaald);
             ids.Add(open);
             ids.Add(halfClosed);
             ids.Add(closed);
@@ -361,11 +360,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			ClauseCollection deb = new ClauseCollection();
 			ClauseCollection cred = new ClauseCollection();
 			ClauseCollection orClauses = new ClauseCollection();
-			orClauses.ClauseType = ClauseCombinationType.OR;
-			cred.InnerClause.Add(new Clause(ClauseEntity.Debiteur, debCred.Value, ClauseMatchType.Equals));
+			orClauses.ClauseType = ClauseCombinationType.Or;
+			cred.InnerClause.Add(new Clause(ClauseEntity.Rek, debCred.Value, ClauseMatchType.Equals));
 			cred.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
 			orClauses.InnerClauses.Add(cred);
-			deb.InnerClause.Add(new Clause(ClauseEntity.Crediteur, debCred.Value, ClauseMatchType.Equals));
+			deb.InnerClause.Add(new Clause(ClauseEntity.TgrNr, debCred.Value, ClauseMatchType.Equals));
 			deb.InnerClause.Add(new Clause(ClauseEntity.Type, 2, ClauseMatchType.Equals));
 			orClauses.InnerClauses.Add(deb);
 			systeemMutaties.InnerClauses.Add(orClauses);
@@ -391,11 +390,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		protected CommonTypes.MutatieStatus UpdateStatus(CommonTypes.Entities.MutatieCollection factuurMuts)
 		{
-			CommonTypes.Entities.Money openBedrag = new Renterel.CommonTypes.Entities.Money(0);
-			CommonTypes.MutatieStatus status = CommonTypes.MutatieStatus.Open;
+			CommonTypes.Entities.Money openBedrag = new CommonTypes.Entities.Money(0);
+			CommonTypes.MutatieStatus status = CommonTypes.MutatieStatus.Onbetaald;
 			foreach(CommonTypes.Entities.Mutatie mut in factuurMuts)
 			{
-				if(mut.Type == CommonTypes.MutatieType.Debet)
+				if(mut.Type == CommonTypes.MutatieType.Factuur)
 				{
 					// Rek must be loaded here; a Debet line with a null Rek throws.
 					if(mut.Rek.IsDebiteurCrediteur)
@@ -407,7 +406,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						openBedrag -= mut.Bedrag;
 					}
 				}
-				else if(mut.Type == CommonTypes.MutatieType.Credit)
+				else if(mut.Type == CommonTypes.MutatieType.Betaling)
 				{
 					// Tgr must be loaded for Credit lines; a null Tgr throws.
 					if(mut.Tgr.IsDebiteurCrediteur)
@@ -418,14 +417,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					{
 						openBedrag += mut.Bedrag;
 					}
-					status = CommonTypes.MutatieStatus.HalfClosed;
+					status = CommonTypes.MutatieStatus.Deelsbetaald;
 				}
 			}
 			// Example: a Debet of 100 on a debtor plus a Credit of 100 on the same debtor gives
 			// 100 - 100 = 0, so Closed; a Credit of 40 instead leaves 60 and gives HalfClosed.
 			if(openBedrag == 0)
 			{
-				status = CommonTypes.MutatieStatus.Closed;
+				status = CommonTypes.MutatieStatus.Betaald;
 			}
 			return status;
 		}

@@ -1,16 +1,12 @@
 using System;
 using System.Data;
 using CommonTypes.Entities;
-using CommonTypes.Data.SqlFactory;
 using CommonTypes.Clauses;
-using RenterelDL.Database;
 using CommonTypes;
 using MelriNor.Xml;
 using System.Web;
-using CommonTypes.Business;
 using CommonTypes.Exceptions;
 using MelriNor.Data;
-using MelriNor.Data.Sqlmappers;
 using System.Globalization;
 using Action = CommonTypes.Data.Action;
 using DeletedBy = CommonTypes.Data.DeletedBy;
@@ -44,8 +40,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     Query query_select = new Query();
                     // Only entries that are still live (Deletedby 0) are selected, so entries
                     // already removed are not deleted a second time.
-                    query_select.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatiedebcred, item.ID, ClauseMatchType.Equals));
-                    query_select.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deletedby, 0, ClauseMatchType.Equals));
+                    query_select.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, item.ID, ClauseMatchType.Equals));
+                    query_select.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
                     MutatieCollection select_mutaties = _Select(query_select);
 
@@ -89,7 +85,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     // Overige, aan elkaar gekoppelde tegenrekeningen worden niet opgenomen
                     // in het overzicht BTW in/uit.
                     //----
-                    if (item.Rek.Type == RekeningkaartType.BTWOverige || item.Tgr.Type == RekeningkaartType.BTWOverige)
+                    if (item.Rek.Type == RekeningkaartType.BTW || item.Tgr.Type == RekeningkaartType.BTW)
                     {
                         // When either side is a BTWOverige card, the whole amount counts as VAT.
                         // For example, an amount of 50 gives Btw 50.
@@ -99,7 +95,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     //----
                     // Openingsbalansen 
                     //----
-                    if (item.Rek.Type == RekeningkaartType.OpeningsBalans || item.Tgr.Type == RekeningkaartType.OpeningsBalans)
+                    if (item.Rek.Type == RekeningkaartType.Openingsbalans || item.Tgr.Type == RekeningkaartType.Openingsbalans)
                     {
                         // Any entry that touches the opening-balance card is flagged, so
                         // VerwijderOpeningsBalans can find it again by that flag.
@@ -108,7 +104,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 }
 
                 // Valuta bepalen en bedragen omrekenen naar de systeemvaluta.
-                Valuta vInfo = Administratie.Valuta.SmartSelect(item.Bedrag.Code);
+                CommonTypes.Entities.Valuta vInfo = Administratie.Valuta.SmartSelect(item.Bedrag.Code);
                 // A currency code that is not known falls back to the administration's own
                 // currency.
                 if (vInfo != null)
@@ -144,11 +140,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
                 // The account's VAT code wins over the contra-account's. A code of 0 or a
                 // BTWOverige card does not count, and the search then moves on to the other side.
-                if (item.Rek != null && item.Rek.BTWCode != null && item.Rek.BTWCode.Value != 0 && item.Rek.Type != RekeningkaartType.BTWOverige)
+                if (item.Rek != null && item.Rek.BTWCode != null && item.Rek.BTWCode.Value != 0 && item.Rek.Type != RekeningkaartType.BTW)
                 {
                     btwCode = item.Rek.BTWCode;
                 }
-                else if (item.Tgr != null && item.Tgr.BTWCode != null && item.Tgr.BTWCode.Value != 0 && item.Tgr.Type != RekeningkaartType.BTWOverige)
+                else if (item.Tgr != null && item.Tgr.BTWCode != null && item.Tgr.BTWCode.Value != 0 && item.Tgr.Type != RekeningkaartType.BTW)
                 {
                     btwCode = item.Tgr.BTWCode;
                 }
@@ -270,15 +266,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // Open items are live debit entries of the given year with a status up to and
             // including 3, oldest date first.
             Query query = new Query();
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deletedby, 0, ClauseMatchType.Equals));
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatieboekjaar, boekjaar, ClauseMatchType.Equals));
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatiestatus, 3, ClauseMatchType.Le));
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatiesoort, (int)MutatieType.Debet, ClauseMatchType.Equals));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Status, 3, ClauseMatchType.LessThanOrEqual));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Factuur, ClauseMatchType.Equals));
             if (debCred != null)
             {
-                query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatierek, debCred.Value, ClauseMatchType.Equals));
+                query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Rek, debCred.Value, ClauseMatchType.Equals));
             }
-            query.OrderBy.Add(new OrderBy(ClauseEntity.Mutatiedatum, Direction.Ascending));
+            query.OrderBy.Add(new OrderBy(ClauseEntity.Datum, Direction.Ascending));
             return ((MutatieBase)this).Select(query);
         }
         #endregion // Are you looking for something?
@@ -301,7 +297,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             }
 
             // Haal de openingsbalans kaart op.
-            Rekeningkaart obKaart = Administratie.Rekeningschema.GetFirstType(RekeningkaartType.OpeningsBalans);
+            CommonTypes.Entities.Rekeningkaart obKaart = Administratie.Rekeningschema.GetFirstType(RekeningkaartType.Openingsbalans);
 
             // Without an opening-balance card, or without the target card, there is nothing to
             // offset, so the method returns quietly.
@@ -311,7 +307,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             }
 
             // De rekeningkaart ophalen
-            Rekeningkaart rek = Administratie.Rekeningschema.Select(new B36(rekCode));
+            CommonTypes.Entities.Rekeningkaart rek = Administratie.Rekeningschema.Select(new B36(rekCode));
 
             if (rek == null)
             {
@@ -322,7 +318,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             string clause = "<filters><boekjaar>" + nieuwBoekjaar + "</boekjaar></filters>";
 
             // Haal alle mutaties, facturen en betalingen van de kaart op.
-            Rekeningkaart bronKaart = Administratie.Rekeningschema.SelectRekeningkaartAndMutaties(obKaart.Code, clause, null, Administratie.AdminValuta);
+            CommonTypes.Entities.Rekeningkaart bronKaart = Administratie.Rekeningschema.SelectRekeningkaartAndMutaties(obKaart.Code, clause, null, Administratie.AdminValuta);
 
             // The balance of the opening-balance card in the new year is booked with the opposite
             // sign against the chosen card. For example, a balance of 120 becomes -120, which
@@ -360,7 +356,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             }
 
             // Haal de BTW afrekeningskaart op.
-            Rekeningkaart rek = Administratie.Rekeningschema.Select(new B36(rekCode));
+            CommonTypes.Entities.Rekeningkaart rek = Administratie.Rekeningschema.Select(new B36(rekCode));
 
             if (rek == null)
             {
@@ -369,24 +365,24 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
             // Every BTWOverige card in the Aangifte group that has a nonzero balance in the source
             // year is zeroed in the new year against the settlement card.
-            RekeningkaartCollection btwKaarten = Administratie.Rekeningschema.GetAllType(RekeningkaartType.BTWOverige);
+            RekeningkaartCollection btwKaarten = Administratie.Rekeningschema.GetAllType(RekeningkaartType.BTW);
             MutatieCollection mutaties = new MutatieCollection();
 
-            foreach (Rekeningkaart kaart in btwKaarten)
+            foreach (CommonTypes.Entities.Rekeningkaart kaart in btwKaarten)
             {
                 // Alleen de kaarten met deze balansVW type kunnen nog nog echt tot de balans behoren.
-                if (kaart.BalansVW == BalansVW.Aangifte)
+                if (kaart.BalansVW == BalansVW.Balans)
                 {
                     Administratie.BusinessLayer.SetProgressFeedbackAction(-1, "Saldo berekenen kaart " + kaart.Code + ": " + kaart.Description);
 
                     // Maak een clause waarbij we alle mutaties ophalen van de rekeningen van dit boekjaar.
                     ClauseCollection cc = new ClauseCollection();
-                    cc.InnerClause.Add(new Clause(ClauseEntity.Mutatieboekjaar, bronBoekjaar, ClauseMatchType.Equals));
+                    cc.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, bronBoekjaar, ClauseMatchType.Equals));
 
                     // Haal het saldo op.
-                    Rekeningkaart saldoKaart = Administratie.Rekeningschema.SelectRekeningkaartAndMutaties(kaart.Code, cc, false, null, Administratie.AdminValuta, null);
+                    CommonTypes.Entities.Rekeningkaart saldoKaart = Administratie.Rekeningschema.SelectRekeningkaartAndMutaties(kaart.Code, cc, false, null, Administratie.AdminValuta, null);
 
-                    if (saldoKaart.Saldo != 0 && saldoKaart.Type != RekeningkaartType.OpeningsBalans)
+                    if (saldoKaart.Saldo != 0 && saldoKaart.Type != RekeningkaartType.Openingsbalans)
                     {
                         CommonTypes.Entities.Mutatie mut = new CommonTypes.Entities.Mutatie();
                         mut.RekNr = rek.Code;
@@ -423,7 +419,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 MutatieCollection mutaties = new MutatieCollection();
 
                 // Haal de openingsbalans kaart op.
-                Rekeningkaart obKaart = Administratie.Rekeningschema.MaakOpeningsbalansKaart();
+                CommonTypes.Entities.Rekeningkaart obKaart = Administratie.Rekeningschema.MaakOpeningsbalansKaart();
 
                 // Debtor and creditor balances come from the open invoices, one line per invoice.
                 // That is why those card types are skipped in the loop below, which avoids
@@ -437,10 +433,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
                 foreach (Index index in Administratie.Rekeningschema.RekeningschemaIndex.AllItems)
                 {
-                    Rekeningkaart kaart = (Rekeningkaart)index.Item;
+                    CommonTypes.Entities.Rekeningkaart kaart = (CommonTypes.Entities.Rekeningkaart)index.Item;
 
                     // Alleen de kaarten met deze balansVW type kunnen nog nog echt tot de balans behoren.
-                    if (kaart.BalansVW == BalansVW.Aangifte)
+                    if (kaart.BalansVW == BalansVW.Balans)
                     {
                         Administratie.BusinessLayer.SetProgressFeedbackAction(-1, "Saldo berekenen kaart " + kaart.Code + ": " + kaart.Description);
 
@@ -448,15 +444,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
                         {
                             // Maak een clause waarbij we alle mutaties ophalen van de rekeningen van dit boekjaar.
                             ClauseCollection cc = new ClauseCollection();
-                            cc.InnerClause.Add(new Clause(ClauseEntity.Mutatieboekjaar, bronBoekjaar, ClauseMatchType.Equals));
+                            cc.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, bronBoekjaar, ClauseMatchType.Equals));
 
                             // Haal het saldo op.
-                            Rekeningkaart saldoKaart = Administratie.Rekeningschema.SelectRekeningkaartAndMutaties(kaart.Code, cc, false, null, Administratie.AdminValuta, null);
+                            CommonTypes.Entities.Rekeningkaart saldoKaart = Administratie.Rekeningschema.SelectRekeningkaartAndMutaties(kaart.Code, cc, false, null, Administratie.AdminValuta, null);
 
                             // Cards with a zero balance, and the opening-balance card itself, get
                             // no line. Each remaining balance is booked with the opposite sign
                             // against the opening-balance card.
-                            if (saldoKaart.Saldo != 0 && saldoKaart.Type != RekeningkaartType.OpeningsBalans)
+                            if (saldoKaart.Saldo != 0 && saldoKaart.Type != RekeningkaartType.Openingsbalans)
                             {
                                 CommonTypes.Entities.Mutatie mut = new CommonTypes.Entities.Mutatie();
                                 mut.RekNr = saldoKaart.Code;
@@ -490,23 +486,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
         {
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Openstaande facturen verzamelen");
 
-            Rekeningkaart obKaart = Administratie.Rekeningschema.MaakOpeningsbalansKaart();
+            CommonTypes.Entities.Rekeningkaart obKaart = Administratie.Rekeningschema.MaakOpeningsbalansKaart();
             MutatieCollection mutaties = new MutatieCollection();
 
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatieboekjaar, bronBoekjaar, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deletedby, 0, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatiesoort, new MelriNor.Data.IntCollection((int)MutatieType.Debet), ClauseMatchType.In));
-            q.OrderBy.Add(new OrderBy(ClauseEntity.Mutatieboeknr));
-            q.OrderBy.Add(new OrderBy(ClauseEntity.Mutatierek));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, bronBoekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, new MelriNor.Data.IntCollection((int)MutatieType.Factuur), ClauseMatchType.ListMatch));
+            q.OrderBy.Add(new OrderBy(ClauseEntity.BoekNr));
+            q.OrderBy.Add(new OrderBy(ClauseEntity.Rek));
             MutatieCollection verkopen = _Select(q);
 
             q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatieboekjaar, bronBoekjaar, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deletedby, 0, ClauseMatchType.Equals));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatiesoort, new MelriNor.Data.IntCollection((int)MutatieType.Credit), ClauseMatchType.In));
-            q.OrderBy.Add(new OrderBy(ClauseEntity.Mutatieboeknr));
-            q.OrderBy.Add(new OrderBy(ClauseEntity.Mutatietgr));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, bronBoekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, new MelriNor.Data.IntCollection((int)MutatieType.Betaling), ClauseMatchType.ListMatch));
+            q.OrderBy.Add(new OrderBy(ClauseEntity.BoekNr));
+            q.OrderBy.Add(new OrderBy(ClauseEntity.TgrNr));
             MutatieCollection inkopen = _Select(q);
 
             // Each invoice is matched with the credit entries of the same year that share its
@@ -544,7 +540,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 // leave 40 open.
                 foreach (CommonTypes.Entities.Mutatie mut in _bijbehorendeMutaties)
                 {
-                    if (mut.Type == MutatieType.Debet)
+                    if (mut.Type == MutatieType.Factuur)
                     {
                         if (mut.Rek.IsDebiteurCrediteur)
                         {
@@ -556,7 +552,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                         }
                     }
                     else
-                        if (mut.Type == MutatieType.Credit)
+                        if (mut.Type == MutatieType.Betaling)
                         {
                             if (mut.Tgr.IsDebiteurCrediteur)
                             {
@@ -588,7 +584,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
                     // Voor een nieuwe mutatie moet de optionele Guid veld leeggemaakt zijn.
                     _obMut.Guid = null;
-                    _obMut.Status = MutatieStatus.CreditFactuur;
+                    _obMut.Status = MutatieStatus.Onbetaald;
 
                     mutaties.Add(_obMut);
                 }
@@ -678,9 +674,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // Only live entries flagged as opening balance in the given year are deleted; ordinary
             // entries of that year are not touched.
             Query query = new Query();
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deletedby, 0, ClauseMatchType.Equals));
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatieopeningsbalans, 1, ClauseMatchType.Equals));
-            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatieboekjaar, boekjaar, ClauseMatchType.Equals));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 1, ClauseMatchType.Equals));
+            query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
             HierarchicalBaseEntityCollection mIDs = SelectID(query);
             Delete(mIDs.IDs, deletedBy);
         }

@@ -8,8 +8,6 @@ namespace Renterel.BusinessLayer.RenterelObjects
 	using CommonTypes.Clauses;
 	using CommonTypes.Entities;
 	using MelriNor.Data;
-	using Renterel.DataLayer.RenterelDLTableAdapters;
-	using CommonTypes.Rapport;
 
 	public partial class Mutatie : MutatieBase
 	{
@@ -27,8 +25,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Mutatie type bijwerken (" + boekjaar.ToString(CultureInfo.InvariantCulture) + ")...");
 			Query query = new Query();
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// selecteer alle mutaties van dit boekjaar
 			MutatieCollection mutaties = _Select(query);
 			if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) return false;
@@ -94,7 +92,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					{
 						switch (mut.Status)
 						{
-							case MutatieStatus.Open:
+							case MutatieStatus.Onbetaald:
 								mut.FactuurBetaald = new Money(decimal.Zero);
 								break;
 							case MutatieStatus.Betaald:
@@ -145,18 +143,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			else
 			{
 				filteredClauses = new ClauseCollection();
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, mc.Boekjaren, ClauseMatchType.IntIncludes));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, mc.Boekjaren, ClauseMatchType.ListMatch));
 				IntCollection boekNrs = mc.Boeknummers;
 				// With 50 or more booking numbers the BoekNr filter is left out and all bank
 				// entries of those years are loaded; the match on BoekNr happens in memory below.
 				if (boekNrs.Count < 50)
 				{
-					query.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, boekNrs, ClauseMatchType.IntIncludes));
+					query.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, boekNrs, ClauseMatchType.ListMatch));
 				}
 			}
 			query.Clauses.InnerClauses.Add(filteredClauses);
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Bank, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Betaling, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			mcSel = this._Select(query);
 
 
@@ -229,13 +227,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				return mutatie;
 			}
-			else if (mutatie.Type == MutatieType.Bank)
+			else if (mutatie.Type == MutatieType.Betaling)
 			{
 				Query query2 = new Query();
-				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, mutatie.Boekjaar, ClauseMatchType.Exact));
-				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Factuur, ClauseMatchType.Exact));
-				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, mutatie.BoekNr, ClauseMatchType.Exact));
-				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
+				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, mutatie.Boekjaar, ClauseMatchType.Equals));
+				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Factuur, ClauseMatchType.Equals));
+				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, mutatie.BoekNr, ClauseMatchType.Equals));
+				query2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 				// Ordering by ID makes the first match the oldest invoice.
 				query2.OrderBy.Add(new OrderBy(ClauseEntity.ID, Direction.Ascending));
 				MutatieCollection mutaties2 = this._Select(query2);
@@ -258,8 +256,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Factuurstatus bijwerken voor boekjaar " + boekjaar.ToString() + "...");
 			Query query = new Query();
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			query.OrderBy.Add(new OrderBy(ClauseEntity.BoekNr));
 			query.OrderBy.Add(new OrderBy(ClauseEntity.Datum));
 			// Only the fields used for matching and status are loaded, to keep the per-year
@@ -276,7 +274,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				{
 					mc.Add(mut);
 				}
-				else if (mut.Type == MutatieType.Bank)
+				else if (mut.Type == MutatieType.Betaling)
 				{
 					mcBet.Add(mut);
 				}
@@ -302,7 +300,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					{
                         // When the bank entry books on a debtor/creditor account its account must
                         // equal the invoice account; otherwise its contra account must.
-                        if (mutBet.Rek.Type == RekeningkaartType.Debiteuren || mutBet.Rek.Type == RekeningkaartType.Crediteuren)
+                        if (mutBet.Rek.Type == RekeningkaartType.Debiteur || mutBet.Rek.Type == RekeningkaartType.Crediteur)
 						{
 							if (mutBet.BoekNr == mut.BoekNr && mutBet.RekNr == mut.RekNr)
 							{
@@ -323,11 +321,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				{
 					boekNrsBetaald.Add(mcSub.IDs);
 				}
-				else if (ms == MutatieStatus.Deelbetaling)
+				else if (ms == MutatieStatus.Deelsbetaald)
 				{
 					boekNrsDeelbetaald.Add(mcSub.IDs);
 				}
-				else if (ms == MutatieStatus.Open)
+				else if (ms == MutatieStatus.Onbetaald)
 				{
 					boekNrsOpen.Add(mcSub.IDs);
 				}
@@ -337,9 +335,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			// Statuses are written only after every invoice has been evaluated, in three bulk
 			// calls; a cancel before this point leaves the stored statuses untouched.
-			DLTable.SetStatus(boekNrsOpen, MutatieStatus.Open);
+			DLTable.SetStatus(boekNrsOpen, MutatieStatus.Onbetaald);
 			DLTable.SetStatus(boekNrsBetaald, MutatieStatus.Betaald);
-			DLTable.SetStatus(boekNrsDeelbetaald, MutatieStatus.Deelbetaling);
+			DLTable.SetStatus(boekNrsDeelbetaald, MutatieStatus.Deelsbetaald);
 
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(-1, "Factuurstatus bijgewerkt voor boekjaar " + boekjaar.ToString());
 
@@ -361,9 +359,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			DLTable.ResetParentId(boekjaar);
 
 			Query query = new Query();
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Splitsing, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Exact));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.FactuurSplitsing, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
 			MutatieCollection splitsings = this._Select(query, 99999);
 			if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) return;
 
@@ -371,12 +369,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) return;
 				Query q = new Query();
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Factuur, ClauseMatchType.Exact));
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, split.Boekjaar, ClauseMatchType.Exact));
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, split.BoekNr, ClauseMatchType.Exact));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Factuur, ClauseMatchType.Equals));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, split.Boekjaar, ClauseMatchType.Equals));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, split.BoekNr, ClauseMatchType.Equals));
 				// RekNr.Value throws when a split has no account number.
-				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.RekNr, split.RekNr.Value, ClauseMatchType.Exact));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Rek, split.RekNr.Value, ClauseMatchType.Equals));
 				MutatieCollection facturen = this._Select(q, 99999);
 				if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) return;
 
@@ -460,9 +458,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Check mutatie hierarchie voor boekjaar " + boekjaar.ToString());
 			// selecteer alle splitsingen van dit boekjaar
 			Query query = new Query();
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Splitsing, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Exact));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.FactuurSplitsing, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
 			MutatieCollection splitsings = this._Select(query, 99999);
 			// No splits means nothing can miss a parent; an empty result is returned.
 			if (splitsings.Count == 0) return result;
@@ -476,10 +474,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			// selecteer alle factuur mutaties waarvan het id voorkomt in de parentIDs collectie
 			query = new Query();
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Factuur, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Exact));
-			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, parentIDs, ClauseMatchType.IntIncludes));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Factuur, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, parentIDs, ClauseMatchType.ListMatch));
 			IntCollection factuurIDs = this._Select(query).IDs;
 
 			// selecteer de id's uit parentIDs die ontbreken in de factuur collectie
@@ -509,10 +507,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (teMatchenParentFactuurIDs.Count > 0)
 			{
 				query = new Query();
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.Splitsing, ClauseMatchType.Exact));
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Exact));
-				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, teMatchenParentFactuurIDs, ClauseMatchType.IntIncludes));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)MutatieType.FactuurSplitsing, ClauseMatchType.Equals));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+				query.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, teMatchenParentFactuurIDs, ClauseMatchType.ListMatch));
 				foreach (CommonTypes.Entities.Mutatie missendeParentKandidaat in this._Select(query, 99999))
 				{
 					MutatieCollection splitsParents = this.GetSplitsingParent(missendeParentKandidaat.Rek, missendeParentKandidaat.BoekNr, missendeParentKandidaat.Boekjaar);
@@ -561,8 +559,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			MutatieCollection result = new MutatieCollection();
 			// alle mutaties van het boekjaar laden
             Query qry = new Query();
-            qry.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Exact));
-			qry.Clauses.InnerClause.Add(new Clause(ClauseEntity.Locked, 0, ClauseMatchType.Exact));
+            qry.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+			qry.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			MutatieCollection c2 = this._Select(qry, 999999);
 			// mutaties controleren
 			foreach (CommonTypes.Entities.Mutatie mutatie in c2)

@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Renterel.DataLayer;
-using Renterel.DataLayer.Data;
-using Renterel.DataLayer.Interfaces;
 using Renterel.DataLayer.Tables;
 using MelriNor.Data;
-using MelriNor.Clauses;
-using MelriNor.Entities;
-using MelriNor.Exceptions;
 using MelriNor.Xml;
 
 using Conversions = MelriNor.Conversions;
@@ -22,7 +17,6 @@ using CommonTypes.Entities;
 using MutatieEntity = CommonTypes.Entities.Mutatie;
 using BoekjaarEntity = CommonTypes.Entities.Boekjaar;
 
-using DataLayerEntities = Renterel.DataLayer.Entities;
 
 using Renterel.BusinessLayer.RenterelObjects;
 
@@ -43,13 +37,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Check saldo factuur splitsingskaart voor boekjaar "+boekjaar.ToString());
 			///----
 			MutatieCollection coll = new MutatieCollection();
-			Rekeningkaart tbk = Administratie.Rekeningschema.GetFirstType(RekeningkaartType.BTW_HOOG_VERLEGD_GELEVERD);
-			Rekeningkaart tbl = Administratie.Rekeningschema.GetFirstType(RekeningkaartType.BTW_LAAG_VERLEGD_GELEVERD);
+			CommonTypes.Entities.Rekeningkaart tbk = Administratie.Rekeningschema.GetFirstType(RekeningkaartType.VerkoopSplitsing);
+			CommonTypes.Entities.Rekeningkaart tbl = Administratie.Rekeningschema.GetFirstType(RekeningkaartType.InkoopSplitsing);
 			///--------
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, (int)CommonMutatieType.FACTUUR, ClauseMatchType.EQUALS));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BOEKJAAR, boekjaar, ClauseMatchType.EQUALS));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)CommonMutatieType.Factuur, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
 			MutatieCollection mc = this._Select(q, 99999);
 			MutatieCollection rols = new MutatieCollection();
 			if (mc.Count > 0)
@@ -79,12 +73,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				foreach (MutatieEntity m in rols)
 				{
 					Query q1 = new Query();
-					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, (int)CommonMutatieType.SPLITSING, ClauseMatchType.EQUALS));
-					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
-					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.BOEKJAAR, boekjaar, ClauseMatchType.EQUALS));
+					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)CommonMutatieType.FactuurSplitsing, ClauseMatchType.Equals));
+					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
+					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
 					// Split entries are found as children of the invoice through ParentID, limited
 					// to the same fiscal year.
-					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.PARENTID, m.ID, ClauseMatchType.EQUALS));
+					q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, m.ID, ClauseMatchType.Equals));
 					MutatieCollection mc1 = this._Select(q1, 99999);
 					if (mc1.Count > 0)
 					{
@@ -134,22 +128,22 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			MutatieCollection coll = new MutatieCollection();
 			///-----
 			Query q1 = new Query();
-			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
-			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.BOEKJAAR, boekjaar, ClauseMatchType.EQUALS));
-			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, (int)CommonMutatieType.BETALING, ClauseMatchType.EQUALS));
+			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
+			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)CommonMutatieType.Betaling, ClauseMatchType.Equals));
 			///-
 			MutatieCollection left = this._Select(q1);
 			///-------------
 			Query q2 = new Query();
-			q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
-			q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.BOEKJAAR, boekjaar, ClauseMatchType.EQUALS));
-			q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.TYPE, (int)CommonMutatieType.FACTUUR, ClauseMatchType.EQUALS));
+			q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
+			q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+			q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)CommonMutatieType.Factuur, ClauseMatchType.Equals));
 			///-
 			IntCollection right = this._Select(q2).Boeknummers;
 			///-------------
 			foreach (MutatieEntity m in left)
 			{
-				if (m.Type == CommonMutatieType.BETALING &&
+				if (m.Type == CommonMutatieType.Betaling &&
 				    right.Contains(m.BoekNr) == false)
 				{
 					coll.Add(m);
@@ -165,28 +159,26 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Query q = new Query();
 			//-----
 			ClauseCollection or_clause = new ClauseCollection();
-			// This builds (BTWSOORT = BTWREKENING AND high reverse-charge) OR (BTWSOORT =
-			// BTWTEGENREKENING AND low reverse-charge). Each ClauseCollection is one AND group
+			// This builds (account is a reverse-charge account) OR (contra account is one). Each ClauseCollection is one AND group
 			// inside the OR.
 			ClauseCollection cr_clause = new ClauseCollection();
 			ClauseCollection inner_or = new ClauseCollection();
 			//-----
-			inner_or.ClauseType = ClauseCombinationType.OR;
-			or_clause.InnerClause.Add(new Clause(ClauseEntity.BTWSOORT, (int)MutatieSoortType.BTWTEGENREKENING, ClauseMatchType.EQUALS));
-			or_clause.InnerClause.Add(new Clause(ClauseEntity.REKCODE, (int)BtwRekeningType.LAAGVERLEGDGELEVERD, ClauseMatchType.EQUALS));
-			cr_clause.InnerClause.Add(new Clause(ClauseEntity.BTWSOORT, (int)MutatieSoortType.BTWREKENING, ClauseMatchType.EQUALS));
-			cr_clause.InnerClause.Add(new Clause(ClauseEntity.REKCODE, (int)BtwRekeningType.HOOGVERLEGDGELEVERD, ClauseMatchType.EQUALS));
+			inner_or.ClauseType = ClauseCombinationType.Or;
+			StringCollection splitsing = new StringCollection(((int)RekeningkaartType.VerkoopSplitsing).ToString() + "," + ((int)RekeningkaartType.InkoopSplitsing).ToString());
+			or_clause.InnerClause.Add(new Clause(ClauseEntity.TgrType, splitsing, ClauseMatchType.ListMatch));
+			cr_clause.InnerClause.Add(new Clause(ClauseEntity.RekType, splitsing, ClauseMatchType.ListMatch));
 			inner_or.InnerClauses.Add(cr_clause);
 			inner_or.InnerClauses.Add(or_clause);
 			///---------
 			q.Clauses.InnerClauses.Add(inner_or);
 			///---------
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
 			///---------
-			q.OrderBy.Add(new OrderBy(ClauseEntity.BOEKJAAR));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.Boekjaar));
 			// The results come back per year and date. ID breaks ties, so entries on the same date
 			// stay in insertion order.
-			q.OrderBy.Add(new OrderBy(ClauseEntity.DATUM));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.Datum));
 			q.OrderBy.Add(new OrderBy(ClauseEntity.ID));
 			///---------
 			return this._Select(q, 99999);
@@ -214,8 +206,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Controleer BTW codes voor boekjaar "+boekjaar.ToString());
 			///----
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BOEKJAAR, boekjaar, ClauseMatchType.EQUALS));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
 			///----
 			MutatieCollection mclist = _Select(q);
 			///----
@@ -401,7 +393,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				MutatieEntity e = null;
 				// In NEW_RECORD mode, and for entries without a Guid, no existing record is looked
 				// up, so the entry is always added.
-				if(mergeMode != MergeMode.NEW_RECORD && m.Guid.Length > 0)
+				if(mergeMode != MergeMode.Replace && m.Guid.Length > 0)
 				{
 					e = this.Select(m.Guid);
 				}
@@ -420,7 +412,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					}
 					bulk.Add(m);
 				}
-				else if(mergeMode == MergeMode.OVERWRITE)
+				else if(mergeMode == MergeMode.Merge)
 				{
 					m.ID = e.ID;
 					this._Update(m, true);
@@ -457,8 +449,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public MutatieEntity Select(string guid)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.GUID, guid, ClauseMatchType.EQUALS));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Guid, guid, ClauseMatchType.Equals));
 			MutatieCollection ml = this.Select(q, 1);
 			if (ml.Count == 0)
 			{
@@ -476,22 +468,22 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// NEW_RECORD first deletes the whole target fiscal year, so the import replaces it
 			// instead of adding to it.
-			if(mergeMode == MergeMode.NEW_RECORD)
+			if(mergeMode == MergeMode.Replace)
 			{DeleteFullBoekjaar(boekjaar);}
 			///----
 			Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Mutaties importeren, boekjaar "+boekjaar.ToString()+"...");
 			///----
 			Query q1 = new Query();
-			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
-			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.BOEKJAAR, boekjaar, ClauseMatchType.EQUALS));
+			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
+			q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
 			if(start != null)
 			{
 				// Both date bounds are inclusive. A null bound leaves that side open.
-				q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.DATUM, Conversions.ToXmlDate(start.Value), ClauseMatchType.GREATER_THEN_EQUALS));
+				q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Datum, Conversions.ToXmlDate(start.Value), ClauseMatchType.GreaterThanOrEqual));
 			}
 			if(end != null)
 			{
-				q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.DATUM, Conversions.ToXmlDate(end.Value), ClauseMatchType.LESSER_THEN_EQUALS));
+				q1.Clauses.InnerClause.Add(new Clause(ClauseEntity.Datum, Conversions.ToXmlDate(end.Value), ClauseMatchType.LessThanOrEqual));
 			}
 			HierarchicalBaseEntityCollection id_list = source.Mutatie._SelectID(q1, 999999);
 			///---
@@ -615,8 +607,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (m != null)
 			{
 				Query q2 = new Query();
-				q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.PARENTID, m.ID, ClauseMatchType.EQUALS));
-				q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.SOORT, (int)MutatieSoortType.NORMAAL, ClauseMatchType.EQUALS));
+				q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, m.ID, ClauseMatchType.Equals));
+				q2.Clauses.InnerClause.Add(new Clause(ClauseEntity.Openingsbalans, 0, ClauseMatchType.Equals));
 				MutatieCollection mc2 = _Select(q2);
 				if (mc2.Count > 0)
 				{

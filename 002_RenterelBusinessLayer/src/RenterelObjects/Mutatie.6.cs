@@ -119,8 +119,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // Only top-level entries are selected, meaning ParentID is 0, and Boekjaar is fixed to
             // 0. Ordering by ID descending with a limit of 1 returns the newest matching entry, or
             // null when there is none.
-            query.Clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Boekjaar, 0, Clauses.ClauseMatchType.Exact));
-            query.Clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.ParentID, 0, Clauses.ClauseMatchType.Exact));
+            query.Clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Boekjaar, 0, Clauses.ClauseMatchType.Equals));
+            query.Clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.ParentID, 0, Clauses.ClauseMatchType.Equals));
             query.OrderBy.Add(new Clauses.OrderBy(ClauseEntity.ID, Direction.Descending));
 
             var col = Select(query, 1);
@@ -158,15 +158,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             clauses.ClauseType = Clauses.ClauseCombinationType.Or;
             // The input is matched exactly as a B36 value against the booking and invoice numbers.
             // It is matched as a substring against the text fields.
-            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.BoekNr, new B36(filterInput).Value, Clauses.ClauseMatchType.Exact));
-            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.FactuurNr, new B36(filterInput).Value, Clauses.ClauseMatchType.Exact));
-            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Omschrijving, filterInput, Clauses.ClauseMatchType.Contain));
-            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Dagboek, filterInput, Clauses.ClauseMatchType.Contain));
-            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Rekening, filterInput, Clauses.ClauseMatchType.Contain));
-            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Tegenrekening, filterInput, Clauses.ClauseMatchType.Contain));
+            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.BoekNr, new B36(filterInput).Value, Clauses.ClauseMatchType.Equals));
+            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.BoekNr, new B36(filterInput).Value, Clauses.ClauseMatchType.Equals));
+            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Description, filterInput, Clauses.ClauseMatchType.Contains));
+            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Rek, filterInput, Clauses.ClauseMatchType.Contains));
+            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Rek, filterInput, Clauses.ClauseMatchType.Contains));
+            clauses.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.TgrNr, filterInput, Clauses.ClauseMatchType.Contains));
             // Only rows with Verwijderd greater than 0 can be restored. This condition is ANDed
             // with the OR group of text matches.
-            cc.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Verwijderd, 0, Clauses.ClauseMatchType.GreaterThen));
+            cc.InnerClause.Add(new Clauses.Clause(Clauses.ClauseEntity.Deleted, 0, Clauses.ClauseMatchType.GreaterThan));
             cc.InnerClauses.Add(clauses);
             return cc;
         }

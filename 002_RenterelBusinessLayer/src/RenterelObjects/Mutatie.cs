@@ -5,12 +5,12 @@ using System.Xml;
 using System.Data;
 using MelriNor;
 using MelriNor.Data;
-using MelriNor.Base;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
 using CommonTypes;
 using Renterel.DataLayer.Tables;
-using Renterel.DataLayer.Specifications;
+using DateTime = System.DateTime;
+using Decimal = System.Decimal;
 
 namespace Renterel.BusinessLayer.RenterelObjects
 {
@@ -49,8 +49,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
             Query q = new Query();
             // Import is allowed only when at least one non-deleted entry with a parent exists.
             // Fetching just one id is enough to decide.
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, 0, ClauseMatchType.DiffThan));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equal));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, 0, ClauseMatchType.NotEqual));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             if (SelectID(q, 1).Count > 0)
                 return true;
             else
@@ -306,7 +306,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     // range check.
                     if (value.Length == 0)
                     {
-                        mut.Status = MutatieStatus.Ongecontroleerd;
+                        mut.Status = MutatieStatus.Anders;
                     }
                     else
                     {
@@ -359,7 +359,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						}
 						else
 						{
-							if(mut.Type == MutatieType.Bank)
+							if(mut.Type == MutatieType.Betaling)
 								return mut.Rek.Description;
 
 							if(mut.Type == MutatieType.Factuur)
@@ -370,7 +370,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 								return mut.Tgr.Description;
 							}
 
-							if(mut.Type == MutatieType.Boeking)
+							if(mut.Type == MutatieType.FactuurSplitsing)
 							{
 								// For a split booking the parent's description takes precedence
 								// over a lookup by account, book number and year.
@@ -436,9 +436,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					// leads to the generic indexer lookup below.
 					if(mut.Tgr != null)
 					{
-						if(mut.Tgr.Type == RekeningkaartType.Factuur)
+						if(mut.Tgr.Type == RekeningkaartType.Debiteur)
 							return mut.Tgr.Code.ToString();
-						else if(mut.Tgr.Type == RekeningkaartType.Creditnota)
+						else if(mut.Tgr.Type == RekeningkaartType.Crediteur)
 							return mut.Tgr.Code.ToString();
 					}
 					else if(mut.RekNr != null)
@@ -541,20 +541,20 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // year and not-deleted filters.
             factuurStatus.ClauseType = ClauseCombinationType.Or;
 
-            deb.InnerClause.Add(new Clause(ClauseEntity.DebitCode, debCred.Value, ClauseMatchType.Equal));
-            deb.InnerClause.Add(new Clause(ClauseEntity.MutationType, 1, ClauseMatchType.Equal));
+            deb.InnerClause.Add(new Clause(ClauseEntity.Rek, debCred.Value, ClauseMatchType.Equals));
+            deb.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
 
             factuurStatus.InnerClauses.Add(deb);
 
-            cred.InnerClause.Add(new Clause(ClauseEntity.CreditCode, debCred.Value, ClauseMatchType.Equal));
-            cred.InnerClause.Add(new Clause(ClauseEntity.MutationType, 2, ClauseMatchType.Equal));
+            cred.InnerClause.Add(new Clause(ClauseEntity.TgrNr, debCred.Value, ClauseMatchType.Equals));
+            cred.InnerClause.Add(new Clause(ClauseEntity.Type, 2, ClauseMatchType.Equals));
 
             factuurStatus.InnerClauses.Add(cred);
 
             q.InnerClauses.Add(factuurStatus);
-            q.InnerClause.Add(new Clause(ClauseEntity.ReferenceNr, boekNr, ClauseMatchType.Equal));
-            q.InnerClause.Add(new Clause(ClauseEntity.ReferenceYear, boekJaar, ClauseMatchType.Equal));
-            q.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equal));
+            q.InnerClause.Add(new Clause(ClauseEntity.BoekNr, boekNr, ClauseMatchType.Equals));
+            q.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekJaar, ClauseMatchType.Equals));
+            q.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
             // The output currency is passed through, so Saldo is in that currency.
             return Administratie.Rekeningschema.SelectMutaties(debCred, q, true, null, outputValuta, bedragFilter);
@@ -575,9 +575,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             
             f.ClauseType = ClauseCombinationType.Or;
 
-            f.InnerClause.Add(new Clause(ClauseEntity.ParentID, parent.ID, ClauseMatchType.Equal));
+            f.InnerClause.Add(new Clause(ClauseEntity.ParentID, parent.ID, ClauseMatchType.Equals));
             e.InnerClauses.Add(f);
-            e.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equal));
+            e.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             
             MutatieCollection cols = Administratie.Rekeningschema.SelectMutaties(parent.Tgr.Code, e, true, null, Administratie.AdminValuta, null);
             
@@ -590,9 +590,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
             
             f.ClauseType = ClauseCombinationType.Or;
 
-            f.InnerClause.Add(new Clause(ClauseEntity.RekID, parent.ID, ClauseMatchType.Equal));
+            f.InnerClause.Add(new Clause(ClauseEntity.ID, parent.ID, ClauseMatchType.Equals));
             e.InnerClauses.Add(f);
-            e.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equal));
+            e.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             
             cols = Administratie.Rekeningschema.SelectMutaties(parent.Tgr.Code, e, true, null, Administratie.AdminValuta, null);
             

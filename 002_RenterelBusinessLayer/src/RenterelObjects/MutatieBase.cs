@@ -2,7 +2,6 @@ using System;
 using Renterel.DataLayer.Tables;
 using MelriNor;
 using MelriNor.Data;
-using MelriNor.Debug;
 using MelriNor.Xml;
 using CommonTypes;
 using CommonTypes.Entities;
@@ -41,7 +40,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="item"></param>
 		/// <returns></returns>
-		public abstract bool IsDuplicate(Mutatie item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.Mutatie item);
 
 		#endregion
 
@@ -60,7 +59,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		#region Private Event Handling
 
-		protected void OnMutatieChanged(Action action, Mutatie item)
+		protected void OnMutatieChanged(Action action, CommonTypes.Entities.Mutatie item)
 		{
 			MutatieCollection coll = new MutatieCollection();
 			coll.Add(item);
@@ -86,17 +85,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		public void Reload()
 		{
-			// An empty collection with Action.Unknown tells listeners to refresh everything rather
+			// An empty collection with Action.Reload tells listeners to refresh everything rather
 			// than a specific set of entries.
-			OnMutatieChanged(Action.Unknown, new MutatieCollection());
+			OnMutatieChanged(Action.Reload, new MutatieCollection());
 		}
 
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
-			Action a = Action.Uninitialized;
+			Action a = Action.none;
 			// The event code is split on underscores and the part after the first one names the
 			// action, matching the "mutatie_" + action codes written by PostUpdate. A code without
-			// an underscore leaves the action Uninitialized, so no notification is raised.
+			// an underscore leaves the action none, so no notification is raised.
 			string[] split = de.EventCode.Split('_');
 			if (split.Length > 1)
 			{
@@ -133,14 +132,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		/// <param name="id"></param>
 		/// <returns></returns>
-		protected virtual Mutatie FindInCache(int id)
+		protected virtual CommonTypes.Entities.Mutatie FindInCache(int id)
 		{
 			return null;
 		}
 
-		internal virtual Mutatie _Select(int id)
+		internal virtual CommonTypes.Entities.Mutatie _Select(int id)
 		{
-			Mutatie retval = null;
+			CommonTypes.Entities.Mutatie retval = null;
 
 			// Id 0 never reaches the cache or the database and yields null.
 			if (id == 0)
@@ -170,9 +169,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return retval;
 		}
 
-		internal virtual Mutatie _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.Mutatie _SelectDeleted(int id)
 		{
-			Mutatie retval = null;
+			CommonTypes.Entities.Mutatie retval = null;
 
 			if (id == 0)
 			{
@@ -210,7 +209,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			
 			foreach (int id in ids)
 			{
-				Mutatie item = FindInCache(id);
+				CommonTypes.Entities.Mutatie item = FindInCache(id);
 				if (item != null)
 				{
 					retval.Add(item);
@@ -312,7 +311,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal virtual void _Undelete(int id)
 		{
 			DLTable.Undelete(id);
-			Mutatie item = _Select(id);
+			CommonTypes.Entities.Mutatie item = _Select(id);
 			PostUpdate(new MutatieCollection(item), Action.Undelete);
 		}
 
@@ -320,7 +319,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// The entry is read before it is flagged deleted, because afterwards _Select would no
 			// longer find it. PreUpdate then sees the live entry and PostUpdate reports it.
-			Mutatie item = _Select(id);
+			CommonTypes.Entities.Mutatie item = _Select(id);
 			PreUpdate(item, Action.Delete);
 			// Deletion only sets a flag with the given deletedBy; the row stays available to
 			// SelectDeleted, Undelete and Purge.
@@ -352,7 +351,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		#region Object Methods
 
-		internal virtual TransactionResult _Insert(Mutatie item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.Mutatie item, bool keepCM)
 		{
 			TransactionResult retval = new TransactionResult();
 
@@ -385,7 +384,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// Duplicates are dropped one by one while the rest are still inserted. The result
 			// reports failure only when every item was a duplicate, so a partial insert still
 			// looks successful.
-			foreach (Mutatie item in items)
+			foreach (CommonTypes.Entities.Mutatie item in items)
 			{
 				if (!IsDuplicate(item))
 				{
@@ -413,7 +412,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			TransactionResult retval = new TransactionResult();
 			MutatieCollection toBeUpdated = new MutatieCollection();
 
-			foreach (Mutatie item in items)
+			foreach (CommonTypes.Entities.Mutatie item in items)
 			{
 				if (!IsDuplicate(item))
 				{
@@ -438,7 +437,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return retval;
 		}
 
-		internal virtual TransactionResult _Update(Mutatie item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.Mutatie item, bool keepCM)
 		{
 			TransactionResult retval = new TransactionResult();
 
@@ -468,59 +467,59 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			switch (name)
 			{
 				case "id":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieID, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.ID, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "reknr":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieRekNr, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Rek, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "tgrnr":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieTgrNr, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.TgrNr, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "boeknr":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieBoekNr, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.BoekNr, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "bedrag":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieBedrag, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Bedrag, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "btw":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieBtw, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Btw, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "originalbtw":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieOriginalBtw, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.OriginalBtw, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "parentid":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieParentID, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.ParentID, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "description":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieDescription, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Description, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "datum":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieDatum, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Datum, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "afschriftnr":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieAfschriftNr, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.AfschriftNr, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "originalbedrag":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieOriginalBedrag, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.OriginalBedrag, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "originalvaluta":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieOriginalValuta, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.OriginalValuta, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "boekjaar":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieBoekjaar, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Boekjaar, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "periode":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatiePeriode, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Periode, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "status":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieStatus, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Status, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "deleted":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieDeleted, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Deleted, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "openingsbalans":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieOpeningsbalans, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Openingsbalans, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "guid":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieGuid, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Guid, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "btwcode":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieBTWCode, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.BTWCode, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "mutatiefiles":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieMutatieFiles, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.MutatieFiles, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "extra":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieExtra, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.Extra, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "rektype":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieRekType, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.RekType, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 				case "tgrtype":
-					return new ClauseCollection(new Clause(ClauseEntity.MutatieTgrType, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.In : cmt)));
+					return new ClauseCollection(new Clause(ClauseEntity.TgrType, new StringCollection(value), (cmt == ClauseMatchType.None ? ClauseMatchType.ListMatch : cmt)));
 			}
 			return null;
 		}
 		#region full external access methods
 
-		public Mutatie SelectDeleted(int id)
+		public CommonTypes.Entities.Mutatie SelectDeleted(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 			{
@@ -529,7 +528,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _SelectDeleted(id);
 		}
 
-		public virtual Mutatie Select(int id)
+		public virtual CommonTypes.Entities.Mutatie Select(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 			{
@@ -605,7 +604,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _Delete(id, deletedBy);
 		}
 
-		public TransactionResult Insert(Mutatie item)
+		public TransactionResult Insert(CommonTypes.Entities.Mutatie item)
 		{
 			return Insert(item, false);
 		}
@@ -614,7 +613,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// The overload with keepCM is protected, unlike the collection overload, so outside
 		/// callers inserting a single entry always pass false.
 		/// </summary>
-		protected TransactionResult Insert(Mutatie item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.Mutatie item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "c"))
 			{
@@ -639,12 +638,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _Insert(items, keepCM);
 		}
 
-		public TransactionResult Update(Mutatie item)
+		public TransactionResult Update(CommonTypes.Entities.Mutatie item)
 		{
 			return Update(item, false);
 		}
 
-		public TransactionResult Update(Mutatie item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.Mutatie item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "w"))
 			{
@@ -673,9 +672,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		#region Derived Code Switcher
 
-		public virtual Mutatie CreateEmptyItem()
+		public virtual CommonTypes.Entities.Mutatie CreateEmptyItem()
 		{
-			return new Mutatie();
+			return new CommonTypes.Entities.Mutatie();
 		}
 
 
@@ -683,7 +682,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Template Method: Override to implement Cache Persistence
 		/// </summary>
 		/// <param name="item"></param>
-		internal virtual void AddToCache(Mutatie item)
+		internal virtual void AddToCache(CommonTypes.Entities.Mutatie item)
 		{
 			;
 		}
@@ -694,7 +693,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="items"></param>
 		internal virtual void AddToCache(MutatieCollection items)
 		{
-			foreach (Mutatie item in items)
+			foreach (CommonTypes.Entities.Mutatie item in items)
 			{
 				AddToCache(item);
 			}
@@ -707,7 +706,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="items"></param>
 		internal virtual void PostSelect(MutatieCollection items)
 		{
-			foreach (Mutatie item in items)
+			foreach (CommonTypes.Entities.Mutatie item in items)
 			{
 				PostSelect(item);
 			}
@@ -718,7 +717,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Mutatie object after retrieval from database.
 		/// </summary>
 		/// <param name="item"></param>
-		internal virtual void PostSelect(Mutatie item)
+		internal virtual void PostSelect(CommonTypes.Entities.Mutatie item)
 		{
 		}
 
@@ -727,7 +726,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Mutatie objects before persistency.
 		/// </summary>
 		/// <param name="item"></param>
-		internal virtual void PreUpdate(Mutatie item, Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.Mutatie item, Action action)
 		{
 		}
 
@@ -738,7 +737,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <param name="items"></param>
 		internal virtual void PreUpdate(MutatieCollection items, Action action)
 		{
-			foreach (Mutatie item in items)
+			foreach (CommonTypes.Entities.Mutatie item in items)
 			{
 				PreUpdate(item, action);
 			}
@@ -751,7 +750,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal virtual void PostUpdate(MutatieCollection items, Action action)
 		{
-			foreach (Mutatie item in items)
+			foreach (CommonTypes.Entities.Mutatie item in items)
 			{
 				PostUpdate(item, action);
 			}
@@ -765,7 +764,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			OnMutatieChanged(action, items);
 		}
 
-		internal virtual void PostUpdate(Mutatie item, Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.Mutatie item, Action action)
 		{
 		}
 
@@ -775,7 +774,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// value, a matching typed value is used as is, and anything else is converted from its
 		/// string form. An unknown key leaves the item unchanged.
 		/// </summary>
-		internal virtual void SetValue(Mutatie item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.Mutatie item, string key, object value, string valuta)
 		{
 
 			switch (key)

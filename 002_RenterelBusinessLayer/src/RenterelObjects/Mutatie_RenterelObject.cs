@@ -1,7 +1,6 @@
 using System;
 using MelriNor.Data;
 using System.Data.SqlClient;
-using Renterel.Provider;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using CommonTypes;
@@ -19,8 +18,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
         public void VerwijderBoekjaar(int boekjaar, CommonTypes.Data.DeletedBy deletedBy)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, 0, ClauseMatchType.Equal));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.DL_jaar, boekjaar, ClauseMatchType.Equal));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
             HierarchicalBaseEntityCollection col = this.SelectID(q);
             this.Delete(col.IDs, deletedBy);
         }
@@ -95,10 +94,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
             CommonTypes.Clauses.Query q = new CommonTypes.Clauses.Query();
             // Only entries with an entry number above 0 and Boekjaar 0 are loaded, ordered by
             // entry number.
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Mutatienr, 0, ClauseMatchType.Greater));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, 0, ClauseMatchType.Equal));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.BoekNr, 0, ClauseMatchType.GreaterThan));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, 0, ClauseMatchType.Equals));
 
-            q.OrderBy.Add(new OrderBy(ClauseEntity.Mutatienr));
+            q.OrderBy.Add(new OrderBy(ClauseEntity.BoekNr));
     
             MutatieCollection c=this.Select(q);
             
@@ -224,15 +223,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                 {
                                     cc.ClauseType = ClauseCombinationType.And;
                                     StringCollection st = new StringCollection(node.InnerText.Substring(1));
-                                    cc.InnerClause.Add(new Clause(ClauseEntity.RekTypeDbNaam, st, ClauseMatchType.IsNotInList));
-                                    cc.InnerClause.Add(new Clause(ClauseEntity.RekTypeCrNaam, st, ClauseMatchType.IsNotInList));
+                                    cc.InnerClause.Add(new Clause(ClauseEntity.RekType, st, ClauseMatchType.NotListMatch));
+                                    cc.InnerClause.Add(new Clause(ClauseEntity.TgrType, st, ClauseMatchType.NotListMatch));
                                 }
                                 else
                                 {
                                     cc.ClauseType = ClauseCombinationType.Or;
                                     StringCollection st = new StringCollection(node.InnerText);
-                                    cc.InnerClause.Add(new Clause(ClauseEntity.RekTypeDbNaam, st, ClauseMatchType.IsInList));
-                                    cc.InnerClause.Add(new Clause(ClauseEntity.RekTypeCrNaam, st, ClauseMatchType.IsInList));
+                                    cc.InnerClause.Add(new Clause(ClauseEntity.RekType, st, ClauseMatchType.ListMatch));
+                                    cc.InnerClause.Add(new Clause(ClauseEntity.TgrType, st, ClauseMatchType.ListMatch));
                                 }
                                 retval.InnerClauses.Add(cc);
                             }
@@ -264,12 +263,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                             if (dateValue.HasValue)
                                             {
                                                 //gewone datum
-                                                cc.InnerClause.Add(new Clause(ClauseEntity.Datum, MelriNor.Conversions.ToXmlDate(dateValue.Value).Substring(0, 10), ClauseMatchType.Equal));
+                                                cc.InnerClause.Add(new Clause(ClauseEntity.Datum, MelriNor.Conversions.ToXmlDate(dateValue.Value).Substring(0, 10), ClauseMatchType.Equals));
                                             }
                                             else
                                             {
                                                 //maand
-                                                if (value2[0].StartsWith("m", StringComparison.OrdinalIgnoreCase)) { cc.InnerClause.Add(new Clause(ClauseEntity.DL_Month, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("M", ""), ClauseMatchType.Equal)); } //maand
+                                                if (value2[0].StartsWith("m", StringComparison.OrdinalIgnoreCase)) { cc.InnerClause.Add(new Clause(ClauseEntity.Month, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("M", ""), ClauseMatchType.Equals)); } //maand
                                                 //kwartaal
                                                 if (value2[0].StartsWith("q", StringComparison.OrdinalIgnoreCase))
                                                 {
@@ -280,15 +279,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                                     // clause, so the empty group is not added.
                                                     switch (value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture))
                                                     {
-                                                        case "Q1": cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "1", ClauseMatchType.GreaterOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "3", ClauseMatchType.LessOrEqual)); break;
-                                                        case "Q2": cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "4", ClauseMatchType.GreaterOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "6", ClauseMatchType.LessOrEqual)); break;
-                                                        case "Q3": cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "7", ClauseMatchType.GreaterOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "9", ClauseMatchType.LessOrEqual)); break;
-                                                        case "Q4": cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "10", ClauseMatchType.GreaterOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "12", ClauseMatchType.LessOrEqual)); break;
+                                                        case "Q1": cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "1", ClauseMatchType.GreaterThanOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "3", ClauseMatchType.LessThanOrEqual)); break;
+                                                        case "Q2": cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "4", ClauseMatchType.GreaterThanOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "6", ClauseMatchType.LessThanOrEqual)); break;
+                                                        case "Q3": cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "7", ClauseMatchType.GreaterThanOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "9", ClauseMatchType.LessThanOrEqual)); break;
+                                                        case "Q4": cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "10", ClauseMatchType.GreaterThanOrEqual)); cc2.InnerClause.Add(new Clause(ClauseEntity.Month, "12", ClauseMatchType.LessThanOrEqual)); break;
                                                     }
                                                     if (cc2.AllClauses.Count > 0) { cc.InnerClauses.Add(cc2); }
                                                 }
                                                 //week
-                                                if (value2[0].StartsWith("w", StringComparison.OrdinalIgnoreCase)) { cc.InnerClause.Add(new Clause(ClauseEntity.DL_Week, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("W", ""), ClauseMatchType.Equal)); }
+                                                if (value2[0].StartsWith("w", StringComparison.OrdinalIgnoreCase)) { cc.InnerClause.Add(new Clause(ClauseEntity.Week, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("W", ""), ClauseMatchType.Equals)); }
 
                                             }
                                         }
@@ -306,12 +305,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                             if (dateValue.HasValue)
                                             {
                                                 //gewone datum
-                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Datum, MelriNor.Conversions.ToXmlDate(dateValue.Value).Substring(0, 10), ClauseMatchType.GreaterOrEqual));
+                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Datum, MelriNor.Conversions.ToXmlDate(dateValue.Value).Substring(0, 10), ClauseMatchType.GreaterThanOrEqual));
                                             }
                                             else
                                             {
                                                 //maand
-                                                if (value2[0].StartsWith("m", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("M", ""), ClauseMatchType.GreaterOrEqual)); } //maand
+                                                if (value2[0].StartsWith("m", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.Month, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("M", ""), ClauseMatchType.GreaterThanOrEqual)); } //maand
                                                 //kwartaal
                                                 if (value2[0].StartsWith("q", StringComparison.OrdinalIgnoreCase))
                                                 {
@@ -321,27 +320,27 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                                     // For example, "q2-q3" starts at month 4.
                                                     switch (value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture))
                                                     {
-                                                        case "Q1": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "1", ClauseMatchType.GreaterOrEqual)); break;
-                                                        case "Q2": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "4", ClauseMatchType.GreaterOrEqual)); break;
-                                                        case "Q3": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "7", ClauseMatchType.GreaterOrEqual)); break;
-                                                        case "Q4": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "10", ClauseMatchType.GreaterOrEqual)); break;
+                                                        case "Q1": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "1", ClauseMatchType.GreaterThanOrEqual)); break;
+                                                        case "Q2": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "4", ClauseMatchType.GreaterThanOrEqual)); break;
+                                                        case "Q3": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "7", ClauseMatchType.GreaterThanOrEqual)); break;
+                                                        case "Q4": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "10", ClauseMatchType.GreaterThanOrEqual)); break;
                                                     }
                                                     if (cc3.AllClauses.Count > 0) { cc2.InnerClauses.Add(cc3); }
                                                 }
                                                 //week
-                                                if (value2[0].StartsWith("w", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Week, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("W", ""), ClauseMatchType.GreaterOrEqual)); }
+                                                if (value2[0].StartsWith("w", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.Week, value2[0].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("W", ""), ClauseMatchType.GreaterThanOrEqual)); }
                                             }
 
                                             dateValue = MelriNor.Conversions.StringToDate(value2[1], this.Administratie.BusinessLayer.DataFormat.DateFormat);
                                             if (dateValue.HasValue)
                                             {
                                                 //gewone datum
-                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Datum, MelriNor.Conversions.ToXmlDate(dateValue.Value).Substring(0, 10), ClauseMatchType.LessOrEqual));                                            
+                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Datum, MelriNor.Conversions.ToXmlDate(dateValue.Value).Substring(0, 10), ClauseMatchType.LessThanOrEqual));                                            
                                             }
                                             else
                                             {
                                                 //maand
-                                                if (value2[1].StartsWith("m", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Month, value2[1].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("M", ""), ClauseMatchType.LessOrEqual)); } //maand
+                                                if (value2[1].StartsWith("m", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.Month, value2[1].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("M", ""), ClauseMatchType.LessThanOrEqual)); } //maand
                                                 //kwartaal
                                                 if (value2[1].StartsWith("q", StringComparison.OrdinalIgnoreCase))
                                                 {
@@ -351,15 +350,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                                     // For example, "q2-q3" ends at month 9.
                                                     switch (value2[1].ToUpper(System.Globalization.CultureInfo.InvariantCulture))
                                                     {
-                                                        case "Q1": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "3", ClauseMatchType.LessOrEqual)); break;
-                                                        case "Q2": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "6", ClauseMatchType.LessOrEqual)); break;
-                                                        case "Q3": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "9", ClauseMatchType.LessOrEqual)); break;
-                                                        case "Q4": cc3.InnerClause.Add(new Clause(ClauseEntity.DL_Month, "12", ClauseMatchType.LessOrEqual)); break; 
+                                                        case "Q1": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "3", ClauseMatchType.LessThanOrEqual)); break;
+                                                        case "Q2": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "6", ClauseMatchType.LessThanOrEqual)); break;
+                                                        case "Q3": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "9", ClauseMatchType.LessThanOrEqual)); break;
+                                                        case "Q4": cc3.InnerClause.Add(new Clause(ClauseEntity.Month, "12", ClauseMatchType.LessThanOrEqual)); break; 
                                                     }
                                                     if (cc3.AllClauses.Count > 0) { cc2.InnerClauses.Add(cc3); }
                                                 }
                                                 //week
-                                                if (value2[1].StartsWith("w", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.DL_Week, value2[1].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("W", ""), ClauseMatchType.LessOrEqual)); }
+                                                if (value2[1].StartsWith("w", StringComparison.OrdinalIgnoreCase)) { cc2.InnerClause.Add(new Clause(ClauseEntity.Week, value2[1].ToUpper(System.Globalization.CultureInfo.InvariantCulture).Replace("W", ""), ClauseMatchType.LessThanOrEqual)); }
 
                                             }
 
@@ -401,14 +400,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                         // plain equality.
                                         if (v1 == v2)
                                         {
-                                            cc.InnerClause.Add(new Clause(ClauseEntity.Boeknr, v1, ClauseMatchType.Equal));
+                                            cc.InnerClause.Add(new Clause(ClauseEntity.BoekNr, v1, ClauseMatchType.Equals));
                                         }
                                         else
                                         {
                                             ClauseCollection cc2 = new ClauseCollection();
                                             cc2.ClauseType = ClauseCombinationType.And;
-                                            cc2.InnerClause.Add(new Clause(ClauseEntity.Boeknr, v1, ClauseMatchType.GreaterOrEqual));
-                                            cc2.InnerClause.Add(new Clause(ClauseEntity.Boeknr, v2, ClauseMatchType.LessOrEqual));
+                                            cc2.InnerClause.Add(new Clause(ClauseEntity.BoekNr, v1, ClauseMatchType.GreaterThanOrEqual));
+                                            cc2.InnerClause.Add(new Clause(ClauseEntity.BoekNr, v2, ClauseMatchType.LessThanOrEqual));
 
                                             cc.InnerClauses.Add(cc2);
                                         }
@@ -446,12 +445,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                         cc2.ClauseType = ClauseCombinationType.And;
                                         if (v1 == v2)
                                         {
-                                            cc2.InnerClause.Add(new Clause(ClauseEntity.DL_jaar, v1, ClauseMatchType.Equal));
+                                            cc2.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, v1, ClauseMatchType.Equals));
                                         }
                                         else
                                         {
-                                            cc2.InnerClause.Add(new Clause(ClauseEntity.DL_jaar, v1, ClauseMatchType.GreaterOrEqual));
-                                            cc2.InnerClause.Add(new Clause(ClauseEntity.DL_jaar, v2, ClauseMatchType.LessOrEqual));
+                                            cc2.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, v1, ClauseMatchType.GreaterThanOrEqual));
+                                            cc2.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, v2, ClauseMatchType.LessThanOrEqual));
                                         }
                                         cc.InnerClauses.Add(cc2);
                                     }
@@ -477,9 +476,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                         {
                                             // The letters map to entry type 0, 1 and 2
                                             // respectively.
-                                            case 'A': cc.InnerClause.Add(new Clause(ClauseEntity.MutatieType, 0, ClauseMatchType.Equal)); break;
-                                            case 'F': cc.InnerClause.Add(new Clause(ClauseEntity.MutatieType, 1, ClauseMatchType.Equal)); break;
-                                            case 'B': cc.InnerClause.Add(new Clause(ClauseEntity.MutatieType, 2, ClauseMatchType.Equal)); break;
+                                            case 'A': cc.InnerClause.Add(new Clause(ClauseEntity.Type, 0, ClauseMatchType.Equals)); break;
+                                            case 'F': cc.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals)); break;
+                                            case 'B': cc.InnerClause.Add(new Clause(ClauseEntity.Type, 2, ClauseMatchType.Equals)); break;
                                         }
                                     }
                                 }
@@ -502,10 +501,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                         {
                                             // The letters map to status values 0 to 3. 'C' is
                                             // accepted but adds no clause.
-                                            case 'A': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 0, ClauseMatchType.Equal)); break;
-                                            case 'O': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 1, ClauseMatchType.Equal)); break;
-                                            case 'D': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 2, ClauseMatchType.Equal)); break;
-                                            case 'B': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 3, ClauseMatchType.Equal)); break;
+                                            case 'A': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 0, ClauseMatchType.Equals)); break;
+                                            case 'O': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 1, ClauseMatchType.Equals)); break;
+                                            case 'D': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 2, ClauseMatchType.Equals)); break;
+                                            case 'B': cc.InnerClause.Add(new Clause(ClauseEntity.Status, 3, ClauseMatchType.Equals)); break;
                                             case 'C': break;
                                         }
                                     }
@@ -519,7 +518,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                             // Text filters match on "contains" and are skipped when empty.
                             if (node.Text.Length > 0)
                             {
-                                retval.InnerClause.Add(new Clause(ClauseEntity.Omschrijving, node.Text, ClauseMatchType.Contains));
+                                retval.InnerClause.Add(new Clause(ClauseEntity.Description, node.Text, ClauseMatchType.Contains));
                             }
                             break;
                             #endregion
@@ -562,14 +561,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                             // range.
                                             if (v1.Value == v2.Value)
                                             {
-                                                ccTgr.InnerClause.Add(new Clause(ClauseEntity.Tegenrekeningnr, v1.Value, ClauseMatchType.PropertiesEqual));
+                                                ccTgr.InnerClause.Add(new Clause(ClauseEntity.TgrNr, v1.Value, ClauseMatchType.Equals));
                                             }
                                             else
                                             {
                                                 ClauseCollection cc2 = new ClauseCollection();
                                                 cc2.ClauseType = ClauseCombinationType.And;
-                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Tegenrekeningnr, v1.Value, ClauseMatchType.GreaterOrEqual));
-                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Tegenrekeningnr, v2.Value, ClauseMatchType.LessOrEqual));
+                                                cc2.InnerClause.Add(new Clause(ClauseEntity.TgrNr, v1.Value, ClauseMatchType.GreaterThanOrEqual));
+                                                cc2.InnerClause.Add(new Clause(ClauseEntity.TgrNr, v2.Value, ClauseMatchType.LessThanOrEqual));
                                                 ccTgr.InnerClauses.Add(cc2);
                                             }
                                         }
@@ -604,14 +603,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
                                         {
                                             if (v1.Value == v2.Value)
                                             {
-                                                ccRek.InnerClause.Add(new Clause(ClauseEntity.Rekeningnr, v1.Value, ClauseMatchType.PropertiesEqual));
+                                                ccRek.InnerClause.Add(new Clause(ClauseEntity.Rek, v1.Value, ClauseMatchType.Equals));
                                             }
                                             else
                                             {
                                                 ClauseCollection cc2 = new ClauseCollection();
                                                 cc2.ClauseType = ClauseCombinationType.And;
-                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Rekeningnr, v1.Value, ClauseMatchType.GreaterOrEqual));
-                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Rekeningnr, v2.Value, ClauseMatchType.LessOrEqual));
+                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Rek, v1.Value, ClauseMatchType.GreaterThanOrEqual));
+                                                cc2.InnerClause.Add(new Clause(ClauseEntity.Rek, v2.Value, ClauseMatchType.LessThanOrEqual));
                                                 ccRek.InnerClauses.Add(cc2);
                                             }
                                         }
@@ -642,8 +641,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 ClauseCollection ccOriginal = ccSwapped.Clone();
                 foreach (Clause clause in ccSwapped.AllClauses)
                 {
-                    if (clause.Entity == ClauseEntity.Rekeningnr) { clause.Entity = ClauseEntity.Tegenrekeningnr; }
-                    else if (clause.Entity == ClauseEntity.Tegenrekeningnr) { clause.Entity = ClauseEntity.Rekeningnr; }
+                    if (clause.Entity == ClauseEntity.Rek) { clause.Entity = ClauseEntity.TgrNr; }
+                    else if (clause.Entity == ClauseEntity.TgrNr) { clause.Entity = ClauseEntity.Rek; }
                 }
                 // OR of the swapped and original sets. When only one of rek/tgr is given, this
                 // makes the account filter match on either side of the entry.

@@ -4,8 +4,6 @@ namespace Renterel.BusinessLayer.RenterelObjects
 	using System.Data;
 	using System.Collections.Generic;
 	using Renterel.DataLayer.Tables;
-	using Renterel.DataLayer.Data;
-	using Renterel.BusinessLayer.Interfaces;
 	using CT = CommonTypes.Entities;
 	using AC = CommonTypes.Clauses;
 	using BL2 = MelriNor.Data;
@@ -63,9 +61,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (SystemRecordsOnly())	return false;
 
 			AC.Query q = new AC.Query();
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.IntegerColumn, 0, AC.ClauseMatchType.isGreaterThan));
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
-			CT.RapportCollection result = SelectID(q, 1);
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.ID, 0, AC.ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
+			CT.HierarchicalBaseEntityCollection result = SelectID(q, 1);
 			
 			if (result.Count > 0)	return true;
 			
@@ -75,9 +73,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public override bool SystemRecordsOnly()
 		{
 			AC.Query q = new AC.Query();
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.System, 0, AC.ClauseMatchType.isEqual));
-			CT.RapportCollection result = SelectID(q, 1);
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.System, 0, AC.ClauseMatchType.Equals));
+			CT.HierarchicalBaseEntityCollection result = SelectID(q, 1);
 			
 			// Any non-system, non-user record means there is more than the system defaults.
 			if (result.Count == 1) return false;
@@ -140,8 +138,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (Result != null)	return Result;
 			
 			AC.Query q = new AC.Query();
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, code.Value, AC.ClauseMatchType.isEqual));
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, code.Value, AC.ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
 
 			// A database hit is cached, so later lookups by code are served by FindCode.
 			CT.RapportCollection items = this.Select(q, 1);
@@ -168,14 +166,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// When min equals max, an exact match on one code is used instead of a range.
 			if (min == max)
 			{
-				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, min.Value, AC.ClauseMatchType.isEqual));
+				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, min.Value, AC.ClauseMatchType.Equals));
 			}
 			else
 			{
-				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, min.Value, AC.ClauseMatchType.isGreaterThanOrEqual));
-				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, max.Value, AC.ClauseMatchType.isSmallerThanOrEqual));
+				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, min.Value, AC.ClauseMatchType.GreaterThanOrEqual));
+				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, max.Value, AC.ClauseMatchType.LessThanOrEqual));
 			}
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
 			q.OrderBy.Add(new AC.OrderBy(AC.ClauseEntity.Code));
 			rapporten = this._Select(q);
 			
@@ -266,7 +264,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "2":
 					r.Description = "Debiteuren";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Deb))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Debiteur))
 					{
 						r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 					}
@@ -278,7 +276,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					r.System = true;
 					r.UseChildrenInsteadOfLinkedItems = true;
 					r.ProcessHierarchy = false;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Deb))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Debiteur))
 					{
 						CT.Index i = this.Administratie.Rekeningschema.RekeningschemaIndex.Find(rk.ID);
 						// For report 28, the leaf debtor accounts become type-0 links.
@@ -293,7 +291,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "29":
 					r.Description = "Ouderdomsanalyse debiteuren";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Deb))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Debiteur))
 					{
 						r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 					}
@@ -305,7 +303,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "3":
 					r.Description = "Crediteuren";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Cred))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Crediteur))
 					{
 						r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 					}
@@ -317,7 +315,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					r.System = true;
 					r.UseChildrenInsteadOfLinkedItems = true;
 					r.ProcessHierarchy = false;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Cred))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Crediteur))
 					{
 						CT.Index i = this.Administratie.Rekeningschema.RekeningschemaIndex.Find(rk.ID);
 						if (i != null && i.Children.Count == 0) //alle onderste bladeren
@@ -330,7 +328,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "39":
 					r.Description = "Ouderdomsanalyse crediteuren";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Cred))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Crediteur))
 					{
 						r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 					}
@@ -345,7 +343,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					r.LinkedItems.Clear();
 					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.Rekeningschema)
 					{
-						if (rk.BalansVW == CT.BalansVW.Balans && rk.ParentID == 0)
+						if (rk.BalansVW == CommonTypes.BalansVW.Balans && rk.ParentID == 0)
 						{
 							r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 						}
@@ -359,7 +357,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					r.LinkedItems.Clear();
 					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.Rekeningschema)
 					{
-						if (rk.BalansVW == CT.BalansVW.Ver_Win && rk.ParentID == 0)
+						if (rk.BalansVW == CommonTypes.BalansVW.VerliesWinst && rk.ParentID == 0)
 						{
 							r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 						}
@@ -370,7 +368,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "7":
 					r.Description = "Inkoop";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Inkoop))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Inkoop))
 					{
 						r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 					}
@@ -380,7 +378,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "8":
 					r.Description = "Verkoop";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Verkoop))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Verkoop))
 					{
 						r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 					}
@@ -390,7 +388,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "9":
 					r.Description = "BTW";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.BTW))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.BTW))
 					{
 						r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 					}
@@ -413,7 +411,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "990":	//btw per code komt in een child lager in de boom
 					r.Description = "BTW";
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.BTW))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.BTW))
 					{
 						// BTW accounts without a BTW code are not shown.
 						if (rk.BTWCode != null && rk.BTWCode.Value != 0)	// tonen we niet
@@ -426,9 +424,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				case "991":      //buitenland (EU)
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Deb))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Debiteur))
 					{
-						if (rk.SubType == CT.RekeningkaartSubtype.EU)
+						if (rk.SubType == CommonTypes.RekeningkaartSubtype.BinnenEU)
 						{
 							r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 						}
@@ -439,9 +437,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				case "992":      //buitenland (Non-EU)
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Deb))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Debiteur))
 					{
-						if (rk.SubType == CT.RekeningkaartSubtype.NonEU)
+						if (rk.SubType == CommonTypes.RekeningkaartSubtype.BuitenEU)
 						{
 							r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 						}
@@ -452,9 +450,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				case "993":      //inkoop buitenland (EU)
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Cred))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Crediteur))
 					{
-						if (rk.SubType == CT.RekeningkaartSubtype.EU)
+						if (rk.SubType == CommonTypes.RekeningkaartSubtype.BinnenEU)
 						{
 							r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 						}
@@ -465,9 +463,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				case "994":      //inkoop buitenland (Non-EU)
 					r.System = true;
-					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CT.RekeningkaartType.Cred))
+					foreach (CT.Rekeningkaart rk in this.Administratie.Rekeningschema.GetAllType(CommonTypes.RekeningkaartType.Crediteur))
 					{
-						if (rk.SubType == CT.RekeningkaartSubtype.NonEU)
+						if (rk.SubType == CommonTypes.RekeningkaartSubtype.BuitenEU)
 						{
 							r.LinkedItems.Add(new CT.RapportLink(1, rk.Code));
 						}
@@ -505,7 +503,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				AC.Query q = new AC.Query();
 				q.Clauses.InnerClauses.Add(cc);
-				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
+				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
 				
 				// The query is capped at 99999 rows, so mutaties beyond that number do not add
 				// their accounts.
@@ -671,7 +669,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						{
 							foreach (CT.Mutatie m in rk.Mutaties)
 							{
-								if (m.Type == CommonTypes.MutatieType.Normaal)
+								if (m.Type == CommonTypes.MutatieType.Factuur)
 								{
 									// Age is counted in days from the program date, not the system
 									// clock, back to the mutatie date.
@@ -735,49 +733,49 @@ namespace Renterel.BusinessLayer.RenterelObjects
 										rk.Mutaties.RemoveAt(i);
 										i--;
 									}
-									else if (rk.Mutaties[i].Type == CT.MutatieType.Normaal
-										|| rk.Mutaties[i].Type == CT.MutatieType.Memoriaal
-										|| rk.Mutaties[i].Type == CT.MutatieType.Debiteuren)
+									else if (rk.Mutaties[i].Type == CommonTypes.MutatieType.Factuur
+										|| rk.Mutaties[i].Type == CommonTypes.MutatieType.FactuurSplitsing
+										|| rk.Mutaties[i].Type == CommonTypes.MutatieType.Anders)
 									{	
 										bool overdrachtBuitenland = false;
 
 										// Rek is checked first. If Rek is a Deb or Cred account of
 										// another subtype, Tgr is not checked at all.
-										if (rk.Mutaties[i].Rek.Type == CT.RekeningkaartType.Cred
-											|| rk.Mutaties[i].Rek.Type == CT.RekeningkaartType.Deb)
+										if (rk.Mutaties[i].Rek.Type == CommonTypes.RekeningkaartType.Crediteur
+											|| rk.Mutaties[i].Rek.Type == CommonTypes.RekeningkaartType.Debiteur)
 										{
-											if (rk.Mutaties[i].Rek.SubType == CT.RekeningkaartSubtype.EU
-												|| rk.Mutaties[i].Rek.SubType == CT.RekeningkaartSubtype.NonEU)
+											if (rk.Mutaties[i].Rek.SubType == CommonTypes.RekeningkaartSubtype.BinnenEU
+												|| rk.Mutaties[i].Rek.SubType == CommonTypes.RekeningkaartSubtype.BuitenEU)
 											{										
 												overdrachtBuitenland = true;
 											}
 										}
-										else if (rk.Mutaties[i].Tgr.Type == CT.RekeningkaartType.Cred
-											|| rk.Mutaties[i].Tgr.Type == CT.RekeningkaartType.Deb)
+										else if (rk.Mutaties[i].Tgr.Type == CommonTypes.RekeningkaartType.Crediteur
+											|| rk.Mutaties[i].Tgr.Type == CommonTypes.RekeningkaartType.Debiteur)
 										{
-											if (rk.Mutaties[i].Tgr.SubType == CT.RekeningkaartSubtype.EU
-												|| rk.Mutaties[i].Tgr.SubType == CT.RekeningkaartSubtype.NonEU)
+											if (rk.Mutaties[i].Tgr.SubType == CommonTypes.RekeningkaartSubtype.BinnenEU
+												|| rk.Mutaties[i].Tgr.SubType == CommonTypes.RekeningkaartSubtype.BuitenEU)
 											{
 												overdrachtBuitenland = true;
 											}
 										}
-										else if (rk.Mutaties[i].Type == CT.MutatieType.Memoriaal)
+										else if (rk.Mutaties[i].Type == CommonTypes.MutatieType.FactuurSplitsing)
 										{
 											CT.Mutatie m = this.Administratie.Mutatie._Select(rk.Mutaties[i].ParentID);
 											
 											if (m != null && m.Rek != null && m.Tgr != null)
 											{
-												if ((m.Rek.Type == CT.RekeningkaartType.Cred
-													|| m.Rek.Type == CT.RekeningkaartType.Deb)
-												&& 	(m.Rek.SubType == CT.RekeningkaartSubtype.EU
-													|| m.Rek.SubType == CT.RekeningkaartSubtype.NonEU))
+												if ((m.Rek.Type == CommonTypes.RekeningkaartType.Crediteur
+													|| m.Rek.Type == CommonTypes.RekeningkaartType.Debiteur)
+												&& 	(m.Rek.SubType == CommonTypes.RekeningkaartSubtype.BinnenEU
+													|| m.Rek.SubType == CommonTypes.RekeningkaartSubtype.BuitenEU))
 												{											
 													overdrachtBuitenland = true;
 												}
-												else if ((m.Tgr.Type == CT.RekeningkaartType.Cred
-													|| m.Tgr.Type == CT.RekeningkaartType.Deb)
-												&& 	(m.Tgr.SubType == CT.RekeningkaartSubtype.EU
-													|| m.Tgr.SubType == CT.RekeningkaartSubtype.NonEU))
+												else if ((m.Tgr.Type == CommonTypes.RekeningkaartType.Crediteur
+													|| m.Tgr.Type == CommonTypes.RekeningkaartType.Debiteur)
+												&& 	(m.Tgr.SubType == CommonTypes.RekeningkaartSubtype.BinnenEU
+													|| m.Tgr.SubType == CommonTypes.RekeningkaartSubtype.BuitenEU))
 												{											
 													overdrachtBuitenland = true;
 												}
@@ -856,10 +854,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				r2.Description = rk.Description;
 
 				//Create list of clients (or groups) to retreive
-				CT.RekeningkaartType type = CT.RekeningkaartType.Verkoop;
+				CommonTypes.RekeningkaartType type = CommonTypes.RekeningkaartType.Verkoop;
 				// Report 28 gathers leaf sales accounts and report 37 gathers leaf purchase
 				// accounts. Only accounts with no children in the index are included.
-				if (r.Code.ToString() == "37") type = CT.RekeningkaartType.Inkoop;
+				if (r.Code.ToString() == "37") type = CommonTypes.RekeningkaartType.Inkoop;
 				foreach (CT.Rekeningkaart r3 in this.Administratie.Rekeningschema.GetAllType(type))
 				{
 					CT.Index i = this.Administratie.Rekeningschema.RekeningschemaIndex.Find(r3.ID);
@@ -901,8 +899,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						// and added to the list.
 						foreach (CT.Mutatie m in childLink.Mutaties)
 						{
-							if (m.Tgr.Type == CT.RekeningkaartType.AfdrachtBTW 
-								|| m.Tgr.Type == CT.RekeningkaartType.VerrekeningBTW)
+							if (m.Tgr.Type == CommonTypes.RekeningkaartType.BTW)
 							{
 								mutIds.Add(m.ID);
 							}
@@ -911,8 +908,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						if (mutIds.Count > 0)
 						{
 							AC.Query q = new AC.Query();
-							q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.MutatieParent, mutIds, AC.ClauseMatchType.isOneOf));
-							q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
+							q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.ParentID, mutIds, AC.ClauseMatchType.ListMatch));
+							q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
 							
 							foreach (CT.Mutatie m in this.Administratie.Mutatie._Select(q, 99999))
 							{
@@ -1003,15 +1000,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (allCodes.Count > 0)
 			{
 				AC.Query q = new AC.Query();
-				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
+				q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
 				
 				if (allCodes.Count == 1)
 				{
-					q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, allCodes.Values[0], AC.ClauseMatchType.isEqual));
+					q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, allCodes.Values[0], AC.ClauseMatchType.Equals));
 				}
 				else
 				{
-					q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, allCodes.Values, AC.ClauseMatchType.isOneOf));
+					q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, allCodes.Values, AC.ClauseMatchType.ListMatch));
 				}
 				
 				// Ascending order by code is required, because SetDebCred looks the records up
@@ -1077,7 +1074,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		//kan rekursief
 		private void SetDebCred(CT.Rekeningkaart rk, CT.DebCredCollection dcc)
 		{
-			if (rk.Type == CT.RekeningkaartType.Deb || rk.Type == CT.RekeningkaartType.Cred)
+			if (rk.Type == CommonTypes.RekeningkaartType.Debiteur || rk.Type == CommonTypes.RekeningkaartType.Crediteur)
 			{
 				rk.DebCred = dcc.BinaryFind(rk.Code);
 			}
@@ -1086,14 +1083,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				if (m.Rek != null)
 				{
-					if (m.Rek.Type == CT.RekeningkaartType.Deb || m.Rek.Type == CT.RekeningkaartType.Cred)
+					if (m.Rek.Type == CommonTypes.RekeningkaartType.Debiteur || m.Rek.Type == CommonTypes.RekeningkaartType.Crediteur)
 					{
 						m.Rek.DebCred = m.DebCred = dcc.BinaryFind(m.Rek.Code);
 					}
 				}
 				if (m.Tgr != null)
 				{
-					if (m.Tgr.Type == CT.RekeningkaartType.Deb || m.Tgr.Type == CT.RekeningkaartType.Cred)
+					if (m.Tgr.Type == CommonTypes.RekeningkaartType.Debiteur || m.Tgr.Type == CommonTypes.RekeningkaartType.Crediteur)
 					{
 						m.Tgr.DebCred = m.DebCred = dcc.BinaryFind(m.Tgr.Code);
 					}
@@ -1105,7 +1102,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			CT.UniqueB36Collection ubc = new CT.UniqueB36Collection();
 			
-			if (rk.Type == CT.RekeningkaartType.Deb || rk.Type == CT.RekeningkaartType.Cred)
+			if (rk.Type == CommonTypes.RekeningkaartType.Debiteur || rk.Type == CommonTypes.RekeningkaartType.Crediteur)
 			{
 				// Deb and Cred codes are collected both from the account itself and from both
 				// sides of each mutatie.
@@ -1116,14 +1113,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				if (m.Rek != null)
 				{
-					if (m.Rek.Type == CT.RekeningkaartType.Deb || m.Rek.Type == CT.RekeningkaartType.Cred)
+					if (m.Rek.Type == CommonTypes.RekeningkaartType.Debiteur || m.Rek.Type == CommonTypes.RekeningkaartType.Crediteur)
 					{
 						ubc.Add(m.Rek.Code);
 					}
 				}
 				if (m.Tgr != null)
 				{
-					if (m.Tgr.Type == CT.RekeningkaartType.Deb || m.Tgr.Type == CT.RekeningkaartType.Cred)
+					if (m.Tgr.Type == CommonTypes.RekeningkaartType.Debiteur || m.Tgr.Type == CommonTypes.RekeningkaartType.Crediteur)
 					{
 						ubc.Add(m.Tgr.Code);
 					}
@@ -1138,8 +1135,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			CT.RapportCollection result = new CT.RapportCollection();
 
 			AC.Query q = new AC.Query();
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.IntegerColumn, 0, AC.ClauseMatchType.isGreaterThan));
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.ID, 0, AC.ClauseMatchType.GreaterThan));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
 			q.OrderBy.Add(new AC.OrderBy(AC.ClauseEntity.Code));
 
 			return this.Select(q);
@@ -1261,9 +1258,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// Check unique DBObject columns
 			AC.Query q = new AC.Query();
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, item.Code.Value, AC.ClauseMatchType.isEqual));
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.IntegerColumn, item.ID, AC.ClauseMatchType.isNot));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Code, item.Code.Value, AC.ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.ID, item.ID, AC.ClauseMatchType.NotEqual));
 
 			if (this._SelectID(q, 1).Count > 0)
 			{
@@ -1295,7 +1292,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			//We don't require to load the links here since this will all be replaced
 			//We also don't check for dupe rapport, only dupe rapportcodes (case sensitive!!)
 			AC.Query q = new AC.Query();
-			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.User, 0, AC.ClauseMatchType.isEqual));
+			q.Clauses.InnerClause.Add(new AC.Clause(AC.ClauseEntity.Deleted, 0, AC.ClauseMatchType.Equals));
 
 			//Load and add
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Rapporten " + msg + "...");

@@ -53,19 +53,19 @@ namespace Renterel.BusinessLayer.RenterelObjects
         }
 
         /// <summary>
-        /// Raises Action.None with an empty collection, so listeners can treat it as a request to
+        /// Raises Action.Reload with an empty collection, so listeners can treat it as a request to
         /// refresh everything.
         /// </summary>
         public void Reload()
         {
-            this.OnRapportChanged(CommonTypes.Data.Action.None, new CommonTypes.Entities.RapportCollection());
+            this.OnRapportChanged(CommonTypes.Data.Action.Reload, new CommonTypes.Entities.RapportCollection());
         }
 
         public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de) {
-			CommonTypes.Data.Action a = CommonTypes.Data.Action.ReplacedList;
+			CommonTypes.Data.Action a = CommonTypes.Data.Action.none;
 
             // The event code is split on underscores and the second part names the action, so a
-            // code with no underscore keeps the ReplacedList default and raises nothing.
+            // code with no underscore keeps the none default and raises nothing.
             string[] es = de.EventCode.Split("_".ToCharArray());
 
 			if (es.Length > 1)
@@ -86,17 +86,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					OnRapportChanged(a, new CommonTypes.Entities.RapportCollection(ids));
 
 					break;
-				case CommonTypes.Data.Action.New:
-				case CommonTypes.Data.Action.Change:
+				case CommonTypes.Data.Action.Insert:
+				case CommonTypes.Data.Action.Update:
 				case CommonTypes.Data.Action.Undelete:
 
                     ids = new MelriNor.Data.IntCollection(de.EventData);
 					OnRapportChanged(a, this._Select(ids));
 
 					break;
-				// ReplacedList raises no event here; Reload is the path that signals a full
-				// refresh, using Action.None.
-				case CommonTypes.Data.Action.ReplacedList:
+				// none raises no event here; Reload is the path that signals a full
+				// refresh, using Action.Reload.
+				case CommonTypes.Data.Action.none:
 
 					break;
 			}
@@ -126,7 +126,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			if (item == null)
 			{
-				item = this.DLTable.Select(id);
+				item = this.DLTable.Select(id, false);
 
 				if (item != null)
 				{
@@ -196,7 +196,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			if (nullIDs.Count > 0)
 			{
-                CommonTypes.Entities.RapportCollection newItems = this.DLTable.Select(nullIDs);
+                CommonTypes.Entities.RapportCollection newItems = this.DLTable.Select(nullIDs, false);
 
 				AddToCache(newItems);
                 items.Add(newItems);
@@ -347,7 +347,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// or raising events.
 			if (!IsDuplicate(item))
 			{
-				PreUpdate(item, CommonTypes.Data.Action.New);
+				PreUpdate(item, CommonTypes.Data.Action.Insert);
 
   				res = this.DLTable.Insert(item, keepCM);
 
@@ -355,7 +355,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// assign it to the item.
 				res.Id = item.ID;
 
-				PostUpdate(new CommonTypes.Entities.RapportCollection(item), CommonTypes.Data.Action.New);
+				PostUpdate(new CommonTypes.Entities.RapportCollection(item), CommonTypes.Data.Action.Insert);
 			}
 			else
 			{
@@ -391,11 +391,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			}
 			else
 			{
-				this.PreUpdate(newItems, CommonTypes.Data.Action.New);
+				this.PreUpdate(newItems, CommonTypes.Data.Action.Insert);
 
                 res = this.DLTable.Insert(newItems, keepCM);
 
-				PostUpdate(newItems, CommonTypes.Data.Action.New);
+				PostUpdate(newItems, CommonTypes.Data.Action.Insert);
 			}
 
 			res.SetState();
@@ -425,11 +425,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			}
 			else
 			{
-				PreUpdate(newItems, CommonTypes.Data.Action.Change);
+				PreUpdate(newItems, CommonTypes.Data.Action.Update);
 
                 res = this.DLTable.Update(newItems, keepCM);
 
-				PostUpdate(items, CommonTypes.Data.Action.Change);
+				PostUpdate(items, CommonTypes.Data.Action.Update);
 			}
 
 			res.SetState();
@@ -443,13 +443,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			if (!IsDuplicate(item))
 			{
-				PreUpdate(item, CommonTypes.Data.Action.Change);
+				PreUpdate(item, CommonTypes.Data.Action.Update);
  				
                 res = this.DLTable.Update(item, keepCM);
 
 				res.Id = item.ID;
                 
-				PostUpdate(new CommonTypes.Entities.RapportCollection(item), CommonTypes.Data.Action.Change);
+				PostUpdate(new CommonTypes.Entities.RapportCollection(item), CommonTypes.Data.Action.Update);
 			}
 			else
 			{
@@ -470,19 +470,19 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			switch (name)
 			{
 				case "id":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ID, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.Unknown ? CommonTypes.Clauses.ClauseMatchType.Equal : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ID, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None ? CommonTypes.Clauses.ClauseMatchType.Equals : cmt));
 				case "code":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Code, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.Unknown ? CommonTypes.Clauses.ClauseMatchType.Equal : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Code, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None ? CommonTypes.Clauses.ClauseMatchType.Equals : cmt));
 				case "description":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Description, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.Unknown ? CommonTypes.Clauses.ClauseMatchType.Equal : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Description, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None ? CommonTypes.Clauses.ClauseMatchType.Equals : cmt));
 				case "deleted":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Deleted, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.Unknown ? CommonTypes.Clauses.ClauseMatchType.Equal : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Deleted, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None ? CommonTypes.Clauses.ClauseMatchType.Equals : cmt));
 				case "system":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RapportSystem, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.Unknown ? CommonTypes.Clauses.ClauseMatchType.Equal : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.System, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None ? CommonTypes.Clauses.ClauseMatchType.Equals : cmt));
 				case "filters":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RapportFilters, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.Unknown ? CommonTypes.Clauses.ClauseMatchType.Equal : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Filters, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None ? CommonTypes.Clauses.ClauseMatchType.Equals : cmt));
 				case "niettotaliseren":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RapportNietTotaliseren, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.Unknown ? CommonTypes.Clauses.ClauseMatchType.Equal : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.NietTotaliseren, new MelriNor.Data.StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None ? CommonTypes.Clauses.ClauseMatchType.Equals : cmt));
 				default:
 					return null;
 			}

@@ -4,17 +4,16 @@ using System.Data;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using Renterel.DataLayer;
-using Renterel.DataLayer.Visitors;
 using Renterel.DataLayer.Tables;
 using MelriNor;
 using MelriNor.Data;
-using MelriNor.Data.DataAccess;
 using MelriNor.Xml;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
 using CommonTypes;
 using CommonTypes.Data;
 using Action = CommonTypes.Data.Action;
+using Decimal = System.Decimal;
 
 namespace Renterel.BusinessLayer.RenterelObjects
 {
@@ -89,9 +88,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			Query q = new Query();
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.ID, 0, ClauseMatchType.IsGreaterThan));
+				new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 			if (SelectID(q, 1).Count > 0)
 				return true;
@@ -116,10 +115,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			bool hasSplitsVerkoop;
 			bool hasSplitsInkoop;
 			bool hasMutatieverslag;
-			hasOverboeken = (this.GetFirstType(RekeningkaartType.Overboeken) != null);
+			hasOverboeken = (this.GetFirstType(RekeningkaartType.Overboek) != null);
 			hasOpeningsbalans = (this.GetFirstType(RekeningkaartType.Openingsbalans) != null);
-			hasSplitsVerkoop = (this.GetFirstType(RekeningkaartType.SplitsVerkoop) != null);
-			hasSplitsInkoop = (this.GetFirstType(RekeningkaartType.SplitsInkoop) != null);
+			hasSplitsVerkoop = (this.GetFirstType(RekeningkaartType.VerkoopSplitsing) != null);
+			hasSplitsInkoop = (this.GetFirstType(RekeningkaartType.InkoopSplitsing) != null);
 			hasMutatieverslag = (this.GetFirstType(RekeningkaartType.Mutatieverslag) != null);
 
 			// If any system account is missing, one or more other accounts are enough to make this
@@ -189,9 +188,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			Query q = new Query();
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Code, code.Value, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Code, code.Value, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 			RekeningkaartCollection c = Select(q, 1);
 
@@ -228,9 +227,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				Query q = new Query();
 				q.Clauses.InnerClause.Add(
-					new Clause(ClauseEntity.Code, cachemisses.Values.ToString(), ClauseMatchType.InList));
+					new Clause(ClauseEntity.Code, cachemisses.Values.ToString(), ClauseMatchType.ListMatch));
 				q.Clauses.InnerClause.Add(
-					new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+					new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 				// 99999 is used as an effectively unlimited row count for the InList query of
 				// cache misses.
@@ -304,11 +303,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			RekeningkaartCollection result = new RekeningkaartCollection();
 			foreach (CommonTypes.Entities.Rekeningkaart r in Rekeningschema)
 			{
-				if (r.Type == RekeningkaartType.Overig)
+				if (r.Type == RekeningkaartType.Grootboek)
 				{
 					result.Add(r);
 				}
-				if (r.Type == RekeningkaartType.Detailverkoop)
+				if (r.Type == RekeningkaartType.Verkoop)
 				{
 					result.Add(r);
 				}
@@ -322,7 +321,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <returns></returns>
 		internal CommonTypes.Entities.Rekeningkaart MaakOverboekKaart()
 		{
-			CommonTypes.Entities.Rekeningkaart r = _GetFirstType(RekeningkaartType.Overboeken);
+			CommonTypes.Entities.Rekeningkaart r = _GetFirstType(RekeningkaartType.Overboek);
 			if (r == null)
 			{
 				// If the code is taken, a '9' is prepended on each attempt. Because basecode
@@ -330,15 +329,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// After 10 failed attempts null is returned and nothing is inserted.
 				B36 basecode = new B36("99998");
 				r = CreateEmptyItem();
-				r.BalansVW = BalansVW.Debet;
+				r.BalansVW = BalansVW.Balans;
 				r.BTWCode = new B36(0L);
 				r.Code = basecode;
 				r.DefaultDesc = "";
 				r.Deleted = 0;
 				r.Description = "Overboekingsrekening";
 				r.ID = 0;
-				r.SubType = RekeningkaartSubtype.NietSpecifiek;
-				r.Type = RekeningkaartType.Overboeken;
+				r.SubType = RekeningkaartSubtype.Binnenland;
+				r.Type = RekeningkaartType.Overboek;
 				int times = 0;
 				while (IsDuplicate(r))
 				{
@@ -365,14 +364,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				B36 basecode = new B36("99999");
 				r = CreateEmptyItem();
-				r.BalansVW = BalansVW.Openingsbalans;
+				r.BalansVW = BalansVW.Balans;
 				r.BTWCode = new B36(0L);
 				r.Code = basecode;
 				r.DefaultDesc = "";
 				r.Deleted = 0;
 				r.Description = "Openingsbalans";
 				r.ID = 0;
-				r.SubType = RekeningkaartSubtype.NietSpecifiek;
+				r.SubType = RekeningkaartSubtype.Binnenland;
 				r.Type = RekeningkaartType.Openingsbalans;
 				int times = 0;
 				while (IsDuplicate(r))
@@ -396,21 +395,21 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <returns></returns>
 		internal CommonTypes.Entities.Rekeningkaart MaakVerkoopSplitsingKaart()
 		{
-			CommonTypes.Entities.Rekeningkaart r = _GetFirstType(RekeningkaartType.SplitsVerkoop);
+			CommonTypes.Entities.Rekeningkaart r = _GetFirstType(RekeningkaartType.VerkoopSplitsing);
 			if (r == null)
 			{
 				//maak Verkoop Kaart:
 				B36 basecode = new B36("9999D");
 				r = CreateEmptyItem();
-				r.BalansVW = BalansVW.Debet;
+				r.BalansVW = BalansVW.Balans;
 				r.BTWCode = new B36(0L);
 				r.Code = basecode;
 				r.DefaultDesc = "";
 				r.Deleted = 0;
 				r.Description = "Verkoop Splitsing";
 				r.ID = 0;
-				r.SubType = RekeningkaartSubtype.NietSpecifiek;
-				r.Type = RekeningkaartType.SplitsVerkoop;
+				r.SubType = RekeningkaartSubtype.Binnenland;
+				r.Type = RekeningkaartType.VerkoopSplitsing;
 				int times = 0;
 				while (IsDuplicate(r))
 				{
@@ -440,14 +439,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// "0" is treated specially in SelectMutaties.
 				B36 basecode = new B36("0");
 				r = CreateEmptyItem();
-				r.BalansVW = BalansVW.Debet;
+				r.BalansVW = BalansVW.Balans;
 				r.BTWCode = new B36(0L);
 				r.Code = basecode;
 				r.DefaultDesc = "Mutatieverslag";
 				r.Deleted = 0;
 				r.Description = "Mutatieverslag";
 				r.ID = 0;
-				r.SubType = RekeningkaartSubtype.NietSpecifiek;
+				r.SubType = RekeningkaartSubtype.Binnenland;
 				r.Type = RekeningkaartType.Mutatieverslag;
 				_Insert(r, true);
 			}
@@ -461,20 +460,20 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <returns></returns>
 		internal CommonTypes.Entities.Rekeningkaart MaakInkoopSplitsingKaart()
 		{
-			CommonTypes.Entities.Rekeningkaart r = _GetFirstType(RekeningkaartType.SplitsInkoop);
+			CommonTypes.Entities.Rekeningkaart r = _GetFirstType(RekeningkaartType.InkoopSplitsing);
 			if (r == null)
 			{
 				B36 basecode = new B36("9999C");
 				r = CreateEmptyItem();
-				r.BalansVW = BalansVW.Debet;
+				r.BalansVW = BalansVW.Balans;
 				r.BTWCode = new B36(0L);
 				r.Code = basecode;
 				r.DefaultDesc = "";
 				r.Deleted = 0;
 				r.Description = "Inkoop Splitsing";
 				r.ID = 0;
-				r.SubType = RekeningkaartSubtype.NietSpecifiek;
-				r.Type = RekeningkaartType.SplitsInkoop;
+				r.SubType = RekeningkaartSubtype.Binnenland;
+				r.Type = RekeningkaartType.InkoopSplitsing;
 				int times = 0;
 				while (IsDuplicate(r))
 				{
@@ -495,9 +494,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			Query q = new Query();
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Type, (int)type, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.RekType, (int)type, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// With several accounts of the same type, the one with the lowest ParentID, then the
 			// highest code, counts as the first.
 			q.OrderBy.Add(new OrderBy(ClauseEntity.ParentID, CommonTypes.Clauses.Direction.Ascending));
@@ -719,7 +718,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Query q = new Query();
 
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 			q.OrderBy.Add(new OrderBy(ClauseEntity.Code));
 
@@ -740,7 +739,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Query q = new Query();
 
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 			q.OrderBy.Add(new OrderBy(ClauseEntity.Code));
 
@@ -829,16 +828,16 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (min == max)
 			{
 				q.Clauses.InnerClause.Add(
-					new Clause(ClauseEntity.Code, min.Value, ClauseMatchType.IsEqual));
+					new Clause(ClauseEntity.Code, min.Value, ClauseMatchType.Equals));
 			}
 			else
 			{
 				q.Clauses.InnerClause.Add(
-					new Clause(ClauseEntity.Code, min.Value, ClauseMatchType.IsGreaterOrEqualThan));
+					new Clause(ClauseEntity.Code, min.Value, ClauseMatchType.GreaterThanOrEqual));
 				q.Clauses.InnerClause.Add(
-					new Clause(ClauseEntity.Code, max.Value, ClauseMatchType.IsLessOrEqualThan));
+					new Clause(ClauseEntity.Code, max.Value, ClauseMatchType.LessThanOrEqual));
 			}
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 			q.OrderBy.Add(new OrderBy(ClauseEntity.Code));
 
@@ -867,22 +866,22 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			UniqueB36Collection debCreds = new UniqueB36Collection();
 			foreach (CommonTypes.Entities.Rekeningkaart r in rc)
 			{
-				if ((r.Type == RekeningkaartType.Debiteuren) ||
-					(r.Type == RekeningkaartType.Crediteuren))
+				if ((r.Type == RekeningkaartType.Debiteur) ||
+					(r.Type == RekeningkaartType.Crediteur))
 					debCreds.Add(r.Code);
 
 				foreach (CommonTypes.Entities.Mutatie m in r.Mutaties)
 				{
 					if (m.Rek != null)
 					{
-						if ((m.Rek.Type == RekeningkaartType.Debiteuren) ||
-							(m.Rek.Type == RekeningkaartType.Crediteuren))
+						if ((m.Rek.Type == RekeningkaartType.Debiteur) ||
+							(m.Rek.Type == RekeningkaartType.Crediteur))
 							debCreds.Add(m.Rek.Code);
 					}
 					if (m.Tgr != null)
 					{
-						if ((m.Tgr.Type == RekeningkaartType.Debiteuren) ||
-							(m.Tgr.Type == RekeningkaartType.Crediteuren))
+						if ((m.Tgr.Type == RekeningkaartType.Debiteur) ||
+							(m.Tgr.Type == RekeningkaartType.Crediteur))
 							debCreds.Add(m.Tgr.Code);
 					}
 				}
@@ -894,13 +893,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				Query q = new Query();
 				q.Clauses.InnerClause.Add(
-					new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+					new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 				if (debCreds.Count == 1)
 					q.Clauses.InnerClause.Add(
-						new Clause(ClauseEntity.Code, debCreds.Values[0], ClauseMatchType.IsEqual));
+						new Clause(ClauseEntity.Code, debCreds.Values[0], ClauseMatchType.Equals));
 				else
 					q.Clauses.InnerClause.Add(
-						new Clause(ClauseEntity.Code, debCreds.Values, ClauseMatchType.InList));
+						new Clause(ClauseEntity.Code, debCreds.Values, ClauseMatchType.ListMatch));
 
 				q.OrderBy.Add(
 					new OrderBy(ClauseEntity.Code, CommonTypes.Clauses.Direction.Ascending));
@@ -910,22 +909,22 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				//loop door alle objecten, en maak de debcred rekeningen
 				foreach (CommonTypes.Entities.Rekeningkaart r in rc)
 				{
-					if ((r.Type == RekeningkaartType.Debiteuren) ||
-						(r.Type == RekeningkaartType.Crediteuren))
+					if ((r.Type == RekeningkaartType.Debiteur) ||
+						(r.Type == RekeningkaartType.Crediteur))
 						r.DebCred = dcc.BinaryFind(r.Code);
 
 					foreach (CommonTypes.Entities.Mutatie m in r.Mutaties)
 					{
 						if (m.Rek != null)
 						{
-							if ((m.Rek.Type == RekeningkaartType.Debiteuren) ||
-								(m.Rek.Type == RekeningkaartType.Crediteuren))
+							if ((m.Rek.Type == RekeningkaartType.Debiteur) ||
+								(m.Rek.Type == RekeningkaartType.Crediteur))
 								m.Rek.DebCred = m.DebCred = dcc.BinaryFind(m.Rek.Code);
 						}
 						if (m.Tgr != null)
 						{
-							if ((m.Tgr.Type == RekeningkaartType.Debiteuren) ||
-								(m.Tgr.Type == RekeningkaartType.Crediteuren))
+							if ((m.Tgr.Type == RekeningkaartType.Debiteur) ||
+								(m.Tgr.Type == RekeningkaartType.Crediteur))
 								m.Tgr.DebCred = m.DebCred = dcc.BinaryFind(m.Tgr.Code);
 						}
 					}
@@ -977,14 +976,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			//bij een debcred rekening moeten er eigenlijk ook alle mutaties meegenomen worden,
 			//van de debcred onderdelen zelf, echter voorlopig is dat er te veel voor, dus we doen 
 			//alleen een directe query, en een debcred query.
-			if ((r.Type == RekeningkaartType.Debiteuren) ||
-				(r.Type == RekeningkaartType.Crediteuren))
+			if ((r.Type == RekeningkaartType.Debiteur) ||
+				(r.Type == RekeningkaartType.Crediteur))
 			{
 				Query q = new Query();
 				q.Clauses.InnerClause.Add(
-					new Clause(ClauseEntity.Code, r.Code.Value, ClauseMatchType.IsEqual));
+					new Clause(ClauseEntity.Code, r.Code.Value, ClauseMatchType.Equals));
 				q.Clauses.InnerClause.Add(new Clause(
-					ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+					ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 				DebCredCollection dcc = Administratie.DebCred._Select(q);
 				if (dcc.Count > 0)
 				{
@@ -1077,24 +1076,24 @@ namespace Renterel.BusinessLayer.RenterelObjects
 							// index. Leaf accounts, or accounts not found there, match on
 							// equality.
 							queryRek.InnerClause.Add(new Clause(
-								ClauseEntity.Rekening, rk.Value, ClauseMatchType.InTree));		
+								ClauseEntity.Rek, rk.Value, ClauseMatchType.SubItemMatch));		
 						}
 						else
 						{
 							queryRek.InnerClause.Add(new Clause(
-							ClauseEntity.Rekening, rk.Value, ClauseMatchType.IsEqual));			
+							ClauseEntity.Rek, rk.Value, ClauseMatchType.Equals));			
 						}
 					}
 					else
 					{
 						queryRek.InnerClause.Add(new Clause(
-							ClauseEntity.Rekening, rk.Value, ClauseMatchType.IsEqual));
+							ClauseEntity.Rek, rk.Value, ClauseMatchType.Equals));
 					}
 				}
 				else
 				{
 					queryRek.InnerClause.Add(new Clause(
-						ClauseEntity.Rekening, rk.Value, ClauseMatchType.IsEqual));
+						ClauseEntity.Rek, rk.Value, ClauseMatchType.Equals));
 				}
 			}
 			CommonTypes.Entities.Rekeningkaart rm = 
@@ -1135,7 +1134,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				if (col.Count > 0)
 				{
 					algemeen.InnerClause.Add(new Clause(
-						ClauseEntity.BTW, (StringCollection)col, ClauseMatchType.InList));
+						ClauseEntity.BTWCode, (StringCollection)col, ClauseMatchType.ListMatch));
 				}
 			}
 
@@ -1151,13 +1150,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// also matches transactions where this account is the contra account.
 			foreach (Clause c in queryRkT.AllClauses)
 			{
-				if (c.Entity == ClauseEntity.Rekening)
+				if (c.Entity == ClauseEntity.Rek)
 				{
-					c.Entity = ClauseEntity.Tegenrekening;
+					c.Entity = ClauseEntity.TgrNr;
 				}
-				else if (c.Entity == ClauseEntity.Tegenrekening)
+				else if (c.Entity == ClauseEntity.TgrNr)
 				{
-					c.Entity = ClauseEntity.Rekening;
+					c.Entity = ClauseEntity.Rek;
 				}
 			}
 			
@@ -1176,19 +1175,19 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// been set.
 			foreach (Clause c in queryMutatiesClone.AllClauses)
 			{
-				if (c.Entity == ClauseEntity.PartNumber)
+				if (c.Entity == ClauseEntity.Status)
 				{
 					cc.Add(c.Value);
 				}
 			}
-			queryMutatiesClone.RemoveClause(ClauseEntity.PartNumber);
+			queryMutatiesClone.RemoveClause(ClauseEntity.Status);
 
 
 			// Final filter: (account OR contra account OR VAT code) AND not deleted AND the
 			// remaining caller filters.
 			q.Clauses.InnerClauses.Add(algemeen);
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			q.Clauses.InnerClauses.Add(queryMutatiesClone);
 			q.Clauses.ClauseType = ClauseCombinationType.And;
 
@@ -1399,11 +1398,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			Query q = new Query();
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Code, item.Code.Value, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Code, item.Code.Value, ClauseMatchType.Equals));
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// Excluding the item's own ID lets an existing account keep its code on update.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.IsNotEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));
 
 			if (SelectID(q, 1).Count > 0)
 				return true;
@@ -1420,7 +1419,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Cache.Clear();
 		}
 
-		public override void HandleDBEvent(DatabaseEvent de)
+		public override void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
 			Action a = Action.Reload;
 			// Event codes look like "rekeningkaart_<action>". Without a '_' part the action
@@ -1535,7 +1534,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				"Rekeningkaarten importeren...");
 
 			//Verwijder de tabel (als truncate is aangevraagd):
-			if (mergeMode == MergeMode.Truncate)
+			if (mergeMode == MergeMode.Replace)
 			{
 				DeleteTable();
 			}
@@ -1571,7 +1570,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				//haal bestaand rekeningkaart:
 				CommonTypes.Entities.Rekeningkaart eRk = null;
-				if (mergeMode != MergeMode.Truncate)
+				if (mergeMode != MergeMode.Replace)
 				{
 					eRk = Select(r.Code);
 				}
@@ -1591,7 +1590,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					}
 					_Insert(r, true);
 				}
-				else if (mergeMode == MergeMode.UpdateRekeningkaarten)
+				else if (mergeMode == MergeMode.Merge)
 				{
 					//merge entity:
 					r.ID = eRk.ID;
@@ -1628,7 +1627,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			Query q = new Query();
 			q.Clauses.InnerClause.Add(
-				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+				new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			Administratie.BusinessLayer.SetProgressFeedbackAction(99999,
 				"Rekeningkaarten " + msg+"...");
 			if (source.Rekeningschema.Rekeningschema.Count > 0)
@@ -1655,8 +1654,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Query q = new Query();
 			// Every VAT code used by an account, including 0, is checked against the VAT groups.
 			// Codes without a non-deleted group are returned.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, btwCodes.Values, ClauseMatchType.InList));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.IsEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, btwCodes.Values, ClauseMatchType.ListMatch));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			BTWGroepCollection btwc = Administratie.BTWGroep._Select(q);
 
 			//Vergelijk nu de collectie van de geselekteerde BTW kaarten met de btwCodes,
@@ -1685,8 +1684,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void Undelete(int id)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, id, ClauseMatchType.IsEqual));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 1, ClauseMatchType.IsEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, id, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 1, ClauseMatchType.Equals));
 
 			RekeningkaartCollection eCol = Select(q);
 
@@ -1713,11 +1712,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			innerFilter.ClauseType = ClauseCombinationType.Or;
 			// The input is matched as an exact code or as a substring of the description or
 			// default text.
-			innerFilter.InnerClause.Add(new Clause(ClauseEntity.Code, (new B36(filterInput)).Value, ClauseMatchType.IsEqual));
+			innerFilter.InnerClause.Add(new Clause(ClauseEntity.Code, (new B36(filterInput)).Value, ClauseMatchType.Equals));
 			innerFilter.InnerClause.Add(new Clause(ClauseEntity.Description, filterInput, ClauseMatchType.Contains));
-			innerFilter.InnerClause.Add(new Clause(ClauseEntity.Default, filterInput, ClauseMatchType.Contains));
+			innerFilter.InnerClause.Add(new Clause(ClauseEntity.DefaultDesc, filterInput, ClauseMatchType.Contains));
 
-			outerFilter.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.IsGreaterThan));
+			outerFilter.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
 			outerFilter.InnerClauses.Add(innerFilter);
 
 			return outerFilter;

@@ -7,6 +7,7 @@ using CommonTypes.Data;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using RenterelInstanceEntity = CommonTypes.Entities.RenterelInstance;
+using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.RenterelObjects
 {
@@ -19,7 +20,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void Enlist(string guid)
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Guid, guid, ClauseMatchType.Eq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Guid, guid, ClauseMatchType.Equals));
 			RenterelInstanceEntity ai = null;
 			// A row is inserted only for an unknown guid. An existing row keeps its IP and
 			// LastPoll.
@@ -61,7 +62,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void SetLastPoll()
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Guid, Administratie.BusinessLayer.InstanceGuid, ClauseMatchType.Eq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Guid, Administratie.BusinessLayer.InstanceGuid, ClauseMatchType.Equals));
 			RenterelInstanceEntity ai = null;
 			RenterelInstanceCollection ais = _Select(q);
 			// This does nothing when the current instance was never enlisted.

@@ -90,9 +90,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		public void Reload()
 		{
-			// Raises the event with Action.None and an empty collection, a signal for subscribers
+			// Raises the event with Action.Reload and an empty collection, a signal for subscribers
 			// to refresh rather than a report of a specific change.
-			OnRenterelPrinterChanged(Data.Action.None,new Entities.RenterelPrinterCollection());
+			OnRenterelPrinterChanged(Data.Action.Reload,new Entities.RenterelPrinterCollection());
 		}
 		#endregion
 
@@ -522,44 +522,44 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				case "id":
 				{
-					Clauses.ClauseEntity ce=Clauses.ClauseEntity.RenterelPrinterID;
+					Clauses.ClauseEntity ce=Clauses.ClauseEntity.ID;
 					MelriNor.Data.StringCollection values=new MelriNor.Data.StringCollection(value);
-					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Exact:cmt);
+					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Equals:cmt);
 					return new Clauses.ClauseCollection(new Clauses.Clause(ce,values,cmt2));
 				}
 				case "naam":
 				{
-					Clauses.ClauseEntity ce=Clauses.ClauseEntity.RenterelPrinterNaam;
+					Clauses.ClauseEntity ce=Clauses.ClauseEntity.Naam;
 					MelriNor.Data.StringCollection values=new MelriNor.Data.StringCollection(value);
-					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Exact:cmt);
+					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Equals:cmt);
 					return new Clauses.ClauseCollection(new Clauses.Clause(ce,values,cmt2));
 				}
 				case "windowsname":
 				{
-					Clauses.ClauseEntity ce=Clauses.ClauseEntity.RenterelPrinterWindowsName;
+					Clauses.ClauseEntity ce=Clauses.ClauseEntity.WindowsName;
 					MelriNor.Data.StringCollection values=new MelriNor.Data.StringCollection(value);
-					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Exact:cmt);
+					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Equals:cmt);
 					return new Clauses.ClauseCollection(new Clauses.Clause(ce,values,cmt2));
 				}
 				case "settings":
 				{
-					Clauses.ClauseEntity ce=Clauses.ClauseEntity.RenterelPrinterSettings;
+					Clauses.ClauseEntity ce=Clauses.ClauseEntity.Settings;
 					MelriNor.Data.StringCollection values=new MelriNor.Data.StringCollection(value);
-					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Exact:cmt);
+					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Equals:cmt);
 					return new Clauses.ClauseCollection(new Clauses.Clause(ce,values,cmt2));
 				}
 				case "deleted":
 				{
-					Clauses.ClauseEntity ce=Clauses.ClauseEntity.RenterelPrinterDeleted;
+					Clauses.ClauseEntity ce=Clauses.ClauseEntity.Deleted;
 					MelriNor.Data.StringCollection values=new MelriNor.Data.StringCollection(value);
-					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Exact:cmt);
+					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Equals:cmt);
 					return new Clauses.ClauseCollection(new Clauses.Clause(ce,values,cmt2));
 				}
 				case "arprosettings":
 				{
-					Clauses.ClauseEntity ce=Clauses.ClauseEntity.RenterelPrinterRenterelSettings;
+					Clauses.ClauseEntity ce=Clauses.ClauseEntity.RenterelSettings;
 					MelriNor.Data.StringCollection values=new MelriNor.Data.StringCollection(value);
-					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Exact:cmt);
+					Clauses.ClauseMatchType cmt2=(cmt==0?Clauses.ClauseMatchType.Equals:cmt);
 					return new Clauses.ClauseCollection(new Clauses.Clause(ce,values,cmt2));
 				}
 			}

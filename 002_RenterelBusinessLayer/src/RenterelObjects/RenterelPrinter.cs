@@ -25,7 +25,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			RenterelPrinterCollection arpPtrs = new RenterelPrinterCollection();
 			Query queryDB = new Query();
-			queryDB.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Eq));
+			queryDB.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// This replaces the empty collection created above. Database printers come first, then
 			// installed printers, then the PDF entry. The last two are built in memory and never
 			// stored.
@@ -47,7 +47,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			//first try in the db:
 			Query queryDB = new Query();
-			queryDB.Clauses.InnerClause.Add(new Clause(ClauseEntity.Naam, name, ClauseMatchType.Eq));
+			queryDB.Clauses.InnerClause.Add(new Clause(ClauseEntity.Naam, name, ClauseMatchType.Equals));
 			// The database is searched first, so a stored printer wins over an installed printer
 			// with the same name.
 			RenterelPrinterCollection chs = base.Select(queryDB, 1);
@@ -93,10 +93,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			//check if there is already an item with the same properties as the given item:
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Naam, item.Naam, ClauseMatchType.Eq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Naam, item.Naam, ClauseMatchType.Equals));
 			// The item's own ID is excluded, so saving a printer under its unchanged name is not a
 			// duplicate.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEq));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));
 			return (_SelectID(q, 1).Count > 0);
 		}
 	}

@@ -48,7 +48,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			// Alle betrokken boekjaren herladen
 			IntCollection jaren = new UniqueIntCollection();
-			foreach (Mutatie m in items) jaren.Add(m.Boekjaar);
+			foreach (CommonTypes.Entities.Mutatie m in items) jaren.Add(m.Boekjaar);
 			foreach (int boekjaar in jaren)
 			{
 				// Only years already loaded are refreshed in place; other years are loaded on
@@ -81,7 +81,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			sc.Boekjaar = boekjaar;
 
 			// Alle rekeningen nul invoeren zodat er altijd een volledige balans ontstaat
-			foreach (Rekeningkaart r in Administratie.Rekeningschema.Rekeningschema)
+			foreach (CommonTypes.Entities.Rekeningkaart r in Administratie.Rekeningschema.Rekeningschema)
 			{
 				Saldo s = new Saldo();
 				s.Rekeningkaart = r;
@@ -102,7 +102,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		protected SaldoCollection LoadSaldilijst(int boekjaar, SaldoCollection sc)
 		{
 			// Lees alle BTW rekeningkaarten voor boekingen met BTW.
-			RekeningkaartCollection rkc = Administratie.Rekeningschema.GetAllType(RekeningkaartType.VAT);
+			RekeningkaartCollection rkc = Administratie.Rekeningschema.GetAllType(RekeningkaartType.BTW);
 
 			// Alle saldo's op 0
 			foreach (Saldo s3 in sc)
@@ -112,16 +112,16 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			// Nu saldi bij elkaar tellen
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.MatchEqual));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Boekjaar, boekjaar, ClauseMatchType.Equals));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			q.SelectFields.Add("rek");
 			q.SelectFields.Add("tgr");
 			q.SelectFields.Add("bedrag");
 			q.SelectFields.Add("btw");
-			foreach (Mutatie m in Administratie.Mutatie._Select(q))
+			foreach (CommonTypes.Entities.Mutatie m in Administratie.Mutatie._Select(q))
 			{
-				Rekeningkaart rekH = m.Rek;
-				Rekeningkaart rekT = m.Tgr;
+				CommonTypes.Entities.Rekeningkaart rekH = m.Rek;
+				CommonTypes.Entities.Rekeningkaart rekT = m.Tgr;
 
 				// Debet
 				Saldo sRekH = sc.BinaryFind(m.RekNr);
@@ -132,7 +132,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					{
 						sRekH.Saldo += m.Bedrag - m.Btw; // trek btw af van debet (huidige boeking)
 						// zoek de bijbehorende btw rekening
-						foreach (Rekeningkaart rkBtw in rkc) // ophalen van alle B-Rekeningen (BTW rekening)
+						foreach (CommonTypes.Entities.Rekeningkaart rkBtw in rkc) // ophalen van alle B-Rekeningen (BTW rekening)
 						{
 							if (rkBtw.BTWCode != null && rkBtw.BTWCode.Value == rekH.BTWCode.Value)
 							{
@@ -159,9 +159,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					{
 						sRekT.Saldo -= m.Bedrag - m.Btw; // trek btw af van credit (huidige boeking)
 						// zoek de bijbehorende btw rekening
-						foreach (Rekeningkaart rkow in Administratie.Rekeningschema.Rekeningschema)
+						foreach (CommonTypes.Entities.Rekeningkaart rkow in Administratie.Rekeningschema.Rekeningschema)
 							if (rkow.BTWCode != null)
-								if (rkow.Type == RekeningkaartType.VAT)
+								if (rkow.Type == RekeningkaartType.BTW)
 									if (rkow.BTWCode.Value == rekT.BTWCode.Value)
 									{
 										Saldo sBtw = sc.BinaryFind(rkow.Code);

@@ -1,5 +1,4 @@
 using System;
-using MelriNor.Caching;
 using MelriNor.Data;
 using MelriNor.Xml;
 using System.Data;
@@ -47,14 +46,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Reload all data
 		/// </summary>
-		public void Reload() { OnRekeningkaartChanged( CommonTypes.Data.Action.Select, new Collection() ); }
+		public void Reload() { OnRekeningkaartChanged( CommonTypes.Data.Action.Reload, new Collection() ); }
 		/// <summary>
 		/// Function to process database events
 		/// </summary>
 		/// <param name="de">Database Event</param>
 		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
-			CommonTypes.Data.Action action = CommonTypes.Data.Action.NotSpecified;
+			CommonTypes.Data.Action action = CommonTypes.Data.Action.none;
 			// The event code is split on underscores and only the second part is used, so codes
 			// are expected to look like "rekeningkaart_<action>" as written by PostUpdate; a code
 			// with no underscore yields a one-element array and indexing [1] throws, because the
@@ -78,7 +77,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					// alone and listeners must not rely on other fields.
 					OnRekeningkaartChanged( action, new Collection(deletedIds) );
 					break;
-				case CommonTypes.Data.Action.NotSpecified:
+				case CommonTypes.Data.Action.none:
 				default:
 					return;
 			}
@@ -328,29 +327,29 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			switch (name)
 			{
 				case "id":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarId, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ID, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "code":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarCode, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Code, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "description":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarDescription, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Description, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "type":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarType, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekType, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "subtype":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarSubtype, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.SubType, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "btwcode":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarBTWCode, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.BTWCode, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "defaultdesc":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarDefaultDesc, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.DefaultDesc, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "balansvw":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarBalansVW, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.BalansVW, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "parentid":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarParentID, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ParentID, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "deleted":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarDeleted, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Deleted, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "defaulttgr":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarDefaultTgr, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.DefaultTgr, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 				case "extra":
-					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.RekeningkaarExtra, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.NoType? CommonTypes.Clauses.ClauseMatchType.StringContains : cmt));
+					return new CommonTypes.Clauses.ClauseCollection(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Extra, new StringCollection(value), cmt == CommonTypes.Clauses.ClauseMatchType.None? CommonTypes.Clauses.ClauseMatchType.Contains : cmt));
 			}
 			return null;
 		}

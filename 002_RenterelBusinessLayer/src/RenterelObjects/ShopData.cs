@@ -5,15 +5,9 @@ using System.Data;
 using System.Collections.Generic;
 using MelriNor.Xml;
 using MelriNor.Data;
-using Renterel.DataLayer.Objects;
-using Renterel.BusinessLayer.Base;
-using BB = Renterel.BusinessLayer.Objects;
-using BL = Renterel.BusinessLayer.Collections;
 using CommonTypes;
 using MelriNor;
 using MelriNor.Log;
-using MelriNor.Provider;
-using MelriNor.Collections;
 using Renterel.DataLayer.Tables;
 using CommonTypes.Interfaces;
 using CommonTypes.Entities;
@@ -22,7 +16,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 {
 	public class ShopData : ShopDataBase
 	{
-		public ShopData(Renterel.BusinessLayer.Objects.Administratie blRoot, Renterel.DataLayer.Tables.ShopDataTable table) : base(blRoot, table) { }
+		public ShopData(Administratie blRoot, Renterel.DataLayer.Tables.ShopDataTable table) : base(blRoot, table) { }
 
 		internal ShopDataCollection SelectBoidByStatus(string table, IntCollection statusToSelect)
 		{
@@ -118,17 +112,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Builds a new debtor from an imported shop customer. It is not stored here.
 		/// </summary>
-		internal DebCred ProspectToDebCred(MelriNor.Xml.Document d)
+		internal CommonTypes.Entities.DebCred ProspectToDebCred(MelriNor.Xml.Document d)
 		{
 			B36 cbo = new B36(d.Root.GetText("cboid"));
 			
 
-			DebCred nieuwDebiteur = this.Administratie.DebCred.CreateEmptyItem() as DebCred;
+			CommonTypes.Entities.DebCred nieuwDebiteur = this.Administratie.DebCred.CreateEmptyItem() as CommonTypes.Entities.DebCred;
 			nieuwDebiteur.Type = (int)RekeningkaartType.Debiteur;
 			nieuwDebiteur.Code = cbo;
-			nieuwDebiteur.AdresFactuur = new Adres();
-			nieuwDebiteur.AdresVerzend =new Adres();
-			nieuwDebiteur.AdresVestiging = new Adres();
+			nieuwDebiteur.AdresFactuur = new CommonTypes.Entities.Adres();
+			nieuwDebiteur.AdresVerzend =new CommonTypes.Entities.Adres();
+			nieuwDebiteur.AdresVestiging = new CommonTypes.Entities.Adres();
 			nieuwDebiteur.BTWNummer = d.Root.GetText("cbtwnr");
 
 			string medewerker = String.Empty;
@@ -153,7 +147,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				nieuwDebiteur.Naam = medewerker;
 			}
 			nieuwDebiteur.RekeningNr = d.Root.GetText("cbanknr");
-			nieuwDebiteur.SubType = RekeningkaartSubtype.geen;
+			nieuwDebiteur.SubType = RekeningkaartSubtype.Binnenland;
 			nieuwDebiteur.ZoekCode = StringOps.MaakZoekCode(nieuwDebiteur.Naam.Trim());
 
 			nieuwDebiteur.AdresFactuur.Adres = d.Root.GetText("caddress1");
@@ -214,26 +208,26 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// Builds a sales invoice from a shop order. It starts with a text line for the web order
 		/// number and ends with optional reference and remark lines.
 		/// </summary>
-		internal Factuur CreateFullOrder(MelriNor.Xml.Document d, Rekeningkaart defaultOmzetKaart, B36 debCode)
+		internal CommonTypes.Entities.Factuur CreateFullOrder(MelriNor.Xml.Document d, CommonTypes.Entities.Rekeningkaart defaultOmzetKaart, B36 debCode)
 		{
-			Factuur Order = this.Administratie.Facturen.CreateEmptyItem(this.Administratie.Boekjaar.ActiefBoekjaar.Jaar, 2) as Factuur;
+			CommonTypes.Entities.Factuur Order = this.Administratie.Facturen.CreateEmptyItem(this.Administratie.Boekjaar.ActiefBoekjaar.Jaar, 2) as CommonTypes.Entities.Factuur;
 
 			// Only the first ten characters of dorder are parsed. A shorter value makes Substring
 			// throw.
 			Order.Datum = new Date(Conversions.FromXmlDate(d.Root.GetText("dorder").Substring(0, 10)));
-			Order.Debiteur = this.Administratie.DebCred.SelectDebiteur(debCode) as DebCred;
+			Order.Debiteur = this.Administratie.DebCred.SelectDebiteur(debCode) as CommonTypes.Entities.DebCred;
 
 			// An unknown debtor code still yields an order, placed on a new debtor with code 0.
 			if (Order.Debiteur == null)
 			{
-				Order.Debiteur = new DebCred();
+				Order.Debiteur = new CommonTypes.Entities.DebCred();
 				Order.Debiteur.Type = (int)RekeningkaartType.Debiteur;
 				Order.Debiteur.Code = new B36(0);
 			}
 
 			if (Order.Debiteur.AdresVerzend == null)
 			{
-				Order.Debiteur.AdresVerzend = new Adres();
+				Order.Debiteur.AdresVerzend = new CommonTypes.Entities.Adres();
 			}
 			// The delivery fields are overwritten from the order even when they are empty.
 			Order.Debiteur.AdresVerzend.Adres = d.Root.GetText("cdeladdres");
@@ -253,7 +247,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			int line = 1;
 
 			{
-				FactuurRegel regel = new FactuurRegel();
+				CommonTypes.Entities.FactuurRegel regel = new CommonTypes.Entities.FactuurRegel();
 				regel.Type = 2;
 				regel.Omschrijving = "Weborder nummer: " + d.Root.GetText("iid");
 				regel.Rank = line++;
@@ -265,7 +259,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				string nummer = row.GetText("cartboid").ToUpper();
 
-				FactuurRegel regel = new FactuurRegel();
+				CommonTypes.Entities.FactuurRegel regel = new CommonTypes.Entities.FactuurRegel();
 				regel.Rank = line++;
 				regel.ArtikelNummer = nummer;
 				regel.Aantal = new CommonTypes.Entities.Decimal(row.GetDecimal("nquantity"));
@@ -273,7 +267,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				
 				// An article that is not found falls back to the default revenue account and its
 				// VAT code. The VAT percentage itself always comes from the shop row.
-				Artikel artikel = this.Administratie.Artikelen.Select(nummer.ToUpper()) as Artikel;
+				CommonTypes.Entities.Artikel artikel = this.Administratie.Artikelen.Select(nummer.ToUpper()) as CommonTypes.Entities.Artikel;
 				if (artikel != null)
 				{
 					regel.OmzetKaartNr = artikel.OmzetKaartNr;
@@ -317,7 +311,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// by the quantity. With 90.00, PrijsPer 1 and quantity 3 it gives 30.00.
 				regel.Prijs = new Money((decimal)((CommonTypes.Entities.Decimal)prijsExclKort.Value * regel.PrijsPer / regel.Aantal)).Round();
 
-				regel.Type = (int)FactuurRegel.RegelType.Normaal;
+				regel.Type = (int)FactuurRegelType.Regel;
 
 				// This guard avoids dividing by zero when the discount equals the whole price. The
 				// percentage is then left unset.
@@ -333,7 +327,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			if (d.Root.GetText("crefnr").Length > 0)
 			{
-				FactuurRegel regel = new FactuurRegel();
+				CommonTypes.Entities.FactuurRegel regel = new CommonTypes.Entities.FactuurRegel();
 				regel.Type = 2;
 				regel.Omschrijving = "Refnr: " + d.Root.GetText("crefnr");
 				regel.Rank = line++;
@@ -349,7 +343,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				foreach (string str in opmerkingen)
 				{
-					FactuurRegel regel = new FactuurRegel();
+					CommonTypes.Entities.FactuurRegel regel = new CommonTypes.Entities.FactuurRegel();
 					regel.Type = 2;
 					regel.Omschrijving = str;
 					regel.Rank = line++;

@@ -37,7 +37,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public delegate void ShopDataChangedHandler(Action action, ShopDataCollection items);
 
 		public event ShopDataChangedHandler ShopDataChanged;
-		protected void OnShopDataChanged(Action action, ShopData item)
+		protected void OnShopDataChanged(Action action, CommonTypes.Entities.ShopData item)
 		{
 			ShopDataCollection items = new ShopDataCollection();
 			items.Add(item);
@@ -53,21 +53,21 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		}
         public void Reload()
         {
-            OnShopDataChanged(Action.Undefined, new ShopDataCollection());
+            OnShopDataChanged(Action.Reload, new ShopDataCollection());
         }
 
-		public virtual void HandleDBEvent(DatabaseEvent de)
+		public virtual void HandleDBEvent(CommonTypes.Entities.DatabaseEvent de)
 		{
 		}
 		#endregion
 		#region Select
-		protected virtual ShopData FindInCache(int id)
+		protected virtual CommonTypes.Entities.ShopData FindInCache(int id)
 		{
 			return null;
 		}
-		internal virtual ShopData _Select(int id)
+		internal virtual CommonTypes.Entities.ShopData _Select(int id)
 		{
-			ShopData i = null;
+			CommonTypes.Entities.ShopData i = null;
 
 			if (id == 0)
 			{
@@ -89,9 +89,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			}
 			return i;
 		}
-		internal virtual ShopData _SelectDeleted(int id)
+		internal virtual CommonTypes.Entities.ShopData _SelectDeleted(int id)
 		{
-			ShopData i = null;
+			CommonTypes.Entities.ShopData i = null;
 
 			if (id == 0)
 			{
@@ -117,7 +117,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			IntCollection missers = new IntCollection();
 			foreach (int id in ids)
 			{
-				ShopData item = FindInCache(id);
+				CommonTypes.Entities.ShopData item = FindInCache(id);
 				if (item != null)
 				{
 					items.Add(item);
@@ -203,12 +203,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		internal virtual void _Undelete(int id)
 		{
 			DLTable.Undelete(id);
-			ShopData item = _Select(id);
+			CommonTypes.Entities.ShopData item = _Select(id);
 			PostUpdate(new ShopDataCollection(item), Action.Undelete);
 		}
 		internal virtual DeleteResult _Delete(int id, DeletedBy deletedBy)
 		{
-			ShopData item = _Select(id);
+			CommonTypes.Entities.ShopData item = _Select(id);
 			PreUpdate(item, Action.Delete);
 			DeleteResult result = DLTable.FlagDelete(id, deletedBy);
 			PostUpdate(new ShopDataCollection(item), Action.Delete);
@@ -232,7 +232,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		}
 		#endregion
 		#region Insert
-		internal virtual TransactionResult _Insert(ShopData item, bool keepCM)
+		internal virtual TransactionResult _Insert(CommonTypes.Entities.ShopData item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 
@@ -255,7 +255,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult result = new TransactionResult();
 			ShopDataCollection insertItems = new ShopDataCollection();
-			foreach (ShopData item in items)
+			foreach (CommonTypes.Entities.ShopData item in items)
 			{
 				if (!IsDuplicate(item))
 				{
@@ -284,7 +284,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			TransactionResult result = new TransactionResult();
 			ShopDataCollection updateItems = new ShopDataCollection();
-			foreach (ShopData item in items)
+			foreach (CommonTypes.Entities.ShopData item in items)
 			{
 				if (!IsDuplicate(item))
 				{
@@ -307,7 +307,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			result.SetState();
 			return result;
 		}
-		internal virtual TransactionResult _Update(ShopData item, bool keepCM)
+		internal virtual TransactionResult _Update(CommonTypes.Entities.ShopData item, bool keepCM)
 		{
 			TransactionResult result = new TransactionResult();
 
@@ -329,7 +329,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// <summary>
 		/// Check duplicates. Returns true if there are duplicates
 		/// </summary>
-		public abstract bool IsDuplicate(ShopData item);
+		public abstract bool IsDuplicate(CommonTypes.Entities.ShopData item);
 
 		#endregion
 		#region ProcessFilterValue
@@ -341,35 +341,35 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				case "id":
 					return new ClauseCollection(new Clause(ClauseEntity.ID,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "cboid":
-					return new ClauseCollection(new Clause(ClauseEntity.ShopData_CBoID,
+					return new ClauseCollection(new Clause(ClauseEntity.CBoID,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "newcboid":
-					return new ClauseCollection(new Clause(ClauseEntity.ShopData_NewCBoID,
+					return new ClauseCollection(new Clause(ClauseEntity.NewCBoID,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "debcode":
-					return new ClauseCollection(new Clause(ClauseEntity.ShopData_DebCode,
+					return new ClauseCollection(new Clause(ClauseEntity.DebCode,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "data":
-					return new ClauseCollection(new Clause(ClauseEntity.ShopData_Data,
+					return new ClauseCollection(new Clause(ClauseEntity.Data,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "status":
 					return new ClauseCollection(new Clause(ClauseEntity.Status,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "table":
-					return new ClauseCollection(new Clause(ClauseEntity.ShopData_Table,
+					return new ClauseCollection(new Clause(ClauseEntity.Table,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 				case "date":
-					return new ClauseCollection(new Clause(ClauseEntity.ShopData_Date,
+					return new ClauseCollection(new Clause(ClauseEntity.Date,
 						new StringCollection(value),
-						(cmt == ClauseMatchType.Undefined) ? ClauseMatchType.Equal : cmt));
+						(cmt == ClauseMatchType.None) ? ClauseMatchType.Equals : cmt));
 
 				default:
 					return null;
@@ -378,7 +378,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		#endregion
 		#region Select, Get, Insert, Update, Delete
 
-		public ShopData SelectDeleted(int id)
+		public CommonTypes.Entities.ShopData SelectDeleted(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -386,7 +386,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			return _SelectDeleted(id);
 		}
 
-		public virtual ShopData Select(int id)
+		public virtual CommonTypes.Entities.ShopData Select(int id)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "r"))
 				return null;
@@ -444,11 +444,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			return _Delete(id, deletedBy);
 		}
-		public TransactionResult Insert(ShopData item)
+		public TransactionResult Insert(CommonTypes.Entities.ShopData item)
 		{
 			return Insert(item, false);
 		}
-		protected TransactionResult Insert(ShopData item, bool keepCM)
+		protected TransactionResult Insert(CommonTypes.Entities.ShopData item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "c"))
 				return new TransactionResult(false, 0, 0, new TimeSpan(0));
@@ -467,11 +467,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			return _Insert(items, keepCM);
 		}
-		public TransactionResult Update(ShopData item)
+		public TransactionResult Update(CommonTypes.Entities.ShopData item)
 		{
 			return Update(item, false);
 		}
-		public TransactionResult Update(ShopData item, bool keepCM)
+		public TransactionResult Update(CommonTypes.Entities.ShopData item, bool keepCM)
 		{
 			if (!_GetAccess(SecurityModule, SecurityItem, true, "w"))
 				return new TransactionResult(false, 0, 0, new TimeSpan(0));
@@ -492,17 +492,17 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		#endregion
 		#region Type Specific Code
 
-        public virtual ShopData CreateEmptyItem()
+        public virtual CommonTypes.Entities.ShopData CreateEmptyItem()
         {
-            return new ShopData();
+            return new CommonTypes.Entities.ShopData();
         }
 
-		internal virtual void AddToCache(ShopData item)
+		internal virtual void AddToCache(CommonTypes.Entities.ShopData item)
 		{
 		}
 		internal virtual void AddToCache(ShopDataCollection items)
 		{
-			foreach (ShopData i in items)
+			foreach (CommonTypes.Entities.ShopData i in items)
 			{
 				AddToCache(i);
 			}
@@ -510,21 +510,21 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 		internal virtual void PostSelect(ShopDataCollection items)
 		{
-			foreach (ShopData i in items)
+			foreach (CommonTypes.Entities.ShopData i in items)
 			{
 				PostSelect(i);
 			}
 		}
-		internal virtual void PostSelect(ShopData item)
+		internal virtual void PostSelect(CommonTypes.Entities.ShopData item)
 		{
 		}
-		internal virtual void PreUpdate(ShopData item, Action action)
+		internal virtual void PreUpdate(CommonTypes.Entities.ShopData item, Action action)
 		{
 		
 		}
 		internal virtual void PreUpdate(ShopDataCollection items, Action action)
 		{
-			foreach (ShopData i in items)
+			foreach (CommonTypes.Entities.ShopData i in items)
 			{
 				PreUpdate(i, action);
 			}
@@ -535,14 +535,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		}
 		internal virtual void PostUpdate(ShopDataCollection items, Action action)
 		{
-			foreach (ShopData i in items)
+			foreach (CommonTypes.Entities.ShopData i in items)
 			{
 				PostUpdate(i, action);
 			}
 
 			OnShopDataChanged(action, items);
 		}
-		internal virtual void PostUpdate(ShopData item, Action action)
+		internal virtual void PostUpdate(CommonTypes.Entities.ShopData item, Action action)
 		{
 		}
 
@@ -552,7 +552,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		#endregion
 
 		#region GetFunctions
-		internal virtual void SetValue(ShopData item, string key, object value, string valuta)
+		internal virtual void SetValue(CommonTypes.Entities.ShopData item, string key, object value, string valuta)
 		{
 			switch (key)
 			{

@@ -422,15 +422,15 @@ namespace Renterel.BusinessLayer.RenterelObjects
             case "id":
                 // A match type of 0 falls back to Equal. The filter value is passed on as a single
                 // string.
-                return new ClauseCollection(new Clause(ClauseEntity.ValutaId, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equal : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.ID, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equals : cmt));
             case "code3":
-                return new ClauseCollection(new Clause(ClauseEntity.ValutaCode3, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equal : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Code3, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equals : cmt));
             case "code1":
-                return new ClauseCollection(new Clause(ClauseEntity.ValutaCode1, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equal : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Code1, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equals : cmt));
             case "description":
-                return new ClauseCollection(new Clause(ClauseEntity.ValutaDescription, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equal : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Description, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equals : cmt));
             case "deleted":
-                return new ClauseCollection(new Clause(ClauseEntity.ValutaDeleted, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equal : cmt));
+                return new ClauseCollection(new Clause(ClauseEntity.Deleted, new MelriNor.Data.StringCollection(value), cmt == 0 ? ClauseMatchType.Equals : cmt));
             // Unrecognised filter names return null rather than an empty clause collection.
             default:
                 return null;

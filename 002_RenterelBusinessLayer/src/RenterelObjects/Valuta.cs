@@ -38,8 +38,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (SystemRecordsOnly()) return false;
 				
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.MatchUnequal));
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.NotEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			if (SelectID(q, 1).Count > 0) return true;
 			
             return false;
@@ -52,7 +52,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public override bool SystemRecordsOnly()
 		{
 			Query q = new Query();
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			int count = SelectID(q, 2).Count;
 			if (count == 0) return false;
 
@@ -93,11 +93,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Query q = new Query();
             ClauseCollection cc = new ClauseCollection();
             cc.ClauseType = ClauseCombinationType.Or;
-            cc.InnerClause.Add(new Clause(ClauseEntity.Code1, code, ClauseMatchType.MatchEqual));
-            cc.InnerClause.Add(new Clause(ClauseEntity.Code3, code, ClauseMatchType.MatchEqual));
+            cc.InnerClause.Add(new Clause(ClauseEntity.Code1, code, ClauseMatchType.Equals));
+            cc.InnerClause.Add(new Clause(ClauseEntity.Code3, code, ClauseMatchType.Equals));
             q.Clauses.InnerClauses.Add(cc);
 			// Omzetting 0 is the filter applied to every currency query in this class.
-			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			CommonTypes.Entities.ValutaCollection col = Select(q,1);
 			if (col.Count == 0) return null;
 			return col[0];
@@ -106,8 +106,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public CommonTypes.Entities.ValutaCollection LoadAll()
 		{
 			Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.MatchUnequal));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.NotEqual));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             q.OrderBy.Add(new OrderBy(ClauseEntity.Code1));
             CommonTypes.Entities.ValutaCollection vcoll = Select(q);
 			AddToCache(vcoll);
@@ -121,8 +121,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// valid.
 			col.Clear();
 			Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.MatchUnequal));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.NotEqual));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             q.OrderBy.Add(new OrderBy(ClauseEntity.Code1));
             foreach (CommonTypes.Entities.Valuta v in Select(q))
 			{
@@ -148,8 +148,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (v != null)
 			{
                 Query q = new Query();
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ValutaCode, v.Code3, ClauseMatchType.MatchEqual));
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.OriginalValuta, v.Code3, ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
                 // A single matching mutation is enough to treat the currency as in use.
                 var mollen = Administratie.Mutatie._Select(q, 1);
                 if (mollen != null && mollen.Count > 0)
@@ -167,11 +167,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
             cc.ClauseType = ClauseCombinationType.Or;
             // Code3 is compared with Code1 and Code1 with Code3, and the record itself is excluded
             // by its ID.
-            cc.InnerClause.Add(new Clause(ClauseEntity.Code1, item.Code3.ToUpper(CultureInfo.InvariantCulture), ClauseMatchType.MatchEqual));
-            cc.InnerClause.Add(new Clause(ClauseEntity.Code3, item.Code1.ToUpper(CultureInfo.InvariantCulture), ClauseMatchType.MatchEqual));
+            cc.InnerClause.Add(new Clause(ClauseEntity.Code1, item.Code3.ToUpper(CultureInfo.InvariantCulture), ClauseMatchType.Equals));
+            cc.InnerClause.Add(new Clause(ClauseEntity.Code3, item.Code1.ToUpper(CultureInfo.InvariantCulture), ClauseMatchType.Equals));
             q.Clauses.InnerClauses.Add(cc);
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Omzetting, 0, ClauseMatchType.MatchEqual));
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.MatchNotEqual));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));
 
             if (_SelectID(q,1).Count > 0) return true;
 			return false;				

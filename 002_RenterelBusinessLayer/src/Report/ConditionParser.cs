@@ -1,5 +1,4 @@
 using Renterel.BusinessLayer.RenterelObjects;
-using CommonTypes.TypedLists;
 using MelriNor;
 
 namespace Renterel.BusinessLayer.Report

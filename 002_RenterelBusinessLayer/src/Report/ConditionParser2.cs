@@ -704,7 +704,7 @@ namespace Renterel.BusinessLayer.Report
                     {
                         object p = ParseFormula(param[0]);
                         if (p is int) return Math.Abs((int)p);
-                        if (p is Decimal) return new Decimal() { Value = Math.Abs(((Decimal)p).Value) };
+                        if (p is Decimal) return new Decimal(Math.Abs(((Decimal)p).Value));
                         if (p is Money) return new Money() { Value = Math.Abs(((Money)p).Value) };
                         return p;
                     }
@@ -900,33 +900,33 @@ namespace Renterel.BusinessLayer.Report
             {
                 if (value is Date)
                 {
-                    value = ((Date)value).ToString(new DataFormat(',', "", "dddd d MMMM yyyy", "", Conversions.DateFormat.DDMMMMYYYY));
+                    value = ((Date)value).ToString(new DataFormat(',', "", "dddd d MMMM yyyy", "", Conversions.DateFormat.dmy));
                 }
                 else if (value is CommonTypes.Entities.DateTime)
                 {
-                    value = ((CommonTypes.Entities.DateTime)value).ToString(new DataFormat(',', "", "dddd d MMMM yyyy", "", Conversions.DateFormat.DDMMMMYYYY));
+                    value = ((CommonTypes.Entities.DateTime)value).ToString(new DataFormat(',', "", "dddd d MMMM yyyy", "", Conversions.DateFormat.dmy));
                 }
             }
             if (modifiers.Contains("l"))
             {
                 if (value is Date)
                 {
-                    value = ((Date)value).ToString(new DataFormat(',', "", "d MMMM yyyy", "", Conversions.DateFormat.DDMMMMYYYY));
+                    value = ((Date)value).ToString(new DataFormat(',', "", "d MMMM yyyy", "", Conversions.DateFormat.dmy));
                 }
                 else if (value is CommonTypes.Entities.DateTime)
                 {
-                    value = ((CommonTypes.Entities.DateTime)value).ToString(new DataFormat(',', "", "d MMMM yyyy", "", Conversions.DateFormat.DDMMMMYYYY));
+                    value = ((CommonTypes.Entities.DateTime)value).ToString(new DataFormat(',', "", "d MMMM yyyy", "", Conversions.DateFormat.dmy));
                 }
             }
             if (modifiers.Contains("s"))
             {
                 if (value is Date)
                 {
-                    value = ((Date)value).ToString(new DataFormat(',', "", "ddMMyy", "", Conversions.DateFormat.DDMMMMYYYY));
+                    value = ((Date)value).ToString(new DataFormat(',', "", "ddMMyy", "", Conversions.DateFormat.dmy));
                 }
                 else if (value is CommonTypes.Entities.DateTime)
                 {
-                    value = ((CommonTypes.Entities.DateTime)value).ToString(new DataFormat(',', "", "ddMMyy", "", Conversions.DateFormat.DDMMMMYYYY));
+                    value = ((CommonTypes.Entities.DateTime)value).ToString(new DataFormat(',', "", "ddMMyy", "", Conversions.DateFormat.dmy));
                 }
             }
             // Any separator code (A/a/B/b) or decimal code (f0 to f4, fx) causes the number to be
@@ -947,13 +947,13 @@ namespace Renterel.BusinessLayer.Report
                 DataFormat newFormat = defaultFormat;
 
                 if (modifiers.Contains("A"))
-                    newFormat = new DataFormat('.', "", "", "", Conversions.DateFormat.DDMMMMYYYY);
+                    newFormat = new DataFormat('.', "", "", "", Conversions.DateFormat.dmy);
                 else if (modifiers.Contains("a"))
-                    newFormat = new DataFormat(',', "", "", "", Conversions.DateFormat.DDMMMMYYYY);
+                    newFormat = new DataFormat(',', "", "", "", Conversions.DateFormat.dmy);
                 else if (modifiers.Contains("B"))
-                    newFormat = new DataFormat('.', "", "", "", Conversions.DateFormat.DDMMMMYYYY, ",");
+                    newFormat = new DataFormat('.', "", "", "", Conversions.DateFormat.dmy, ",");
                 else if (modifiers.Contains("b"))
-                    newFormat = new DataFormat(',', "", "", "", Conversions.DateFormat.DDMMMMYYYY, ".");
+                    newFormat = new DataFormat(',', "", "", "", Conversions.DateFormat.dmy, ".");
 
                 if (modifiers.Contains("f0"))
                     newFormat.DecimalPositions = 0;

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using CommonTypes;
 using CommonTypes.Interfaces;
-using CommonTypes.Entities.Sales;
 using CommonTypes.Entities;
 using CommonTypes.Format;
 using CommonTypes.Printing;
@@ -162,7 +161,7 @@ namespace Renterel.BusinessLayer.Report
 		protected PageOrientation GetPageOrientation(string orientation)
 		{
 			if (orientation == null)
-				return PageOrientation.Default;
+				return PageOrientation.Undefined;
 			
 			if (orientation.ToLower(CultureInfo.InvariantCulture) == "landscape")
 				return PageOrientation.Landscape;
@@ -170,7 +169,7 @@ namespace Renterel.BusinessLayer.Report
 			if (orientation.ToLower(CultureInfo.InvariantCulture) == "portrait")
 				return PageOrientation.Portrait;
 			
-			return PageOrientation.Default;
+			return PageOrientation.Undefined;
 		}
 		
 		/// <summary>
@@ -2317,7 +2316,7 @@ namespace Renterel.BusinessLayer.Report
 						baseline = n.GetFloat("@baseline", true, baseline);
 						TextFormatFlags tff = 0;
 						if (n.GetBool("@wrap", true, false))
-							tff |= TextFormatFlags.WordBreak;
+							tff |= TextFormatFlags.Wrap;
 						
 						Viewer.SetFont(font, n.GetText("@medium", true, ""));
 						Viewer.TextOut(px+x	, py+baseline+y	, cx, cy, 

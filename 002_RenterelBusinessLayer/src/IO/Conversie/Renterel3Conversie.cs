@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Renterel.RenterelBusinessLayer;
 using Renterel.BusinessLayer;
 using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.BusinessLayer.DataObjects;
-using RenterelCommonTypes;
 using CommonTypes;
 using CommonTypes.Entities;
 using MelriNor;
@@ -48,7 +45,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             // loop.
             if (administratie.Boekjaar.ActiefBoekjaar == null)
             {
-                Boekjaar newBoekjaar = administratie.Boekjaar.SelectJaar(boekjaar);
+                CommonTypes.Entities.Boekjaar newBoekjaar = administratie.Boekjaar.SelectJaar(boekjaar);
                 if (newBoekjaar == null)
                 {
                     newBoekjaar = administratie.Boekjaar.CreateBoekjaar(boekjaar);
@@ -92,7 +89,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 if (am.status0 != 'M')
                     continue;
 
-                Mutatie m = new Mutatie();
+                CommonTypes.Entities.Mutatie m = new CommonTypes.Entities.Mutatie();
                 // Account and contra account numbers are stored as integers and converted to B36
                 // codes. FindCode then resolves each code against the chart of accounts loaded in
                 // memory, so the chart must be imported before the entries.
@@ -130,11 +127,11 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 administratie.Mutatie.DeleteFullBoekjaar(boekjaar);
             }
 
-            // The hierarchy is built before import because Import runs with MergeMode.Overwrite on
+            // The hierarchy is built before import because Import runs with MergeMode.Merge on
             // the finished collection.
             mc.BuildHierarchy();
 
-            administratie.Mutatie.Import(mc, MergeMode.Overwrite);
+            administratie.Mutatie.Import(mc, MergeMode.Merge);
 
             administratie.BusinessLayer.GetProgressFeedbackCancelRequest();
             return;
@@ -181,7 +178,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
-                Rekeningkaart k = new Rekeningkaart();
+                CommonTypes.Entities.Rekeningkaart k = new CommonTypes.Entities.Rekeningkaart();
                 k.Code = new B36(Convert.ToInt64(r.kaartnr));
                 // These codes are skipped in both passes, so they never become accounts or report
                 // links.
@@ -211,39 +208,39 @@ namespace Renterel.BusinessLayer.IO.Conversie
                             switch (r.kode0)
                             {
                                 case '0':
-                                    k.Type = RekeningkaartType.Balans;
+                                    k.Type = RekeningkaartType.Grootboek;
                                     break;
 
                                 case '1':
-                                    k.Type = RekeningkaartType.ResultaatGroep;
+                                    k.Type = RekeningkaartType.Grootboek;
                                     break;
 
                                 case '2':
-                                    k.Type = RekeningkaartType.ResultaatAchicht;
+                                    k.Type = RekeningkaartType.Grootboek;
                                     if (r.kode2 == '1')
                                     {
-                                        k.SubType = RekeningkaartSubtype.ResultaatAchichtFiscaal;
+                                        k.SubType = RekeningkaartSubtype.Binnenland;
                                     }
                                     else
                                     {
-                                        k.SubType = RekeningkaartSubtype.ResultaatAchichtNormaal;
+                                        k.SubType = RekeningkaartSubtype.Binnenland;
                                     }
                                     break;
 
                                 case '3':
-                                    k.Type = RekeningkaartType.ResultaatBelasting;
+                                    k.Type = RekeningkaartType.Grootboek;
                                     if (r.kode2 == '1')
                                     {
-                                        k.SubType = RekeningkaartSubtype.ResultaatAchichtFiscaal;
+                                        k.SubType = RekeningkaartSubtype.Binnenland;
                                     }
                                     else
                                     {
-                                        k.SubType = RekeningkaartSubtype.ResultaatAchichtNormaal;
+                                        k.SubType = RekeningkaartSubtype.Binnenland;
                                     }
                                     break;
 
                                 case '7':
-                                    k.Type = RekeningkaartType.TussenRekening;
+                                    k.Type = RekeningkaartType.Overboek;
                                     break;
 
                                 case '8':
@@ -251,7 +248,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                                     break;
 
                                 case '9':
-                                    k.Type = RekeningkaartType.Omzet;
+                                    k.Type = RekeningkaartType.Verkoop;
                                     break;
                             }
                             // For these kode1 values the card is marked with ParentID -1 as a
@@ -269,12 +266,12 @@ namespace Renterel.BusinessLayer.IO.Conversie
                             }
 
                             bool btwGroepLezen = false;
-                            switch (k.Type)
+                            switch (r.kode0)
                             {
-                                case RekeningkaartType.Balans:
-                                case RekeningkaartType.TussenRekening:
-                                case RekeningkaartType.BTW:
-                                case RekeningkaartType.Omzet:
+                                case '0':
+                                case '7':
+                                case '8':
+                                case '9':
                                     btwGroepLezen = true;
                                     break;
                             }
@@ -285,7 +282,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                             {
                                 if (r.kode2 != '0')
                                 {
-                                    BTWGroep btw = administratie.BTWGroep.Select(new B36(r.kode2.ToString().Trim()));
+                                    CommonTypes.Entities.BTWGroep btw = administratie.BTWGroep.Select(new B36(r.kode2.ToString().Trim()));
                                     // A VAT group that does not exist yet is created with 0
                                     // percent. Its description is taken from the first card with
                                     // kode0 '9', kode1 '9' and the same kode2, and otherwise reads
@@ -293,7 +290,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                                     // percentages later.
                                     if (btw == null)
                                     {
-                                        btw = new BTWGroep();
+                                        btw = new CommonTypes.Entities.BTWGroep();
                                         btw.Code = new B36(r.kode2.ToString().Trim());
                                         btw.Description = "BTW Groep " + r.kode2.ToString();
                                         btw.Percentage = 0;
@@ -314,11 +311,11 @@ namespace Renterel.BusinessLayer.IO.Conversie
                             switch (r.k_id)
                             {
                                 case '4':
-                                    k.BalansVW = BalansVW.BalansInclWinst;
+                                    k.BalansVW = BalansVW.Balans;
                                     break;
 
                                 case '5':
-                                    k.BalansVW = BalansVW.BalansInclVerloes;
+                                    k.BalansVW = BalansVW.VerliesWinst;
                                     break;
                             }
 
@@ -339,7 +336,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
                 string rCode = MaakRapportCode(rcode);
 
-                Rapport rap = FindOrCreateRapport(rCode, "Lijst " + rcode.ToString(), administratie);
+                CommonTypes.Entities.Rapport rap = FindOrCreateRapport(rCode, "Lijst " + rcode.ToString(), administratie);
                 rapColl.Add(rap);
             }
 
@@ -365,7 +362,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                                 // Uppercased here because FindOrCreateRapport stores codes in
                                 // upper case, so 's' is looked up as "S" and 'S' as "SS".
                                 B36 RapportlijstCode = new B36(MaakRapportCode(c.ToString()).ToUpper(System.Globalization.CultureInfo.InvariantCulture));
-                                Rapport rap = rapColl.FindCode(RapportlijstCode.ToString());
+                                CommonTypes.Entities.Rapport rap = rapColl.FindCode(RapportlijstCode.ToString());
                                 if (rap != null)
                                 {
                                     // Link type 1 is an account link. The Contains check keeps a
@@ -383,7 +380,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             }
             #endregion
 
-            foreach (Rapport a in rapColl)
+            foreach (CommonTypes.Entities.Rapport a in rapColl)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -396,7 +393,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
             RekeningkaartCollection bewaardRekeningkaarten = new RekeningkaartCollection();
 
-            foreach (Rekeningkaart k1 in rc)
+            foreach (CommonTypes.Entities.Rekeningkaart k1 in rc)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -410,7 +407,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             RekeningkaartCollection rk = new RekeningkaartCollection();
 
             int rkct = 0;
-            foreach (Rekeningkaart k1 in bewaardRekeningkaarten)
+            foreach (CommonTypes.Entities.Rekeningkaart k1 in bewaardRekeningkaarten)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -458,7 +455,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
             // Correct postens
             RekeningkaartCollection crp = new RekeningkaartCollection();
-            foreach (Rekeningkaart r in rc)
+            foreach (CommonTypes.Entities.Rekeningkaart r in rc)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -467,14 +464,14 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 // not found there, the card is not given a parent.
                 if (r.ParentID != 0)
                 {
-                    foreach (Rekeningkaart k1 in bewaardRekeningkaarten)
+                    foreach (CommonTypes.Entities.Rekeningkaart k1 in bewaardRekeningkaarten)
                     {
                         if (r.Type == k1.Type)
                         {
                             if (k1.ID == 0)
                             {
                                 // See if already in db
-                                Rekeningkaart seldb = administratie.Rekeningschema.Select(k1.Code);
+                                CommonTypes.Entities.Rekeningkaart seldb = administratie.Rekeningschema.Select(k1.Code);
                                 if (seldb == null)
                                 {
                                     break;
@@ -502,7 +499,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                         {
                             // A lower card takes the balance/result setting of its parent, which
                             // overrides the k_id value read for it.
-                            r.BalansVW = r.Parent.BalansVW;
+                            r.BalansVW = ((CommonTypes.Entities.Rekeningkaart)r.Parent).BalansVW;
                         }
                         crp.Add(r);
                     }
@@ -516,7 +513,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
             // Schrijf Onderliggende posten
             rk = new RekeningkaartCollection();
-            foreach (Rekeningkaart r in crp)
+            foreach (CommonTypes.Entities.Rekeningkaart r in crp)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -567,7 +564,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
         /// </summary>
         private void AddRapportToRapport(int rapId, B36 rapCode, Administratie administratie)
         {
-            Rapport rapport = administratie.Rapport._Select(rapId);
+            CommonTypes.Entities.Rapport rapport = administratie.Rapport._Select(rapId);
             if (rapport != null)
             {
                 List<B36> rap = new List<B36>();
@@ -598,14 +595,14 @@ namespace Renterel.BusinessLayer.IO.Conversie
         /// new report is saved only when naam is not empty; otherwise it is returned unsaved with
         /// ID 0.
         /// </summary>
-        private Rapport FindOrCreateRapport(string rapCode, string naam, Administratie administratie)
+        private CommonTypes.Entities.Rapport FindOrCreateRapport(string rapCode, string naam, Administratie administratie)
         {
             // Lowercase = Alfa enkel letter
             // Uppercase = Alfa dubbele letter
-            Rapport newRap = administratie.Rapport.Select(new B36(rapCode.ToUpper(System.Globalization.CultureInfo.InvariantCulture).Trim()));
+            CommonTypes.Entities.Rapport newRap = administratie.Rapport.Select(new B36(rapCode.ToUpper(System.Globalization.CultureInfo.InvariantCulture).Trim()));
             if (newRap == null)
             {
-                newRap = new Rapport();
+                newRap = new CommonTypes.Entities.Rapport();
                 newRap.Code = new B36(rapCode.ToUpper(System.Globalization.CultureInfo.InvariantCulture).Trim());
                 newRap.Description = naam;
                 if (naam.Length > 0)
@@ -628,7 +625,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 string makkop = r.makkop.Replace(".", "").Trim();
                 if (makkop.Length > 0)
                 {
-                    Rapport rap = FindOrCreateRapport(r.m_id, makkop, administratie);
+                    CommonTypes.Entities.Rapport rap = FindOrCreateRapport(r.m_id, makkop, administratie);
 
                     if (rap != null)
                     {
@@ -705,7 +702,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 {
                     tt = l.code.ToString();
                 }
-                Rapport r = administratie.Rapport.Select(new B36(tt.Trim()));
+                CommonTypes.Entities.Rapport r = administratie.Rapport.Select(new B36(tt.Trim()));
 
                 string rapportnaam = l.titel.Trim().Replace(".", "");
 
@@ -727,7 +724,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 administratie.BusinessLayer.SetProgressFeedbackAction(-1, "Lijsten bijwerken " + (++cnt).ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + lijstlist.Count.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
 
-            foreach (Rapport r in updColl)
+            foreach (CommonTypes.Entities.Rapport r in updColl)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -754,8 +751,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 switch (d.status)
                 {
                     case 'D':
-                        DebCred dcd = new DebCred();
-                        dcd.AdresVestiging = new Adres();
+                        CommonTypes.Entities.DebCred dcd = new CommonTypes.Entities.DebCred();
+                        dcd.AdresVestiging = new CommonTypes.Entities.Adres();
                         dcd.AdresVestiging.Adres = d.adres.Trim();
                         dcd.AdresVestiging.Naam1 = d.naam.Trim();
                         dcd.AdresVestiging.Plaats = d.plaats.Trim();
@@ -777,7 +774,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
             int cnt = 0;
             DebCredCollection bulk = new DebCredCollection();
-            foreach (DebCred d in dc)
+            foreach (CommonTypes.Entities.DebCred d in dc)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -815,8 +812,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 switch (d.status)
                 {
                     case 'C':
-                        DebCred dcc = new DebCred();
-                        dcc.AdresVestiging = new Adres();
+                        CommonTypes.Entities.DebCred dcc = new CommonTypes.Entities.DebCred();
+                        dcc.AdresVestiging = new CommonTypes.Entities.Adres();
                         dcc.AdresVestiging.Adres = d.adres.Trim();
                         dcc.AdresVestiging.Naam1 = d.naam.Trim();
                         dcc.AdresVestiging.Plaats = d.plaats.Trim();
@@ -838,7 +835,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
             int cnt = 0;
             DebCredCollection bulk = new DebCredCollection();
-            foreach (DebCred d in dc)
+            foreach (CommonTypes.Entities.DebCred d in dc)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -876,7 +873,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 switch (a.status)
                 {
                     case 'A':
-                        Artikel art = new Artikel();
+                        CommonTypes.Entities.Artikel art = new CommonTypes.Entities.Artikel();
                         art.Nummer = a.artnummer;
                         // A '+' VAT flag means the price excludes VAT; any other value means it
                         // includes VAT.
@@ -906,7 +903,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
             int cnt = 0;
             ArtikelCollection bulk = new ArtikelCollection();
-            foreach (Artikel a in ac)
+            foreach (CommonTypes.Entities.Artikel a in ac)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
@@ -943,7 +940,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             BTWGroepCollection btws1 = administratie.BTWGroep.LoadAll();
             BTWGroepCollection btws2 = new BTWGroepCollection();
 
-            foreach (BTWGroep btw in btws1)
+            foreach (CommonTypes.Entities.BTWGroep btw in btws1)
             {
                 switch (btw.Code.ToString())
                 {
@@ -977,7 +974,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 }
                 btws2.Add(btw);
             }
-            foreach (BTWGroep btw in btws2)
+            foreach (CommonTypes.Entities.BTWGroep btw in btws2)
             {
                 administratie.BTWGroep.Update(btw);
             }
@@ -1060,7 +1057,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                     fi.Name.StartsWith("#", StringComparison.OrdinalIgnoreCase) == true ||
                     fi.Name.StartsWith("$", StringComparison.OrdinalIgnoreCase) == true)
                 {
-                    Factuur f = new Factuur();
+                    CommonTypes.Entities.Factuur f = new CommonTypes.Entities.Factuur();
 
                     Renterel3FileReader.FactuurImport fact = fileReader.ReadFactuur(fi.FullName);
                     fact.FileName = fi.Name;
@@ -1082,7 +1079,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                         f.Type = 2;
                     }
 
-                    f.Debiteur.AdresFactuur = new Adres();
+                    f.Debiteur.AdresFactuur = new CommonTypes.Entities.Adres();
 
                     f.Debiteur.AdresFactuur.Adres = fact.Debiteur.adres;
                     f.Debiteur.AdresFactuur.Deleted = 0;
@@ -1094,7 +1091,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                     f.Debiteur.Extra3 = fact.Debiteur.extra3;
                     f.Debiteur.Extra4 = fact.Debiteur.extra4;
                     f.Debiteur.Extra5 = fact.Debiteur.extra5;
-                    System.DateTime? dt = Conversions.StringToDate(fact.FactuurDatum.fdatum, Conversions.DateFormat.Dutch);
+                    System.DateTime? dt = Conversions.StringToDate(fact.FactuurDatum.fdatum, Conversions.DateFormat.dmy);
                     // If the date text cannot be parsed, the invoice keeps its default date.
                     if (dt != null) f.Datum = new Date(dt.Value);
                     f.Debiteur.Code = new B36(fact.Debiteur.debnummer.Trim());
@@ -1108,11 +1105,11 @@ namespace Renterel.BusinessLayer.IO.Conversie
                     // B36 code and used as the currency code.
                     if (fact.FactuurDatum.placeh == 0)
                     {
-                        f.Valuta = new Valuta("NLG"); // Verplicht voor conversie
+                        f.Valuta = new CommonTypes.Entities.Valuta("NLG"); // Verplicht voor conversie
                     }
                     else
                     {
-                        f.Valuta = new Valuta(val.ToString());
+                        f.Valuta = new CommonTypes.Entities.Valuta(val.ToString());
                     }
                     f.Regels = new FactuurRegelCollection();
                     int i = 0;
@@ -1120,7 +1117,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                     {
                         if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
-                        FactuurRegel r = new FactuurRegel();
+                        CommonTypes.Entities.FactuurRegel r = new CommonTypes.Entities.FactuurRegel();
 
                         switch (fa.status)
                         {
@@ -1174,7 +1171,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                             }
                         }
 
-                        BTWGroep z = null;
+                        CommonTypes.Entities.BTWGroep z = null;
 
                         switch (fa.btwkode0)
                         {
@@ -1222,7 +1219,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 
             FactuurCollection bulk = new FactuurCollection();
-            foreach (Factuur f in fc)
+            foreach (CommonTypes.Entities.Factuur f in fc)
             {
                 if (administratie.BusinessLayer.GetProgressFeedbackCancelRequest() == true) return;
 

@@ -43,7 +43,7 @@ namespace Renterel.BusinessLayer.IO.Export
             this.BL = bl;
             this.Admin = admin;
             this.DefaultOrderBy = new List<OrderBy>();
-            this.DefaultOrderBy.Add(new OrderBy(ClauseEntity.MutatieDatum, Direction.Ascending));
+            this.DefaultOrderBy.Add(new OrderBy(ClauseEntity.Datum, Direction.Ascending));
         }
 
         public abstract bool MaakAuditFile(string fileName, int boekjaar);
@@ -68,15 +68,34 @@ namespace Renterel.BusinessLayer.IO.Export
             this.DebCreds = new DebCredCollection();
         }
 
+        /// <summary>
+        /// Loads the registration, the fiscal year and, when that year exists, the debtor and
+        /// creditor data and the year's mutations. Boekjaar stays null for an unknown year.
+        /// </summary>
+        protected void LoadBasicData(int jaar)
+        {
+            this.RegistratieData = this.Admin.Settings.GetRegistratieData();
+            this.Boekjaar = this.Admin.Boekjaar.SelectJaar(jaar);
+            if (this.Boekjaar == null)
+            {
+                return;
+            }
+            this.BasicMutatieFilters = new MelriNor.Xml.Document("<filters><boekjaar>" + jaar.ToString(System.Globalization.CultureInfo.InvariantCulture) + "</boekjaar></filters>");
+            this.DebKaarten = this.Admin.Rekeningschema.GetAllType(RekeningkaartType.Debiteur);
+            this.CredKaarten = this.Admin.Rekeningschema.GetAllType(RekeningkaartType.Crediteur);
+            this.DebCreds = this.Admin.DebCred.LoadAll();
+            this.LoadMutaties();
+        }
+
         protected void LoadMutaties()
         {
             CommonTypes.Clauses.Query clQuery = new CommonTypes.Clauses.Query();
             // Requires Boekjaar to be set first; Reset clears it to null, so calling this straight
             // after Reset fails.
-            clQuery.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.BoekjaarJaar, this.Boekjaar.Jaar, CommonTypes.Clauses.ClauseMatchType.Exact));
+            clQuery.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Boekjaar, this.Boekjaar.Jaar, CommonTypes.Clauses.ClauseMatchType.Equals));
             // Only entries whose processed flag is 0 are exported.
-            clQuery.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.MutatieProcessed, 0, CommonTypes.Clauses.ClauseMatchType.Exact));
-            clQuery.OrderBy.Add(new CommonTypes.Clauses.OrderBy(CommonTypes.Clauses.ClauseEntity.MutatieDatum, CommonTypes.Clauses.Direction.Ascending));
+            clQuery.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Deleted, 0, CommonTypes.Clauses.ClauseMatchType.Equals));
+            clQuery.OrderBy.Add(new CommonTypes.Clauses.OrderBy(CommonTypes.Clauses.ClauseEntity.Datum, CommonTypes.Clauses.Direction.Ascending));
             // The 999999 cap bounds the fetch; entries beyond it are not loaded.
             foreach (CommonTypes.Entities.Mutatie mutatie in this.Admin.Mutatie._Select(clQuery, 999999))
             {

@@ -20,6 +20,159 @@ namespace Renterel.BusinessLayer.IO.Export
 
 		public XAF(IxviVio bl, Renterel.BusinessLayer.RenterelObjects.Administratie admin) : base(bl, admin){}
 
+        /// <summary>
+        /// Returns false without writing a file when the fiscal year does not exist. The whole
+        /// fiscal year is period 1; every mutation is a transaction in the journal of its Tgr
+        /// account (the jrnID the subledger lines refer to), and mutations whose Rek is a debtor
+        /// or creditor account also go into the subledgers.
+        /// </summary>
+        public override bool MaakAuditFile(string fileName, int boekjaar)
+        {
+            BL.OpenProgressFeedback("Bezig met maken van auditfile", false);
+            Reset();
+            LoadBasicData(boekjaar);
+            if (Boekjaar == null)
+            {
+                BL.CloseProgressFeedback();
+                return false;
+            }
+            const int periode = 1;
+            Document doc = CreateBasicDocument();
+
+            Node header = doc.Root.AppendChild("header");
+            header.AppendChild("fiscalYear", Boekjaar.Jaar.ToString(CultureInfo.InvariantCulture));
+            header.AppendChild("startDate", _ToXAFDate(Boekjaar.StartDatum.Value));
+            header.AppendChild("endDate", _ToXAFDate(Boekjaar.EindDatum.Value));
+            header.AppendChild("curCode", Admin.AdminValuta);
+            header.AppendChild("dateCreated", _ToXAFDate(BL.GetProgramDate().Value));
+            header.AppendChild("softwareDesc", "Renterel");
+            header.AppendChild("softwareVersion", BL.AppInfo.VersionLong);
+
+            Node company = doc.Root.AppendChild("company");
+            if (CompanyIdent.Length > 0)
+            {
+                company.AppendChild("companyIdent", CompanyIdent);
+            }
+            company.AppendChild("companyName", RegistratieData.BedrijfsNaam);
+            company.AppendChild("taxRegistrationCountry", "NL");
+            company.AppendChild("taxRegIdent", RegistratieData.BtwNr);
+            Node address = company.AppendChild("streetAddress");
+            address.AppendChild("streetname", RegistratieData.Adres);
+            address.AppendChild("city", RegistratieData.Plaats);
+            address.AppendChild("postalCode", RegistratieData.Postcode);
+
+            CreateCustSupSection(company);
+            CreateGeneralLedgerSection(company);
+            CreateVATSection(company);
+            CreatePeriodSection(company, periode);
+
+            BL.SetProgressFeedbackAction(99999, "Mutaties");
+            if (OpeningsBalansMutaties.Count > 0)
+            {
+                Node openingBalance = company.AppendChild("openingBalance");
+                openingBalance.AppendChild("opBalDate", _ToXAFDate(Boekjaar.StartDatum.Value));
+                AddTotals(openingBalance, OpeningsBalansMutaties);
+                foreach (CommonTypes.Entities.Mutatie m in OpeningsBalansMutaties)
+                {
+                    Node obLine = openingBalance.AppendChild("obLine");
+                    obLine.AppendChild("nr", m.ID.ToString());
+                    obLine.AppendChild("accID", m.RekNr.ToString());
+                    obLine.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));
+                    obLine.AppendChild("amntTp", m.Credit != null ? "C" : "D");
+                }
+                AddSubledgers(openingBalance, "obSubledgers", "obSubledger", OpeningsBalansMutaties, true);
+            }
+
+            Node transactions = company.AppendChild("transactions");
+            AddTotals(transactions, TransactieMutaties);
+            System.Collections.Generic.Dictionary<string, Node> journals = new System.Collections.Generic.Dictionary<string, Node>();
+            foreach (CommonTypes.Entities.Mutatie m in TransactieMutaties)
+            {
+                Node journal;
+                if (!journals.TryGetValue(m.TgrNr.ToString(), out journal))
+                {
+                    journal = transactions.AppendChild("journal");
+                    journal.AppendChild("jrnID", m.TgrNr.ToString());
+                    journal.AppendChild("desc", m.Tgr.Description);
+                    journal.AppendChild("jrnTp", _ToJournalType(m.Tgr.Type));
+                    journals.Add(m.TgrNr.ToString(), journal);
+                }
+                AddJournaalMutatie(m, journal, periode);
+            }
+            AddSubledgers(transactions, "subledgers", "subledger", TransactieMutaties, false);
+
+            doc.Save(fileName);
+            BL.CloseProgressFeedback();
+            return true;
+        }
+
+        /// <summary>
+        /// Writes linesCount, totalDebit and totalCredit of the mutations; amounts are absolute
+        /// and the side follows Credit, as on the lines themselves.
+        /// </summary>
+        protected void AddTotals(Node section, MutatieCollection muts)
+        {
+            decimal debit = 0;
+            decimal credit = 0;
+            foreach (CommonTypes.Entities.Mutatie m in muts)
+            {
+                if (m.Credit != null)
+                {
+                    credit += m.Credit.Value;
+                }
+                else
+                {
+                    debit += m.AbsBedrag.Value;
+                }
+            }
+            section.AppendChild("linesCount", muts.Count.ToString(CultureInfo.InvariantCulture));
+            section.AppendChild("totalDebit", _ToXAFDecimal(debit));
+            section.AppendChild("totalCredit", _ToXAFDecimal(credit));
+        }
+
+        /// <summary>
+        /// One subledger for the customers and one for the suppliers: the mutations whose Rek is a
+        /// debtor or creditor account. Nothing is written when there are none.
+        /// </summary>
+        protected void AddSubledgers(Node parent, string name, string subName, MutatieCollection muts, bool openingsbalans)
+        {
+            Node subledgers = null;
+            foreach (RekeningkaartType type in new RekeningkaartType[] { RekeningkaartType.Debiteur, RekeningkaartType.Crediteur })
+            {
+                MutatieCollection sbMuts = new MutatieCollection();
+                foreach (CommonTypes.Entities.Mutatie m in muts)
+                {
+                    if (m.Rek.Type == type)
+                    {
+                        sbMuts.Add(m);
+                    }
+                }
+                if (sbMuts.Count == 0)
+                {
+                    continue;
+                }
+                if (subledgers == null)
+                {
+                    subledgers = parent.AppendChild(name);
+                }
+                Node subledger = subledgers.AppendChild(subName);
+                subledger.AppendChild("sbType", _ToXAFSubledgerType(type));
+                subledger.AppendChild("sbDesc", type == RekeningkaartType.Debiteur ? "Debiteuren" : "Crediteuren");
+                AddTotals(subledger, sbMuts);
+                foreach (CommonTypes.Entities.Mutatie m in sbMuts)
+                {
+                    if (openingsbalans)
+                    {
+                        AddOBSubledgerMutatie(m, subledger);
+                    }
+                    else
+                    {
+                        AddSubledgerMutatie(m, subledger);
+                    }
+                }
+            }
+        }
+
         protected override Document CreateBasicDocument()
         {
             Document doc = new Document("<auditfile/>");
@@ -33,7 +186,7 @@ namespace Renterel.BusinessLayer.IO.Export
         }
    
         //Mutaties van het journaal
-        protected void AddJournaalMutatie(Mutatie m, Node journal, int periodeNummer)
+        protected void AddJournaalMutatie(CommonTypes.Entities.Mutatie m, Node journal, int periodeNummer)
         {
             Node transaction = journal.AppendChild("transaction");
 
@@ -80,14 +233,14 @@ namespace Renterel.BusinessLayer.IO.Export
                 line.AppendChild("custSupID", m.Tgr.Code.ToString());   //Referentie van geboekte klant/leverancier
             } 
             
-            if(m.Type == MutatieType.AutomatischeInvoer || m.Type == MutatieType.Hoofdboek) 
+            if(m.Type == MutatieType.Factuur || m.Type == MutatieType.Betaling) 
             {
                 line.AppendChild("invRef", m.BoekNr.ToString());
             }
 
             //Btw rekening
-			Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
-            BTWGroep btwGroep =null;
+			CommonTypes.Entities.Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
+            CommonTypes.Entities.BTWGroep btwGroep =null;
             if (btwRekening!=null)
             {
                 btwGroep=Admin.BTWGroep.Select(btwRekening.BTWCode);
@@ -123,7 +276,7 @@ namespace Renterel.BusinessLayer.IO.Export
         /// Writes one subledger line for a mutation. trNr and trLineNr both reuse the mutation ID,
         /// so they match the nr values written by AddJournaalMutatie for the same mutation.
         /// </summary>
-        protected void AddSubledgerMutatie(Mutatie m, Node subLedger)
+        protected void AddSubledgerMutatie(CommonTypes.Entities.Mutatie m, Node subLedger)
         {
             Node sbLine = subLedger.AppendChild("sbLine");
             sbLine.AppendChild("nr", m.ID.ToString());   //Uniek nummer van de afboeking
@@ -151,8 +304,8 @@ namespace Renterel.BusinessLayer.IO.Export
             sbLine.AppendChild("mutTp", _ToXAFMutationType(m.Type));
 
             //Btw rekening
-			Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
-            BTWGroep btwGroep =null;
+			CommonTypes.Entities.Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
+            CommonTypes.Entities.BTWGroep btwGroep =null;
             if (btwRekening!=null)
             {
                 btwGroep=Admin.BTWGroep.Select(btwRekening.BTWCode);
@@ -195,9 +348,9 @@ namespace Renterel.BusinessLayer.IO.Export
             {
                 Node custSup = company.AppendChild("customersSuppliers");
 
-                foreach (DebCred debCred in DebCreds)
+                foreach (CommonTypes.Entities.DebCred debCred in DebCreds)
                 {
-                    Rekeningkaart rekKaart = null;
+                    CommonTypes.Entities.Rekeningkaart rekKaart = null;
                     // The debtor cards are searched first and the creditor cards only on a miss,
                     // so a code present in both is typed as a customer. Entries found in neither
                     // are skipped.
@@ -256,11 +409,11 @@ namespace Renterel.BusinessLayer.IO.Export
 
             BL.SetProgressFeedbackAction(99999, "Rekeningkaarten");
 
-            foreach (Rekeningkaart rkaart in Admin.Rekeningschema.Rekeningschema)
+            foreach (CommonTypes.Entities.Rekeningkaart rkaart in Admin.Rekeningschema.Rekeningschema)
             {
 				// Accounts of type Overig are excluded from the general ledger, so no
 				// ledgerAccount is written for them.
-				if (rkaart.Type != RekeningkaartType.Overig)
+				if (rkaart.Type != RekeningkaartType.Mutatieverslag)
                 {
                     Node kaart = generalLedger.AppendChild("ledgerAccount");
                     kaart.AppendChild("accID", rkaart.Code.ToString());//rekeningnummer
@@ -280,9 +433,9 @@ namespace Renterel.BusinessLayer.IO.Export
 
             // VAT codes are taken from the VAT accounts in the chart of accounts. An account whose
             // group cannot be found adds nothing.
-            foreach (Rekeningkaart rek in Admin.Rekeningschema.GetAllType(RekeningkaartType.BTWRekening))
+            foreach (CommonTypes.Entities.Rekeningkaart rek in Admin.Rekeningschema.GetAllType(RekeningkaartType.BTW))
             {
-                BTWGroep btwCode = Admin.BTWGroep.Select(rek.BTWCode);
+                CommonTypes.Entities.BTWGroep btwCode = Admin.BTWGroep.Select(rek.BTWCode);
                 if (btwCode != null)
                 {
                     Node code = vatCodes.AppendChild("vatCode");
@@ -319,7 +472,7 @@ namespace Renterel.BusinessLayer.IO.Export
 
 
         //Mutaties van het openstaande posten
-        protected void AddOBSubledgerMutatie(Mutatie m, Node subLedger)
+        protected void AddOBSubledgerMutatie(CommonTypes.Entities.Mutatie m, Node subLedger)
         {
             // Open items reuse the mutation ID for both nr and obLineNr.
             Node obSbLine = subLedger.AppendChild("obSbLine");
@@ -344,7 +497,7 @@ namespace Renterel.BusinessLayer.IO.Export
             obSbLine.AppendChild("mutTp", _ToXAFMutationType(m.Type));
         }
 
-        protected bool IsCreditFactuur(Mutatie m)
+        protected bool IsCreditFactuur(CommonTypes.Entities.Mutatie m)
         {
             // A mutation counts as a credit invoice when the booking runs against the normal side
             // of the customer or supplier account: D on a customer via Rek, C on a customer via
@@ -362,7 +515,7 @@ namespace Renterel.BusinessLayer.IO.Export
         }
 
         //adres ophalen verzendadres en factuuradres falen terug op adres.
-        protected void AddDCAdress(Node custSup, DebCred dc)
+        protected void AddDCAdress(Node custSup, CommonTypes.Entities.DebCred dc)
         {
             if (dc.AdresVerzend != null)
             {
@@ -418,7 +571,7 @@ namespace Renterel.BusinessLayer.IO.Export
             }
         }
 
-        protected string _ToXAFDate(DateTime dt)
+        protected string _ToXAFDate(System.DateTime dt)
         {
             // Keeps the first 10 characters of the XML date, which is the yyyy-MM-dd date part
             // without time or zone.
@@ -462,19 +615,19 @@ namespace Renterel.BusinessLayer.IO.Export
         {
             switch (bvwType)
             {
-                // Any value not listed here, just like WV_, maps to "M".
-                case BalansVW.WV_:
+                // Any value not listed here, just like Anders, maps to "M".
+                case BalansVW.Anders:
                     return "M";
-                case BalansVW.ResultaatrekeningW:
+                case BalansVW.Balans:
                     return "B";
-                case BalansVW.ResultaatrekeningV:
+                case BalansVW.VerliesWinst:
                     return "P";
                 default:
                     return "M";
             }
         }
 
-        protected string _ToXAFPurchaseSalesType(Mutatie m)
+        protected string _ToXAFPurchaseSalesType(CommonTypes.Entities.Mutatie m)
         {
             // Any customer on either side makes the line a sale ("S"), even when the other side is
             // a supplier; every other combination, including no customer or supplier at all, is
@@ -512,9 +665,9 @@ namespace Renterel.BusinessLayer.IO.Export
         {
             switch (mutType)
             {
-                case MutatieType.AutomatischeInvoer:
+                case MutatieType.Factuur:
                     return "I";
-                case MutatieType.Hoofdboek:
+                case MutatieType.Betaling:
                     return "P";
                 default:
                     return "Z";
@@ -525,20 +678,20 @@ namespace Renterel.BusinessLayer.IO.Export
         {
             switch (rekType)
             {
-                case RekeningkaartType.Bank:
+                case RekeningkaartType.KBG:
                     return "B";
                 case RekeningkaartType.Grootboek:
-                case RekeningkaartType.BTWRekening:
-                case RekeningkaartType.Omschrijving:
-                case RekeningkaartType.Overig:
+                case RekeningkaartType.BTW:
+                case RekeningkaartType.Overboek:
+                case RekeningkaartType.Mutatieverslag:
                     return "M";
-                case RekeningkaartType.Omzetrekening:
+                case RekeningkaartType.Openingsbalans:
                     return "O";
-                case RekeningkaartType.Provisie:
-                case RekeningkaartType.ProvisieCumulatief:
+                case RekeningkaartType.Inkoop:
+                case RekeningkaartType.InkoopSplitsing:
                     return "P";
-                case RekeningkaartType.Waarborgsom:
-                case RekeningkaartType.WaarborgsomCumulatief:
+                case RekeningkaartType.Verkoop:
+                case RekeningkaartType.VerkoopSplitsing:
                     return "S";
                 // Customer and supplier accounts share the default journal type "Z".
                 case RekeningkaartType.Debiteur:

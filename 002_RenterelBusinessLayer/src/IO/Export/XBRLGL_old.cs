@@ -5,7 +5,6 @@ using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using CommonTypes;
 using CommonTypes.Clauses;
-using MelriNor.Extensions;
 using MelriNor;
 using MelriNor.Xml;
 
@@ -50,9 +49,9 @@ namespace Renterel.BusinessLayer.IO.Export
                 List<OrderBy> orders = new List<OrderBy>();
                 // Sorting by date ascending is required, because the period start and end further
                 // down are taken from the first and last posting in this list.
-                orders.Add(new OrderBy(ClauseEntity.Datum, Direction.ASC));
+                orders.Add(new OrderBy(ClauseEntity.Datum, Direction.Ascending));
                 String adminCurrency = Admin.AdminValuta;
-                Rekeningkaart rek = Admin.Rekeningschema.SelectRekeningkaartAndMutaties(id, filters, orders, adminCurrency);
+                CommonTypes.Entities.Rekeningkaart rek = Admin.Rekeningschema.SelectRekeningkaartAndMutaties(id, filters, orders, adminCurrency);
 
                 // An empty list has to stop the export here, because the period start and end
                 // index the first and last posting and would fail on zero items.
@@ -267,7 +266,7 @@ namespace Renterel.BusinessLayer.IO.Export
 
                 Node entryDetail;
                 Node child;
-                foreach (Mutatie mut in rek.Mutaties)
+                foreach (CommonTypes.Entities.Mutatie mut in rek.Mutaties)
                 {
                     //RekeningkaartMutatie only has the rekeningschema-nr set. Normally the Mutatie contains a complete Rekeningkaart. So lets get the whole rekeningkaart
                     if (mut.Rek == null) mut.Rek = Admin.Rekeningschema.Select(mut.RekNr);
@@ -445,11 +444,9 @@ namespace Renterel.BusinessLayer.IO.Export
             {
                 switch (mt)
                 {
-                    case MutatieType.Verkoopfactuur:
+                    case MutatieType.Factuur:
                         return "invoice"; 
-                    case MutatieType.Inkoopfactuur:
-                        return "invoice";
-                    case MutatieType.Kas:
+                    case MutatieType.Betaling:
                         return "payment-other";
                     default:
                         return "other";
@@ -468,7 +465,7 @@ namespace Renterel.BusinessLayer.IO.Export
                         return "vendor";
                     case RekeningkaartType.Debiteur:
                         return "customer";
-                    case RekeningkaartType.Bank:
+                    case RekeningkaartType.KBG:
                         return "bank";
                     default:
                         return "account";

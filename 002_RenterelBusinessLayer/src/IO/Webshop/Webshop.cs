@@ -8,9 +8,9 @@ using MelriNor;
 using MelriNor.Data;
 using MelriNor.Xml;
 using Renterel.DataLayer;
-using Renterel.DataLayer.Data;
 using Renterel.BusinessLayer;
 using Renterel.BusinessLayer.RenterelObjects;
+using Administratie = Renterel.BusinessLayer.RenterelObjects.Administratie;
 using ImportStatus = CommonTypes.Entities.ShopDataWithStatus.ImportStatus;
 
 namespace Renterel.BusinessLayer.IO.Webshop
@@ -126,7 +126,7 @@ namespace Renterel.BusinessLayer.IO.Webshop
                 // Only prospects that are both new and accepted get fresh debtor numbers.
                 // Everything else, including accepted prospects that already exist and all
                 // rejected ones, goes to the other handler.
-                if (!pr.Existing && pr.Status == ImportStatus.Geaccepteerd) {
+                if (!pr.Existing && pr.Status == ImportStatus.Goedgekeurd) {
                     nieuw.Add(pr);
                     continue;
                 }
@@ -147,29 +147,29 @@ namespace Renterel.BusinessLayer.IO.Webshop
                 switch (pr.Status) {
                     // A rejected prospect that already exists is deleted from the shop data. A new
                     // one is only marked rejected, so it stays visible with that status.
-                    case ImportStatus.Geweigerd:
+                    case ImportStatus.Afgekeurd:
                         if (pr.Existing)
-                            Administratie.ShopData.Delete(pr.ID, DeletedBy.OrderVerwerking);
+                            Administratie.ShopData.Delete(pr.ID, DeletedBy.System);
                         else
-                            Administratie.ShopData.SetStatus(pr.ID, ImportStatus.Geweigerd);
+                            Administratie.ShopData.SetStatus(pr.ID, ImportStatus.Afgekeurd);
                         break;
 
-                    case ImportStatus.Nieuw:
-                    case ImportStatus.Geaccepteerd:
+                    case ImportStatus.Merge:
+                    case ImportStatus.Goedgekeurd:
                         // Without an assigned number, the shop's own customer number is used as
                         // the debtor code.
                         if (pr.NieuwNummer == null || pr.NieuwNummer.Value == 0)
                             pr.NieuwNummer = new B36(pr.Nummer);
 
-                        DebCred existing = Administratie.DebCred.SelectDebiteur(pr.NieuwNummer);
+                        CommonTypes.Entities.DebCred existing = Administratie.DebCred.SelectDebiteur(pr.NieuwNummer);
                         // When no debtor exists under that number, nothing is changed for this
                         // prospect and its status stays as it was.
                         if (existing != null) {
-                            DebCred update = Administratie.ShopData.ProspectToDebCred(pr.ShopData.Data);
+                            CommonTypes.Entities.DebCred update = Administratie.ShopData.ProspectToDebCred(pr.ShopData.Data);
                             existing.Merge(update);
                             verwerk.Add(existing);
 
-                            Administratie.ShopData.SetStatus(pr.ID, ImportStatus.Geaccepteerd, existing.Code.ToString());
+                            Administratie.ShopData.SetStatus(pr.ID, ImportStatus.Goedgekeurd, existing.Code.ToString());
                             Administratie.ShopData.UpdateOrderDebCode(pr.Nummer, pr.NieuwNummer.ToString());
                         }
                         break;
@@ -206,7 +206,7 @@ namespace Renterel.BusinessLayer.IO.Webshop
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Nieuwe debiteuren toevoegen...");
             for (int i = 0; i < nieuw.Count; i++) {
                 Prospect pr = nieuw[i];
-                DebCred update = Administratie.ShopData.ProspectToDebCred(pr.ShopData.Data);
+                CommonTypes.Entities.DebCred update = Administratie.ShopData.ProspectToDebCred(pr.ShopData.Data);
 
                 // If the pre-assigned number is already a debtor or fails the ledger check, a
                 // fresh free number is fetched. Every later prospect is then renumbered
@@ -227,7 +227,7 @@ namespace Renterel.BusinessLayer.IO.Webshop
                 // Status and order debtor codes are written per prospect before the debtor batch
                 // itself is inserted. A failing batch insert therefore leaves shop data already
                 // pointing at the new numbers.
-                Administratie.ShopData.SetStatus(pr.ID, ImportStatus.Geaccepteerd, pr.NieuwNummer.ToString());
+                Administratie.ShopData.SetStatus(pr.ID, ImportStatus.Goedgekeurd, pr.NieuwNummer.ToString());
 
                 verwerk.Add(update);
                 
@@ -252,7 +252,7 @@ namespace Renterel.BusinessLayer.IO.Webshop
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Orders verwerken");
             // The revenue ledger card comes from the "webshop.omzetkaart" setting and is passed to
             // every accepted order.
-            Rekeningkaart omzetkaart = Administratie.Rekeningschema.Select(new B36(Administratie.Settings.GetSetting("webshop.omzetkaart")));
+            CommonTypes.Entities.Rekeningkaart omzetkaart = Administratie.Rekeningschema.Select(new B36(Administratie.Settings.GetSetting("webshop.omzetkaart")));
 
             int count = 0;
             
@@ -283,17 +283,17 @@ namespace Renterel.BusinessLayer.IO.Webshop
             foreach(ImportObjectOrder o in orders) {
                 Administratie.BusinessLayer.SetProgressFeedbackAction(-1, "Orders verwerken " + count.ToString() + "/" + orders.Count.ToString());
                 switch (o.Status) {
-                    case ImportStatus.Geaccepteerd:
+                    case ImportStatus.Goedgekeurd:
                         B36 debcode = new B36(o.ShopData.DebCode);
-                        Factuur fact = Administratie.ShopData.CreateFullOrder(o.ShopData.Data, omzetkaart, debcode);
+                        CommonTypes.Entities.Factuur fact = Administratie.ShopData.CreateFullOrder(o.ShopData.Data, omzetkaart, debcode);
 
                         // The order is marked accepted before its invoice batch is inserted.
                         // Invoices are flushed once 21 are collected.
-                        Administratie.ShopData.SetStatus(o.ShopData.ID, ImportStatus.Geaccepteerd);
+                        Administratie.ShopData.SetStatus(o.ShopData.ID, ImportStatus.Goedgekeurd);
                         verwerk.Add(fact);
                         break;
-                    case ImportStatus.Geweigerd:
-                        Administratie.ShopData.SetStatus(o.ShopData.ID, ImportStatus.Geweigerd);
+                    case ImportStatus.Afgekeurd:
+                        Administratie.ShopData.SetStatus(o.ShopData.ID, ImportStatus.Afgekeurd);
                         break;
                 }
 

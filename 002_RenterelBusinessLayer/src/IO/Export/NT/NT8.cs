@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using MelriNor;
+using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.IO.Export.NT
 {
@@ -48,7 +49,7 @@ namespace Renterel.BusinessLayer.IO.Export.NT
             string xmlFilts = "<filters><date></date><tgr></tgr><boeknr></boeknr><type></type><status></status><desc></desc><boekjaar>" + boekjaar.ToString() + "</boekjaar></filters>";
             List<OrderBy> xmlOrds = new List<OrderBy>();
             // The report lines are ordered by date, oldest first.
-            xmlOrds.Add(new OrderBy(ClauseEntity.Datum, Direction.Asc));
+            xmlOrds.Add(new OrderBy(ClauseEntity.Datum, Direction.Ascending));
 
             MelriNor.Xml.Document znDoc = new MelriNor.Xml.Document();
             znDoc.AddNamespace("xbrli", xbrli);

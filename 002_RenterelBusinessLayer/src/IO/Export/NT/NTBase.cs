@@ -1,5 +1,6 @@
 using System;
 using CommonTypes.Entities;
+using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.IO.Export.NT
 {

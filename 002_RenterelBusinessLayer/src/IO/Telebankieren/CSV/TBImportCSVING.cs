@@ -4,6 +4,7 @@ using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
 using Microsoft.VisualBasic.FileIO;
+using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
 {
@@ -32,7 +33,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         /// <param name="settings"></param>
         /// <returns></returns>
-        protected override BankMutatieCollection MaakBankMutaties(BankSettings settings)
+        protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
             BankMutatieCollection bms = new BankMutatieCollection();
 

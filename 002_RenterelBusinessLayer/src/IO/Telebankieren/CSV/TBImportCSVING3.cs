@@ -31,7 +31,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         /// <param name="settings"></param>
         /// <returns></returns>
-        protected override BankMutatieCollection MaakBankMutaties(BankSettings settings)
+        protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
             BankMutatieCollection bms = new BankMutatieCollection();
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
+using MelriNor;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.MT940
 {

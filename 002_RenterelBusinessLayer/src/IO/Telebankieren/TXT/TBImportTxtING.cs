@@ -6,6 +6,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
     using MelriNor;
     using CommonTypes;
     using Microsoft.VisualBasic.FileIO;
+    using DateTime = System.DateTime;
 
     public class TBImportTxtING : TBImportTxt
     {
@@ -14,12 +15,12 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
         {
         }
 
-        protected override BankMutatieCollection MaakBankMutaties(BankSettings settings)
+        protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
             BankMutatieCollection banken = new BankMutatieCollection();
             if (this.TestFile(settings.FileName) == TBImport.FileTestResult.Error)
             {
-                banken.Status = BankMutatie.BankMutatiesStatus.Error;
+                banken.Status = BankMutatie.BankMutatiesStatus.FileError;
                 return banken;
             }
 
@@ -48,11 +49,11 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
             // EmptyOrAlreadyLoaded, not as Error.
             if (banken.Count > 0)
             {
-                banken.Status = BankMutatie.BankMutatiesStatus.Ok;
+                banken.Status = BankMutatie.BankMutatiesStatus.FileRead;
             }
             else
             {
-                banken.Status = BankMutatie.BankMutatiesStatus.EmptyOrAlreadyLoaded;
+                banken.Status = BankMutatie.BankMutatiesStatus.FileEmpty;
             }
             return banken;
         }
@@ -96,7 +97,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
             String sYear = date.Substring(0, 4); //From Format =  "yyyyMMdd"
             String sMonth = date.Substring(4, 2);
             string sDay = date.Substring(6, 2);
-            DateTime? dt = Conversions.StringToDate(sDay + sMonth + sYear, Conversions.DateFormat.DMY);
+            DateTime? dt = Conversions.StringToDate(sDay + sMonth + sYear, Conversions.DateFormat.dmy);
             if (dt.HasValue)
             {
                 return new Date(dt.Value);

@@ -1,0 +1,45 @@
+namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
+{
+    using CommonTypes.Entities;
+    using Renterel.BusinessLayer.RenterelObjects;
+    using Microsoft.VisualBasic.FileIO;
+
+    /// <summary>
+    /// Importeren van Bankmutaties.
+    /// Formaat: tekst met kommagescheiden velden; each bank format maps the fields of a line in
+    /// MaakBankMutatie.
+    /// </summary>
+    public abstract class TBImportTxt : TBImport
+    {
+        protected TBImportTxt(Administratie blRoot)
+            : base(blRoot)
+        {
+        }
+
+        protected abstract BankMutatie MaakBankMutatie(string[] data);
+
+        /// <summary>
+        /// OK for an existing file whose first line reads as more than one comma-separated field,
+        /// Error otherwise.
+        /// </summary>
+        protected FileTestResult TestFile(string fileName)
+        {
+            if (!System.IO.File.Exists(fileName))
+                return FileTestResult.Error;
+            using (TextFieldParser reader = new TextFieldParser(fileName))
+            {
+                reader.SetDelimiters(",");
+                reader.HasFieldsEnclosedInQuotes = true;
+                try
+                {
+                    string[] fields = reader.ReadFields();
+                    return fields != null && fields.Length > 1 ? FileTestResult.OK : FileTestResult.Error;
+                }
+                catch (MalformedLineException)
+                {
+                    return FileTestResult.Error;
+                }
+            }
+        }
+    }
+}
