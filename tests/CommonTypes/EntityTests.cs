@@ -4,7 +4,7 @@ using CommonTypes.Entities;
 using MelriNor.Data;
 using Xunit;
 
-namespace Renterel.Tests.CommonTypes
+namespace Renterel.Tests
 {
     public class EntityTests
     {

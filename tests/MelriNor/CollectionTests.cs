@@ -1,7 +1,7 @@
 using MelriNor.Data;
 using Xunit;
 
-namespace Renterel.Tests.MelriNor
+namespace Renterel.Tests
 {
     public class CollectionTests
     {

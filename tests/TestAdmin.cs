@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using CommonTypes;
+using CommonTypes.Entities;
+using Renterel.BusinessLayer;
+using Administratie = Renterel.BusinessLayer.RenterelObjects.Administratie;
+
+namespace Renterel.Tests
+{
+    /// <summary>
+    /// A master database and a new administratie from EmptyStructures in a temporary folder,
+    /// opened through IxviVio as the program does.
+    /// </summary>
+    public class TestAdmin : IDisposable
+    {
+        class TestLog : CommonTypes.Log.ILog
+        {
+            public MelriNor.Log.Log GeneralLog { get; set; }
+            public MelriNor.Log.Log BlLog { get; set; }
+            public MelriNor.Log.Log DlLog { get; set; }
+            public MelriNor.Log.Log SqlLog { get; set; }
+            public MelriNor.Log.Log ErrorLog { get; set; }
+            public MelriNor.Log.Log MailLog { get; set; }
+            public TestLog(string folder)
+            {
+                GeneralLog = BlLog = DlLog = SqlLog = MailLog = new MelriNor.Log.Log(Path.Combine(folder, "general.log"));
+                ErrorLog = new MelriNor.Log.Log(Path.Combine(folder, "error.log"));
+            }
+        }
+
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "renterel-test-" + Guid.NewGuid().ToString("N"));
+        public IxviVio BusinessLayer;
+        public Administratie Administratie;
+        public AdministratieInfo Info;
+
+        public TestAdmin()
+        {
+            Directory.CreateDirectory(Folder);
+            BusinessLayer = new IxviVio(Folder, new TestLog(Folder), DatabaseType.SQLite, Guid.NewGuid().ToString(),
+                Path.Combine(Folder, "RenterelMaster.db3"), new ApplicatieInfo { VersionShort = "4.0", VersionLong = "4.0.0.0" });
+            Info = new AdministratieInfo { Naam = "Proef BV", Type = DatabaseType.SQLite, DBNaam = Path.Combine(Folder, "proef.db3"), SpecialPath = BusinessLayer.SpecialPath };
+            // IxviVio.CreateEmptyAdministratie copies EmptyStructures from the exe's folder, which is
+            // the test host's here: copy the shipped template as it does.
+            System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmptyStructures", "Renterel.db3"), Info.DBNaam);
+            BusinessLayer.Master.AdministratieInfo.Insert(Info);
+            Administratie = BusinessLayer.OpenAdministratie(Info);
+        }
+
+        public void Dispose()
+        {
+            if (Administratie != null) { Administratie.Close(); Administratie.Dispose(); }
+            BusinessLayer.Dispose();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
