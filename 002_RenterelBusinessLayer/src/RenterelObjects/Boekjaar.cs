@@ -306,6 +306,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void SetContantbonVolgNr(int boekjaar, int nummer)
 		{
 			DLTable.SetContantbonVolgNr(boekjaar, nummer);
+			ClearCache();
 		}
 
 		public void SetContantbonVolgNr(int nummer)
@@ -321,6 +322,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void SetFactuurVolgNr(int boekjaar, int nummer)
 		{
 			DLTable.SetFactuurVolgNr(boekjaar, nummer);
+			ClearCache();
 		}
 
 		public void SetFactuurVolgNr(int nummer)
@@ -336,6 +338,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void SetOrderVolgNr(int boekjaar, int nummer)
 		{
 			DLTable.SetOrderVolgNr(boekjaar, nummer);
+			ClearCache();
 		}
 
 		public void SetOrderVolgNr(int nummer)

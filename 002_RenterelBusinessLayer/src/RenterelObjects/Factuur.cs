@@ -757,7 +757,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     // several revenue accounts.
                     if (splitsingsKaart != null)
                     {
-                        // With a Binnenland account the parent carries the total minus VAT and the
+                        // With a non-Binnenland account the parent carries the total minus VAT and the
                         // child lines carry net amounts with zero VAT. Otherwise the parent
                         // carries the gross total and each child line its gross amount with the
                         // VAT split out.
@@ -765,7 +765,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                         CommonTypes.Entities.Mutatie parent = this.Administratie.Mutatie.CreateEmptyItem(f.Boekjaar);
                         parent.RekNr = mutRek;
                         parent.Rek = this.Administratie.Rekeningschema.Select(parent.RekNr);
-                        if ((parent.Rek != null) && (parent.Rek.SubType == RekeningkaartSubtype.Binnenland))
+                        if ((parent.Rek != null) && (parent.Rek.SubType != RekeningkaartSubtype.Binnenland))
                         {
                             btw = true;
                         }
@@ -846,12 +846,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     m.RekNr = mutRek;
                     m.Rek = this.Administratie.Rekeningschema.Select(m.RekNr);
                     // In the single-account case VAT stays out of the amount only for normal
-                    // invoices on a Binnenland debtor/creditor account. Cash receipts always post
+                    // invoices on a non-Binnenland debtor/creditor account. Cash receipts always post
                     // gross with VAT.
                     if ((f.Type == (int)FactuurType.Normal) &&
                         (m.Rek != null) &&
                         (m.Rek.IsDebiteurCrediteur)
-                        && (m.Rek.SubType == RekeningkaartSubtype.Binnenland))
+                        && (m.Rek.SubType != RekeningkaartSubtype.Binnenland))
                     {
                         btw = true;
                     }

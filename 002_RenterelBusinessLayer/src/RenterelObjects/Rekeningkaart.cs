@@ -439,7 +439,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// "0" is treated specially in SelectMutaties.
 				B36 basecode = new B36("0");
 				r = CreateEmptyItem();
-				r.BalansVW = BalansVW.Balans;
+				r.BalansVW = BalansVW.Anders;
 				r.BTWCode = new B36(0L);
 				r.Code = basecode;
 				r.DefaultDesc = "Mutatieverslag";
@@ -952,7 +952,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			B36 code, String mutatieFilter, bool processHierarchy, 
 			List<OrderBy> orderBys, string outputValuta)
 		{
-			Document mf = new Document(mutatieFilter);
+			Document mf = new Document(mutatieFilter, "<filters />");
 			Node bedragFilter = mf.SelectSingleNode("filters/bedrag");
 			return SelectRekeningkaartAndMutaties(
 				code, Administratie.Mutatie.FiltersToCC(mutatieFilter, outputValuta), 
@@ -1019,7 +1019,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			B36 rk, String mutatieFilter, bool processHierarchy, 
 			List<OrderBy> orderBys, string outputValuta)
 		{
-			Document mf = new Document(mutatieFilter);
+			Document mf = new Document(mutatieFilter, "<filters />");
 			bool verwijderd = mf.GetText("filters/status").ToUpper(
 				System.Globalization.CultureInfo.InvariantCulture).Contains("X");
 			Node bedragFilter = mf.SelectSingleNode("filters/bedrag");

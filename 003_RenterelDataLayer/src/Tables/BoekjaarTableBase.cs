@@ -18,13 +18,13 @@ namespace Renterel.DataLayer.Tables
     public abstract class BoekjaarTableBase : AdministratieTable
     {
         /// <summary>
-        /// Writes the invoice sequence number onto the live fiscal year with this id; an unknown or
-        /// deleted id changes nothing.
+        /// Writes the invoice sequence number onto the live fiscal year with this Jaar; an unknown or
+        /// deleted year changes nothing.
         /// </summary>
         public void SetFactuurVolgNr(int boekjaar, int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, boekjaar, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
@@ -54,7 +54,7 @@ namespace Renterel.DataLayer.Tables
         public int GetFactuurVolgNr(int boekjaar)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, boekjaar, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             BoekjaarCollection col = this.Select(q, 1);
             if (col.Count > 0) return col[0].FactuurNummer;
@@ -68,7 +68,7 @@ namespace Renterel.DataLayer.Tables
         public void SetOrderVolgNr(int boekjaar, int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, boekjaar, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
@@ -92,12 +92,12 @@ namespace Renterel.DataLayer.Tables
         }
 
         /// <summary>
-        /// Defaults to 1 when there is no live year with this id.
+        /// Defaults to 1 when there is no live year with this Jaar.
         /// </summary>
         public int GetOrderVolgNr(int boekjaar)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, boekjaar, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             BoekjaarCollection col = this.Select(q, 1);
             if (col.Count == 0) return 1;
@@ -113,7 +113,7 @@ namespace Renterel.DataLayer.Tables
         public void SetContantbonVolgNr(int boekjaar, int nummer)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, boekjaar, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             foreach (Boekjaar boekjr in this.Select(q))
             {
@@ -137,12 +137,12 @@ namespace Renterel.DataLayer.Tables
         }
 
         /// <summary>
-        /// Defaults to 1 when there is no live year with this id.
+        /// Defaults to 1 when there is no live year with this Jaar.
         /// </summary>
         public int GetContantbonVolgNr(int boekjaar)
         {
             Query q = new Query();
-            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, boekjaar, ClauseMatchType.Equals));
+            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Jaar, boekjaar, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             BoekjaarCollection col = this.Select(q, 1);
             if (col.Count == 0) return 1;

@@ -130,7 +130,7 @@ namespace CommonTypes.Entities
         if (Type == (int)FactuurRegelType.Artikel && Aantal != null)
         {
           val = val * Aantal;
-          if (PrijsPer > 1.0M)
+          if (PrijsPer != null && PrijsPer > 1.0M)
             val /= PrijsPer;
         }
         return val.Round();
@@ -147,7 +147,7 @@ namespace CommonTypes.Entities
         if (Type == (int)FactuurRegelType.Artikel && Aantal != null)
         {
           val = val * Aantal;
-          if (PrijsPer > 1.0M)
+          if (PrijsPer != null && PrijsPer > 1.0M)
             val /= PrijsPer;
         }
         return val.Round();
@@ -168,7 +168,7 @@ namespace CommonTypes.Entities
         if (Type == (int)FactuurRegelType.Artikel && Aantal != null)
         {
           val = val * Aantal;
-          if (PrijsPer > 1.0M)
+          if (PrijsPer != null && PrijsPer > 1.0M)
             val /= PrijsPer;
         }
         return val.Round();

@@ -180,7 +180,7 @@ namespace Renterel.BusinessLayer.IO.Export
             const string schema = "http://www.w3.org/2001/XMLSchema-instance";
             doc.Root.SetAttribute("xmlns", "http://www.auditfiles.nl/XAF/3.2");
             doc.Root.SetAttribute("xmlns:xsi", schema); 
-            doc.Root.SetAttribute("schemaLocation", schema, "http://www.auditfiles.nl/XAF/3.2 XmlAuditfileFinancieel3.2.xsd");
+            ((System.Xml.XmlElement)(System.Xml.XmlNode)doc.Root).SetAttribute("schemaLocation", schema, "http://www.auditfiles.nl/XAF/3.2 XmlAuditfileFinancieel3.2.xsd");
 
             return doc;
         }

@@ -77,10 +77,10 @@ namespace Renterel.BusinessLayer.IO.Export.NT
             znDoc.AppendChild(root);
 
             MelriNor.Xml.Node el = znDoc.CreateElement("xbrll", "schemaRef", xbrll);
-            el.SetAttribute("type", xlink, "simple");
+            ((System.Xml.XmlElement)(System.Xml.XmlNode)el).SetAttribute("type", xlink, "simple");
             // This schemaRef names the taxonomy entry point. The bd-ob and bd-alg namespaces above
             // have to come from the same taxonomy release.
-            el.SetAttribute("href", xlink, "http://www.nltaxonomie.nl/8.0.b.1/report/bd/entrypoints/bd-rpt-ob-aangifte-2014.xsd");
+            ((System.Xml.XmlElement)(System.Xml.XmlNode)el).SetAttribute("href", xlink, "http://www.nltaxonomie.nl/8.0.b.1/report/bd/entrypoints/bd-rpt-ob-aangifte-2014.xsd");
 
             znDoc.Root.AppendChild(el);
 

@@ -71,14 +71,10 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
             // Columns 3, 6 and 9 are not read; each row needs at least 12 fields.
             bm.Tgr = data[4];
             bm.TgrNaam = data[5].Trim();
-            // The debit/credit indicator is in column 8 and the amount in column 7.
+            // The amount is in column 7 and the debit/credit indicator in column 8; AfBij is set
+            // after the amount, as it signs the amount: a debit is stored negative.
+            bm.Bedrag = Conversions.StringToDecimal(data[7], ',');
             bm.AfBij = ToDC(data[8]);
-            // A debit is stored negative and a credit positive, the opposite of the other CSV
-            // importers.
-            if (bm.AfBij == "af")
-                bm.Bedrag = -Conversions.StringToDecimal(data[7], ',');
-            else
-                bm.Bedrag = Conversions.StringToDecimal(data[7], ',');
             bm.Description = data[10].Trim();
             bm.Valuta = data[11];
             return bm;

@@ -73,13 +73,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
             bm.Rek = data[2];
             bm.Tgr = data[3];
             bm.TypeCode = data[4].Trim();
+            // AfBij is set after the amount, as it signs the amount: a debit is stored negative.
+            bm.Bedrag = Conversions.StringToDecimal(data[6], ',');
             bm.AfBij = ToDC(data[5]);
-            // A debit ("af") is stored as a positive amount and a credit as a negative one, the
-            // opposite sign of the MT940 importers.
-            if (bm.AfBij == "af")
-                bm.Bedrag = Conversions.StringToDecimal(data[6], ',');
-            else
-                bm.Bedrag = -Conversions.StringToDecimal(data[6], ',');
             bm.Type = data[7].Trim();
             bm.Description = data[8].Trim();
             return bm;

@@ -69,12 +69,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
             bm.Rek = data[0];
             bm.Valuta = data[1];
             bm.ValutaDatum = ToDate(data[2]);
+            // AfBij is set after the amount, as it signs the amount: debit "D" is stored negative.
+            bm.Bedrag = Conversions.StringToDecimal(data[4], ',');
             bm.AfBij = ToDC(data[3]);
-            // Debit "D" gives a positive amount, credit "C" a negative one.
-            if (bm.AfBij == "af")
-                bm.Bedrag = Conversions.StringToDecimal(data[4], ',');
-            else
-                bm.Bedrag = -Conversions.StringToDecimal(data[4], ',');
             bm.Tgr = data[5];
             bm.TgrNaam = data[6].Trim();
             // Column 7 is not read; fields 9 and up to 15 must exist or indexing throws.

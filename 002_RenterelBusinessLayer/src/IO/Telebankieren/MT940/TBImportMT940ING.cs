@@ -31,6 +31,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.MT940
 
         protected override void Process61(string line, BankMutatie bm)
         {
+            // The optional entry date mmdd after the value date yymmdd is dropped.
+            if (char.IsDigit(line[10]))
+                line = line.Remove(10, 4);
             string date = line.Substring(4, 6);
             string dc = ToDC(line.Substring(10, 1));
             // The amount runs from position 11 up to the first "N", which starts the
@@ -42,9 +45,8 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.MT940
             string kenmerk = line.Substring(nPos + 3);
 
             bm.ValutaDatum = ToDate(date);
-            bm.AfBij = dc;
             // A debit is stored negative and a credit positive.
-            if (bm.AfBij == "af")
+            if (dc == "af")
                 bm.Bedrag = -Conversions.StringToDecimal(bedrag, ',');
             else
                 bm.Bedrag = Conversions.StringToDecimal(bedrag, ',');

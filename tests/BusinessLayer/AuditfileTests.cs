@@ -1,0 +1,118 @@
+using System.IO;
+using System.Xml;
+using CommonTypes;
+using CommonTypes.Entities;
+using Xunit;
+using Administratie = Renterel.BusinessLayer.RenterelObjects.Administratie;
+
+namespace Renterel.Tests
+{
+    /// <summary>
+    /// Administratie.MaakAuditFile on boekjaar 2020 with three accounts, a debiteur, an opening
+    /// balance line and three entries, one of them credit, plus one deleted entry.
+    /// </summary>
+    public class AuditfileTests
+    {
+        static void Kaart(Administratie a, string code, string desc, RekeningkaartType type, BalansVW bvw)
+        {
+            Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
+            r.Code = new B36(code);
+            r.Description = desc;
+            r.Type = type;
+            r.BalansVW = bvw;
+            r.BTWCode = new B36(0L);
+            Assert.True(a.Rekeningschema.Insert(r).Success);
+        }
+
+        static Mutatie Boek(Administratie a, string rek, string tgr, string datum, string bedrag, string dc, string desc)
+        {
+            Mutatie m = a.Mutatie.CreateEmptyItem(2020);
+            a.Mutatie.FromDisplayString(m, "reknr", rek, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "tgrnr", tgr, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "datum", datum, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "absbedrag", bedrag, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "dc", dc, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "description", desc, a.AdminValuta);
+            Assert.True(a.Mutatie.Insert(m).Success);
+            return m;
+        }
+
+        static string Export(TestAdmin t, string type)
+        {
+            Administratie a = t.Administratie;
+            a.Boekjaar.CreateBoekjaar(2020);
+            Kaart(a, "1000", "Kas", RekeningkaartType.KBG, BalansVW.Balans);
+            Kaart(a, "4000", "Kantoorkosten", RekeningkaartType.Grootboek, BalansVW.VerliesWinst);
+            Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, BalansVW.VerliesWinst);
+            DebCred d = a.DebCred.CreateEmptyItem();
+            d.Code = new B36(a.DebCred.GetFreeDebNummer());
+            d.Type = 1;
+            d.Naam = "Jansen";
+            Assert.Equal(0, a.DebCred.PreInsertCheck(d));
+            Assert.True(a.DebCred.Insert(d).Success);
+            Boek(a, "1000", "99999", "01-01-2020", "500", "D", "Beginsaldo");
+            Boek(a, d.Code.ToString(), "8000", "15-01-2020", "121", "D", "Factuur 1");
+            Boek(a, "1000", d.Code.ToString(), "20-01-2020", "121", "D", "Betaling 1");
+            Boek(a, "1000", "4000", "25-01-2020", "50", "C", "Papier");
+            a.Mutatie.Delete(Boek(a, "1000", "4000", "26-01-2020", "7", "C", "Vergist").ID, CommonTypes.Data.DeletedBy.User);
+            string file = Path.Combine(t.Folder, "audit." + type);
+            Assert.True(a.MaakAuditFile(file, 2020, type));
+            return file;
+        }
+
+        [Fact]
+        public void XafHoldsAccountsEntriesAndTotals()
+        {
+            using (TestAdmin t = new TestAdmin())
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(Export(t, "XAF"));
+                XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+                ns.AddNamespace("x", "http://www.auditfiles.nl/XAF/3.2");
+                Assert.Equal("http://www.auditfiles.nl/XAF/3.2 XmlAuditfileFinancieel3.2.xsd",
+                    doc.DocumentElement.GetAttribute("schemaLocation", "http://www.w3.org/2001/XMLSchema-instance"));
+                foreach (string acc in new[] { "1", "1000", "4000", "8000" })
+                    Assert.NotNull(doc.SelectSingleNode("//x:generalLedger/x:ledgerAccount[x:accID='" + acc + "']", ns));
+                Assert.Equal("Jansen", doc.SelectSingleNode("//x:customerSupplier[x:custSupID='1']/x:custSupName", ns).InnerText);
+                Assert.Equal("500.00", doc.SelectSingleNode("//x:openingBalance/x:totalDebit", ns).InnerText);
+                XmlNode tr = doc.SelectSingleNode("//x:transactions", ns);
+                Assert.Equal("3", tr.SelectSingleNode("x:linesCount", ns).InnerText);
+                Assert.Equal("242.00", tr.SelectSingleNode("x:totalDebit", ns).InnerText);
+                Assert.Equal("50.00", tr.SelectSingleNode("x:totalCredit", ns).InnerText);
+                Assert.Equal(3, tr.SelectNodes("x:journal/x:transaction", ns).Count);
+                Assert.Equal("C", tr.SelectSingleNode("x:journal/x:transaction[x:desc='Papier']/x:amntTp", ns).InnerText);
+                Assert.Equal("121.00", tr.SelectSingleNode("x:subledgers/x:subledger[x:sbType='CU']/x:sbLine[x:desc='Factuur 1']/x:amnt", ns).InnerText);
+            }
+        }
+
+        [Fact]
+        public void XbrlGlHoldsTheEntries()
+        {
+            using (TestAdmin t = new TestAdmin())
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(Export(t, "XBRL"));
+                XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+                ns.AddNamespace("gl", "http://www.xbrl.org/int/gl/cor/2015-03-25");
+                Assert.Equal(2, doc.SelectNodes("//gl:entryHeader", ns).Count);
+                XmlNodeList lines = doc.SelectNodes("//gl:entryDetail", ns);
+                Assert.Equal(4, lines.Count);
+                XmlNode papier = doc.SelectSingleNode("//gl:entryDetail[gl:detailComment='Papier']", ns);
+                Assert.Equal("1000", papier.SelectSingleNode("gl:account/gl:accountMainID", ns).InnerText);
+                Assert.Equal("50", papier.SelectSingleNode("gl:amount", ns).InnerText);
+                Assert.Equal("C", papier.SelectSingleNode("gl:debitCreditCode", ns).InnerText);
+            }
+        }
+
+        [Fact]
+        public void UnknownYearWritesNoFile()
+        {
+            using (TestAdmin t = new TestAdmin())
+            {
+                string file = Path.Combine(t.Folder, "audit.xaf");
+                Assert.False(t.Administratie.MaakAuditFile(file, 2019, "XAF"));
+                Assert.False(System.IO.File.Exists(file));
+            }
+        }
+    }
+}
