@@ -36,14 +36,26 @@ namespace Renterel.Tests
         [InlineData("CSVING2", "ing2.csv", "0012345", "0987654")]
         [InlineData("CSVING3", "ing3.csv", "0012345", "0987654")]
         [InlineData("CSVRABO", "rabo.csv", "NL32INGB0000012345", "NL83RABO0987654321")]
-        public void EachLayoutParsesIntoItsLines(string fileType, string file, string tgrAf, string tgrBij)
+        [InlineData("CSVABN", "abn.txt", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        [InlineData("CAMT053", "camt.xml", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        [InlineData("ASCING", "ing.asc", "0012345", "0987654", 3)]
+        [InlineData("CSVING4", "ing4.csv", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        [InlineData("ASCRABO", "rabo.asc", "12345678", "987654321", 3)]
+        [InlineData("CSVRABO2", "rabo2.csv", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        [InlineData("CSVSNS", "sns.csv", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        [InlineData("CSVSNS2004", "sns2004.csv", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        [InlineData("CSVTRIODOS", "triodos.csv", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        [InlineData("CSVKNAB", "knab.csv", "NL32INGB0000012345", "NL83RABO0987654321", 3)]
+        public void EachLayoutParsesIntoItsLines(string fileType, string file, string tgrAf, string tgrBij, int lines = 2)
         {
             using (TestAdmin t = new TestAdmin())
             {
                 BankMutatieCollection bms = Import(t, fileType, file);
                 Assert.Equal(BankMutatie.BankMutatiesStatus.FileRead, bms.Status);
-                // Every file holds the same two lines; the importers put them in date order.
-                Assert.Equal(new[] { "2014-02-20|-12.50|af|" + tgrAf + "|Factuur 12", "2014-02-21|100.00|bij|" + tgrBij + "|Huur maart" },
+                // Every file holds the same first two lines, the later layouts a third with a
+                // four-figure amount; the importers put them in date order.
+                Assert.Equal(new[] { "2014-02-20|-12.50|af|" + tgrAf + "|Factuur 12", "2014-02-21|100.00|bij|" + tgrBij + "|Huur maart",
+                    "2014-02-24|-1234.56|af|" + tgrAf + "|Premie 2014" }.Take(lines).ToArray(),
                     Enumerable.Range(0, bms.Count).Select(i => Line(bms[i])).ToArray());
                 Assert.Equal(2, bms[1].RegelNr);
             }
@@ -56,6 +68,15 @@ namespace Renterel.Tests
         [InlineData("TXTING", "abn.sta", BankMutatie.BankMutatiesStatus.FileError)]
         [InlineData("CSVRABO", "abn.sta", BankMutatie.BankMutatiesStatus.FileEmpty)]
         [InlineData("CAMT053", "abn.sta", BankMutatie.BankMutatiesStatus.FileError)]
+        [InlineData("CSVABN", "ing.txt", BankMutatie.BankMutatiesStatus.FileEmpty)]
+        [InlineData("ASCING", "ing1.csv", BankMutatie.BankMutatiesStatus.FileError)]
+        [InlineData("CSVING4", "ing.txt", BankMutatie.BankMutatiesStatus.FileEmpty)]
+        [InlineData("ASCRABO", "ing.asc", BankMutatie.BankMutatiesStatus.FileError)]
+        [InlineData("CSVRABO2", "abn.sta", BankMutatie.BankMutatiesStatus.FileEmpty)]
+        [InlineData("CSVSNS", "sns2004.csv", BankMutatie.BankMutatiesStatus.FileEmpty)]
+        [InlineData("CSVSNS2004", "sns.csv", BankMutatie.BankMutatiesStatus.FileEmpty)]
+        [InlineData("CSVTRIODOS", "abn.sta", BankMutatie.BankMutatiesStatus.FileEmpty)]
+        [InlineData("CSVKNAB", "ing.txt", BankMutatie.BankMutatiesStatus.FileEmpty)]
         public void FileOfAnotherLayoutIsRefused(string fileType, string file, BankMutatie.BankMutatiesStatus status)
         {
             using (TestAdmin t = new TestAdmin())

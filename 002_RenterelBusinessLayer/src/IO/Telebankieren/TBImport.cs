@@ -1,5 +1,6 @@
 using System.Globalization;
 using Renterel.BusinessLayer.RenterelObjects;
+using Renterel.BusinessLayer.IO.Telebankieren.CAMT;
 using Renterel.BusinessLayer.IO.Telebankieren.CSV;
 using Renterel.BusinessLayer.IO.Telebankieren.MT940;
 using Renterel.BusinessLayer.IO.Telebankieren.TXT;
@@ -77,6 +78,16 @@ namespace Renterel.BusinessLayer.IO.Telebankieren
                 case "CSVING2": return new TBImportCSVING2(Administratie);
                 case "CSVING3": return new TBImportCSVING3(Administratie);
                 case "CSVRABO": return new TBImportCSVRabo(Administratie);
+                case "CSVABN": return new TBImportCSVABN(Administratie);
+                case "CAMT053": return new TBImportCAMT053(Administratie);
+                case "ASCING": return new TBImportAscING(Administratie);
+                case "CSVING4": return new TBImportCSVING4(Administratie);
+                case "ASCRABO": return new TBImportAscRabo(Administratie);
+                case "CSVRABO2": return new TBImportCSVRabo2(Administratie);
+                case "CSVSNS": return new TBImportCSVSNS(Administratie);
+                case "CSVSNS2004": return new TBImportCSVSNS2004(Administratie);
+                case "CSVTRIODOS": return new TBImportCSVTriodos(Administratie);
+                case "CSVKNAB": return new TBImportCSVKNAB(Administratie);
             }
             return null;
         }

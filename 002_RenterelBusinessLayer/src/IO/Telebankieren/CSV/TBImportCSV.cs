@@ -26,15 +26,16 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         protected abstract BankMutatie MaakBankMutatie(string[] data);
 
         /// <summary>
-        /// Accepts an existing file whose first line reads as more than one comma-separated field.
+        /// Accepts an existing file whose first line reads as more than one field separated by the
+        /// delimiter, a comma unless given.
         /// </summary>
-        protected bool TestFile(string fileName)
+        protected bool TestFile(string fileName, string delimiter = ",")
         {
             if (!System.IO.File.Exists(fileName))
                 return false;
             using (TextFieldParser parser = new TextFieldParser(fileName))
             {
-                parser.SetDelimiters(new string[] { "," });
+                parser.SetDelimiters(new string[] { delimiter });
                 parser.HasFieldsEnclosedInQuotes = true;
                 try
                 {

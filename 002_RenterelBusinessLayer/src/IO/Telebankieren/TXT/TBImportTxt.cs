@@ -20,9 +20,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
 
         /// <summary>
         /// OK for an existing file whose first line reads as more than one comma-separated field,
-        /// Error otherwise.
+        /// Error otherwise. The fixed-width formats test their own record layout.
         /// </summary>
-        protected FileTestResult TestFile(string fileName)
+        protected virtual FileTestResult TestFile(string fileName)
         {
             if (!System.IO.File.Exists(fileName))
                 return FileTestResult.Error;
@@ -40,6 +40,22 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
                     return FileTestResult.Error;
                 }
             }
+        }
+
+        /// <summary>
+        /// Cuts a fixed-width record into trimmed fields of the given widths; the fields past the
+        /// end of a short record are empty.
+        /// </summary>
+        protected static string[] SplitRecord(string line, params int[] widths)
+        {
+            string[] fields = new string[widths.Length];
+            int pos = 0;
+            for (int i = 0; i < widths.Length; i++)
+            {
+                fields[i] = pos < line.Length ? line.Substring(pos, System.Math.Min(widths[i], line.Length - pos)).Trim() : "";
+                pos += widths[i];
+            }
+            return fields;
         }
     }
 }
