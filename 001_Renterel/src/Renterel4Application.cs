@@ -25,6 +25,11 @@ using MelriNor;
 using MelriNor.Data;
 using MelriNor.Xml;
 using System.Collections;
+using AdministratieInfo = CommonTypes.Entities.AdministratieInfo;
+using DateTime = System.DateTime;
+using Boekjaar = CommonTypes.Entities.Boekjaar;
+using File = System.IO.File;
+using RenterelPrinter = CommonTypes.Entities.RenterelPrinter;
 
 namespace Renterel
 {
@@ -318,7 +323,7 @@ namespace Renterel
             info.VersionLong = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
             
-            return new IxviVio(Application.StartupPath, this.Logs, DatabaseType.Firebird, InstanceGuid, MasterFile, info);
+            return new IxviVio(Application.StartupPath, this.Logs, DatabaseType.SQLite, InstanceGuid, MasterFile, info);
         }
 
         public void AddDebugLine(String line)
@@ -1138,7 +1143,7 @@ namespace Renterel
 								Administratie = null;
 								ShowMessage("Administratie afkomstig van een ander exemplaar van Renterel",
 									"Administratie openen", MessageBoxButtons.OK, MessageBoxIcon.Hand, null);
-								return AdminVersionCheck.Error;
+								return AdminVersionCheck.No;
 							}
 						}
 						// The administration is taken over by this installation by overwriting its
@@ -1190,7 +1195,7 @@ namespace Renterel
 					this.HandleDBError(admin.LastException);
 				}
 			}
-			return AdminVersionCheck.Error;
+			return AdminVersionCheck.No;
 		}
 
 		public bool IsAdminKantoor

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using MelriNor.ComponentModel;
-
 using Renterel.Utils;
 
 using CommonTypes.Entities;

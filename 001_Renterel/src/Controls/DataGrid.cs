@@ -56,7 +56,7 @@ namespace Renterel.Controls
 			VirtualListItem vi = new VirtualListItem();
 			vi.Data = b;
 			vi.Expanded = false;
-			vi.Type = VirtualListItem.NodeType.LeafNode;
+			vi.Type = VirtualListItem.VirtualListItemType.Item;
 
 			parent.Add(vi);
 			// Depth is set after the item is attached, since it depends on the parent chain.

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using CommonTypes;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
-using CommonTypes.DataBase;
 using MelriNor;
 using MelriNor.Data;
 using MelriNor.Xml;

@@ -5,7 +5,6 @@ using CommonTypes;
 using CommonTypes.Data;
 using CommonTypes.Entities;
 using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.BusinessLayer.Entities;
 using MelriNor.Xml;
 using Renterel.Forms.Artikel;
 
@@ -51,10 +50,10 @@ namespace Renterel.Controls
             //Als er dynamisch gezocht wordt start een nieuwe zoekopdracht.
             if (bDynamicArtTreadRunning)
             {
-                DateTime start = DateTime.UtcNow;
+                System.DateTime start = System.DateTime.UtcNow;
                 while (bDynamicArtTreadRunning)
                 {
-                    if ((DateTime.UtcNow - start).TotalSeconds > 5.0) break;
+                    if ((System.DateTime.UtcNow - start).TotalSeconds > 5.0) break;
                     Thread.Sleep(100);
                 }
 

@@ -1,7 +1,6 @@
 using System;
 
 using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.BusinessLayer.Entities;
 using CommonTypes;
 using CommonTypes.Data;
 using CommonTypes.Entities;

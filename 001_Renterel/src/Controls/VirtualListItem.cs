@@ -162,6 +162,14 @@ namespace Renterel.Controls
         public int Type = 0;
 
         /// <summary>
+        /// Values for Type.
+        /// </summary>
+        public static class VirtualListItemType
+        {
+            public const int Item = 0;
+        }
+
+        /// <summary>
         /// userdata
         /// </summary>
         public Object Data;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Renterel.Printing;
+using Renterel.Forms.UtilForms;
 using CommonTypes;
 using CommonTypes.Printing;
 
@@ -14,7 +15,7 @@ namespace Renterel.Report
     /// Records drawing commands per page as strings. DrawPage then turns only the TextOut commands
     /// into spreadsheet cells, and every other shape is recorded but produces no output.
     /// </summary>
-    public class ReportViewExcel : IDisposable
+    public class ReportViewExcel : IPrintEngine, IDisposable
     {
         protected ExcelDoc Excel;
         protected Form OwnerForm;
@@ -40,10 +41,55 @@ namespace Renterel.Report
             Pages = new List<Page>();
             Fonts = new Dictionary<int, Fnt>();
         }
+        public void Init(bool first, string title)
+        {
+            if (first) Init(Rectangle.Empty);
+        }
+        /// <summary>
+        /// The file to write: defaultFileName when given, else one the user chooses (false on
+        /// cancel).
+        /// </summary>
+        public bool InitializeEngine(string key, int copies, PrintCmdList commands, Form formParent, bool useDefaults, string defaultFileName)
+        {
+            return InitializeEngine(key, formParent, defaultFileName);
+        }
+        public bool InitializeEngine(string printerName, Form formParent, string defaultFileName)
+        {
+            _fileName = defaultFileName ?? "";
+            if (_fileName.Length > 0) return true;
+            SaveFileDialog dlgfile = new SaveFileDialog();
+            dlgfile.AddExtension = true;
+            dlgfile.DefaultExt = Excel.Extension;
+            dlgfile.Filter = Excel.FileFilter;
+            bool ok = dlgfile.ShowDialog(OwnerForm) == DialogResult.OK;
+            if (ok) _fileName = dlgfile.FileName;
+            dlgfile.Dispose();
+            return ok;
+        }
+        public bool CustomRG(string key, CommonTypes.Entities.BaseEntityCollection data, CommonTypes.Entities.Template t)
+        {
+            return false;
+        }
+        public IPrintEngine GetEngine(string defaultFileName)
+        {
+            return this;
+        }
+        /// <summary>
+        /// At the end of the run the recorded pages are written to _fileName, after which the
+        /// user may have the file shown.
+        /// </summary>
         public virtual bool Done(bool last)
         {
+            if (!last) return true;
+            Excel.Create(_fileName);
+            for (int i = 0; i < Pages.Count; i++) DrawPage(Pages[i], i);
+            Excel.Close();
+            App.Current.CloseProgressFeedback();
+            dlgOpenExport.ShowFor(OwnerForm, "Exporteren", _fileName);
             return true;
         }
+        public void EndPage(string medium) { }
+        public void SetPrinter(string name) { }
         /// <summary>
         /// Every recording method below appends to the last page added here, so StartPage must come
         /// first. With no page, Pages[Pages.Count - 1] throws ArgumentOutOfRangeException.

@@ -147,7 +147,7 @@ namespace Renterel.Utils
                     Name = ss[0];
                     // A fresh OrderBy is created first, then filled from the saved text in the
                     // next step.
-                    OrderBy = new OrderBy(CommonTypes.Clauses.ClauseEntity.artClefArticle);
+                    OrderBy = new OrderBy(CommonTypes.Clauses.ClauseEntity.None);
                     OrderBy.UnserializeFromString(ss[1]);
                 }
             }

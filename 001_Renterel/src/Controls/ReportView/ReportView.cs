@@ -8,7 +8,6 @@ namespace Renterel.Controls.ReportView
     using CommonTypes.Printing;
     using Renterel.Printing;
     using Renterel.Report;
-	using Renterel.Collections.Tree;
 
 	/// <summary>
 	/// Every output call goes to textTarget when InputUnit is AbsoluteColumn and to ReportViewGDI

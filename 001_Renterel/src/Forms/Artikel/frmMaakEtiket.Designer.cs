@@ -56,7 +56,7 @@ namespace Renterel.Forms.Artikel
                         | System.Windows.Forms.AnchorStyles.Right));
             this.dataGrid1.Cursor = System.Windows.Forms.Cursors.Default;
             this.dataGrid1.FullRowSelect = true;
-            this.dataGrid1.ListMode = Renterel.Controls.HierarchicalGrid.HierarchicalGridMode.Auto;
+            this.dataGrid1.ListMode = Renterel.Controls.HierarchicalGridMode.Auto;
             this.dataGrid1.Location = new System.Drawing.Point(12, 28);
             this.dataGrid1.MultiSelect = false;
             this.dataGrid1.Name = "dataGrid1";

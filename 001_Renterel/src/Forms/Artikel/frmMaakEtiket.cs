@@ -154,8 +154,8 @@ namespace Renterel.Forms.Artikel
 			{
 				s.Add(a.Nummer);
 			}
-			q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.ArtikelNummer, s, ClauseMatchType.Inn));
-			q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.ArtikelMagazijn, 0, ClauseMatchType.Equal));
+			q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.ArtikelNummer, s, ClauseMatchType.ListMatch));
+			q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			CommonTypes.Entities.ArtikelCollection arts = App.Current.Administratie.Artikelen.Select(q);
 			if (arts == null || arts.Count == 0)
 			{

@@ -49,7 +49,7 @@ namespace Renterel.Forms.Artikel
 			if (this.Sorts == null)
 				this.Sorts = new SortStack();
 			if (Sorts.Count == 0)
-				Sorts.Push(new SortStack.SortStackEntry(new CommonTypes.Clauses.OrderBy(ClauseEntity.Artikel_Nummer, CommonTypes.Clauses.Direction.Asc), "nummer"));
+				Sorts.Push(new SortStack.SortStackEntry(new CommonTypes.Clauses.OrderBy(ClauseEntity.ArtikelNummer, CommonTypes.Clauses.Direction.Ascending), "nummer"));
 
 			base.Init(includeEvents);
 			// Only attach the width handler when events are wanted; DoColChange calls Init(false)
@@ -75,11 +75,11 @@ namespace Renterel.Forms.Artikel
 					{
                         case "nummer":
                             if (  _kvp.Value.ToString().Length > 0 )
-								q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.Artikel_Nummer, _kvp.Value.ToString(), CommonTypes.Clauses.ClauseMatchType.Contains));
+								q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.ArtikelNummer, _kvp.Value.ToString(), CommonTypes.Clauses.ClauseMatchType.Contains));
 							break;
                         case "omschrijving":
                             if (  _kvp.Value.ToString().Length > 0 )
-								q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.Artikel_Omschrijving, _kvp.Value.ToString(), CommonTypes.Clauses.ClauseMatchType.Contains));
+								q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(ClauseEntity.Omschrijving, _kvp.Value.ToString(), CommonTypes.Clauses.ClauseMatchType.Contains));
 							break;
 						default:
 							break;
@@ -95,7 +95,7 @@ namespace Renterel.Forms.Artikel
 		{
 			// Article number is appended as an ordering after any the base query holds, so rows
 			// that tie on the chosen sort still come out in a fixed order.
-			q.OrderBy.Add(new OrderBy(ClauseEntity.Artikel_Nummer));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.ArtikelNummer));
 
 			return App.Current.Administratie.Artikelen.Select(q);
 		}

@@ -6,9 +6,7 @@ namespace Renterel.Forms.Boekjaar
 	using System.Windows.Forms;
 	using CommonTypes.Data;
 	using CommonTypes.Entities;
-	using Renterel.Common;
 	using Renterel.Controls;
-	using Renterel.BusinessLayer.RenterelObjects;
 	using MelriNor.Data;
 
 	public class frmSetActief : RenterelForm

@@ -13,6 +13,8 @@ using MelriNor.Data;
 using MelriNor.Xml;
 using Renterel.BusinessLayer.RenterelObjects;
 
+using DebCred = CommonTypes.Entities.DebCred;
+
 namespace Renterel.Forms.DebiteurCrediteur
     {
     /// <summary>Form om de lijst van Crediteuren te beheren.</summary>
@@ -35,7 +37,6 @@ namespace Renterel.Forms.DebiteurCrediteur
                 LoadState(Name);
                 ApplyFormState();
                 }
-            Init(true);
             }
 
         /// <summary>De gebruikte inittializefunctie</summary>
@@ -152,7 +153,7 @@ namespace Renterel.Forms.DebiteurCrediteur
                 Query q = new Query();
                 ClauseCollection cl = new ClauseCollection();
                 if (dialog.rbSelected.Checked)
-                    cl.InnerClause.Add(new Clause(ClauseEntity.DebCredId, selectedId, ClauseMatchType.InList));
+                    cl.InnerClause.Add(new Clause(ClauseEntity.ID, selectedId, ClauseMatchType.ListMatch));
                 if (dialog.rbRange.Checked)
                     {
                     ClauseCollection clc = new ClauseCollection();
@@ -160,39 +161,39 @@ namespace Renterel.Forms.DebiteurCrediteur
                     // them. Each range is itself an AND of a lower and an upper bound.
                     clc.ClauseType = ClauseCombinationType.Or;
                     // Each comma-separated entry is a single number ("A1") or a range ("A1-B2").
-                    // An open-ended range ("A1-") runs up to Base36Number.MaxValue. Empty entries,
+                    // An open-ended range ("A1-") runs up to B36.MaxValue. Empty entries,
                     // such as those from a trailing comma, are ignored.
                     foreach (string s in dialog.txtNummers.Text.Split(",".ToCharArray()))
                         {
                         if (s.Length > 0)
                             {
-                            Base36Number b36min = null;
-                            Base36Number b36max = null;
+                            B36 b36min = null;
+                            B36 b36max = null;
                             string[] parts = s.Split("-".ToCharArray());
                             if (parts.Length == 1)
                                 {
-                                b36min = b36max = new Base36Number(parts[0]);
+                                b36min = b36max = new B36(parts[0]);
                                 }
                             else if (parts.Length > 1)
                                 {
-                                b36min = new Base36Number(parts[0]);
+                                b36min = new B36(parts[0]);
                                 if (parts[1].Length == 0)
-                                    b36max = Base36Number.MaxValue;
+                                    b36max = B36.MaxValue;
                                 else
-                                    b36max = new Base36Number(parts[1]);
+                                    b36max = new B36(parts[1]);
                                 }
                             if (b36min != null && b36max != null)
                                 {
                                 // A range whose bounds are equal becomes a single equality clause
                                 // instead of a two-sided bound.
                                 if (b36min.Value == b36max.Value)
-                                    clc.InnerClause.Add(new Clause(ClauseEntity.Number, b36min.Value, ClauseMatchType.Is));
+                                    clc.InnerClause.Add(new Clause(ClauseEntity.Code, b36min.Value, ClauseMatchType.Equals));
                                 else
                                     {
                                     ClauseCollection x = new ClauseCollection();
                                     x.ClauseType = ClauseCombinationType.And;
-                                    x.InnerClause.Add(new Clause(ClauseEntity.Number, b36min.Value, ClauseMatchType.IsGreaterEqual));
-                                    x.InnerClause.Add(new Clause(ClauseEntity.Number, b36max.Value, ClauseMatchType.IsLessEqual));
+                                    x.InnerClause.Add(new Clause(ClauseEntity.Code, b36min.Value, ClauseMatchType.GreaterThanOrEqual));
+                                    x.InnerClause.Add(new Clause(ClauseEntity.Code, b36max.Value, ClauseMatchType.LessThanOrEqual));
                                     clc.InnerClauses.Add(x);
                                     }
                                 }
@@ -204,8 +205,8 @@ namespace Renterel.Forms.DebiteurCrediteur
                 // Only top-level records of the creditor type are printed, whatever the dialog
                 // selected. With neither rbSelected nor rbRange checked, cl stays empty and every
                 // creditor is printed.
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentId, 0, ClauseMatchType.Is));
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)DebCredType.Crediteur, ClauseMatchType.Is));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ParentID, 0, ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)DebCredType.Crediteur, ClauseMatchType.Equals));
                 // The print order follows the current grid sort. When CreateSortList returns null,
                 // no ordering is added.
                 List<OrderBy> orderBy = CreateSortList();

@@ -45,11 +45,11 @@ namespace Renterel.Forms.DebiteurCrediteur
         if (CTE != null) {
           // assign a free number when none is set
           if (dm == DebCredType.Debiteur && CTE.Code == null) {
-              CTE.Code = new Base36Number(App.Current.Administratie.DebCred.GetFreeDebNummer());
+              CTE.Code = new B36(App.Current.Administratie.DebCred.GetFreeDebNummer());
           }
 
           if (dm == DebCredType.Crediteur && CTE.Code == null) {
-              CTE.Code = new Base36Number(App.Current.Administratie.DebCred.GetFreeCredNummer());
+              CTE.Code = new B36(App.Current.Administratie.DebCred.GetFreeCredNummer());
           }
         }
         else {
@@ -69,10 +69,10 @@ namespace Renterel.Forms.DebiteurCrediteur
       if (CTE == null) {
           CTE = App.Current.Administratie.DebCred.CreateEmptyItem();
           if (dm == DebCredType.Debiteur) {
-              CTE.Code = new Base36Number(App.Current.Administratie.DebCred.GetFreeDebNummer());
+              CTE.Code = new B36(App.Current.Administratie.DebCred.GetFreeDebNummer());
           }
           else if (dm == DebCredType.Crediteur) {
-              CTE.Code = new Base36Number(App.Current.Administratie.DebCred.GetFreeCredNummer());
+              CTE.Code = new B36(App.Current.Administratie.DebCred.GetFreeCredNummer());
           }
       }
 

@@ -114,7 +114,7 @@ namespace Renterel.Forms.DebiteurCrediteur
                 {
                     // Rows can carry either a bare int ID or a loaded entity; both are reduced to
                     // the ID here, so this clause matches by ID whatever the row type.
-                    cc.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ID, ic, CommonTypes.Clauses.ClauseMatchType.Contain));
+                    cc.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ID, ic, CommonTypes.Clauses.ClauseMatchType.ListMatch));
 
                 }
                 if (dlg2.rbRange.Checked)
@@ -128,29 +128,29 @@ namespace Renterel.Forms.DebiteurCrediteur
                     {
                         if (range.Length > 0)
                         {
-                            CommonTypes.Entities.Base36Number startId = null;
-                            CommonTypes.Entities.Base36Number endId = null;
+                            CommonTypes.Entities.B36 startId = null;
+                            CommonTypes.Entities.B36 endId = null;
                             string[] id = range.Split("-".ToCharArray());
                             if (id.Length == 1)
                             {
                                 // A single code uses the same object for start and end, so it
                                 // takes the Equal branch below rather than a two-sided range.
-                                startId = endId = new CommonTypes.Entities.Base36Number(id[0]);
+                                startId = endId = new CommonTypes.Entities.B36(id[0]);
                             }
                             else
                             {
                                 if (id.Length > 1)
                                 {
-                                    startId = new CommonTypes.Entities.Base36Number(id[0]);
+                                    startId = new CommonTypes.Entities.B36(id[0]);
                                     if (id[1].Length == 0)
                                     {
                                         // An empty text after the dash means "no upper bound", so
-                                        // the end is Base36Number.MaxValue.
-                                        endId = CommonTypes.Entities.Base36Number.MaxValue;
+                                        // the end is B36.MaxValue.
+                                        endId = CommonTypes.Entities.B36.MaxValue;
                                     }
                                     else
                                     {
-                                        endId = new CommonTypes.Entities.Base36Number(id[1]);
+                                        endId = new CommonTypes.Entities.B36(id[1]);
                                     }
                                 }
                             }
@@ -158,14 +158,14 @@ namespace Renterel.Forms.DebiteurCrediteur
                             {
                                 if (startId.Value == endId.Value)
                                 {
-                                    cc2.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.DebCredCode, startId.Value, CommonTypes.Clauses.ClauseMatchType.Equal));
+                                    cc2.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Code, startId.Value, CommonTypes.Clauses.ClauseMatchType.Equals));
                                 }
                                 else
                                 {
                                     CommonTypes.Clauses.ClauseCollection cc3 = new CommonTypes.Clauses.ClauseCollection();
                                     cc3.ClauseType = CommonTypes.Clauses.ClauseCombinationType.And;
-                                    cc3.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.DebCredCode, startId.Value, CommonTypes.Clauses.ClauseMatchType.BiggerEqualThan));
-                                    cc3.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.DebCredCode, endId.Value, CommonTypes.Clauses.ClauseMatchType.SmallerEqualThan));
+                                    cc3.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Code, startId.Value, CommonTypes.Clauses.ClauseMatchType.GreaterThanOrEqual));
+                                    cc3.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Code, endId.Value, CommonTypes.Clauses.ClauseMatchType.LessThanOrEqual));
                                     // Each range is an And of >= start and <= end. All ranges sit
                                     // under the Or collection cc2, so a customer matches if it
                                     // falls in any listed range.
@@ -179,8 +179,8 @@ namespace Renterel.Forms.DebiteurCrediteur
                 q.Clauses.InnerClauses.Add(cc);
                 // Whatever the selection mode, only customers with archive level 0 and
                 // existing-status 1 are printed.
-                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.DebCredArchiefLevel, 0, CommonTypes.Clauses.ClauseMatchType.Equal));
-                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.DebCredBestaandeStatus, 1, CommonTypes.Clauses.ClauseMatchType.Equal));
+                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.ParentID, 0, CommonTypes.Clauses.ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new CommonTypes.Clauses.Clause(CommonTypes.Clauses.ClauseEntity.Type, 1, CommonTypes.Clauses.ClauseMatchType.Equals));
 
                 // The print order follows the grid's current sort, so labels come out in the same
                 // order as the list.

@@ -6,12 +6,12 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 
-using Renterel.AppManager;
 using Renterel.BusinessLayer.RenterelObjects;
-using MelriNor.CustomControls;
 using CommonTypes.Entities;
 using CommonTypes.Clauses;
 using Renterel.Utils;
+
+using DebCred = CommonTypes.Entities.DebCred;
 
 namespace Renterel.Forms.DebiteurCrediteur
 {
@@ -57,7 +57,7 @@ namespace Renterel.Forms.DebiteurCrediteur
 
 			// With no sort chosen yet, results are ordered by code, highest first.
 			if (this.Sorts.Count == 0)
-				this.Sorts.Push(new SortStack.SortStackEntry(new OrderBy(DebCred.DebCred_CODE, Direction.Descending), "code"));
+				this.Sorts.Push(new SortStack.SortStackEntry(new OrderBy(ClauseEntity.Code, Direction.Descending), "code"));
 
 			base.Init(includeEvents);
 			// The width handler is attached only when includeEvents is true; DoColChange calls
@@ -120,34 +120,34 @@ namespace Renterel.Forms.DebiteurCrediteur
 					// on any one field is enough.
 					case "smart":
 						ClauseCollection smartcc = new ClauseCollection();
-						smartcc.ClauseType = ClauseCombinationType.OrClause;
+						smartcc.ClauseType = ClauseCombinationType.Or;
 						
-						Base36Number b36 = new Base36Number(kvp.Value.ToString());
+						B36 b36 = new B36(kvp.Value.ToString());
 						// The code clause is added only when the input gives a value above 0; text
 						// clauses still apply when it does not.
 						if (b36.Value > 0)
 						{
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_CODE, b36.Value, ClauseMatchType.Exact));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Code, b36.Value, ClauseMatchType.Equals));
 						}
 						
 						if (kvp.Value.ToString().Length > 0)
 						{
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_ZOEKCODE,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_NAAM,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_PLAATS,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_POSTCODE,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_ADRES,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_ZOEKCODE,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA1,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA2,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA3,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA4,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA5,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA6,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA7,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA8,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA9,kvp.Value.ToString() , ClauseMatchType.Contains));
-							smartcc.InnerClause.Add(new Clause(DebCred.DebCred_EXTRA10,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.ZoekCode,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Naam,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingPlaats,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingPostcode,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingAdres,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.ZoekCode,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra1,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra2,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra3,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra4,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra5,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra6,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra7,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra8,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra9,kvp.Value.ToString() , ClauseMatchType.Contains));
+							smartcc.InnerClause.Add(new Clause(ClauseEntity.Extra10,kvp.Value.ToString() , ClauseMatchType.Contains));
 						}
 
 						// The OR group goes into InnerClauses as its own nested group, so it stays
@@ -158,40 +158,40 @@ namespace Renterel.Forms.DebiteurCrediteur
 
 						break;
 					case "nummer":
-						Base36Number nrb36 = new Base36Number(kvp.Value.ToString());
+						B36 nrb36 = new B36(kvp.Value.ToString());
 						if (nrb36.Value > 0)
 						{
-							q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_CODE, nrb36.Value, ClauseMatchType.Exact));
+							q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, nrb36.Value, ClauseMatchType.Equals));
 						}
 						break;
 					case "naam":
 						if (kvp.Value.ToString().Length > 0)
 						{
-							q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_NAAM,kvp.Value.ToString() , ClauseMatchType.Contains));
+							q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Naam,kvp.Value.ToString() , ClauseMatchType.Contains));
 						}
 						break;
 					case "plaats":
 						if (kvp.Value.ToString().Length > 0)
 						{
-							q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_PLAATS,kvp.Value.ToString() , ClauseMatchType.Contains));
+							q.Clauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingPlaats,kvp.Value.ToString() , ClauseMatchType.Contains));
 						}
 						break;
 					case "postcode":
 						if (kvp.Value.ToString().Length > 0)
 						{
-							q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_POSTCODE,kvp.Value.ToString() , ClauseMatchType.Contains));
+							q.Clauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingPostcode,kvp.Value.ToString() , ClauseMatchType.Contains));
 						}
 						break;
 					case "adres":
 						if (kvp.Value.ToString().Length > 0)
 						{
-							q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_ADRES,kvp.Value.ToString() , ClauseMatchType.Contains));
+							q.Clauses.InnerClause.Add(new Clause(ClauseEntity.AdresVestigingAdres,kvp.Value.ToString() , ClauseMatchType.Contains));
 						}
 						break;
 					case "zoekcode":
 						if (kvp.Value.ToString().Length > 0)
 						{
-							q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_ZOEKCODE,kvp.Value.ToString() , ClauseMatchType.Contains));
+							q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ZoekCode,kvp.Value.ToString() , ClauseMatchType.Contains));
 						}
 
 						break;
@@ -201,10 +201,10 @@ namespace Renterel.Forms.DebiteurCrediteur
 			}
 
 			// Limits results to records with DEB_CRED = 1, the kind this dialog lists.
-			q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_DEB_CRED, 1, ClauseMatchType.Exact));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, 1, ClauseMatchType.Equals));
 			
 			// verplicht te filteren op datum_uit. 0 = nog in omloop
-			q.Clauses.InnerClause.Add(new Clause(DebCred.DebCred_DATUM_UIT, 0, ClauseMatchType.Exact));
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			
 			// The user's sort entries are added in stack order, ahead of the code sort that
 			// LoadData appends.
@@ -225,7 +225,7 @@ namespace Renterel.Forms.DebiteurCrediteur
 		protected override BaseEntityCollection LoadData(CommonTypes.Clauses.Query q)
 		{
 			// Appended after the user's sorts, so ascending code only breaks ties left by them.
-			q.OrderBy.Add(new OrderBy(DebCred.DebCred_CODE));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.Code));
 			return App.Current.Administratie.DebCred.Select(q);
 		}
 

@@ -5,9 +5,8 @@ using System.Globalization;
 using CommonTypes.Entities;
 using CommonTypes.Exceptions;
 using MelriNor;
-using RenterelControls;
 using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.BusinessLayer.RenterelObjects.Factuur;
+using static Renterel.BusinessLayer.RenterelObjects.Factuur;
 
 
 namespace Renterel.Forms.Factuur
@@ -194,7 +193,7 @@ namespace Renterel.Forms.Factuur
           // The invoice is always posted into the active fiscal year, so its year is set before
           // the number check, which validates the number within that year.
           WerkFactuur.Boekjaar = App.Current.Administratie.Boekjaar.ActiefBoekjaar.Jaar;
-          if (CheckFactuurNummer(FactuurNummerMode.Doorboeken, true))
+          if (CheckFactuurNummer(FactuurNummerMode.NummerJaar, true))
           {
             // The dialog choices are stored only once the number check has passed, so they become
             // the defaults for the next posting.
@@ -257,7 +256,7 @@ namespace Renterel.Forms.Factuur
       // base-36 value is non-zero.
       if (App.Current.Administratie.Rekeningschema.Select(WerkFactuur.Debiteur.Code) == null)
       {
-        if (new Base36Number(App.Current.Administratie.Settings.GetSetting("defaultdeb")).Value == 0L)
+        if (new B36(App.Current.Administratie.Settings.GetSetting("defaultdeb")).Value == 0L)
         {
           App.Current.ShowMessage("Debiteur nummer bestaat niet en geen standaard debiteur ingesteld", "Doorboeken", MessageBoxButtons.OK, MessageBoxIcon.Hand, this);
           return false;

@@ -1,18 +1,14 @@
 using System.Globalization;
 using System.Windows.Forms;
-using RenterelForm = Renterel.CommonTypes.RenterelForm;
+using RenterelForm = Renterel.Controls.RenterelForm;
 using Renterel.Controls;
-using Renterel.Controls.DataGrids;
-using Renterel.Controls.Forms;
-using Renterel.Controls.EditPanel;
+using static Renterel.Controls.EditPanel;
 using Renterel.BusinessLayer;
 using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.BusinessLayer.RenterelObjects.Factuur;
+using static Renterel.BusinessLayer.RenterelObjects.Factuur;
 using Renterel.Forms;
-using Renterel.Forms.Dialog;
 using MelriNor;
-using Renterel.CommonTypes.Entities;
-using Renterel.CommonTypes;
+using CommonTypes.Entities;
 namespace Renterel.Forms.Factuur
 {
 	/// <summary>
@@ -362,7 +358,7 @@ namespace Renterel.Forms.Factuur
 			{
 			    // Omdat het om een order gaat moeten we kijken of het nummer vrij is en zo niet, dan moet het opnieuw
 				// een nieuw nummer geven. Dus wordt er bij opslag eerst het nummer opgehaald.
-		        WerkFactuur.Nummer = App.Current.Administratie.Facturen.GetDefinitiefOrderVolgNr(WerkFactuur, FactuurNummerMode.None);
+		        WerkFactuur.Nummer = App.Current.Administratie.Facturen.GetDefinitiefOrderVolgNr(WerkFactuur, FactuurNummerMode.NummerJaar);
 			}
 
 			return base.SaveData();

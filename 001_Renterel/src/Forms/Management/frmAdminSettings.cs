@@ -5,13 +5,7 @@ using System.Windows.Forms;
 using System.Data;
 
 using Renterel;
-using Renterel.Common;
 using Renterel.Controls;
-using Renterel.FileBL.Entities;
-using Renterel.Entity.Enums;
-using Renterel.DataBL;
-using Renterel.Math;
-using Renterel.Pdf;
 using Renterel.Forms;
 using Renterel.Printing;
 using Renterel.Utils;
@@ -96,7 +90,7 @@ namespace Renterel.Forms.Management
 
             if ( App.Current.Administratie != null && App.Current.Administratie.AdministratieInfo != null )
             {
-                if ( App.Current.Administratie.AdministratieInfo.Type == CommonTypes.DatabaseType.MSSQLSERVER )
+                if ( App.Current.Administratie.AdministratieInfo.Type == CommonTypes.DatabaseType.SQLServer )
                 {
                     cmdOpenAdminLoc.Visible = false;
                 }
@@ -288,7 +282,7 @@ namespace Renterel.Forms.Management
                 App.Current.Administratie.Settings.SetSetting( "obnul", editPanel1.GetFieldValue( "chkOBNnul" ) );
                 App.Current.Administratie.Settings.SetSetting( "obnulkaart", editPanel1.GetFieldValue( "txtOBNul" ) );
 
-                App.Current.Administratie.Settings.SetSetting( "btwnul", editPanel1.GetFieldValue( "chkBTWNul" ) );
+                App.Current.Administratie.Settings.SetSetting( "btwnul", editPanel1.GetFieldValue( "chkBTWnul" ) );
                 App.Current.Administratie.Settings.SetSetting( "btwnulkaart", editPanel1.GetFieldValue( "txtBTWNul" ) );
 
                 // Combo positions are turned back into stored BTW mode values before saving.
@@ -372,7 +366,7 @@ namespace Renterel.Forms.Management
         {
             if ( e.Name == "cmdTemplates" )
             {
-                frmDefaultPrintTemplates f = new frmDefaultPrintTemplates();
+                frmPrintTemplates f = new frmPrintTemplates();
                 f.ShowDialog( this );
                 f.Dispose();
             }
@@ -385,7 +379,12 @@ namespace Renterel.Forms.Management
             if ( e.Name == "cmdDebCredArtExtrafields" )
             {
                 frmDebCredExtraFields f = new frmDebCredExtraFields();
-                f.ShowDialog( this );
+                if ( f.ShowDialog( this ) == DialogResult.OK )
+                {
+                    // The dialog stored the titles; show them here too, or Save would write the old ones back.
+                    FillDebCredExtra();
+                    FillArtExtra();
+                }
                 f.Dispose();
             }
 
@@ -494,7 +493,7 @@ namespace Renterel.Forms.Management
         /// </summary>
         private void cmdOpenAdminLoc_Click(object sender, System.EventArgs e)
         {
-            if ( App.Current.Administratie != null && App.Current.Administratie.AdministratieInfo != null && App.Current.Administratie.AdministratieInfo.Type == CommonTypes.DatabaseType.CLOUD && App.Current.Administratie.AdministratieInfo.SpecialPath != null && App.Current.Administratie.AdministratieInfo.SpecialPath.AdministratieDirectory != null )
+            if ( App.Current.Administratie != null && App.Current.Administratie.AdministratieInfo != null && App.Current.Administratie.AdministratieInfo.Type == CommonTypes.DatabaseType.SQLite && App.Current.Administratie.AdministratieInfo.SpecialPath != null && App.Current.Administratie.AdministratieInfo.SpecialPath.AdministratieDirectory != null )
             {
                 App.Current.HighlightInExplorer( this.lblAdminLoc.Text );
             }

@@ -24,6 +24,15 @@ namespace Renterel.Forms.Management
 
 		private string errorDetails="";
 
+		/// <summary>
+		/// Address of the update server; master setting updateurl points it elsewhere (e.g. the
+		/// stand-in in stubs/UpdateServer).
+		/// </summary>
+		private static string UpdateUrl
+		{
+			get { return App.Current.BusinessLayer.Master.Settings.GetSetting("updateurl", "http://updates.example/versioncheck/"); }
+		}
+
 		public frmCheckUpdate()
 		{
 			InitializeComponent();
@@ -67,7 +76,7 @@ namespace Renterel.Forms.Management
 				errorDetails = "";
 				Registratie reg = App.Current.BusinessLayer.Master.Settings.GetRegistratieData();
 
-				string url = "http://updates.example/versioncheck/?format=xml&sn=" + reg.SerieNummer + "&v=" + App.Current.BusinessLayer.AppInfo.VersionLong;
+				string url = UpdateUrl + "?format=xml&sn=" + reg.SerieNummer + "&v=" + App.Current.BusinessLayer.AppInfo.VersionLong;
 				string xml = "";
 				using (WebClient client = new System.Net.WebClient())
 				{
@@ -406,7 +415,7 @@ namespace Renterel.Forms.Management
 		private void gaNaarWebsiteToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			Registratie reg = App.Current.BusinessLayer.Master.Settings.GetRegistratieData();
-			string url = "http://updates.example/versioncheck/?v=" + App.Current.BusinessLayer.AppInfo.VersionLong + "&s=" + reg.SerieNummer;
+			string url = UpdateUrl + "?v=" + App.Current.BusinessLayer.AppInfo.VersionLong + "&s=" + reg.SerieNummer;
 			try
 			{
 

@@ -64,9 +64,9 @@ namespace Renterel.Forms.Management
 				// A key that maps to no template type leaves the whole row blank.
 				if (tt != TemplateType.None)
 				{
-					string templateName = App.Current.Administratie.Settings.GetTemplate(tt);
+					string templateName = App.Current.Administratie.Settings.GetDefaultPrintTemplate(tt);
 					Template t = App.Current.Administratie.Templates.GetTemplate(templateName);
-					t.UpdateSource(App.Current.Administratie.Templates.LoadTemplate(t));
+					t.UpdateSource(App.Current.Administratie.Templates.LoadTemplate(t), App.Current.Administratie.Templates.DefaultTarget);
 
 					int index = 0;
 					foreach (VirtualListItemColumn i in e.Row.Columns)
@@ -90,13 +90,13 @@ namespace Renterel.Forms.Management
 									case TemplateSource.File:
 										i.Value = "Bestand";
 										break;
-									case TemplateSource.Local:
+									case TemplateSource.MasterDB:
 										i.Value = "Centrale database";
 										break;
-									case TemplateSource.Catalogus:
+									case TemplateSource.AdminDB:
 										i.Value = "Administratie database";
 										break;
-									case TemplateSource.Repository:
+									case TemplateSource.Repo:
 										i.Value = "Repository";
 										break;
 								}
@@ -226,7 +226,7 @@ namespace Renterel.Forms.Management
 						| System.Windows.Forms.AnchorStyles.Right)));
 			this.dataGrid1.Cursor = System.Windows.Forms.Cursors.Default;
 			this.dataGrid1.FullRowSelect = true;
-			this.dataGrid1.ListMode = Renterel.Controls.HierarchicalGrid.HierarchicalGridMode.Auto;
+			this.dataGrid1.ListMode = Renterel.Controls.HierarchicalGridMode.Auto;
 			this.dataGrid1.Location = new System.Drawing.Point(13, 13);
 			this.dataGrid1.Name = "dataGrid1";
 			this.dataGrid1.OwnerDraw = true;
@@ -314,13 +314,13 @@ namespace Renterel.Forms.Management
 		protected void SetDefaultTemplate(string key)
 		{
 			TemplateType tt = App.Current.Administratie.Settings.KeyToTemplateType(key);
-			string templateName = App.Current.Administratie.Settings.GetTemplate(tt);
+			string templateName = App.Current.Administratie.Settings.GetDefaultPrintTemplate(tt);
 
-      Template t = App.Current.ShowTemplateSelectionDialog(tt, new StringCollection(), new Template(templateName), this);
+      Template t = App.Current.ShowTemplateSelectionDialog(tt, new StringCollection(), new Template(templateName), this, "");
       // A null result leaves the setting unchanged.
       if (t != null)
       {
-        App.Current.Administratie.Settings.SetTemplate(tt, t.Source);
+        App.Current.Administratie.Settings.SetDefaultPrintTemplate(tt, t.Source);
         // Rows are virtual, so the data is reset and the grid repainted to re-read the changed
         // settings.
         dataGrid1.SetData(BuildVirtualListItems());
@@ -380,7 +380,7 @@ namespace Renterel.Forms.Management
 				TemplateType tt = App.Current.Administratie.Settings.KeyToTemplateType(key);
 
 				// An empty string clears the template assigned to this type.
-				App.Current.Administratie.Settings.SetTemplate(tt, "");
+				App.Current.Administratie.Settings.SetDefaultPrintTemplate(tt, "");
 				dataGrid1.SetData(BuildVirtualListItems());
 				dataGrid1.Invalidate(true);
 			}

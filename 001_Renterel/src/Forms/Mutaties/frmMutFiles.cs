@@ -10,7 +10,6 @@ using Renterel.Controls;
 using Renterel.Forms.UtilForms;
 
 using MelriNor.Data;
-using MelriNor.Math;
 using MelriNor.Xml;
 
 namespace Renterel.Forms.Mutaties
@@ -267,6 +266,13 @@ namespace Renterel.Forms.Mutaties
 			string s = "";
 			if(mf.Source.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 				s = mf.Source.Replace("file://", "");
+			else
+			{
+				// A copy stored in a database is opened from a temporary file.
+				s = Path.Combine(Path.GetTempPath(), mf.Name);
+				if(!App.Current.Administratie.CopyFile(mf.Source, "file://"+s))
+					return;
+			}
 			System.Diagnostics.Process.Start(s);
 		}
 		#endregion

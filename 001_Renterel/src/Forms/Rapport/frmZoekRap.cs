@@ -10,7 +10,6 @@ using CommonTypes.Entities;
 
 using Renterel.Forms;
 using Renterel.Utils;
-using Renterel.Utils.HelpGrid;
 
 namespace Renterel.Forms.Rapport
 {
@@ -65,17 +64,17 @@ namespace Renterel.Forms.Rapport
 				switch (pair.Key)
 				{
 					case "code" :
-                        Base36Number B36 = new Base36Number(pair.Value.ToString());
+                        B36 B36 = new B36(pair.Value.ToString());
                         // Only codes greater than zero become a filter; an empty or zero code
                         // leaves the search unfiltered by code.
                         if (0 < B36.Value)
-                            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, B36.Value, ClauseMatchType.Exact));
+                            q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, B36.Value, ClauseMatchType.Equals));
 						break;
 
 					case "desc" :
 						// An empty description adds no clause, so it does not narrow results.
 						if (pair.Value.ToString().Length > 0)
-						    q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Desc, pair.Value.ToString(), ClauseMatchType.StartsWith));
+						    q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Description, pair.Value.ToString(), ClauseMatchType.StartsWith));
 						break;
 				}
 			}

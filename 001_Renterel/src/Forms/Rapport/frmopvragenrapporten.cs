@@ -41,7 +41,7 @@ namespace Renterel.Forms.Rapport {
 		/// Regenerates the report for the range min..max in outputValuta, with a progress dialog
 		/// opened first and closed at the end.
 		/// </summary>
-		protected override void GenerateData(VirtualListItem root, Base36Number min, Base36Number max, string mutatieFilter, string criteria, string outputValuta) {
+		protected override void GenerateData(VirtualListItem root, B36 min, B36 max, string mutatieFilter, string criteria, string outputValuta) {
 			App.Current.OpenProgressFeedback("Rapport genereren", true);
 			List<OrderBy> defOrders = new List<OrderBy>();
 			// The sort entries shared with frmOpvragenRekeningkaart are handed to report
@@ -124,7 +124,7 @@ namespace Renterel.Forms.Rapport {
 			Search();
 		}
 
-		protected override void SetColHeaders(Base36Number code, bool kolomMode) {
+		protected override void SetColHeaders(B36 code, bool kolomMode) {
 
 			// Saves the widths under the current TableStateKey before the key is switched below,
 			// so each layout keeps its own widths.

@@ -43,7 +43,7 @@ namespace Renterel.Forms.Rekeningschema {
 			// Falls back to sorting by card number ascending only when no sort has been pushed
 			// yet, so a user-chosen order survives reopening.
 			if (Sorts.Count == 0)
-				Sorts.Push(new SortStack.SortStackEntry(new OrderBy(kaart.Nummer, Direction.Ascending), "code"));
+				Sorts.Push(new SortStack.SortStackEntry(new OrderBy(ClauseEntity.Code, Direction.Ascending), "code"));
 			base.Init(includeEvents);
 			if (includeEvents) {
 				// Subscribed only when includeEvents is true, so calling Init again with false
@@ -64,17 +64,17 @@ namespace Renterel.Forms.Rekeningschema {
 				if (kvp.Value == null) continue;
 				switch (kvp.Key) {
 					case "nummer":
-						// The number field is parsed as a Base36Number; a value of zero or less
+						// The number field is parsed as a B36 code; a value of zero or less
 						// adds no clause, so an empty or invalid code matches all cards.
-						Base36Number code = new Base36Number(kvp.Value.ToString());
+						B36 code = new B36(kvp.Value.ToString());
 						if (code.Value <= 0) continue;
-						q.Clauses.InnerClause.Add(new Clause(kaart.Nummer, code.Value, ClauseMatchType.ExactMatch));
+						q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, code.Value, ClauseMatchType.Equals));
 						break;
 					case "naam":
 						// An empty name adds no clause; a non-empty one matches any card whose
 						// name contains it.
 						if (kvp.Value.ToString().Length > 0)
-							q.Clauses.InnerClause.Add(new Clause(kaart.Naam, kvp.Value.ToString(), ClauseMatchType.Contains));
+							q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Description, kvp.Value.ToString(), ClauseMatchType.Contains));
 						break;
 				}
 			}
@@ -84,13 +84,13 @@ namespace Renterel.Forms.Rekeningschema {
 		protected override BaseEntityCollection LoadData(Query q) {
 			// Number ordering is appended after any orders already in the query, so it only breaks
 			// ties left by the user's sort.
-			q.OrderBy.Add(new OrderBy(kaart.Nummer));
+			q.OrderBy.Add(new OrderBy(ClauseEntity.Code));
 			// Alles adds no card-type clause and returns debtor, creditor and other cards alike.
 			if (Mode == ZoekKaartMode.Crediteur) {
-				q.Clauses.InnerClause.Add(new Clause(kaart.KaartSoort, (int)Rekeningkaart.Kaartsoort.Crediteur, ClauseMatchType.ExactMatch));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.RekType, (int)RekeningkaartType.Crediteur, ClauseMatchType.Equals));
 			}
 			else if (Mode == ZoekKaartMode.Debiteur) {
-				q.Clauses.InnerClause.Add(new Clause(kaart.KaartSoort, (int)Rekeningkaart.Kaartsoort.Debiteur, ClauseMatchType.ExactMatch));
+				q.Clauses.InnerClause.Add(new Clause(ClauseEntity.RekType, (int)RekeningkaartType.Debiteur, ClauseMatchType.Equals));
 			}
 			return App.Current.Administratie.Rekeningschema.Select(q);
 		}

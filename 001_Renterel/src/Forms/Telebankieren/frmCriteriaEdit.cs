@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Globalization;
 
 using MelriNor;
-using MelriNor.Windows.Forms;
 using MelriNor.Xml;
 
 using CommonTypes;
@@ -19,7 +18,7 @@ namespace Renterel.Forms.Telebankieren
 	public partial class frmCriteriaEdit : RenterelForm
 	//***********************************************************************
 	{
-		public Criteria CTE = null;
+		public CommonTypes.Entities.Criteria CTE = null;
 		private int tempId = 0;
 
 		public string LaatsteMutType = "";
@@ -153,7 +152,7 @@ namespace Renterel.Forms.Telebankieren
 			CTE.Name = editPanel1.GetFieldValue("txtName");
 			// The shown number is turned back to zero-based and clamped. Entering "1" stores 0,
 			// and entering "0" or text that converts to 0 also stores 0.
-			int nr = Conversions.StringToInt(editPanel1.GetFieldValue("txtVolgnr"));
+			int nr = Conversions.StringToInt(editPanel1.GetFieldValue("txtVolgNr"));
 			nr--;
 			if (nr < 0)
 			{

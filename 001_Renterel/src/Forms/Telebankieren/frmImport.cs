@@ -110,6 +110,14 @@ namespace Renterel.Forms.Telebankieren
             }
         }
 
+        /// <summary>
+        /// Starts a new configuration, as frmTBConfigs' "Nieuw" does.
+        /// </summary>
+        public override void Init()
+        {
+            Init(App.Current.Administratie.BankSettings.CreateEmptyItem());
+        }
+
         public void Init(CommonTypes.Entities.BankSettings bs)
         {
             BankSettings = bs;
@@ -299,7 +307,7 @@ namespace Renterel.Forms.Telebankieren
         {
             var nl = this.BankSettings.Rek.Root.SelectNodes("mapping");
 
-            foreach (var n in nl)
+            foreach (CNode n in nl)
             {
                 if (n.GetAttribute("rek").Length > 0)
                 {
@@ -307,9 +315,9 @@ namespace Renterel.Forms.Telebankieren
                     {
                         var mut = n.GetAttribute("mut");
 
-                        // The ledger account code is parsed as a Base36Number, and a null from the
+                        // The ledger account code is parsed as a B36, and a null from the
                         // account schema means no such account exists.
-                        if (App.Current.Administratie.Rekeningschema.Select(new CommonTypes.Entities.Base36Number(mut)) == null)
+                        if (App.Current.Administratie.Rekeningschema.Select(new CommonTypes.Entities.B36(mut)) == null)
                         {
                             return RekMapTestResult.MutNotFound;
                         }
@@ -340,7 +348,7 @@ namespace Renterel.Forms.Telebankieren
         {
             var nl = this.BankSettings.Rek.Root.SelectNodes("mapping");
             int i = 1;
-            foreach (var n in nl)
+            foreach (CNode n in nl)
             {
                 this.editPanel1.SetFieldValue("rek" + i.ToString(), n.GetAttribute("rek"));
                 this.editPanel1.SetFieldValue("mut" + i.ToString(), n.GetAttribute("mut"));

@@ -1,20 +1,12 @@
 using System.Windows.Forms;
 using System.Xml;
 
-using CommonTypes.Documents;
 using CommonTypes.Entities;
 using CommonTypes.Exceptions;
 using CommonTypes.Printing;
-using CommonTypes.Utils;
 
 using Renterel.BusinessLayer;
-using Renterel.BusinessLayer.Document;
-using Renterel.BusinessLayer.Document.DocSpec;
-using Renterel.BusinessLayer.Invoicing;
-using Renterel.BusinessLayer.JournalItem;
 using Renterel.BusinessLayer.Report;
-
-using Renterel.EntityClasses;
 
 namespace Renterel.Forms.UtilForms {
     internal class frmPrintPreviewDev : frmPrintPreview, IReportView {

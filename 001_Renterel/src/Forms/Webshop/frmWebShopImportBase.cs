@@ -6,8 +6,8 @@ using Renterel.Controls;
 using CommonTypes.Data;
 using CommonTypes.Entities;
 using Renterel.Forms.DebiteurCrediteur;
-using Renterel.BusinessLayer.Transacties;
-using Renterel.BusinessLayer.Entities;
+using DebCred = CommonTypes.Entities.DebCred;
+using ShopDataBase = Renterel.BusinessLayer.RenterelObjects.ShopDataBase;
 
 namespace Renterel.Forms.Webshop
 {
@@ -18,7 +18,7 @@ namespace Renterel.Forms.Webshop
         /// Holds the next account number for approved new prospects. The zero value is replaced in
         /// Init.
         /// </summary>
-        protected Base36Number VrijDebNummer = new Base36Number(0L);
+        protected B36 VrijDebNummer = new B36(0L);
 
         public frmWebShopImportBase()
         {
@@ -125,12 +125,12 @@ namespace Renterel.Forms.Webshop
                         // status and number.
                         if (debNR.Length > 0)
                         {
-                            entry.NieuwNummer = new Base36Number(debNR);
-                            entry.Status = ShopDataWithStatus.ImportStatus.ReadyForExisting;
+                            entry.NieuwNummer = new B36(debNR);
+                            entry.Status = ShopDataWithStatus.ImportStatus.Merge;
                             // The row Type drives the row colouring. Both ready states share the
                             // Readyfornew type, matching the mapping in AddVI, while Status keeps
                             // the real distinction.
-                            item.Type = (int)ShopDataWithStatus.ImportStatus.Readyfornew;
+                            item.Type = (int)ShopDataWithStatus.ImportStatus.Goedgekeurd;
                         }
                     }
                 }
@@ -193,16 +193,16 @@ namespace Renterel.Forms.Webshop
                         // approving again uses a fresh number.
                         entry.NieuwNummer = VrijDebNummer;
                         VrijDebNummer = VrijDebNummer.Next();
-                        entry.Status = ShopDataWithStatus.ImportStatus.Readyfornew;
-                        item.Type = (int)ShopDataWithStatus.ImportStatus.Readyfornew;
+                        entry.Status = ShopDataWithStatus.ImportStatus.Goedgekeurd;
+                        item.Type = (int)ShopDataWithStatus.ImportStatus.Goedgekeurd;
                     }
                     else
                     {
                         // Existing customers are approved under their own current number, not a
                         // newly issued one.
-                        entry.NieuwNummer = new Base36Number(entry.Nummer);
-                        entry.Status = ShopDataWithStatus.ImportStatus.ReadyForExisting;
-                        item.Type = (int)ShopDataWithStatus.ImportStatus.Readyfornew;
+                        entry.NieuwNummer = new B36(entry.Nummer);
+                        entry.Status = ShopDataWithStatus.ImportStatus.Merge;
+                        item.Type = (int)ShopDataWithStatus.ImportStatus.Goedgekeurd;
                     }
                 }
             }
@@ -216,8 +216,8 @@ namespace Renterel.Forms.Webshop
             {
                 if (item.Data is Prospect)
                 {
-                    ((Prospect)item.Data).Status = ShopDataWithStatus.ImportStatus.Rejected;
-                    item.Type = (int)ShopDataWithStatus.ImportStatus.Rejected;
+                    ((Prospect)item.Data).Status = ShopDataWithStatus.ImportStatus.Afgekeurd;
+                    item.Type = (int)ShopDataWithStatus.ImportStatus.Afgekeurd;
                 }
             }
             dgCustomers.ClearCache();
@@ -231,7 +231,7 @@ namespace Renterel.Forms.Webshop
                 Prospect entry = item.Data as Prospect;
                 if (entry != null)
                 {
-                    entry.Status = ShopDataWithStatus.ImportStatus.NotProcessed;
+                    entry.Status = ShopDataWithStatus.ImportStatus.None;
                     // Clearing the number returns the prospect to the same state as before any
                     // decision.
                     entry.NieuwNummer = null;
@@ -266,16 +266,16 @@ namespace Renterel.Forms.Webshop
                     String s = "";
                     switch (entry.Status)
                     {
-                        case ShopDataWithStatus.ImportStatus.Rejected:
+                        case ShopDataWithStatus.ImportStatus.Afgekeurd:
                             s = "Afgekeurd";
                             break;
 
-                        case ShopDataWithStatus.ImportStatus.Readyfornew:
-                        case ShopDataWithStatus.ImportStatus.ReadyForExisting:
+                        case ShopDataWithStatus.ImportStatus.Goedgekeurd:
+                        case ShopDataWithStatus.ImportStatus.Merge:
                             s = "Goedgekeurd";
                             break;
 
-                        case ShopDataWithStatus.ImportStatus.NotProcessed:
+                        case ShopDataWithStatus.ImportStatus.None:
                             s = "";
                             break;
                     }
@@ -395,8 +395,8 @@ namespace Renterel.Forms.Webshop
                 ImportObjectOrder entry = item.Data as ImportObjectOrder;
                 if (entry != null)
                 {
-                    entry.Status = ShopDataWithStatus.ImportStatus.Readyfornew;
-                    item.Type = (int)ShopDataWithStatus.ImportStatus.Readyfornew;
+                    entry.Status = ShopDataWithStatus.ImportStatus.Goedgekeurd;
+                    item.Type = (int)ShopDataWithStatus.ImportStatus.Goedgekeurd;
                 }
             }
             dgOrders.ClearCache();
@@ -410,8 +410,8 @@ namespace Renterel.Forms.Webshop
                 ImportObjectOrder entry = item.Data as ImportObjectOrder;
                 if (entry != null)
                 {
-                    entry.Status = ShopDataWithStatus.ImportStatus.Rejected;
-                    item.Type = (int)ShopDataWithStatus.ImportStatus.Rejected;
+                    entry.Status = ShopDataWithStatus.ImportStatus.Afgekeurd;
+                    item.Type = (int)ShopDataWithStatus.ImportStatus.Afgekeurd;
                 }
             }
             dgOrders.ClearCache();
@@ -425,7 +425,7 @@ namespace Renterel.Forms.Webshop
                 ImportObjectOrder entry = item.Data as ImportObjectOrder;
                 if (entry != null)
                 {
-                    entry.Status = ShopDataWithStatus.ImportStatus.NotProcessed;
+                    entry.Status = ShopDataWithStatus.ImportStatus.None;
                     item.Type = 0;
                 }
             }
@@ -441,7 +441,7 @@ namespace Renterel.Forms.Webshop
 
             // The free account number is fetched here, not at construction, so approvals work only
             // after Init has run.
-            VrijDebNummer = new Base36Number(App.Current.Administratie.DebCred.GetFreeDebNummer());
+            VrijDebNummer = new B36(App.Current.Administratie.DebCred.GetFreeDebNummer());
             
             dgCustomers.Init(GetGridDef("debcred", "webshop"));
             // Header collections 1 and 2 are tied to row types and give approved rows green and
@@ -504,17 +504,17 @@ namespace Renterel.Forms.Webshop
             vli.Expanded = true;
             switch (item.Status)
             {
-                case ShopDataWithStatus.ImportStatus.Rejected: 
-                    vli.Type = (int)ShopDataWithStatus.ImportStatus.Rejected;
+                case ShopDataWithStatus.ImportStatus.Afgekeurd: 
+                    vli.Type = (int)ShopDataWithStatus.ImportStatus.Afgekeurd;
                     break;
                 // Both ready states collapse to one row type. Any status not listed leaves Type at
                 // its default.
-                case ShopDataWithStatus.ImportStatus.Readyfornew:
-                case ShopDataWithStatus.ImportStatus.ReadyForExisting:
-                    vli.Type = (int)ShopDataWithStatus.ImportStatus.Readyfornew;
+                case ShopDataWithStatus.ImportStatus.Goedgekeurd:
+                case ShopDataWithStatus.ImportStatus.Merge:
+                    vli.Type = (int)ShopDataWithStatus.ImportStatus.Goedgekeurd;
                     break;
-                case ShopDataWithStatus.ImportStatus.NotProcessed:
-                    vli.Type = (int)ShopDataWithStatus.ImportStatus.NotProcessed;
+                case ShopDataWithStatus.ImportStatus.None:
+                    vli.Type = (int)ShopDataWithStatus.ImportStatus.None;
                     break;
             }
 
@@ -582,9 +582,9 @@ namespace Renterel.Forms.Webshop
                     ShopDataWithStatus.ImportStatus status = ((ShopDataWithStatus)entry).Status;
                     // Only decided prospects are sent. NotProcessed entries stay out of the list,
                     // and rejections are sent along with approvals.
-                    if (status == ShopDataWithStatus.ImportStatus.Readyfornew ||
-                        status == ShopDataWithStatus.ImportStatus.ReadyForExisting ||
-                        status == ShopDataWithStatus.ImportStatus.Rejected)
+                    if (status == ShopDataWithStatus.ImportStatus.Goedgekeurd ||
+                        status == ShopDataWithStatus.ImportStatus.Merge ||
+                        status == ShopDataWithStatus.ImportStatus.Afgekeurd)
                     {
                         prospects.Add(entry);
                     }
@@ -602,8 +602,8 @@ namespace Renterel.Forms.Webshop
                     ShopDataWithStatus.ImportStatus status = ((ShopDataWithStatus)entry).Status;
                     // Order approval only ever sets Readyfornew, so ReadyForExisting is not
                     // checked here.
-                    if (status == ShopDataWithStatus.ImportStatus.Readyfornew ||
-                        status == ShopDataWithStatus.ImportStatus.Rejected)
+                    if (status == ShopDataWithStatus.ImportStatus.Goedgekeurd ||
+                        status == ShopDataWithStatus.ImportStatus.Afgekeurd)
                     {
                         orders.Add(entry);
                     }

@@ -1,10 +1,9 @@
 using System;
 using System.Windows.Forms;
 using Renterel.BusinessLayer.RenterelObjects;
-using CommonTypes.Association;
 using CommonTypes.Data;
 using CommonTypes.Entities;
-using CommonTypes.Managers;
+using ShopDataBase = Renterel.BusinessLayer.RenterelObjects.ShopDataBase;
 
 namespace Renterel.Forms.Webshop
 {

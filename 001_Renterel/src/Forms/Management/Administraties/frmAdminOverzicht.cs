@@ -13,6 +13,10 @@ using CommonTypes;
 
 namespace Renterel.Forms.Management.Administraties
 {
+	using AdministratieInfo = CommonTypes.Entities.AdministratieInfo;
+	using Boekjaar = CommonTypes.Entities.Boekjaar;
+	using AdministratieInfoBase = Renterel.BusinessLayer.RenterelObjects.AdministratieInfoBase;
+
 	/// <summary>
 	/// Lists administrations as top-level rows with their financial years as child rows. Years are
 	/// loaded only when needed, through a "Laden..." placeholder child of Type 99.
@@ -83,11 +87,10 @@ namespace Renterel.Forms.Management.Administraties
 								vli.Remove();
 						}
 						break;
-					case CommonTypes.Data.Action.ReloadAll:
+					case CommonTypes.Data.Action.Reload:
 						Reload(0);
 						break;
 					case CommonTypes.Data.Action.Update:
-					case CommonTypes.Data.Action.Reload:
 						foreach(int id in items.IDs)
 						{
 							VirtualListItem vli = dataGrid1.FindID(id);
@@ -124,7 +127,7 @@ namespace Renterel.Forms.Management.Administraties
 						}
 
 						break;
-					case CommonTypes.Data.Action.New:
+					case CommonTypes.Data.Action.Insert:
 						foreach(int id in items.IDs)
 						{
 							AdministratieInfo ai = App.Current.BusinessLayer.Master.AdministratieInfo.Select(id);
@@ -174,9 +177,9 @@ namespace Renterel.Forms.Management.Administraties
 
 				//als db bestand niet bestaat, dan optie tonen "lokaliseer"
 				AdministratieInfo ai = (AdministratieInfo)e.Item.Data;
-                // "Lokaliseer" is offered only for an Access database whose error was caused by a
+                // "Lokaliseer" is offered only for an SQLite database whose error was caused by a
                 // missing file.
-                if (ai.DBError && ai.Type == DatabaseType.Access && ai.LastException != null && ai.LastException.InnerException != null && ai.LastException.InnerException is System.IO.FileNotFoundException)
+                if (ai.DBError && ai.Type == DatabaseType.SQLite && ai.LastException != null && ai.LastException.InnerException != null && ai.LastException.InnerException is System.IO.FileNotFoundException)
                 {
                     _menu.MenuItems.Add(new MenuItem("Lokaliseer", new EventHandler(HandleFindClick)));
                 }
@@ -618,7 +621,7 @@ namespace Renterel.Forms.Management.Administraties
 				// wait cursor.
 				App.Current.SetCursor(savedCursor);
 				// Every other version result counts as success.
-				if(checkVersion == AdminVersionCheck.WrongVersion_AdminIsHigher)
+				if(checkVersion == AdminVersionCheck.No)
 				{
 					if((App.Current.ShowMessage("Let op, de administratie die u wilt openen is afkomstig van een nieuwere versie van Renterel! Toch deze administratie openen?", "Kies administratie", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, this)) == DialogResult.Yes)
 					{
@@ -641,7 +644,7 @@ namespace Renterel.Forms.Management.Administraties
 		}
 
 		/// <summary>
-		/// Turns the administration's CheckResult into a Dutch message. A missing Access file gets
+		/// Turns the administration's CheckResult into a Dutch message. A missing SQLite file gets
 		/// dlgNotFound instead.
 		/// </summary>
 		private void ShowDBProblemMessage(AdministratieInfo ai)
@@ -652,7 +655,7 @@ namespace Renterel.Forms.Management.Administraties
 					//OK
 					break;
 				case CheckAdminInfoResult.NotFound:
-					if(ai.Type == DatabaseType.Access)
+					if(ai.Type == DatabaseType.SQLite)
 					{
 						dlgNotFound dlg = new dlgNotFound();
 						dlg.ItemID = ai.ID;
@@ -666,16 +669,16 @@ namespace Renterel.Forms.Management.Administraties
 						App.Current.ShowMessage("Probleem met database bestand: " + (ai.LastException != null ? ai.LastException.Message : ""), "Kies administratie", MessageBoxButtons.OK, MessageBoxIcon.Information, this);
 					}
 					break;
-				case CheckAdminInfoResult.WriteOnly:
+				case CheckAdminInfoResult.FileLocked:
 					App.Current.ShowMessage("Database bestand is geblokkeerd en kan niet worden geopend.", "Kies administratie", MessageBoxButtons.OK, MessageBoxIcon.Information, this);
 					break;
-				case CheckAdminInfoResult.UnknownDB:
+				case CheckAdminInfoResult.NoRenterel:
 					App.Current.ShowMessage("Database is geen Renterel adminstratie.", "Kies administratie", MessageBoxButtons.OK, MessageBoxIcon.Information, this);
 					break;
-				case CheckAdminInfoResult.DBError:
+				case CheckAdminInfoResult.NoDB:
 					App.Current.ShowMessage("Probleem met database bestand: " + (ai.LastException != null ? ai.LastException.Message : ""), "Kies administratie", MessageBoxButtons.OK, MessageBoxIcon.Information, this);
 					break;
-				case CheckAdminInfoResult.Other:
+				case CheckAdminInfoResult.NoAccess:
 					App.Current.ShowMessage("Geen toegangsrechten voor deze database.", "Kies administratie", MessageBoxButtons.OK, MessageBoxIcon.Information, this);
 					break;
 				case CheckAdminInfoResult.ReadOnly:

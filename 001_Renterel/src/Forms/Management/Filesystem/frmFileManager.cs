@@ -56,8 +56,8 @@ namespace Renterel.Forms.Management.Filesystem
 
 			cboDatabase.SelectedItem = cbi;
 
-			// The repository is offered only if it reports Healthy when the form is built.
-			if(App.Current.Administratie.RepoOnline() == CommonTypes.RepoStatus.Healthy)
+			// The repository is offered only if it reports Online when the form is built.
+			if(App.Current.Administratie.RepoOnline() == CommonTypes.RepoStatus.Online)
 			{
 				var cbiRepo = new Renterel.Controls.ComboBoxItem("Repository", "repo.files://");
 				cboDatabase.Items.Add(cbiRepo);
@@ -234,9 +234,9 @@ namespace Renterel.Forms.Management.Filesystem
 			// handler pass over.
 			if (n != null)
 			{
-				Node[] nds = n.SelectNodes("*");
+				NodeList nds = n.SelectNodes("*");
 
-				for (int i = 0; i < nds.Length; i++)
+				for (int i = 0; i < nds.Count; i++)
 				{
 					bool add = true;
 

@@ -3,11 +3,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Drawing.Printing;
 using CommonTypes.Entities;
-using CommonTypes.Enums;
 using MelriNor;
 
 namespace Renterel.Forms.Management.Printers
@@ -173,8 +173,17 @@ namespace Renterel.Forms.Management.Printers
             //  serialiseren van de printersettings en ze in string omzetten
             MemoryStream ms = new MemoryStream();
             BinaryFormatter bf = new BinaryFormatter();
-            bf.Serialize(ms, PrinterSettings);
-            String strPrinterSettings = Base64.Base64EncodeStream(ms);
+            String strPrinterSettings = "";
+            try
+            {
+                bf.Serialize(ms, PrinterSettings);
+                strPrinterSettings = Base64.Base64EncodeStream(ms);
+            }
+            catch (SerializationException)
+            {
+                // Mono's PrinterSettings can't be serialized; without stored settings the print
+                // engine takes the Windows printer with its own defaults.
+            }
             ms.Dispose();
             CurrentRenterelPrinter.Settings = strPrinterSettings;
 
@@ -231,6 +240,22 @@ namespace Renterel.Forms.Management.Printers
         private const int DM_OUT_BUFFER = 2;
         private const int DM_PROMPT = 4;
         private const int DM_IN_BUFFER = 8;
+
+        /// <summary>
+        /// The Windows calls behind the printer driver's own settings dialog (Windows only: Mono
+        /// has no GetHdevmode and no winspool).
+        /// </summary>
+        private static class Win32
+        {
+            [DllImport("kernel32.dll")]
+            public static extern IntPtr GlobalLock(IntPtr hMem);
+            [DllImport("kernel32.dll")]
+            public static extern bool GlobalUnlock(IntPtr hMem);
+            [DllImport("kernel32.dll")]
+            public static extern IntPtr GlobalFree(IntPtr hMem);
+            [DllImport("winspool.drv", EntryPoint = "DocumentPropertiesW", CharSet = CharSet.Unicode)]
+            public static extern int DocumentProperties(IntPtr hwnd, IntPtr hPrinter, string pDeviceName, IntPtr pDevModeOutput, IntPtr pDevModeInput, int fMode);
+        }
 
         protected DialogResult ShowPrinterProperties(PrinterSettings settings)
         {

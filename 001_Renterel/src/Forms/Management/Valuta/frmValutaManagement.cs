@@ -9,15 +9,9 @@ using MelriNor.Data;
 using MelriNor.Xml;
 
 using Renterel.Controls;
-using Renterel.Utilities;
-
-using Renterel.BusinessLayer.RenterelObjects;
-using Renterel.BusinessLayer.RenterelObjects.Configuration;
-using Renterel.BusinessLayer.RenterelObjects.Collections;
 
 using CommonTypes;
 using CommonTypes.Entities;
-using CommonTypes.Collections;
 using CommonTypes.Data;
 using CommonTypes.Clauses;
 
@@ -115,8 +109,8 @@ namespace Renterel.Forms.Management.Valuta
                     valids.Add(((ExchangeRate)v.Data).From);
 
                 Query q = new Query();
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Valuta_Code1, valids, ClauseMatchType.In));
-                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Valuta_Deleted, 0, ClauseMatchType.Equals));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code3, valids, ClauseMatchType.ListMatch));
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
                 ValutaCollection values = App.Current.Administratie.Valuta.Select(q, 1);
                 if (values.Count > 0)
@@ -395,8 +389,8 @@ namespace Renterel.Forms.Management.Valuta
                         }
 
                         Query q = new Query();
-                        q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Valuta_Code1, valids, ClauseMatchType.In));
-                        q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Valuta_Deleted, 0, ClauseMatchType.Equals));
+                        q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code3, valids, ClauseMatchType.ListMatch));
+                        q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
                         ValutaCollection values = App.Current.Administratie.Valuta.Select(q, 99999);
                         if (values.IDs.Count > 0)
