@@ -239,13 +239,14 @@ namespace Renterel.BusinessLayer.Containers
 		protected TemplateCollection GetFileTemplates(string templateFolder)
 		{
 			TemplateCollection result = new TemplateCollection();
-			// An empty folder string means nothing to scan. A null string would throw here.
-			if (templateFolder.Length == 0) return result; // No folder to look in
-
 			// Translates placeholders such as %RENTEREL% into real paths. This dereferences
 			// AdministratieInfo without a null check, unlike the callers' guards in
 			// GetAllTemplates.
 			if (Administratie.AdministratieInfo.SpecialPath != null) templateFolder = Administratie.AdministratieInfo.SpecialPath.Translate(templateFolder);
+
+			// An empty folder string means nothing to scan (%DATA% without a "datafolder"
+			// setting becomes empty). A null string would throw here.
+			if (templateFolder.Length == 0) return result; // No folder to look in
 
 			DirectoryInfo templateDir = new DirectoryInfo(templateFolder);
 			if (templateDir.Exists)

@@ -118,7 +118,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			
 
 			CommonTypes.Entities.DebCred nieuwDebiteur = this.Administratie.DebCred.CreateEmptyItem() as CommonTypes.Entities.DebCred;
-			nieuwDebiteur.Type = (int)RekeningkaartType.Debiteur;
+			nieuwDebiteur.Type = (int)DebCredType.Debiteur;
 			nieuwDebiteur.Code = cbo;
 			nieuwDebiteur.AdresFactuur = new CommonTypes.Entities.Adres();
 			nieuwDebiteur.AdresVerzend =new CommonTypes.Entities.Adres();
@@ -127,11 +127,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			string medewerker = String.Empty;
 			medewerker += d.Root.GetText("cfirstname");
-			medewerker += " ";
 			medewerker = medewerker.Trim();
+			medewerker += " ";
 			medewerker += d.Root.GetText("cmiddlenam");
-			medewerker += " ";
 			medewerker = medewerker.Trim();
+			medewerker += " ";
 			medewerker += d.Root.GetText("clastname");
 			medewerker += " ";
 			medewerker = medewerker.Trim();
@@ -221,7 +221,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			if (Order.Debiteur == null)
 			{
 				Order.Debiteur = new CommonTypes.Entities.DebCred();
-				Order.Debiteur.Type = (int)RekeningkaartType.Debiteur;
+				Order.Debiteur.Type = (int)DebCredType.Debiteur;
 				Order.Debiteur.Code = new B36(0);
 			}
 
@@ -311,7 +311,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				// by the quantity. With 90.00, PrijsPer 1 and quantity 3 it gives 30.00.
 				regel.Prijs = new Money((decimal)((CommonTypes.Entities.Decimal)prijsExclKort.Value * regel.PrijsPer / regel.Aantal)).Round();
 
-				regel.Type = (int)FactuurRegelType.Regel;
+				regel.Type = (int)FactuurRegelType.Artikel;
 
 				// This guard avoids dividing by zero when the discount equals the whole price. The
 				// percentage is then left unset.

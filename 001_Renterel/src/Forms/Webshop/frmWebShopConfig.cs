@@ -22,7 +22,7 @@ namespace Renterel.Forms.Webshop
             Text = "Webwinkel configuratie";
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
-            ClientSize = new System.Drawing.Size(470, 220);
+            ClientSize = new System.Drawing.Size(470, 190);
 
             TableLayoutPanel velden = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, Padding = new Padding(8) };
             Veld(velden, "Server (adres of map)", txtServer);

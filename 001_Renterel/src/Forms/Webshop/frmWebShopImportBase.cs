@@ -128,7 +128,7 @@ namespace Renterel.Forms.Webshop
                             entry.NieuwNummer = new B36(debNR);
                             entry.Status = ShopDataWithStatus.ImportStatus.Merge;
                             // The row Type drives the row colouring. Both ready states share the
-                            // Readyfornew type, matching the mapping in AddVI, while Status keeps
+                            // Goedgekeurd type, matching the mapping in AddVI, while Status keeps
                             // the real distinction.
                             item.Type = (int)ShopDataWithStatus.ImportStatus.Goedgekeurd;
                         }
@@ -262,7 +262,7 @@ namespace Renterel.Forms.Webshop
                 else if (name == "importstatus")
                 {
                     // Statuses not listed in the switch show as an empty cell, the same as
-                    // NotProcessed.
+                    // None.
                     String s = "";
                     switch (entry.Status)
                     {
@@ -580,7 +580,7 @@ namespace Renterel.Forms.Webshop
                 if (entry != null)
                 {
                     ShopDataWithStatus.ImportStatus status = ((ShopDataWithStatus)entry).Status;
-                    // Only decided prospects are sent. NotProcessed entries stay out of the list,
+                    // Only decided prospects are sent. None entries stay out of the list,
                     // and rejections are sent along with approvals.
                     if (status == ShopDataWithStatus.ImportStatus.Goedgekeurd ||
                         status == ShopDataWithStatus.ImportStatus.Merge ||
@@ -600,7 +600,7 @@ namespace Renterel.Forms.Webshop
                 if (entry != null)
                 {
                     ShopDataWithStatus.ImportStatus status = ((ShopDataWithStatus)entry).Status;
-                    // Order approval only ever sets Readyfornew, so ReadyForExisting is not
+                    // Order approval only ever sets Goedgekeurd, so Merge is not
                     // checked here.
                     if (status == ShopDataWithStatus.ImportStatus.Goedgekeurd ||
                         status == ShopDataWithStatus.ImportStatus.Afgekeurd)

@@ -322,6 +322,8 @@ namespace Renterel.BusinessLayer.IO.Webshop
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Synchroniseer met webwinkel...");
             if (Administratie.BusinessLayer.GetProgressFeedbackCancelRequest())
                 return;
+            // Decisions go up before downloading, which would set re-sent items back to new.
+            this.SendBoIDChange(uploadCustomers, uploadOrders);
             
             if (downloadProspects) {
                 this.DownloadProspects("");
@@ -344,6 +346,25 @@ namespace Renterel.BusinessLayer.IO.Webshop
 
         protected void SendBoIDChange(bool uploadCustomers, bool uploadOrders) {
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Lokale wijzigingen uploaden...");
+            // Approved and rejected items go to the shop with the debtor number they got; they are
+            // removed here once the shop has taken them, and kept when posting fails.
+            IntCollection statuses = new IntCollection();
+            statuses.Add((int)ImportStatus.Goedgekeurd);
+            statuses.Add((int)ImportStatus.Afgekeurd);
+            foreach (string table in new string[] { "customers", "orders" }) {
+                if (!(table == "customers" ? uploadCustomers : uploadOrders))
+                    continue;
+                CommonTypes.Entities.ShopDataCollection changes = Administratie.ShopData.SelectBoidByStatus(table, statuses);
+                if (changes.Count == 0)
+                    continue;
+                System.Text.StringBuilder sb = new System.Text.StringBuilder("<" + table + ">");
+                foreach (CommonTypes.Entities.ShopData sd in changes)
+                    sb.Append("<row>" + Utils.TaggedXmlValue("cboid", sd.CBoID) + Utils.TaggedXmlValue("newcboid", sd.NewCBoID) + Utils.TaggedXmlValue("status", sd.Status) + "</row>");
+                if (new MelriNor.Xml.Document(this.PostData(sb.Append("</" + table + ">").ToString())).Root.Name == "error")
+                    continue;
+                foreach (CommonTypes.Entities.ShopData sd in changes)
+                    Administratie.dlAdmin.ShopData.Delete(sd.CBoID, table);
+            }
         }
 
         protected bool DownloadProspects(string filter) {
@@ -402,8 +423,8 @@ namespace Renterel.BusinessLayer.IO.Webshop
 
             // An error element directly under the root means the service or the transport failed.
             // In that case nothing is stored and the sync time is not updated.
-            if (result.Root.SelectSingleNode("error") != null) {
-                Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Fout bij downloaden orders: " + result.Root.GetText("error"));
+            if (result.SelectSingleNode("error") != null) {
+                Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Fout bij downloaden orders: " + result.GetText("error"));
                 return false;
             }
 
@@ -432,8 +453,8 @@ namespace Renterel.BusinessLayer.IO.Webshop
 
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Orders download compleet..");
 
-            if (result.Root.SelectSingleNode("error") != null) {
-                Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Fout bij downloaden orders: " + result.Root.GetText("error"));
+            if (result.SelectSingleNode("error") != null) {
+                Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Fout bij downloaden orders: " + result.GetText("error"));
                 return false;
             }
 

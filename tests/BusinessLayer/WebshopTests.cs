@@ -1,0 +1,98 @@
+using System.IO;
+using System.Linq;
+using CommonTypes;
+using CommonTypes.Clauses;
+using CommonTypes.Entities;
+using Xunit;
+using Administratie = Renterel.BusinessLayer.RenterelObjects.Administratie;
+using File = System.IO.File;
+using ImportStatus = CommonTypes.Entities.ShopDataWithStatus.ImportStatus;
+
+namespace Renterel.Tests
+{
+    /// <summary>
+    /// The webshop jobs through Webshop as frmWebShopSync and frmWebShopImportBase call it, against
+    /// the replacement shop service on a folder (stubs/BizzViewShop/shopiomgr2.cs).
+    /// </summary>
+    public class WebshopTests
+    {
+        /// <summary>
+        /// A shop folder with one customer and one order of that customer (2 articles for 121.00
+        /// incl. 21% BTW), set as webshop.server; boekjaar 2020 and revenue account 8000.
+        /// </summary>
+        static string MaakShop(TestAdmin t)
+        {
+            string shop = Path.Combine(t.Folder, "shop");
+            Directory.CreateDirectory(Path.Combine(shop, "customers"));
+            Directory.CreateDirectory(Path.Combine(shop, "orders"));
+            File.WriteAllText(Path.Combine(shop, "customers", "klant1.xml"), "<row><cboid>W1001</cboid><dmodified>2020-02-03T10:15:00</dmodified>"
+                + "<ccompname>Bakkerij Korenschoof</ccompname><cfirstname>Jan</cfirstname><cmiddlenam>de</cmiddlenam><clastname>Vries</clastname><caddress1>Dorpsstraat 12</caddress1>"
+                + "<czipcode>1234 AB</czipcode><ccity>Wijkstad</ccity></row>");
+            File.WriteAllText(Path.Combine(shop, "orders", "order1.xml"), "<row><iid>5001</iid><ccustboid>W1001</ccustboid><dorder>2020-02-05T09:30:00</dorder>"
+                + "<ccurcode>EUR</ccurcode><orderlines><orderline><cartboid>A1</cartboid><cdescshort>Meelzak</cdescshort><nquantity>2</nquantity>"
+                + "<nprice>121.00</nprice><nvatrate>21</nvatrate><npriceqty>1</npriceqty><ndiscount>0</ndiscount></orderline></orderlines></row>");
+            Administratie a = t.Administratie;
+            a.Settings.SetSetting("webshop.server", shop);
+            a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(2020));
+            CommonTypes.Entities.Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
+            r.Code = new B36("8000");
+            r.Description = "Omzet";
+            r.Type = RekeningkaartType.Verkoop;
+            r.BalansVW = BalansVW.VerliesWinst;
+            a.Rekeningschema.Insert(r);
+            a.Settings.SetSetting("webshop.omzetkaart", "8000");
+            return shop;
+        }
+
+        [Fact]
+        public void SyncAndProcessMakeDebiteurAndOrder()
+        {
+            using (TestAdmin t = new TestAdmin())
+            {
+                string shop = MaakShop(t);
+                Administratie a = t.Administratie;
+                Assert.Equal("OK", a.Webshop.TestWebserviceConnection(shop));
+                a.Webshop.Synchroniseer(true, true, true, true);
+                Assert.Equal(1, a.ShopData.Count("customers"));
+                Assert.Equal(1, a.ShopData.Count("orders"));
+
+                // Approve both, as the import screen's Goedkeuren and Verwerken do.
+                var prospects = a.ShopData.GetAllTempCustomers();
+                Assert.False(prospects[0].Existing);
+                prospects[0].Status = ImportStatus.Goedgekeurd;
+                a.Webshop.VerwerkProspects(prospects);
+                var orders = a.ShopData.GetAllTempOrders();
+                orders[0].Status = ImportStatus.Goedgekeurd;
+                a.Webshop.VerwerkOrders(orders);
+
+                CommonTypes.Entities.DebCred deb = a.DebCred.SelectForPopupDebiteur().Cast<CommonTypes.Entities.DebCred>().Single();
+                Assert.Equal("Bakkerij Korenschoof", deb.Naam);
+                Assert.Equal("Jan de Vries", a.DebCred.SelectDebiteur(deb.Code).AdresFactuur.Naam2);
+                Query q = new Query();
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
+                CommonTypes.Entities.Factuur order = a.Facturen.Select(a.Facturen.Select(q).Cast<CommonTypes.Entities.Factuur>().Single().ID);
+                Assert.Equal(deb.Code.ToString(), order.Debiteur.Code.ToString());
+                Assert.Equal(5001, order.ExtNummer);
+                Assert.Equal(new[] { "Weborder nummer: 5001|0.00", "Meelzak|50.00" }, order.Regels.Cast<CommonTypes.Entities.FactuurRegel>().Select(r => r.Omschrijving + "|" + r.Prijs).ToArray());
+
+                // The next sync posts the decisions to the shop: the customer's new debtor number.
+                a.Webshop.Synchroniseer(true, true, true, true);
+                string posted = string.Concat(Directory.GetFiles(Path.Combine(shop, "posted")).Select(File.ReadAllText));
+                Assert.Contains("<cboid>W1001</cboid><newcboid>" + deb.Code + "</newcboid>", posted);
+                Assert.Equal(0, a.ShopData.CountChanges("customers"));
+            }
+        }
+
+        [Fact]
+        public void FailedDownloadKeepsLastSyncTime()
+        {
+            using (TestAdmin t = new TestAdmin())
+            {
+                t.Administratie.Settings.SetSetting("webshop.server", Path.Combine(t.Folder, "geen-shop"));
+                t.Administratie.Webshop.Synchroniseer(true, true, false, false);
+                Assert.Equal("", t.Administratie.Settings.GetSetting("lastsynctimedeb"));
+                Assert.NotEqual("OK", t.Administratie.Webshop.TestWebserviceConnection(Path.Combine(t.Folder, "geen-shop")));
+            }
+        }
+    }
+}
