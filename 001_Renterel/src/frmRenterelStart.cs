@@ -8,6 +8,7 @@ using MelriNor;
 using Renterel.Forms.Management;
 using Renterel.Forms.Management.Administraties;
 using Renterel.Forms.Management.Filesystem;
+using Renterel.Forms.Management.ImportExport;
 using Renterel.Forms.Management.Repair;
 using Renterel.Forms.Rapport;
 using Renterel.Forms.Webshop;
@@ -55,6 +56,9 @@ namespace Renterel
 			AddItem(m, "&Instellingen...", new EventHandler(mnuInstellingen_Click), true);
 			m.DropDownItems.Add(new ToolStripSeparator());
 			AddKey(m, "Auditfile &exporteren...", FormKeys.AuditExport);
+			AddItem(m, "&Backup maken...", new EventHandler(mnuBackup_Click), true);
+			AddItem(m, "Backup &terugzetten...", new EventHandler(mnuRestore_Click), true);
+			AddItem(m, "Importeren uit Renterel &3...", new EventHandler(mnuImport3_Click), true);
 			m.DropDownItems.Add(new ToolStripSeparator());
 			AddItem(m, "A&fsluiten", new EventHandler(mnuAfsluiten_Click), false);
 
@@ -281,7 +285,7 @@ namespace Renterel
 		/// </summary>
 		public void ShowImport()
 		{
-			// The import screens (Forms/Management/ImportExport) are not written yet.
+			ShowChild(new frmRenterel3Import());
 		}
 
 		#endregion
@@ -378,6 +382,21 @@ namespace Renterel
 		{
 			if(!ActivateChild(typeof(frmRepoManager)))
 				ShowChild(new frmRepoManager());
+		}
+
+		private void mnuBackup_Click(object sender, EventArgs e)
+		{
+			ShowChild(new frmBackup(false));
+		}
+
+		private void mnuRestore_Click(object sender, EventArgs e)
+		{
+			ShowChild(new frmBackup(true));
+		}
+
+		private void mnuImport3_Click(object sender, EventArgs e)
+		{
+			ShowImport();
 		}
 
 		private void mnuRepair_Click(object sender, EventArgs e)

@@ -393,7 +393,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				MutatieEntity e = null;
 				// In NEW_RECORD mode, and for entries without a Guid, no existing record is looked
 				// up, so the entry is always added.
-				if(mergeMode != MergeMode.Replace && m.Guid.Length > 0)
+				if(mergeMode != MergeMode.Replace && !string.IsNullOrEmpty(m.Guid))
 				{
 					e = this.Select(m.Guid);
 				}

@@ -92,11 +92,11 @@ namespace Renterel.BusinessLayer.IO.Conversie
         public struct Lijst
         {
             /// <summary>
-            /// A C# char is two bytes in memory, but I1 marshals it as a single byte. That single
+            /// A C# char is two bytes in memory, but U1 marshals it as a single byte. That single
             /// byte is what keeps each of these fields at one byte in the file layout. The same
-            /// holds for every char marked I1 below.
+            /// holds for every char marked U1 below (Mono aborts on a char marked I1).
             /// </summary>
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char code;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 23)]
             public string titel;
@@ -127,13 +127,13 @@ namespace Renterel.BusinessLayer.IO.Conversie
             /// Pairs such as paplen0/paplen1 and doorboek0/doorboek1 are separate single bytes, not
             /// one short. Their order in the file is the declaration order.
             /// </summary>
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char paplen0;     /* Papier lengte factuur short 	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char paplen1;     /* Papier lengte factuur hoog 	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char kopie;       /* Meer dan 1 kopie bij factuur	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char faksort;     /* Factuur sorteren op naam/relatie nr.	*/
             [MarshalAs(UnmanagedType.I2)]
             public short creveld;    /* Hoeveelste veld in naam: 1, 2, 3		*/
@@ -141,21 +141,21 @@ namespace Renterel.BusinessLayer.IO.Conversie
             public short debveld;    /* Hoeveelste veld in naam: 1, 2, 3		*/
             [MarshalAs(UnmanagedType.I2)]
             public short artveld;    /* Hoeveelste veld in naam: 1, 2, 3		*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char prpoort0;    /* Printer naam van spooler-funktie	3 */ 
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char prpoort1;    /* Printer naam van spooler-funktie	3 */ 
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char papier;      /* Niet gebruikt (compatibiliteit)	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char printer;     /* Compatibiliteit met soel -p x	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char yesavail;    /* Niet gebruikt (compatibiliteit)	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char notavail;    /* Niet gebruikt (compatibiliteit)	*/
             [MarshalAs(UnmanagedType.U1)]
             public byte rekfast;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char defbtw;      /* Nederland/Belgie 0/1	*/
             [MarshalAs(UnmanagedType.I2)]
             public short orderperweek;       /* Ordernummer per week / -jaar         */
@@ -169,33 +169,33 @@ namespace Renterel.BusinessLayer.IO.Conversie
             public int maxoff;       /* Max grootte factuur/offerte geheugen (per 1K)	*/
             [MarshalAs(UnmanagedType.I4)]
             public int algnummer;       /* Niet gebruikt (voorheen ts-nummer)	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char doorboek0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char doorboek1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char afboek0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char afboek1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char voetnoot0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char voetnoot1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char voorinstmut0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char voorinstmut1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char voorinstart0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char voorinstart1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char faktmode0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char faktmode1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char contmode0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char contmode1;     /* Keuze voor data om af te drukken op de factuur	*/
             /// <summary>
             /// These four masks are 9 bytes each, so each can hold up to 8 characters when written
@@ -442,26 +442,26 @@ namespace Renterel.BusinessLayer.IO.Conversie
         [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 60)]
         public struct Rekeningschema
         {
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status0;     /* 0=niets, 1=betaald        */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status1;     /* statusbyte in a.r fijn dan	3 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char k_id;
             /// <summary>
             /// kode0 to kode2 are three separate bytes, not a string, so no terminator is involved.
             /// </summary>
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char kode0;   /* Kode voor rekeningschema	3 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char kode1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char kode2;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
             public string omsch;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char res;     /* Niet gebruikt (compatibiliteit)       */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char flag;     /* File flag	  */
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 8)]
             public string rapport;
@@ -488,24 +488,24 @@ namespace Renterel.BusinessLayer.IO.Conversie
             /// status0 to status5, k_id and debcr are eight single bytes at offsets 0 to 7. rek
             /// starts at offset 8.
             /// </summary>
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status0;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status1;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status2;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status3;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status4;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status5;
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char k_id;
 
             /* Kostenplaats     */
 
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char debcr;    /* Debet/Credit symbool +/-	3 */
             [MarshalAs(UnmanagedType.U4)]
             public uint rek;
@@ -547,7 +547,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
         [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 152)]
         public struct Artikel
         {
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status;    /* Betaald / Niet Betaald	2 */
             /// <summary>
             /// stat is a 2-byte string, unlike the two separate status bytes in fArtTag. Both
@@ -570,11 +570,11 @@ namespace Renterel.BusinessLayer.IO.Conversie
             public string artnummer;     /* Artikel nummer	16 */
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 3)]
             public string eenheid;       /* Gewicht of b.v. kg,ltr,etc.	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char btwkode0;    /* BTW Kode met 1-4 tarieven (eerste)	11 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char btwkode1;    /* BTW Kode met 1-4 tarieven (tweede)	11 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char btwkode2;    /* BTW Kode van boek.          	11 */
             /// <summary>
             /// Prices, quantities and stock levels are fixed-width text, not binary numbers. They
@@ -615,7 +615,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             /// The same layout serves both debtor and creditor records; nothing in the bytes tells
             /// the two apart.
             /// </summary>
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status;    /* 0 = niks         1 = betaald	*/
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 7)]
             public string ddatum;        /* aanmaak datum	7 */
@@ -643,7 +643,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             public string extra5;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 9)]
             public string sort;  /* Sorteer veld (1)	16	9 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char memo;
             /// <summary>
             /// omzet is a 4-byte binary int at offset 244. In Artikel, by contrast, omzet is 10
@@ -659,17 +659,17 @@ namespace Renterel.BusinessLayer.IO.Conversie
         [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 236)]
         public struct fArtTag
         {
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char status;    /* Betaald / Niet Betaald	2 */
             /// <summary>
             /// stat1 and stat2 are private but still occupy bytes 1 and 2 of the record. Removing
             /// them would shift every later field.
             /// </summary>
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             char stat1;    /* Either S, H, M, D  No O	3 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             char stat2;    /* Either S, H,       No O	3 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char abtwkode;      /* 0 = percentages 1 = (NL) 2 = (BE)	3 */
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 9)]
             public string sort;  /* Artikel sorteer veld (1)	16 */
@@ -679,11 +679,11 @@ namespace Renterel.BusinessLayer.IO.Conversie
             public string artnummer;     /* Artikel nummer	16 */
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 3)]
             public string eenheid;       /* Gewicht of b.v. kg,ltr,etc.	*/
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char btwkode0;    /* BTW Kode met 1-4 tarieven (eerste)	11 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char btwkode1;    /* BTW Kode met 1-4 tarieven (tweede)	11 */
-            [MarshalAs(UnmanagedType.I1)]
+            [MarshalAs(UnmanagedType.U1)]
             public char btwkode2;    /* BTW Kode van boek.          	11 */
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
             public string verkoop;       /* Prijs van artikel aan klant	10 */
