@@ -194,6 +194,8 @@ namespace Renterel.Forms.Factuur
                 epFactuurHdr.DisableEdit();
                 epFactuurRegel.DisableEdit();
             }
+            dpFactuurStatus.SetEnabled("cmdOpslaan", editable);
+            dpFactuurStatus.SetEnabled("cmdNummer", editable);
             EnableDoorboekButton(bewerk);
         }
 
