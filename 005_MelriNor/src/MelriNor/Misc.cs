@@ -13,10 +13,13 @@ namespace MelriNor
 	{
 		/// <summary>
 		/// Matches text against a pattern in which * stands for any run of characters and ? for
-		/// one character, e.g. "*.xml" matches "a.xml". The whole text must match.
+		/// one character, e.g. "*.xml" matches "a.xml". The whole text must match. An empty pattern
+		/// (Administratie.GetFileSystemTree: no filter) matches every text.
 		/// </summary>
 		public static bool WildMatch(string text, string pattern, bool ignoreCase = false)
 		{
+			if (pattern.Length == 0)
+				return true;
 			string re = "^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
 			return Regex.IsMatch(text, re, RegexOptions.Singleline | RegexOptions.CultureInvariant | (ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None));
 		}

@@ -96,6 +96,8 @@ namespace Renterel.Forms.Artikel
 			// Article number is appended as an ordering after any the base query holds, so rows
 			// that tie on the chosen sort still come out in a fixed order.
 			q.OrderBy.Add(new OrderBy(ClauseEntity.ArtikelNummer));
+			// Deleted articles stay out of the search, as in frmZoekDeb.
+			q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 
 			return App.Current.Administratie.Artikelen.Select(q);
 		}
