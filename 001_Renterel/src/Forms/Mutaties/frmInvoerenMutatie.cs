@@ -24,7 +24,7 @@ namespace Renterel.Forms.Mutaties
         private EditPanel epKop = new EditPanel();
         private EditPanel epRegel = new EditPanel();
         private Renterel.Controls.DataGrid dataGrid1 = new Renterel.Controls.DataGrid();
-        private Label lblTotaal = new Label { AutoSize = true, Padding = new Padding(0, 8, 20, 0) };
+        private Label lblTotaal = new Label { Size = new System.Drawing.Size(250, 26), TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
         private List<Mutatie> regels = new List<Mutatie>();
         private IntCollection verwijderd = new IntCollection();
         /// <summary>The line being changed, null for a new one.</summary>
@@ -38,14 +38,14 @@ namespace Renterel.Forms.Mutaties
         {
             Name = "frmInvoerenMutatie";
             Text = "Boekingen invoeren";
-            ClientSize = new System.Drawing.Size(820, 520);
+            ClientSize = new System.Drawing.Size(860, 520);
             epKop.Dock = DockStyle.Top;
             epRegel.Dock = DockStyle.Top;
             dataGrid1.Dock = DockStyle.Fill;
             dataGrid1.FullRowSelect = true;
             dataGrid1.MultiSelect = false;
 
-            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft };
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft, WrapContents = false };
             buttons.Controls.Add(Knop("Sluiten", (s, e) => Close()));
             buttons.Controls.Add(Knop("Boeken", (s, e) => Boeken()));
             buttons.Controls.Add(Knop("Bestanden...", cmdFiles_Click));
@@ -238,8 +238,8 @@ namespace Renterel.Forms.Mutaties
             dataGrid1.ClearCache();
             dataGrid1.SetData(mc);
             dataGrid1.Invalidate(true);
-            lblTotaal.Text = "Debet " + debet.ToString(App.Current.BusinessLayer.DataFormat) + "   Credit " + credit.ToString(App.Current.BusinessLayer.DataFormat)
-                + (dirty ? "   (niet geboekt)" : "");
+            lblTotaal.Text = "D " + debet.ToString(App.Current.BusinessLayer.DataFormat) + "  C " + credit.ToString(App.Current.BusinessLayer.DataFormat)
+                + (dirty ? "  (niet geboekt)" : "");
         }
         #endregion
 
