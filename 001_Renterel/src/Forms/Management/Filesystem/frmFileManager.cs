@@ -455,12 +455,12 @@ namespace Renterel.Forms.Management.Filesystem
 		{
 			// The session value may be a file path (HandleAddToFs stores dlg.FileName). If it is
 			// not an existing directory, its parent is used, e.g. "C:\data\a.xml" becomes
-			// "C:\data".
+			// "C:\data"; an empty value (no data folder set) stays empty.
 			string tempPath = App.Current.BusinessLayer.GetSessionValue("save_FileManagerLastFile", App.Current.BusinessLayer.DataDirectory);
 
 			if (Directory.Exists(tempPath) == false)
 			{
-				tempPath = Path.GetDirectoryName(tempPath);
+				tempPath = Path.GetDirectoryName(tempPath) ?? "";
 			}
 
 			Node no = (Node)((MenuItem)sender).Tag;
@@ -538,7 +538,7 @@ namespace Renterel.Forms.Management.Filesystem
 
 			if (Directory.Exists(tempPath) == false)
 			{
-				tempPath = Path.GetDirectoryName(tempPath);
+				tempPath = Path.GetDirectoryName(tempPath) ?? "";
 			}
 
 			// With several rows selected, every selected file is copied by name into one chosen
