@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using CommonTypes;
+using CommonTypes.Entities;
+using iTextSharp.text.pdf;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Renterel.Controls;
+using Renterel.Forms.DebiteurCrediteur;
+using Renterel.Forms.Management.Templates;
+using Renterel.Forms.UtilForms;
+using Xunit;
+using PrinterSelection = Renterel.Controls.RenterelForm.PrinterSelection;
+
+namespace Renterel.Tests
+{
+	/// <summary>
+	/// Each output kind through RenterelForm.Print as the Debiteuren screen's print button calls
+	/// it, with the template chosen in the template dialog as the user does.
+	/// </summary>
+	public class OutputTests
+	{
+		static readonly string[] Namen = { "Jansen BV", "Pietersen" };
+		const string Etiketten = "Adresetiketten 3x8 (70x37 mm)", Lijst = "Debiteuren/crediteuren (Excel/CSV)";
+
+		/// <summary>The Debiteuren screen naming its files in Map after the first record's naam, as screens with automatic file names do.</summary>
+		class Debiteuren : frmDebiteur
+		{
+			public string Map = "";
+			protected override string AutoFileNamePath { get { return Map; } }
+			protected override string AutoFileNameCode { get { return "naam"; } }
+		}
+
+		/// <summary>Two debiteuren in Utrecht, loaded as the screen loads them; the screen and its list.</summary>
+		static Debiteuren Start(UiFixture ui, out DebCredCollection data)
+		{
+			ui.NewAdministratie("Proef");
+			DebCredCollection list = null;
+			Debiteuren scherm = ui.Invoke(() =>
+			{
+				foreach(string naam in Namen)
+				{
+					DebCred d = ui.App.Administratie.DebCred.CreateEmptyItem();
+					d.Code = new B36(ui.App.Administratie.DebCred.GetFreeDebNummer());
+					d.Type = (int)DebCredType.Debiteur;
+					d.Naam = naam;
+					ui.App.Administratie.DebCred.FromDisplayString(d, "adresvestiging.plaats", "Utrecht");
+					Assert.True(ui.App.Administratie.DebCred.Insert(d).Success);
+				}
+				list = ui.App.Administratie.DebCred.LoadDebiteur(null, null);
+				Debiteuren f = new Debiteuren { Map = ui.Folder };
+				f.Init();
+				f.Show();
+				return f;
+			});
+			data = list;
+			return scherm;
+		}
+
+		/// <summary>
+		/// Print(output) as PrintList calls it, run after this call returns; template is picked in
+		/// the template dialog, the dialog after an export is closed; "True" when output was made.
+		/// </summary>
+		static string Print(UiFixture ui, RenterelForm scherm, PrinterSelection output, DebCredCollection data, string template, Action answer = null)
+		{
+			string done = null;
+			ui.Invoke(() => ui.MainForm.BeginInvoke(new MethodInvoker(() => done = scherm.Print(output, "debcred", data, "debcred").ToString())));
+			dlgPrintTemplate dlg = ui.WaitFor(() => UiFixture.Window<dlgPrintTemplate>());
+			ui.Invoke(() =>
+			{
+				ListBox l = UiFixture.Find<ListBox>(dlg);
+				l.SelectedItem = l.Items.Cast<Template>().First(t => t.Naam == template);
+			});
+			ui.Click(dlg, "OK");
+			if(answer != null)
+				answer();
+			return ui.WaitFor(() => done);
+		}
+
+		static void CloseExport(UiFixture ui)
+		{
+			ui.Click(ui.WaitFor(() => UiFixture.Window<dlgOpenExport>()), "Annuleren");
+		}
+
+		/// <summary>The rows of the list template debcred-xls.xml for data.</summary>
+		static string[][] Rows(DebCredCollection data)
+		{
+			return new[] { new[] { "Nummer", "Naam", "Adres", "Postcode", "Plaats" } }.Concat(data.Cast<DebCred>().Select(d => new[] { d.Code.ToString(), d.Naam, "", "", "Utrecht" })).ToArray();
+		}
+
+		static string Run(string file, string args)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true };
+			using(Process p = Process.Start(psi))
+			{
+				string s = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return s;
+			}
+		}
+
+		[Fact]
+		public void PdfHoldsTheNames()
+		{
+			UiFixture.Run(ui =>
+			{
+				DebCredCollection data;
+				Debiteuren scherm = Start(ui, out data);
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Pdf, data, Etiketten, () => CloseExport(ui)));
+				// The text shown by the page contents: the strings of their text operators.
+				PdfReader r = new PdfReader(Path.Combine(ui.Folder, data[0].Naam + ".pdf"));
+				StringBuilder text = new StringBuilder();
+				for(int p = 1; p <= r.NumberOfPages; p++)
+				{
+					PrTokeniser t = new PrTokeniser(r.GetPageContent(p));
+					while(t.NextToken())
+						if(t.TokenType == PrTokeniser.TK_STRING)
+							text.Append(t.StringValue).Append('\n');
+				}
+				r.Close();
+				foreach(string naam in Namen)
+					Assert.Contains(naam, text.ToString());
+			});
+		}
+
+		[Fact]
+		public void ExcelHasTheRows()
+		{
+			UiFixture.Run(ui =>
+			{
+				DebCredCollection data;
+				Debiteuren scherm = Start(ui, out data);
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Excel, data, Lijst, () => CloseExport(ui)));
+				List<string[]> rows = new List<string[]>();
+				using(FileStream fs = System.IO.File.OpenRead(Path.Combine(ui.Folder, data[0].Naam + ".xls")))
+				{
+					HSSFWorkbook wb = new HSSFWorkbook(fs);
+					for(int s = 0; s < wb.NumberOfSheets; s++)
+						foreach(IRow row in wb.GetSheetAt(s))
+							rows.Add(Enumerable.Range(0, Math.Max(0, (int)row.LastCellNum)).Select(i => row.GetCell(i) == null ? "" : row.GetCell(i).ToString()).ToArray());
+				}
+				Assert.Equal(Rows(data), rows.ToArray());
+			});
+		}
+
+		[Fact]
+		public void CsvHasTheRows()
+		{
+			UiFixture.Run(ui =>
+			{
+				DebCredCollection data;
+				Debiteuren scherm = Start(ui, out data);
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Csv, data, Lijst, () => CloseExport(ui)));
+				string[][] rows = System.IO.File.ReadAllLines(Path.Combine(ui.Folder, data[0].Naam + ".csv")).Select(l => l.Split(';')).ToArray();
+				Assert.Equal(Rows(data), rows);
+			});
+		}
+
+		[Fact]
+		public void PreviewRendersItsPages()
+		{
+			UiFixture.Run(ui =>
+			{
+				DebCredCollection data;
+				Debiteuren scherm = Start(ui, out data);
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Preview, data, Etiketten));
+				frmPrintPreview preview = ui.WaitFor(() => UiFixture.Window<frmPrintPreview>());
+				int pages = ui.Invoke(() => preview.reportView1.PageCount);
+				Assert.True(pages > 0);
+				Assert.Equal(pages, ui.Invoke(() => preview.cboPages.Items.Count));
+				// The first page as the view paints it has more than its white ground and frame.
+				int ink = ui.Invoke(() =>
+				{
+					Control v = preview.reportView1;
+					using(Bitmap b = new Bitmap(v.Width, v.Height))
+					{
+						v.DrawToBitmap(b, new Rectangle(0, 0, v.Width, v.Height));
+						int n = 0;
+						for(int x = 2; x < b.Width - 2; x++)
+							for(int y = 2; y < b.Height - 2; y++)
+								if(b.GetPixel(x, y).GetBrightness() < 0.5f)
+									n++;
+						return n;
+					}
+				});
+				Assert.True(ink > 0, "blank page");
+			});
+		}
+
+		[Fact]
+		public void PrinterJobReachesThePrinter()
+		{
+			UiFixture.Run(ui =>
+			{
+				DebCredCollection data;
+				Debiteuren scherm = Start(ui, out data);
+				// The printer for this kind of template, as frmPrintTemplates sets it.
+				ui.Invoke(() => ui.App.Administratie.Settings.SetPrinter(TemplateType.DebCred, "PDF"));
+				Func<string, int> lastJob = which => Regex.Matches(Run("lpstat", "-W " + which + " -o PDF"), @"^PDF-(\d+)", RegexOptions.Multiline).Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).DefaultIfEmpty(0).Max();
+				int before = lastJob("all");
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Printer, data, Etiketten, () =>
+				{
+					// The print dialog of the system offers the printer; it is confirmed.
+					Form dlg = ui.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && !(f is dlgPrintTemplate)));
+					ui.Click(dlg, "OK");
+				}));
+				for(int i = 0; i < 120 && lastJob("completed") <= before; i++)
+					Thread.Sleep(500);
+				Assert.True(lastJob("completed") > before, "no job after PDF-" + before + " completed:\n" + Run("lpstat", "-W all -l -o PDF"));
+			});
+		}
+	}
+}
