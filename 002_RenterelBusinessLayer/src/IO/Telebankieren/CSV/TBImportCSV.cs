@@ -49,6 +49,38 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
             }
         }
 
+        /// <summary>
+        /// Reads the lines of a file that passes TestFile into mutations, skipping the first
+        /// headerLines lines. With newestFirst each row is inserted at the front, so the oldest
+        /// line comes first; otherwise the collection keeps the file order. An empty collection
+        /// is returned when the file does not pass TestFile.
+        /// </summary>
+        protected BankMutatieCollection ReadBankMutaties(string fileName, string delimiter, int headerLines, bool newestFirst, bool trimWhiteSpace = true)
+        {
+            BankMutatieCollection bms = new BankMutatieCollection();
+
+            if (!TestFile(fileName, delimiter)) return bms;
+
+            using (TextFieldParser parser = new TextFieldParser(fileName))
+            {
+                parser.SetDelimiters(new string[] { delimiter });
+                parser.HasFieldsEnclosedInQuotes = true;
+                parser.TrimWhiteSpace = trimWhiteSpace;
+
+                int line = 0;
+                while (parser.PeekChars(1) != null)
+                {
+                    string[] fields = parser.ReadFields();
+                    if (line++ < headerLines) continue;
+                    if (newestFirst)
+                        bms.Insert(0, MaakBankMutatie(fields));
+                    else
+                        bms.Add(MaakBankMutatie(fields));
+                }
+            }
+            return bms;
+        }
+
         #endregion //Protected Methods
     }
 }

@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
-using Microsoft.VisualBasic.FileIO;
 using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
@@ -31,24 +30,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName, "\t")) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { "\t" });
-                // The description is a row of fixed-width fields, so its spaces are kept.
-                parser.TrimWhiteSpace = false;
-
-                // No header line; rows are appended, so the collection keeps the file order.
-                while (parser.PeekChars(1) != null)
-                {
-                    bms.Add(MaakBankMutatie(parser.ReadFields()));
-                }
-            }
-            return bms;
+            // No header line; rows keep the file order. The description is a row of fixed-width
+            // fields, so its spaces are kept.
+            return ReadBankMutaties(settings.FileName, "\t", 0, false, false);
         }
 
         /// <summary>

@@ -35,26 +35,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// <returns></returns>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName)) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { "," });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // Every line, including the first, becomes a mutation; the file is expected to
-                // have no header row.
-                while (parser.PeekChars(1) != null)
-                {
-                    string[] fields = parser.ReadFields();
-                    // Rows are appended, so the collection keeps the file order.
-                    bms.Add(MaakBankMutatie(fields));
-                }
-            }
-            return bms;
+            // Every line, including the first, becomes a mutation; the file is expected to have no
+            // header row. Rows are appended, so the collection keeps the file order.
+            return ReadBankMutaties(settings.FileName, ",", 0, false);
         }
 
         /// <summary>

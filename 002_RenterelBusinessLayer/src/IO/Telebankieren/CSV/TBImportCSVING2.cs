@@ -35,29 +35,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// <returns></returns>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            // An empty collection is returned when the file does not pass TestFile, so the caller
-            // gets no mutations rather than an exception.
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            if (!TestFile(settings.FileName)) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { "," });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // The first line holds the column headers and is skipped.
-                bool firstLine = true;
-                while (parser.PeekChars(1) != null)
-                {
-                    string[] fields = parser.ReadFields();
-                    // Each row is inserted at the front, so the collection ends up in the reverse
-                    // of the file order.
-                    if (!firstLine) bms.Insert(0, MaakBankMutatie(fields));
-                    firstLine = false;
-                }
-            }
-            return bms;
+            // The first line holds the column headers and is skipped. Each row is inserted at the
+            // front, so the collection ends up in the reverse of the file order.
+            return ReadBankMutaties(settings.FileName, ",", 1, true);
         }
 
         /// <summary>

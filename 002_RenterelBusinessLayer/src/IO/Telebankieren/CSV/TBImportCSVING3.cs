@@ -33,25 +33,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// <returns></returns>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName)) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { "," });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // Unlike the base class no header line is skipped; every line becomes a mutation.
-                while (parser.PeekChars(1) != null)
-                {
-                    string[] fields = parser.ReadFields();
-                    // Rows are inserted at the front, reversing the file order.
-                    bms.Insert(0, MaakBankMutatie(fields));
-                }
-            }
-            return bms;
+            // Unlike the base class no header line is skipped; every line becomes a mutation. Rows
+            // are inserted at the front, reversing the file order.
+            return ReadBankMutaties(settings.FileName, ",", 0, true);
         }
 
         /// <summary>

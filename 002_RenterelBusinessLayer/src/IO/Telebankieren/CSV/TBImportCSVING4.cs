@@ -2,7 +2,6 @@ using System.Globalization;
 using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
-using Microsoft.VisualBasic.FileIO;
 using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
@@ -30,27 +29,8 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName, ";")) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { ";" });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // The first line holds the column headers and is skipped.
-                bool firstLine = true;
-                while (parser.PeekChars(1) != null)
-                {
-                    string[] fields = parser.ReadFields();
-                    // Rows are inserted at the front, so the oldest line comes first.
-                    if (!firstLine) bms.Insert(0, MaakBankMutatie(fields));
-                    firstLine = false;
-                }
-            }
-            return bms;
+            // The first line holds the column headers; the oldest line comes first.
+            return ReadBankMutaties(settings.FileName, ";", 1, true);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
-using Microsoft.VisualBasic.FileIO;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
 {
@@ -29,26 +28,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName, ";")) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { ";" });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // The first two lines, "KNAB EXPORT" and the column headers, are skipped.
-                int line = 0;
-                while (parser.PeekChars(1) != null)
-                {
-                    string[] fields = parser.ReadFields();
-                    // Rows are inserted at the front, so the oldest line comes first.
-                    if (line++ > 1) bms.Insert(0, MaakBankMutatie(fields));
-                }
-            }
-            return bms;
+            // The first two lines, "KNAB EXPORT" and the column headers, are skipped; the oldest
+            // line comes first.
+            return ReadBankMutaties(settings.FileName, ";", 2, true);
         }
 
         /// <summary>

@@ -35,27 +35,9 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// <returns></returns>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName)) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { "," });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // The first line is treated as a header and skipped.
-                bool firstLine = true;
-                while (parser.PeekChars(1) != null)
-                {
-                    string[] fields = parser.ReadFields();
-                    // Rows are inserted at the front, reversing the file order.
-                    if (!firstLine) bms.Insert(0, MaakBankMutatie(fields));
-                    firstLine = false;
-                }
-            }
-            return bms;
+            // The first line is treated as a header and skipped. Rows are inserted at the front,
+            // reversing the file order.
+            return ReadBankMutaties(settings.FileName, ",", 1, true);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
-using Microsoft.VisualBasic.FileIO;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
 {
@@ -28,26 +27,8 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName)) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { "," });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // The first line holds the column headers and is skipped.
-                bool firstLine = true;
-                while (parser.PeekChars(1) != null)
-                {
-                    string[] fields = parser.ReadFields();
-                    if (!firstLine) bms.Add(MaakBankMutatie(fields));
-                    firstLine = false;
-                }
-            }
-            return bms;
+            // The first line holds the column headers; rows keep the file order.
+            return ReadBankMutaties(settings.FileName, ",", 1, false);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
-using Microsoft.VisualBasic.FileIO;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
 {
@@ -38,23 +37,8 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-
-            // An empty collection is returned when the file does not pass TestFile.
-            if (!TestFile(settings.FileName, Delimiter)) return bms;
-
-            using (TextFieldParser parser = new TextFieldParser(settings.FileName))
-            {
-                parser.SetDelimiters(new string[] { Delimiter });
-                parser.HasFieldsEnclosedInQuotes = true;
-
-                // No header line; rows are appended, so the collection keeps the file order.
-                while (parser.PeekChars(1) != null)
-                {
-                    bms.Add(MaakBankMutatie(parser.ReadFields()));
-                }
-            }
-            return bms;
+            // No header line; rows keep the file order.
+            return ReadBankMutaties(settings.FileName, Delimiter, 0, false);
         }
 
         /// <summary>
