@@ -113,6 +113,16 @@ namespace Renterel.BusinessLayer.IO.Telebankieren
         }
 
         /// <summary>
+        /// Omzetten datum. Formaat: yyyymmdd, e.g. "20131231"; null when the reordered text is no
+        /// date. A shorter text throws.
+        /// </summary>
+        protected static Date YearFirstToDate(string date)
+        {
+            System.DateTime? dt = Conversions.StringToDate(date.Substring(6, 2) + date.Substring(4, 2) + date.Substring(0, 4));
+            return dt.HasValue ? new Date(dt.Value) : null;
+        }
+
+        /// <summary>
         /// Af of Bij. D (debit), RC (reversed credit) and AF give "af"; C, RD and BIJ give "bij";
         /// anything else gives an empty string.
         /// </summary>

@@ -2,7 +2,6 @@ using System.Globalization;
 using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
-using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
 {
@@ -56,11 +55,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// </summary>
         protected override Date ToDate(string date)
         {
-            DateTime? dt = Conversions.StringToDate(date.Substring(6, 2) + date.Substring(4, 2) + date.Substring(0, 4));
-            if (dt.HasValue)
-                return new Date(dt.Value);
-
-            return base.ToDate(date);
+            return YearFirstToDate(date) ?? base.ToDate(date);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using Renterel.BusinessLayer.RenterelObjects;
 using CommonTypes.Entities;
 using MelriNor;
 using Microsoft.VisualBasic.FileIO;
-using DateTime = System.DateTime;
 
 namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
 {
@@ -73,17 +72,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.CSV
         /// <returns></returns>
         protected override Date ToDate(string date)
         {
-            // Expects yyyymmdd, e.g. "20131231" becomes day "31", month "12", year "2013", joined
-            // as "31122013".
-            string year = date.Substring(0, 4);
-            string month = date.Substring(4, 2);
-            string day = date.Substring(6, 2);
-
-            DateTime? dt = Conversions.StringToDate(day + month + year);
-            if (dt.HasValue)
-                return new Date(dt.Value);
-
-            return base.ToDate(date);
+            return YearFirstToDate(date) ?? base.ToDate(date);
         }
 
         /// <summary>

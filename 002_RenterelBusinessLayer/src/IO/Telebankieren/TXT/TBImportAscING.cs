@@ -4,7 +4,6 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
     using CommonTypes.Entities;
     using Renterel.BusinessLayer.RenterelObjects;
     using MelriNor;
-    using DateTime = System.DateTime;
 
     /// <summary>
     /// Importeren van Bankmutaties.
@@ -68,12 +67,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
         /// </summary>
         protected override Date ToDate(string date)
         {
-            DateTime? dt = Conversions.StringToDate(date.Substring(6, 2) + date.Substring(4, 2) + date.Substring(0, 4));
-            if (dt.HasValue)
-            {
-                return new Date(dt.Value);
-            }
-            return base.ToDate(date);
+            return YearFirstToDate(date) ?? base.ToDate(date);
         }
 
         /// <summary>
