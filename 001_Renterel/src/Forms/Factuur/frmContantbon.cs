@@ -99,12 +99,8 @@ namespace Renterel.Forms.Factuur
 
         protected override bool CheckFactuurVelden()
         {
-            if (App.Current.DemoMode && (WerkFactuur.Datum == null || !App.Current.CheckDemoDatum(WerkFactuur.Datum.Value)))
-            {
-                string meld = "Dit is een demoversie. Alleen datums tussen " + App.Current.DemoDatumStart.ToString("dd-MM-yyyy") + " en " + App.Current.DemoDatumEnd.ToString("dd-MM-yyyy") + " zijn toegestaan.";
-                App.Current.ShowErrorMessage(meld, "Demoversie", MessageBoxIcon.Asterisk, this);
+            if (!base.CheckFactuurVelden())
                 return false;
-            }
             if (WerkFactuur.Datum == null)
             {
                 App.Current.ShowMessage("Geen datum ingevoerd", "Doorboeken", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, this);

@@ -115,9 +115,18 @@ namespace Renterel.Forms.Factuur
         protected abstract void Doorboeken();
         #endregion
 
-        /// <summary>Checks the document before it is posted.</summary>
+        /// <summary>
+        /// Checks the document before it is posted; in demo mode only a date within the demo
+        /// period passes.
+        /// </summary>
         protected virtual bool CheckFactuurVelden()
         {
+            if (App.Current.DemoMode && (WerkFactuur.Datum == null || !App.Current.CheckDemoDatum(WerkFactuur.Datum.Value)))
+            {
+                string meld = "Dit is een demoversie. Alleen datums tussen " + App.Current.DemoDatumStart.ToString("dd-MM-yyyy") + " en " + App.Current.DemoDatumEnd.ToString("dd-MM-yyyy") + " zijn toegestaan.";
+                App.Current.ShowErrorMessage(meld, "Demoversie", MessageBoxIcon.Asterisk, this);
+                return false;
+            }
             return true;
         }
 
