@@ -35,6 +35,16 @@ namespace Renterel.Controls
 		private string stateKey;
 
 		/// <summary>
+		/// A button that sizes to its text and runs click when pressed.
+		/// </summary>
+		internal static Button Knop(string text, EventHandler click)
+		{
+			Button b = new Button { Text = text, AutoSize = true };
+			b.Click += click;
+			return b;
+		}
+
+		/// <summary>
 		/// Fills the screen; FormManager calls it after creating the form.
 		/// </summary>
 		public virtual void Init()

@@ -67,13 +67,6 @@ namespace Renterel.Forms.Mutaties
             }
         }
 
-        private static Button Knop(string text, EventHandler click)
-        {
-            Button b = new Button { Text = text, AutoSize = true };
-            b.Click += click;
-            return b;
-        }
-
         private Renterel.BusinessLayer.RenterelObjects.Administratie A
         {
             get { return App.Current.Administratie; }

@@ -48,13 +48,6 @@ namespace Renterel.Forms.Telebankieren
             }
         }
 
-        private static Button Knop(string text, EventHandler click)
-        {
-            Button b = new Button { Text = text, AutoSize = true };
-            b.Click += click;
-            return b;
-        }
-
         public override void Init()
         {
             dataGrid1.Init(GetGridDef("criteria", "default"));

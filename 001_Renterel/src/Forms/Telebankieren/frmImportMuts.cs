@@ -61,13 +61,6 @@ namespace Renterel.Forms.Telebankieren
             }
         }
 
-        private static Button Knop(string text, EventHandler click)
-        {
-            Button b = new Button { Text = text, AutoSize = true };
-            b.Click += click;
-            return b;
-        }
-
         public override void Init()
         {
             Text = "Telebankieren mutaties - " + BankSettings.Name;

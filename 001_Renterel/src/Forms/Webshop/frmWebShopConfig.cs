@@ -49,13 +49,6 @@ namespace Renterel.Forms.Webshop
             panel.Controls.Add(input);
         }
 
-        private static Button Knop(string text, EventHandler click)
-        {
-            Button b = new Button { Text = text, AutoSize = true };
-            b.Click += click;
-            return b;
-        }
-
         public override void Init()
         {
             base.Init();

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using MelriNor.Xml;
+using Renterel.Controls;
 
 namespace Renterel.Forms.Management.Filesystem
 {
@@ -31,24 +32,17 @@ namespace Renterel.Forms.Management.Filesystem
             invoer.Controls.Add(txtVolgNr);
             invoer.Controls.Add(new Label { Text = "Pincode", AutoSize = true, Padding = new Padding(0, 6, 0, 0) });
             invoer.Controls.Add(txtPin);
-            invoer.Controls.Add(Knop("Toevoegen", cmdAdd_Click));
+            invoer.Controls.Add(RenterelForm.Knop("Toevoegen", cmdAdd_Click));
 
             FlowLayoutPanel knoppen = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 32, FlowDirection = FlowDirection.RightToLeft };
             Button cmdCancel = new Button { Text = "Annuleren", DialogResult = DialogResult.Cancel };
             knoppen.Controls.Add(cmdCancel);
-            knoppen.Controls.Add(Knop("OK", cmdOK_Click));
-            knoppen.Controls.Add(Knop("Verwijderen", (s, e) => { for (int i = lvPins.Items.Count - 1; i >= 0; i--) if (lvPins.Items[i].Selected) lvPins.Items.RemoveAt(i); }));
+            knoppen.Controls.Add(RenterelForm.Knop("OK", cmdOK_Click));
+            knoppen.Controls.Add(RenterelForm.Knop("Verwijderen", (s, e) => { for (int i = lvPins.Items.Count - 1; i >= 0; i--) if (lvPins.Items[i].Selected) lvPins.Items.RemoveAt(i); }));
             Controls.Add(lvPins);
             Controls.Add(invoer);
             Controls.Add(knoppen);
             CancelButton = cmdCancel;
-        }
-
-        private static Button Knop(string text, EventHandler click)
-        {
-            Button b = new Button { Text = text, AutoSize = true };
-            b.Click += click;
-            return b;
         }
 
         public void Init()

@@ -42,13 +42,6 @@ namespace Renterel.Forms.Management.Printers
             }
         }
 
-        private static Button Knop(string text, EventHandler click)
-        {
-            Button b = new Button { Text = text, AutoSize = true };
-            b.Click += click;
-            return b;
-        }
-
         public override void Init()
         {
             dataGrid1.Init(GetGridDef("printers", "default"));
