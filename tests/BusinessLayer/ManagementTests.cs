@@ -82,6 +82,9 @@ namespace Renterel.Tests
                 Template kopie = templates.GetAllTemplates().Cast<Template>().Single(x => x.Source == target);
                 Assert.Equal(bron.Naam, kopie.Naam);
                 Assert.Equal(templates.LoadTemplate(bron), templates.LoadTemplate(kopie));
+                // As frmPrintTemplates.SetDefaultTemplate, with no "datafolder" in the master settings.
+                t.Administratie.Settings.SetDefaultPrintTemplate(CommonTypes.TemplateType.Factuur, kopie.Source);
+                Assert.Equal(target, t.Administratie.Settings.GetDefaultPrintTemplate(CommonTypes.TemplateType.Factuur));
             }
         }
 

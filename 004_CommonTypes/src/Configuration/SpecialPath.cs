@@ -29,7 +29,8 @@ namespace CommonTypes.Configuration
 
     /// <summary>
     /// Stops after the first replacement, since any "%" in the result means a placeholder is
-    /// already present; RENTEREL is tried first, then ADMINISTRATIE, then DATA.
+    /// already present; RENTEREL is tried first, then ADMINISTRATIE, then DATA. DATA is skipped
+    /// while it is not set (null, or empty without a "datafolder" setting).
     /// </summary>
     public string UnTranslate(string path)
     {
@@ -39,7 +40,7 @@ namespace CommonTypes.Configuration
         res = res.Replace(RenterelDirectory, "%RENTEREL%");
       if ((!res.Contains("%")) && (AdministratieDirectory != null))
         res = res.Replace(AdministratieDirectory, "%ADMINISTRATIE%");
-      if ((!res.Contains("%")) && (DataDirectory != null))
+      if ((!res.Contains("%")) && !string.IsNullOrEmpty(DataDirectory))
         res = res.Replace(DataDirectory, "%DATA%");
 
       return res;
