@@ -34,9 +34,9 @@ namespace Renterel.Tests
 		/// <summary>The Debiteuren screen naming its files in Map after the first record's naam, as screens with automatic file names do.</summary>
 		class Debiteuren : frmDebiteur
 		{
-			public string Map = "";
+			public string Map = "", Code = "naam";
 			protected override string AutoFileNamePath { get { return Map; } }
-			protected override string AutoFileNameCode { get { return "naam"; } }
+			protected override string AutoFileNameCode { get { return Code; } }
 		}
 
 		/// <summary>Two debiteuren in Utrecht, loaded as the screen loads them; the screen and its list.</summary>
@@ -69,10 +69,10 @@ namespace Renterel.Tests
 		/// Print(output) as PrintList calls it, run after this call returns; template is picked in
 		/// the template dialog, the dialog after an export is closed; "True" when output was made.
 		/// </summary>
-		static string Print(UiFixture ui, RenterelForm scherm, PrinterSelection output, DebCredCollection data, string template, Action answer = null)
+		static string Print(UiFixture ui, RenterelForm scherm, PrinterSelection output, BaseEntityCollection data, string template, Action answer = null, string soort = "debcred")
 		{
 			string done = null;
-			ui.Invoke(() => ui.MainForm.BeginInvoke(new MethodInvoker(() => done = scherm.Print(output, "debcred", data, "debcred").ToString())));
+			ui.Invoke(() => ui.MainForm.BeginInvoke(new MethodInvoker(() => done = scherm.Print(output, soort, data, soort).ToString())));
 			dlgPrintTemplate dlg = ui.WaitFor(() => UiFixture.Window<dlgPrintTemplate>());
 			ui.Invoke(() =>
 			{
@@ -115,19 +115,51 @@ namespace Renterel.Tests
 				DebCredCollection data;
 				Debiteuren scherm = Start(ui, out data);
 				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Pdf, data, Etiketten, () => CloseExport(ui)));
-				// The text shown by the page contents: the strings of their text operators.
-				PdfReader r = new PdfReader(Path.Combine(ui.Folder, data[0].Naam + ".pdf"));
-				StringBuilder text = new StringBuilder();
-				for(int p = 1; p <= r.NumberOfPages; p++)
-				{
-					PrTokeniser t = new PrTokeniser(r.GetPageContent(p));
-					while(t.NextToken())
-						if(t.TokenType == PrTokeniser.TK_STRING)
-							text.Append(t.StringValue).Append('\n');
-				}
-				r.Close();
 				foreach(string naam in Namen)
-					Assert.Contains(naam, text.ToString());
+					Assert.Contains(naam, PdfText(Path.Combine(ui.Folder, data[0].Naam + ".pdf")));
+			});
+		}
+
+		/// <summary>The text shown by the page contents: the strings of their text operators.</summary>
+		static List<string> PdfText(string file)
+		{
+			PdfReader r = new PdfReader(file);
+			List<string> text = new List<string>();
+			for(int p = 1; p <= r.NumberOfPages; p++)
+			{
+				PrTokeniser t = new PrTokeniser(r.GetPageContent(p));
+				while(t.NextToken())
+					if(t.TokenType == PrTokeniser.TK_STRING)
+						text.Add(t.StringValue);
+			}
+			r.Close();
+			return text;
+		}
+
+		[Fact]
+		public void UnsavedInvoicePdfShowsTheLineAmount()
+		{
+			UiFixture.Run(ui =>
+			{
+				DebCredCollection data;
+				Debiteuren scherm = Start(ui, out data);
+				scherm.Code = "debiteur.naam";
+				// 10 x 2,50 on an invoice not yet saved, as frmFactuur.GeneratePdf hands it on.
+				FactuurCollection factuur = ui.Invoke(() =>
+				{
+					var a = ui.App.Administratie;
+					Factuur f = a.Facturen.CreateEmptyItem(2020, FactuurType.Normal);
+					f.Debiteur = data[0].Clone();
+					FactuurRegel regel = a.FactuurRegels.CreateEmptyItem();
+					a.FactuurRegels.FromDisplayString(regel, "omschrijving", "Brood");
+					a.FactuurRegels.FromDisplayString(regel, "aantal", "10");
+					a.FactuurRegels.FromDisplayString(regel, "prijs", new Money(2.5M).ToString(ui.App.BusinessLayer.DataFormat));
+					a.Facturen.AddLine(regel, f);
+					return new FactuurCollection(f);
+				});
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Pdf, factuur, "Factuur", () => CloseExport(ui), "factuur"));
+				// The line, the total excl. BTW and the total.
+				Assert.Equal(3, PdfText(Path.Combine(ui.Folder, data[0].Naam + ".pdf")).Count(x => x == "25,00"));
 			});
 		}
 
