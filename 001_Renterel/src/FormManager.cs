@@ -69,6 +69,25 @@ namespace Renterel
         }
 
         /// <summary>
+        /// Brings the screen registered under fk to the front, or registers and shows the one that
+        /// create makes; create returns null when its screen can't open.
+        /// </summary>
+        public void ShowOnce(FormKey fk, Func<Form> create)
+        {
+            Form form = Find(fk);
+            if (form != null)
+            {
+                form.BringToFront();
+                return;
+            }
+            form = create();
+            if (form == null)
+                return;
+            Add(fk, form);
+            form.Show();
+        }
+
+        /// <summary>
         /// Opens a screen with no initial value, in non-modal mode.
         /// </summary>
         public Form OpenForm(FormKey fk)

@@ -236,20 +236,14 @@ namespace Renterel.Forms.DebiteurCrediteur
 			FormKey fk = new FormKey(FormKeys.DebCredEdit);
 			if (id > 0)
 				fk.SubKey = id.ToString(CultureInfo.InvariantCulture);
-			Form open = App.Current.MainForm.FormManager.Find(fk);
-			if (open != null)
+			App.Current.MainForm.FormManager.ShowOnce(fk, () =>
 			{
-				open.BringToFront();
-				return;
-			}
-			frmDebCredEdit frm = new frmDebCredEdit();
-			if (frm.Init(id, GetEditMode()))
-			{
-				App.Current.MainForm.FormManager.Add(fk, frm);
-				frm.Show();
-			}
-			else
+				frmDebCredEdit frm = new frmDebCredEdit();
+				if (frm.Init(id, GetEditMode()))
+					return frm;
 				frm.Dispose();
+				return null;
+			});
 		}
 
 		private void DeleteSelected()

@@ -210,18 +210,14 @@ namespace Renterel.Forms.Factuur
         {
             FormKey fk = new FormKey(itemKey);
             fk.SubKey = id.ToString(CultureInfo.InvariantCulture);
-            Form f = App.Current.MainForm.FormManager.Find(fk);
-            if (f != null)
-            {
-                f.BringToFront();
-                return;
-            }
             Cursor cursor = App.Current.SetCursor(Cursors.WaitCursor);
-            frmFactuurBase frm = CreateItemForm();
-            frm.FactuurID = id;
-            frm.Init();
-            App.Current.MainForm.FormManager.Add(fk, frm);
-            frm.Show();
+            App.Current.MainForm.FormManager.ShowOnce(fk, () =>
+            {
+                frmFactuurBase frm = CreateItemForm();
+                frm.FactuurID = id;
+                frm.Init();
+                return frm;
+            });
             App.Current.SetCursor(cursor);
         }
 

@@ -102,19 +102,15 @@ namespace Renterel.Forms.Telebankieren
             FormKey fk = new FormKey(FormKeys.TBCriteriaEdit);
             if (id > 0)
                 fk.SubKey = id.ToString(CultureInfo.InvariantCulture);
-            Form frm = App.Current.MainForm.FormManager.Find(fk);
-            if (frm != null)
+            App.Current.MainForm.FormManager.ShowOnce(fk, () =>
             {
-                frm.BringToFront();
-                return;
-            }
-            frmCriteriaEdit edit = new frmCriteriaEdit();
-            edit.MdiParent = App.Current.MainForm;
-            if (id > 0)
-                edit.CTE = App.Current.Administratie.Criteria.Select(id);
-            edit.Init();
-            App.Current.MainForm.FormManager.Add(fk, edit);
-            edit.Show();
+                frmCriteriaEdit edit = new frmCriteriaEdit();
+                edit.MdiParent = App.Current.MainForm;
+                if (id > 0)
+                    edit.CTE = App.Current.Administratie.Criteria.Select(id);
+                edit.Init();
+                return edit;
+            });
         }
 
         /// <summary>

@@ -75,16 +75,12 @@ namespace Renterel.Forms.Telebankieren
             if (bs == null)
                 return;
             FormKey fk = new FormKey(FormKeys.TBImport) { SubKey = bs.ID.ToString(CultureInfo.InvariantCulture) };
-            Form frm = App.Current.MainForm.FormManager.Find(fk);
-            if (frm != null)
+            App.Current.MainForm.FormManager.ShowOnce(fk, () =>
             {
-                frm.BringToFront();
-                return;
-            }
-            frmImport imp = new frmImport();
-            imp.Init(bs);
-            App.Current.MainForm.FormManager.Add(fk, imp);
-            imp.Show();
+                frmImport imp = new frmImport();
+                imp.Init(bs);
+                return imp;
+            });
         }
 
         private void cmdDelete_Click(object sender, EventArgs e)
