@@ -3,6 +3,7 @@ using System.IO;
 using CommonTypes;
 using CommonTypes.Entities;
 using Renterel.BusinessLayer;
+using Xunit;
 using Administratie = Renterel.BusinessLayer.RenterelObjects.Administratie;
 
 namespace Renterel.Tests
@@ -44,6 +45,29 @@ namespace Renterel.Tests
             System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmptyStructures", "Renterel.db3"), Info.DBNaam);
             BusinessLayer.Master.AdministratieInfo.Insert(Info);
             Administratie = BusinessLayer.OpenAdministratie(Info);
+        }
+
+        /// <summary>Boekjaar jaar, made active, with BTW group 2 "Hoog" at 21%.</summary>
+        public void BoekjaarMetBtwHoog(int jaar)
+        {
+            Administratie.Boekjaar.SetActiefBoekjaar(Administratie.Boekjaar.CreateBoekjaar(jaar));
+            BTWGroep g = Administratie.BTWGroep.CreateEmptyItem();
+            g.Code = new B36("2");
+            g.Description = "Hoog";
+            g.Percentage = (CommonTypes.Entities.Decimal)21M;
+            Administratie.BTWGroep.Insert(g);
+        }
+
+        /// <summary>A rekeningkaart as the Rekeningschema screen stores it.</summary>
+        public static void Kaart(Administratie a, string code, string naam, RekeningkaartType type, int btw, BalansVW bvw)
+        {
+            Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
+            r.Code = new B36(code);
+            r.Description = naam;
+            r.Type = type;
+            r.BTWCode = new B36(btw);
+            r.BalansVW = bvw;
+            Assert.True(a.Rekeningschema.Insert(r).Success);
         }
 
         public void Dispose()

@@ -13,17 +13,6 @@ namespace Renterel.Tests
     /// </summary>
     public class AuditfileTests
     {
-        static void Kaart(Administratie a, string code, string desc, RekeningkaartType type, BalansVW bvw)
-        {
-            Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
-            r.Code = new B36(code);
-            r.Description = desc;
-            r.Type = type;
-            r.BalansVW = bvw;
-            r.BTWCode = new B36(0L);
-            Assert.True(a.Rekeningschema.Insert(r).Success);
-        }
-
         static Mutatie Boek(Administratie a, string rek, string tgr, string datum, string bedrag, string dc, string desc)
         {
             Mutatie m = a.Mutatie.CreateEmptyItem(2020);
@@ -41,9 +30,9 @@ namespace Renterel.Tests
         {
             Administratie a = t.Administratie;
             a.Boekjaar.CreateBoekjaar(2020);
-            Kaart(a, "1000", "Kas", RekeningkaartType.KBG, BalansVW.Balans);
-            Kaart(a, "4000", "Kantoorkosten", RekeningkaartType.Grootboek, BalansVW.VerliesWinst);
-            Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, BalansVW.VerliesWinst);
+            TestAdmin.Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
+            TestAdmin.Kaart(a, "4000", "Kantoorkosten", RekeningkaartType.Grootboek, 0, BalansVW.VerliesWinst);
+            TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 0, BalansVW.VerliesWinst);
             DebCred d = a.DebCred.CreateEmptyItem();
             d.Code = new B36(a.DebCred.GetFreeDebNummer());
             d.Type = 1;

@@ -23,17 +23,12 @@ namespace Renterel.Tests
         static Administratie MaakAdministratie(TestAdmin t)
         {
             Administratie a = t.Administratie;
-            a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(Jaar));
-            CommonTypes.Entities.BTWGroep g = a.BTWGroep.CreateEmptyItem();
-            g.Code = new B36("2");
-            g.Description = "Hoog";
-            g.Percentage = (Decimal)21M;
-            a.BTWGroep.Insert(g);
-            Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
-            Kaart(a, "1300", "Debiteuren", RekeningkaartType.Debiteur, 0, BalansVW.Balans);
-            Kaart(a, "1600", "BTW hoog", RekeningkaartType.BTW, 2, BalansVW.Balans);
-            Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 2, BalansVW.VerliesWinst);
-            Kaart(a, "8100", "Omzet diensten", RekeningkaartType.Verkoop, 2, BalansVW.VerliesWinst);
+            t.BoekjaarMetBtwHoog(Jaar);
+            TestAdmin.Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
+            TestAdmin.Kaart(a, "1300", "Debiteuren", RekeningkaartType.Debiteur, 0, BalansVW.Balans);
+            TestAdmin.Kaart(a, "1600", "BTW hoog", RekeningkaartType.BTW, 2, BalansVW.Balans);
+            TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 2, BalansVW.VerliesWinst);
+            TestAdmin.Kaart(a, "8100", "Omzet diensten", RekeningkaartType.Verkoop, 2, BalansVW.VerliesWinst);
 
             CommonTypes.Entities.DebCred d = a.DebCred.CreateEmptyItem();
             d.Code = new B36("10001");
@@ -48,17 +43,6 @@ namespace Renterel.Tests
             art.Voorraad = (Decimal)10M;
             a.Artikelen.Insert(art);
             return a;
-        }
-
-        static void Kaart(Administratie a, string code, string naam, RekeningkaartType type, int btw, BalansVW bvw)
-        {
-            CommonTypes.Entities.Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
-            r.Code = new B36(code);
-            r.Description = naam;
-            r.Type = type;
-            r.BTWCode = new B36(btw);
-            r.BalansVW = bvw;
-            a.Rekeningschema.Insert(r);
         }
 
         /// <summary>A journal line as the journal grid would fill it: accounts by code, BTW from the account's group.</summary>

@@ -22,17 +22,6 @@ namespace Renterel.Tests
     /// </summary>
     public class ImportExportTests
     {
-        static void Kaart(Administratie a, string code, string desc, RekeningkaartType type, BalansVW bvw)
-        {
-            Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
-            r.Code = new B36(code);
-            r.Description = desc;
-            r.Type = type;
-            r.BalansVW = bvw;
-            r.BTWCode = new B36(0L);
-            Assert.True(a.Rekeningschema.Insert(r).Success);
-        }
-
         static void Boek(Administratie a, string datum, string bedrag, string dc, string desc)
         {
             Mutatie m = a.Mutatie.CreateEmptyItem(2020);
@@ -70,8 +59,8 @@ namespace Renterel.Tests
             {
                 Administratie a = t.Administratie;
                 a.Boekjaar.CreateBoekjaar(2020);
-                Kaart(a, "1000", "Kas", RekeningkaartType.KBG, BalansVW.Balans);
-                Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, BalansVW.VerliesWinst);
+                TestAdmin.Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
+                TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 0, BalansVW.VerliesWinst);
                 DebCred d = a.DebCred.CreateEmptyItem();
                 d.Code = new B36(a.DebCred.GetFreeDebNummer());
                 d.Type = 1;

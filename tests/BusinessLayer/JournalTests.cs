@@ -22,12 +22,7 @@ namespace Renterel.Tests
         static Administratie MaakAdministratie(TestAdmin t)
         {
             Administratie a = t.Administratie;
-            a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(Jaar));
-            CommonTypes.Entities.BTWGroep g = a.BTWGroep.CreateEmptyItem();
-            g.Code = new B36("2");
-            g.Description = "Hoog";
-            g.Percentage = (CommonTypes.Entities.Decimal)21M;
-            a.BTWGroep.Insert(g);
+            t.BoekjaarMetBtwHoog(Jaar);
             Kaart(a, "1000", RekeningkaartType.KBG, 0);
             Kaart(a, "1600", RekeningkaartType.BTW, 2);
             Kaart(a, "4000", RekeningkaartType.Inkoop, 2);
@@ -37,13 +32,7 @@ namespace Renterel.Tests
 
         static void Kaart(Administratie a, string code, RekeningkaartType type, int btw)
         {
-            CommonTypes.Entities.Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
-            r.Code = new B36(code);
-            r.Description = "Kaart " + code;
-            r.Type = type;
-            r.BTWCode = new B36(btw);
-            r.BalansVW = code.StartsWith("1") ? BalansVW.Balans : BalansVW.VerliesWinst;
-            a.Rekeningschema.Insert(r);
+            TestAdmin.Kaart(a, code, "Kaart " + code, type, btw, code.StartsWith("1") ? BalansVW.Balans : BalansVW.VerliesWinst);
         }
 
         /// <summary>A line as frmInvoerenMutatie.MaakRegel fills it: dagboek 1000, amount incl. BTW, D or C.</summary>

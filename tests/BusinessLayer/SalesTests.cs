@@ -21,19 +21,8 @@ namespace Renterel.Tests
         static Administratie MaakAdministratie(TestAdmin t)
         {
             Administratie a = t.Administratie;
-            a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(Jaar));
-            CommonTypes.Entities.BTWGroep g = a.BTWGroep.CreateEmptyItem();
-            g.Code = new B36("2");
-            g.Description = "Hoog";
-            g.Percentage = (Decimal)21M;
-            a.BTWGroep.Insert(g);
-            CommonTypes.Entities.Rekeningkaart r = a.Rekeningschema.CreateEmptyItem();
-            r.Code = new B36("8000");
-            r.Description = "Omzet";
-            r.Type = RekeningkaartType.Verkoop;
-            r.BTWCode = new B36(2);
-            r.BalansVW = BalansVW.VerliesWinst;
-            a.Rekeningschema.Insert(r);
+            t.BoekjaarMetBtwHoog(Jaar);
+            TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 2, BalansVW.VerliesWinst);
             foreach (string code in new[] { "10001", "20001" })
             {
                 CommonTypes.Entities.DebCred d = a.DebCred.CreateEmptyItem();
