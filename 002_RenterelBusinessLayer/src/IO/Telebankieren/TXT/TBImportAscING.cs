@@ -21,19 +21,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
 
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-            if (this.TestFile(settings.FileName) == TBImport.FileTestResult.Error)
-            {
-                bms.Status = BankMutatie.BankMutatiesStatus.FileError;
-                return bms;
-            }
-            // The records are in file order; blank lines are passed over.
-            foreach (string line in System.IO.File.ReadAllLines(settings.FileName))
-            {
-                if (line.Trim().Length > 0)
-                    bms.Add(this.MaakBankMutatie(SplitRecord(line, 10, 8, 2, 10, 32, 13, 1, 32, 32, 32, 32, 32)));
-            }
-            return bms;
+            return ReadFixedRecords(settings.FileName, 10, 8, 2, 10, 32, 13, 1, 32, 32, 32, 32, 32);
         }
 
         protected override BankMutatie MaakBankMutatie(string[] data)

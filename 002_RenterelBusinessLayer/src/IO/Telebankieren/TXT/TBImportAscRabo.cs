@@ -20,19 +20,7 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
 
         protected override BankMutatieCollection MaakBankMutaties(CommonTypes.Entities.BankSettings settings)
         {
-            BankMutatieCollection bms = new BankMutatieCollection();
-            if (this.TestFile(settings.FileName) == TBImport.FileTestResult.Error)
-            {
-                bms.Status = BankMutatie.BankMutatiesStatus.FileError;
-                return bms;
-            }
-            // The records are in file order; blank lines are passed over.
-            foreach (string line in System.IO.File.ReadAllLines(settings.FileName))
-            {
-                if (line.Trim().Length > 0)
-                    bms.Add(this.MaakBankMutatie(SplitRecord(line, 10, 3, 8, 1, 14, 10, 24, 8, 2, 6, 32, 32, 32, 32, 32, 32)));
-            }
-            return bms;
+            return ReadFixedRecords(settings.FileName, 10, 3, 8, 1, 14, 10, 24, 8, 2, 6, 32, 32, 32, 32, 32, 32);
         }
 
         protected override BankMutatie MaakBankMutatie(string[] data)

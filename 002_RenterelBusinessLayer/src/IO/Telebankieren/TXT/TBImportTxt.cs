@@ -43,6 +43,26 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.TXT
         }
 
         /// <summary>
+        /// The lines of a fixed-width file in file order, each record cut into the given widths;
+        /// blank lines are passed over. A file TestFile refuses gives an empty FileError collection.
+        /// </summary>
+        protected BankMutatieCollection ReadFixedRecords(string fileName, params int[] widths)
+        {
+            BankMutatieCollection bms = new BankMutatieCollection();
+            if (this.TestFile(fileName) == FileTestResult.Error)
+            {
+                bms.Status = BankMutatie.BankMutatiesStatus.FileError;
+                return bms;
+            }
+            foreach (string line in System.IO.File.ReadAllLines(fileName))
+            {
+                if (line.Trim().Length > 0)
+                    bms.Add(this.MaakBankMutatie(SplitRecord(line, widths)));
+            }
+            return bms;
+        }
+
+        /// <summary>
         /// Cuts a fixed-width record into trimmed fields of the given widths; the fields past the
         /// end of a short record are empty.
         /// </summary>
