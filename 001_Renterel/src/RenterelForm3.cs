@@ -8,11 +8,6 @@ using System.Windows.Forms;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
 
-using Monitor = MelriNor.Monitor;
-using Physical = MelriNor.Physical;
-
-using IxviVio;
-
 namespace Renterel
 {
     /// <summary>
