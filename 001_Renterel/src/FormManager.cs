@@ -88,6 +88,21 @@ namespace Renterel
         }
 
         /// <summary>
+        /// Shows the year chooser modally when no financial year is active, as the journal entry
+        /// case does; false when it was cancelled.
+        /// </summary>
+        private bool BoekjaarGekozen()
+        {
+            if (App.Current.Administratie.Boekjaar.ActiefBoekjaar != null)
+                return true;
+            Renterel.Forms.Boekjaar.frmSetActief frmSetActief = new Renterel.Forms.Boekjaar.frmSetActief();
+            frmSetActief.Init();
+            DialogResult result = frmSetActief.ShowDialog();
+            frmSetActief.Dispose();
+            return result != DialogResult.Cancel;
+        }
+
+        /// <summary>
         /// Opens a screen with no initial value, in non-modal mode.
         /// </summary>
         public Form OpenForm(FormKey fk)
@@ -752,6 +767,8 @@ namespace Renterel
                     break;
 
                 case FormKeys.Factuur:
+                    if (!BoekjaarGekozen())
+                        return null;
                     if (true)
                     {
                         Cursor oldcursor = App.Current.SetCursor(Cursors.WaitCursor);
@@ -802,6 +819,8 @@ namespace Renterel
                     }
                     break;
                 case FormKeys.Order:
+                    if (!BoekjaarGekozen())
+                        return null;
                     if (true)
                     {
                         Cursor oldcursor = App.Current.SetCursor(Cursors.WaitCursor);
@@ -852,6 +871,8 @@ namespace Renterel
                     }
                     break;
                 case FormKeys.Inkoop:
+                    if (!BoekjaarGekozen())
+                        return null;
                     if (true)
                     {
                         Cursor oldcursor = App.Current.SetCursor(Cursors.WaitCursor);
@@ -884,6 +905,8 @@ namespace Renterel
                     }
                     break;
                 case FormKeys.Bon:
+                    if (!BoekjaarGekozen())
+                        return null;
                     if (true)
                     {
                         Cursor oldcursor = App.Current.SetCursor(Cursors.WaitCursor);
