@@ -95,12 +95,16 @@ namespace Renterel.Tests
 
                 foreach (DebCredType type in new[] { DebCredType.Debiteur, DebCredType.Crediteur })
                 {
-                    int id = DebCred(a, type == DebCredType.Debiteur ? "10001" : "20001", (int)type);
+                    string code = type == DebCredType.Debiteur ? "10001" : "20001";
+                    int id = DebCred(a, code, (int)type);
                     a.DebCred.Delete(id, true, DeletedBy.User);
                     Assert.Null(a.DebCred.LoadAll().Find(id));
+                    Assert.Null(a.Rekeningschema.Select(new B36(code)));
                     Herstel(q => { q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Type, (int)type, ClauseMatchType.Equals)); return a.DebCred.Select(q); },
                         new ClauseCollection(), a.DebCred.Undelete, id);
                     Assert.Equal("Utrecht", ((CommonTypes.Entities.DebCred)a.DebCred.LoadAll().Find(id)).AdresVestiging.Plaats);
+                    // Its ledger card, deleted with it, comes back with it.
+                    Assert.NotNull(a.Rekeningschema.Select(new B36(code)));
                 }
 
                 CommonTypes.Entities.BTWGroep g = a.BTWGroep.CreateEmptyItem();

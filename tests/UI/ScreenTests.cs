@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Reflection;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -9,6 +11,7 @@ using MelriNor.Xml;
 using Renterel.Controls;
 using Renterel.Forms;
 using Renterel.Forms.DebiteurCrediteur;
+using Renterel.Forms.Management.Repair;
 using Renterel.Forms.Management.Templates;
 using Renterel.Forms.Management.Valuta;
 using Xunit;
@@ -39,15 +42,23 @@ namespace Renterel.Tests
 				});
 				Assert.Equal(new[] { "Jansen BV", "Pietersen" }, namen.OrderBy(x => x));
 
+				// Verwijderen of the selected first row (Jansen BV) reloads the list with the other one.
+				HierarchicalGrid lijstGrid = ui.Invoke(() => UiFixture.Find<HierarchicalGrid>(lijst));
+				ui.Invoke(() => lijstGrid.SetSelectedIndex(0));
+				ui.Click(lijst, "Verwijderen");
+				Form vraag = ui.WaitFor(() => UiFixture.Window<Renterel.Forms.UtilForms.dlgMessageBox>());
+				ui.Click(vraag, "Ja");
+				ui.WaitFor(() => lijstGrid.ItemCount == 1 && lijstGrid.Find(0).Data is int);
+
 				frmZoekDeb zoek = ui.Invoke(() => new frmZoekDeb());
 				ui.Invoke(() => { zoek.Init(); ui.MainForm.BeginInvoke(new MethodInvoker(() => zoek.ShowDialog(ui.MainForm))); });
 				ui.WaitFor(() => zoek.Visible);
-				ui.Invoke(() => UiFixture.Find<EditPanel>(zoek).SetFieldValue("smart", "jans"));
+				ui.Invoke(() => UiFixture.Find<EditPanel>(zoek).SetFieldValue("smart", "piet"));
 				ui.Click(zoek, "Zoeken");
 				ui.WaitFor(() => UiFixture.Find<HierarchicalGrid>(zoek).ItemCount == 1);
 				ui.Click(zoek, "OK");
 				ui.WaitFor(() => !zoek.Visible);
-				Assert.Equal("Jansen BV", ((DebCred)zoek.SelectedItem).Naam);
+				Assert.Equal("Pietersen", ((DebCred)zoek.SelectedItem).Naam);
 			});
 		}
 
@@ -137,6 +148,100 @@ namespace Renterel.Tests
 				Assert.NotEmpty(expected);
 				Assert.Equal(expected, codes);
 				ui.Invoke(() => help.Close());
+			});
+		}
+	
+
+		[Fact]
+		public void ArtikelEtiketTakesOneLineAfterAnother()
+		{
+			UiFixture.Run(ui =>
+			{
+				ui.NewAdministratie("Proef");
+				ui.Invoke(() =>
+				{
+					foreach(string nummer in new[] { "A1", "A2" })
+					{
+						Artikel art = ui.App.Administratie.Artikelen.CreateEmptyItem();
+						art.Nummer = nummer;
+						art.Omschrijving = "Artikel " + nummer;
+						ui.App.Administratie.Artikelen.Insert(art);
+					}
+				});
+				Form etiket = ui.Open(FormKeys.ArtikelEtiket);
+				foreach(string nummer in new[] { "A1", "A2" })
+					ui.Invoke(() =>
+					{
+						EditPanel ep = UiFixture.Find<EditPanel>(etiket);
+						Assert.True(ep.Controls.Find("nummer", true)[0].Enabled && ep.Controls.Find("bestelaantal", true)[0].Enabled);
+						ep.SetFieldValue("nummer", nummer);
+						ep.SetFieldValue("bestelaantal", "2");
+						// Enter in the last field finishes the line.
+						typeof(EditPanel).GetMethod("OnEditPanelFinished", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ep, null);
+					});
+				Assert.Equal(2, ui.Invoke(() => UiFixture.Find<HierarchicalGrid>(etiket).ItemCount));
+				Assert.Equal("Totaal aantal etiketten: 4", ui.Invoke(() => UiFixture.Find<Label>(etiket, "Totaal aantal etiketten: 4").Text));
+			});
+		}
+
+		[Fact]
+		public void RepairScreenShowsEveryButton()
+		{
+			UiFixture.Run(ui =>
+			{
+				ui.NewAdministratie("Proef");
+				ui.Invoke(() =>
+				{
+					ToolStripMenuItem beheer = ui.MainForm.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "B&eheer");
+					ToolStripItem repair = beheer.DropDownItems.Cast<ToolStripItem>().First(i => i.Text.StartsWith("&Database"));
+					ui.MainForm.BeginInvoke(new MethodInvoker(repair.PerformClick));
+				});
+				frmRepairDB frm = ui.WaitFor(() => UiFixture.Window<frmRepairDB>());
+				Rectangle[] knoppen = ui.Invoke(() => AllButtons(frm).Select(b => frm.RectangleToClient(b.RectangleToScreen(b.ClientRectangle))).ToArray());
+				Rectangle client = ui.Invoke(() => frm.ClientRectangle);
+				Assert.Equal(13, knoppen.Length);
+				foreach(Rectangle r in knoppen)
+				{
+					Assert.True(client.Contains(r), r + " outside " + client);
+					Assert.Single(knoppen, o => o.IntersectsWith(r));
+				}
+				ui.Click(frm, "Sluiten");
+				ui.WaitFor(() => !frm.Visible);
+			});
+		}
+
+		static Button[] AllButtons(Control c)
+		{
+			return c.Controls.OfType<Button>().Concat(c.Controls.Cast<Control>().SelectMany(AllButtons)).ToArray();
+		}
+	
+
+		[Fact]
+		public void DocumentScreensAskForABoekjaarFirst()
+		{
+			UiFixture.Run(ui =>
+			{
+				ui.NewAdministratie("Proef");
+				ui.Invoke(() => ui.App.Administratie.Boekjaar.CreateBoekjaar(2020));
+				Func<FormKeys, Form> open = key =>
+				{
+					ui.Invoke(() => ui.MainForm.BeginInvoke(new MethodInvoker(() => ui.FormManager.OpenForm(new FormKey(key)))));
+					return ui.WaitFor(() => UiFixture.Window<Renterel.Forms.Boekjaar.frmSetActief>());
+				};
+				// Annuleren in the chooser opens nothing.
+				foreach(FormKeys key in new[] { FormKeys.Factuur, FormKeys.Order, FormKeys.Inkoop, FormKeys.Bon })
+				{
+					Form kies = open(key);
+					ui.Click(kies, "Annuleren");
+					ui.WaitFor(() => !kies.Visible);
+					Assert.Null(ui.Invoke(() => UiFixture.Window<Renterel.Forms.Factuur.frmFactuurBase>()));
+				}
+				// The boekjaar chosen there becomes active and the invoice opens on it.
+				Form chooser = open(FormKeys.Factuur);
+				ui.Invoke(() => UiFixture.Find<HierarchicalGrid>(chooser).SetSelectedIndex(0));
+				ui.Click(chooser, "OK");
+				Assert.NotNull(ui.WaitFor(() => UiFixture.Window<Renterel.Forms.Factuur.frmFactuur>()));
+				Assert.Equal(2020, ui.App.Administratie.Boekjaar.ActiefBoekjaar.Jaar);
 			});
 		}
 	}

@@ -368,10 +368,13 @@ namespace Renterel.Controls
 				kvp.Value.Enabled = !readOnly.Contains(kvp.Key);
 		}
 
+		/// <summary>
+		/// Ends the editing of the record: the fields stay open for the next one.
+		/// </summary>
 		public void DisableEdit()
 		{
-			foreach (Control c in inputs.Values)
-				c.Enabled = false;
+			ID = 0;
+			ParentID = 0;
 		}
 
 		public void SetEnabled(string name, bool enabled)

@@ -111,12 +111,14 @@ namespace Renterel.Controls
 
 		public void SetData(VirtualListItem root)
 		{
-			data = root;
-			if (data != null)
-				data.Expanded = true;
+			// The selection is cleared while the rows still belong to the old root: under Mono the
+			// clear reads the selected rows.
 			syncing = true;
 			SelectedIndices.Clear();
 			syncing = false;
+			data = root;
+			if (data != null)
+				data.Expanded = true;
 			ReindexData();
 			RestoreSelection();
 		}

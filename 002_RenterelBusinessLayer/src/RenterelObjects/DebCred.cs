@@ -1002,6 +1002,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						Administratie.Adres.Undelete(dc.AdresVestigingID);
 
 					_Undelete(dc.ID);
+
+					// The ledger card that the delete took along comes back with the record.
+					if(dc.Code != null && Administratie.Rekeningschema.Select(dc.Code) == null)
+					{
+						Query kq = new Query();
+						kq.Clauses.InnerClause.Add(new Clause(ClauseEntity.Code, dc.Code.Value, ClauseMatchType.Equals));
+						kq.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 1, ClauseMatchType.Equals));
+						kq.OrderBy.Add(new OrderBy(ClauseEntity.ID, Direction.Descending));
+						RekeningkaartCollection kaarten = Administratie.Rekeningschema._Select(kq, 1);
+						if(kaarten.Count > 0)
+							Administratie.Rekeningschema.Undelete(kaarten[0].ID);
+					}
 				}
 			}
 		}

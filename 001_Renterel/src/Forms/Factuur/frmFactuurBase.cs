@@ -193,16 +193,9 @@ namespace Renterel.Forms.Factuur
             FillLines();
             ClearRegel();
             editable = !readOnly && bewerk;
-            if (editable)
-            {
-                epFactuurHdr.EnableEdit(WerkFactuur.ID, 0);
-                epFactuurRegel.EnableEdit(0, 0);
-            }
-            else
-            {
-                epFactuurHdr.DisableEdit();
-                epFactuurRegel.DisableEdit();
-            }
+            epFactuurHdr.EnableEdit(WerkFactuur.ID, 0);
+            epFactuurRegel.EnableEdit(0, 0);
+            epFactuurHdr.Enabled = epFactuurRegel.Enabled = editable;
             dpFactuurStatus.SetEnabled("cmdOpslaan", editable);
             dpFactuurStatus.SetEnabled("cmdNummer", editable);
             EnableDoorboekButton(bewerk);

@@ -573,7 +573,7 @@ namespace Renterel.Forms.Management.Repair
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.AutoSize = true;
-            this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowOnly;
             this.CancelButton = this.cmdCancel;
             this.ClientSize = new System.Drawing.Size(270, 456);
             this.Controls.Add(this.cmdCancel);
