@@ -79,7 +79,7 @@ namespace Renterel.DataLayer
                     b.Append(CreateContains(ClauseMatchType.NotContains));
                     break;
                 case ClauseMatchType.StartsWith:
-                    b.Append(this.CreateContains(ClauseMatchType.StartsWith));
+                    b.Append(this.CreateStartsWith());
                     break;
                 
 
@@ -205,16 +205,6 @@ namespace Renterel.DataLayer
                     }
                     else
                         v = _columnName + " NOT LIKE '%'";
-                    break;
-                case ClauseMatchType.StartsWith:
-                    // Matches the value itself or anything under it followed by a dot. For
-                    // example, "a" matches "a" and "a.x" but not "ab". Only the first value is
-                    // used.
-                    if (_fieldValue.Count > 0)
-                        v = "(" + _columnName + "=" + Database.EscapeString(_fieldValue[0]) + " OR " + _columnName + " LIKE '" + Database.EscapeStringLike(_fieldValue[0], escapeChar) + ".%' ESCAPE " + Database.EscapeString(escapeChar.ToString()) + ")";
-                    else
-                        v += _columnName + " LIKE '%'";
-                    
                     break;
             }
             return v;

@@ -21,6 +21,14 @@ namespace Renterel.Tests
         }
 
         [Fact]
+        public void B36CodeIsLettersAndDigitsOnly()
+        {
+            Assert.True(B36.IsValid(" 4a "));
+            Assert.False(B36.IsValid("4-5"));
+            Assert.False(B36.IsValid("-"));
+        }
+
+        [Fact]
         public void QueryXmlHoldsClausesAndOrdering()
         {
             ClauseCollection clauses = new ClauseCollection(new Clause(ClauseEntity.Code, new StringCollection("1,2"), ClauseMatchType.ListMatch));

@@ -91,6 +91,8 @@ namespace Renterel.Tests
                 Assert.Equal(new[] { "H", "X" }, Codes(Where(t, new Clause(ClauseEntity.Code, new LongCollection { new B36("H").Value, new B36("X").Value }, ClauseMatchType.ListMatch))));
                 Assert.Equal(new[] { "H" }, Codes(Where(t, new Clause(ClauseEntity.Description, "%", ClauseMatchType.Contains))));
                 Assert.Equal(new[] { "X" }, Codes(Where(t, new Clause(ClauseEntity.Percentage, "", ClauseMatchType.IsNull))));
+                // frmZoekRap's "Omschrijving begint met": a prefix.
+                Assert.Equal(new[] { "H" }, Codes(Where(t, new Clause(ClauseEntity.Description, "Hoo", ClauseMatchType.StartsWith))));
             }
         }
 

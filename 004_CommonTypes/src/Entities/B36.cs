@@ -24,7 +24,7 @@ namespace CommonTypes.Entities {
             if (ss.Length > 12) {
                 return false;
             }
-            return Regex.IsMatch(ss, "[A-Z0-9]+");
+            return Regex.IsMatch(ss, "^[A-Z0-9]+$");
         }
 
         /// <summary>
