@@ -65,11 +65,24 @@ namespace Renterel.Tests
                 Assert.Equal("Jansen", doc.SelectSingleNode("//x:customerSupplier[x:custSupID='1']/x:custSupName", ns).InnerText);
                 Assert.Equal("500.00", doc.SelectSingleNode("//x:openingBalance/x:totalDebit", ns).InnerText);
                 XmlNode tr = doc.SelectSingleNode("//x:transactions", ns);
-                Assert.Equal("3", tr.SelectSingleNode("x:linesCount", ns).InnerText);
-                Assert.Equal("242.00", tr.SelectSingleNode("x:totalDebit", ns).InnerText);
-                Assert.Equal("50.00", tr.SelectSingleNode("x:totalCredit", ns).InnerText);
+                // Each entry is two lines, its dagboek (Rek) on its own side and the contra account
+                // on the other, in the journal of the dagboek.
+                Assert.Equal("6", tr.SelectSingleNode("x:linesCount", ns).InnerText);
+                Assert.Equal("292.00", tr.SelectSingleNode("x:totalDebit", ns).InnerText);
+                Assert.Equal("292.00", tr.SelectSingleNode("x:totalCredit", ns).InnerText);
                 Assert.Equal(3, tr.SelectNodes("x:journal/x:transaction", ns).Count);
                 Assert.Equal("C", tr.SelectSingleNode("x:journal/x:transaction[x:desc='Papier']/x:amntTp", ns).InnerText);
+                string Lines(string desc)
+                {
+                    XmlNode t2 = tr.SelectSingleNode("x:journal/x:transaction[x:desc='" + desc + "']", ns);
+                    string lines = t2.ParentNode.SelectSingleNode("x:jrnID", ns).InnerText + ":";
+                    foreach (XmlNode l in t2.SelectNodes("x:trLine", ns))
+                        lines += " " + l.SelectSingleNode("x:accID", ns).InnerText + " " + l.SelectSingleNode("x:amntTp", ns).InnerText + " " + l.SelectSingleNode("x:amnt", ns).InnerText;
+                    return lines;
+                }
+                Assert.Equal("1000: 1000 C 50.00 4000 D 50.00", Lines("Papier"));
+                Assert.Equal("1: 1 D 121.00 8000 C 121.00", Lines("Factuur 1"));
+                Assert.Equal("1000: 1000 D 121.00 1 C 121.00", Lines("Betaling 1"));
                 Assert.Equal("121.00", tr.SelectSingleNode("x:subledgers/x:subledger[x:sbType='CU']/x:sbLine[x:desc='Factuur 1']/x:amnt", ns).InnerText);
             }
         }

@@ -127,7 +127,7 @@ namespace Renterel.Tests
         }
 
         [Fact]
-        public void Renterel3SchemaAndMutatiesImport()
+        public void Renterel3SchemaMutatiesAndDebCredImport()
         {
             using (TestAdmin t = new TestAdmin())
             {
@@ -137,12 +137,17 @@ namespace Renterel.Tests
                 byte[] header = new byte[466];
                 System.Text.Encoding.ASCII.GetBytes("EUR").CopyTo(header, 454);
                 Schrijf(muts, header, R3Mutatie('M', 'D', 1, 121, 15, "Kasverkoop"), R3Mutatie('M', 'C', -2, 50, 20, "Retour"), R3Mutatie('X', 'D', 3, 7, 21, "Geen mutatie"));
+                string debcred = Path.Combine(t.Folder, "DEBCRED.DAT");
+                Schrijf(debcred, new byte[648], new Renterel3Structs.DebCred { status = 'D', debnummer = "12", naam = "Bakkerij Jansen", plaats = "Utrecht", korting = "2" },
+                    new Renterel3Structs.DebCred { status = 'C', debnummer = "40", naam = "Groothandel Smit", plaats = "Gouda", korting = "" });
 
                 // As frmRenterel3Import.cmdImport_Click with the schema and mutaties files and boekjaar 2020.
                 Administratie a = t.Administratie;
                 Renterel3Conversie c = t.BusinessLayer.Conversie;
                 c.ImportRekeningschema(schema, a);
                 c.ImportMutaties(muts, 2020, false, a);
+                c.ImportDebiteur(debcred, a);
+                c.ImportCrediteur(debcred, a);
                 a.SendReloadEvent();
                 a.Refresh();
 
@@ -157,6 +162,8 @@ namespace Renterel.Tests
                 // Each character of the rapport field is a list the card is on: "S" becomes list SS.
                 Assert.Equal(2, a.Rapport.Select(new B36("SS")).LinkedItems.Count);
                 Assert.Equal(new[] { "1000 8000 2020-01-15 121.00 Kasverkoop", "1000 8000 2020-01-20 -50.00 Retour" }, Boekingen(a));
+                Assert.Equal(new[] { "1 12 Bakkerij Jansen Utrecht", "2 40 Groothandel Smit Gouda" },
+                    a.DebCred.LoadAll().Cast<DebCred>().Select(d => d.Type + " " + d.Code + " " + d.Naam + " " + d.AdresVestiging.Plaats).OrderBy(x => x).ToArray());
             }
         }
 

@@ -163,6 +163,47 @@ namespace Renterel.Tests
 			});
 		}
 
+		/// <summary>An invoice or order of 10 x 2,50 for the first debiteur, not yet saved.</summary>
+		static FactuurCollection Document(UiFixture ui, DebCredCollection data, int type)
+		{
+			return ui.Invoke(() =>
+			{
+				var a = ui.App.Administratie;
+				Factuur f = a.Facturen.CreateEmptyItem(2020, type);
+				f.Debiteur = data[0].Clone();
+				FactuurRegel regel = a.FactuurRegels.CreateEmptyItem();
+				a.FactuurRegels.FromDisplayString(regel, "omschrijving", "Brood");
+				a.FactuurRegels.FromDisplayString(regel, "aantal", "10");
+				a.FactuurRegels.FromDisplayString(regel, "prijs", new Money(2.5M).ToString(ui.App.BusinessLayer.DataFormat));
+				a.Facturen.AddLine(regel, f);
+				return new FactuurCollection(f);
+			});
+		}
+
+		[Fact]
+		public void InvoiceToExcelAndOrderToCsvHoldLinesAndTotals()
+		{
+			UiFixture.Run(ui =>
+			{
+				DebCredCollection data;
+				Debiteuren scherm = Start(ui, out data);
+				scherm.Code = "debiteur.naam";
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Excel, Document(ui, data, FactuurType.Normal), "Factuur (Excel/CSV)", () => CloseExport(ui), "factuur"));
+				List<string> cellen = new List<string>();
+				using(FileStream fs = System.IO.File.OpenRead(Path.Combine(ui.Folder, data[0].Naam + ".xls")))
+					foreach(IRow row in new HSSFWorkbook(fs).GetSheetAt(0))
+						cellen.Add(string.Join("|", row.Cells.Select(c => c.ToString())));
+				Assert.Contains("Naam|" + data[0].Naam, cellen);
+				Assert.Contains("Brood|10|2.5|25", cellen);
+				Assert.Contains("Totaal|||25", cellen);
+
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Csv, Document(ui, data, FactuurType.Order), "Order (Excel/CSV)", () => CloseExport(ui), "factuur"));
+				string[] regels = System.IO.File.ReadAllLines(Path.Combine(ui.Folder, data[0].Naam + ".csv"));
+				Assert.Contains("Brood;10,00;2,50;25,00", regels);
+				Assert.Contains("Totaal;;;25,00", regels);
+			});
+		}
+
 		[Fact]
 		public void ExcelHasTheRows()
 		{
@@ -247,6 +288,57 @@ namespace Renterel.Tests
 				for(int i = 0; i < 120 && lastJob("completed") <= before; i++)
 					Thread.Sleep(500);
 				Assert.True(lastJob("completed") > before, "no job after PDF-" + before + " completed:\n" + Run("lpstat", "-W all -l -o PDF"));
+			});
+		}
+	
+
+		/// <summary>The ledger inquiry with its search and output buttons.</summary>
+		class Kaarten : Renterel.Forms.Rapport.frmOpvragenRekeningkaart
+		{
+			public void Zoek() { Search(); }
+			public void Uitvoer(PrinterSelection output) { if(output == PrinterSelection.Csv) cmdCsv_Click(this, EventArgs.Empty); else cmdPdf_Click(this, EventArgs.Empty); }
+		}
+
+		[Fact]
+		public void LedgerInquiryToCsvAndPdfHoldsTheEntries()
+		{
+			UiFixture.Run(ui =>
+			{
+				ui.NewAdministratie("Proef");
+				Kaarten scherm = ui.Invoke(() =>
+				{
+					var a = ui.App.Administratie;
+					a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(2020));
+					TestAdmin.Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
+					TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 0, BalansVW.VerliesWinst);
+					Mutatie m = a.Mutatie.CreateEmptyItem(2020);
+					foreach(string[] v in new[] { new[] { "reknr", "1000" }, new[] { "tgrnr", "8000" }, new[] { "datum", "15-01-2020" }, new[] { "absbedrag", "121" }, new[] { "absbtw", "0" }, new[] { "dc", "D" }, new[] { "description", "Kasverkoop" } })
+						a.Mutatie.FromDisplayString(m, v[0], v[1], a.AdminValuta);
+					Assert.True(a.Mutatie.Insert(m).Success);
+					// Files named after the first card's code in Folder, as set under the administratie's automatic file names.
+					a.Settings.SetSetting("autonamerekdir", ui.Folder);
+					a.Settings.SetSetting("autonamerekcode", "code");
+					Kaarten k = new Kaarten();
+					k.Init();
+					k.Show();
+					k.Zoek();
+					return k;
+				});
+				foreach(PrinterSelection output in new[] { PrinterSelection.Csv, PrinterSelection.Pdf })
+				{
+					ui.Invoke(() => ui.MainForm.BeginInvoke(new MethodInvoker(() => scherm.Uitvoer(output))));
+					dlgPrintTemplate dlg = ui.WaitFor(() => UiFixture.Window<dlgPrintTemplate>());
+					ui.Invoke(() =>
+					{
+						ListBox l = UiFixture.Find<ListBox>(dlg);
+						l.SelectedItem = l.Items.Cast<Template>().First(t => t.Naam == (output == PrinterSelection.Csv ? "Rekeningkaart (Excel/CSV)" : "Rekeningkaart"));
+					});
+					ui.Click(dlg, "OK");
+					CloseExport(ui);
+				}
+				string[] csv = Directory.GetFiles(ui.Folder, "*.csv").SelectMany(System.IO.File.ReadAllLines).ToArray();
+				Assert.Contains("2020-01-15;0;Kasverkoop;121,00", csv);
+				Assert.Contains("Kasverkoop", string.Join(" ", PdfText(Directory.GetFiles(ui.Folder, "*.pdf").Single())));
 			});
 		}
 	}

@@ -37,8 +37,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
 
         }
         /// <summary>
-        /// Records start after a 466-byte header and are read back to back until a read returns no
-        /// bytes.
+        /// Records start after a 466-byte header and are read back to back while a whole record
+        /// is left.
         /// </summary>
         internal List<Renterel3Structs.Mutatie> ReadMutaties(string file)
         {
@@ -48,13 +48,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
             byte[] inbuffer = new byte[structSize];
             BinaryReader r = new BinaryReader(f);
             r.ReadBytes(466);
-            // The loop condition is only tested after the record is added, so the final pass runs
-            // on an empty or short buffer and its result is still added to the list.
-            do
+            while ((inbuffer = r.ReadBytes(structSize)).Length == structSize)
             {
-                // On a partial last record ReadBytes returns fewer than structSize bytes, and
-                // PtrToStructure then reads past the end of the pinned array.
-                inbuffer=r.ReadBytes(structSize);
                 Renterel3Structs.Mutatie p;
                 // Pinning keeps the GC from moving the array while PtrToStructure copies from its
                 // address; the handle must be freed on every pass.
@@ -64,7 +59,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 list.Add(p);
                 
 
-            } while (inbuffer.Length != 0);
+            }
             r.Close();
             f.Close();
             f.Dispose();
@@ -81,9 +76,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
             byte[] inbuffer = new byte[structSize];
             BinaryReader r = new BinaryReader(f);
             r.ReadBytes(460);
-            do
+            while ((inbuffer = r.ReadBytes(structSize)).Length == structSize)
             {
-                inbuffer = r.ReadBytes(structSize);
                 Renterel3Structs.Rekeningschema p;
                 GCHandle h = GCHandle.Alloc(inbuffer, GCHandleType.Pinned);
                 p = (Renterel3Structs.Rekeningschema)Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(Renterel3Structs.Rekeningschema));
@@ -91,7 +85,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 list.Add(p);
 
 
-            } while (inbuffer.Length != 0);
+            }
             r.Close();
             f.Close();
             f.Dispose();
@@ -109,9 +103,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
             byte[] inbuffer = new byte[structSize];
             BinaryReader r = new BinaryReader(f);
             r.ReadBytes(648);
-            do
+            while ((inbuffer = r.ReadBytes(structSize)).Length == structSize)
             {
-                inbuffer = r.ReadBytes(structSize);
                 Renterel3Structs.DebCred p;
                 GCHandle h = GCHandle.Alloc(inbuffer, GCHandleType.Pinned);
                 p = (Renterel3Structs.DebCred)Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(Renterel3Structs.DebCred));
@@ -119,7 +112,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 list.Add(p);
 
 
-            } while (inbuffer.Length != 0);
+            }
             r.Close();
             f.Close();
             f.Dispose();
@@ -136,9 +129,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
             byte[] inbuffer = new byte[structSize];
             BinaryReader r = new BinaryReader(f);
             r.ReadBytes(552);
-            do
+            while ((inbuffer = r.ReadBytes(structSize)).Length == structSize)
             {
-                inbuffer = r.ReadBytes(structSize);
                 Renterel3Structs.Artikel p;
                 GCHandle h = GCHandle.Alloc(inbuffer, GCHandleType.Pinned);
                 p = (Renterel3Structs.Artikel)Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(Renterel3Structs.Artikel));
@@ -146,7 +138,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 list.Add(p);
 
 
-            } while (inbuffer.Length != 0);
+            }
             r.Close();
             f.Close();
             f.Dispose();
@@ -163,9 +155,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
             byte[] inbuffer = new byte[structSize];
             BinaryReader r = new BinaryReader(f);
             r.ReadBytes(402);
-            do
+            while ((inbuffer = r.ReadBytes(structSize)).Length == structSize)
             {
-                inbuffer = r.ReadBytes(structSize);
                 Renterel3Structs.Lijst p;
                 GCHandle h = GCHandle.Alloc(inbuffer, GCHandleType.Pinned);
                 p = (Renterel3Structs.Lijst)Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(Renterel3Structs.Lijst));
@@ -173,7 +164,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 list.Add(p);
 
 
-            } while (inbuffer.Length != 0);
+            }
             r.Close();
             f.Close();
             f.Dispose();
@@ -187,9 +178,8 @@ namespace Renterel.BusinessLayer.IO.Conversie
             byte[] inbuffer = new byte[structSize];
             BinaryReader r = new BinaryReader(f);
             r.ReadBytes(402);
-            do
+            while ((inbuffer = r.ReadBytes(structSize)).Length == structSize)
             {
-                inbuffer = r.ReadBytes(structSize);
                 Renterel3Structs.Rapport p;
                 GCHandle h = GCHandle.Alloc(inbuffer, GCHandleType.Pinned);
                 p = (Renterel3Structs.Rapport)Marshal.PtrToStructure(h.AddrOfPinnedObject(), typeof(Renterel3Structs.Rapport));
@@ -197,7 +187,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
                 list.Add(p);
 
 
-            } while (inbuffer.Length != 0);
+            }
             r.Close();
             f.Close();
             f.Dispose();

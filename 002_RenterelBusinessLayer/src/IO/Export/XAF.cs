@@ -22,9 +22,9 @@ namespace Renterel.BusinessLayer.IO.Export
 
         /// <summary>
         /// Returns false without writing a file when the fiscal year does not exist. The whole
-        /// fiscal year is period 1; every mutation is a transaction in the journal of its Tgr
-        /// account (the jrnID the subledger lines refer to), and mutations whose Rek is a debtor
-        /// or creditor account also go into the subledgers.
+        /// fiscal year is period 1; every mutation is a transaction in the journal of its Rek
+        /// account, the dagboek (the jrnID the subledger lines refer to), and mutations whose Rek
+        /// is a debtor or creditor account also go into the subledgers.
         /// </summary>
         public override bool MaakAuditFile(string fileName, int boekjaar)
         {
@@ -71,7 +71,7 @@ namespace Renterel.BusinessLayer.IO.Export
             {
                 Node openingBalance = company.AppendChild("openingBalance");
                 openingBalance.AppendChild("opBalDate", _ToXAFDate(Boekjaar.StartDatum.Value));
-                AddTotals(openingBalance, OpeningsBalansMutaties);
+                AddTotals(openingBalance, OpeningsBalansMutaties, false);
                 foreach (CommonTypes.Entities.Mutatie m in OpeningsBalansMutaties)
                 {
                     Node obLine = openingBalance.AppendChild("obLine");
@@ -84,18 +84,18 @@ namespace Renterel.BusinessLayer.IO.Export
             }
 
             Node transactions = company.AppendChild("transactions");
-            AddTotals(transactions, TransactieMutaties);
+            AddTotals(transactions, TransactieMutaties, true);
             System.Collections.Generic.Dictionary<string, Node> journals = new System.Collections.Generic.Dictionary<string, Node>();
             foreach (CommonTypes.Entities.Mutatie m in TransactieMutaties)
             {
                 Node journal;
-                if (!journals.TryGetValue(m.TgrNr.ToString(), out journal))
+                if (!journals.TryGetValue(m.RekNr.ToString(), out journal))
                 {
                     journal = transactions.AppendChild("journal");
-                    journal.AppendChild("jrnID", m.TgrNr.ToString());
-                    journal.AppendChild("desc", m.Tgr.Description);
-                    journal.AppendChild("jrnTp", _ToJournalType(m.Tgr.Type));
-                    journals.Add(m.TgrNr.ToString(), journal);
+                    journal.AppendChild("jrnID", m.RekNr.ToString());
+                    journal.AppendChild("desc", m.Rek.Description);
+                    journal.AppendChild("jrnTp", _ToJournalType(m.Rek.Type));
+                    journals.Add(m.RekNr.ToString(), journal);
                 }
                 AddJournaalMutatie(m, journal, periode);
             }
@@ -108,15 +108,21 @@ namespace Renterel.BusinessLayer.IO.Export
 
         /// <summary>
         /// Writes linesCount, totalDebit and totalCredit of the mutations; amounts are absolute
-        /// and the side follows Credit, as on the lines themselves.
+        /// and the side follows Credit, as on the lines themselves. bothSides counts the two lines
+        /// of a transaction, Rek and Tgr, one on each side.
         /// </summary>
-        protected void AddTotals(Node section, MutatieCollection muts)
+        protected void AddTotals(Node section, MutatieCollection muts, bool bothSides)
         {
             decimal debit = 0;
             decimal credit = 0;
             foreach (CommonTypes.Entities.Mutatie m in muts)
             {
-                if (m.Credit != null)
+                if (bothSides)
+                {
+                    debit += m.AbsBedrag.Value;
+                    credit += m.AbsBedrag.Value;
+                }
+                else if (m.Credit != null)
                 {
                     credit += m.Credit.Value;
                 }
@@ -125,7 +131,7 @@ namespace Renterel.BusinessLayer.IO.Export
                     debit += m.AbsBedrag.Value;
                 }
             }
-            section.AppendChild("linesCount", muts.Count.ToString(CultureInfo.InvariantCulture));
+            section.AppendChild("linesCount", (bothSides ? 2 * muts.Count : muts.Count).ToString(CultureInfo.InvariantCulture));
             section.AppendChild("totalDebit", _ToXAFDecimal(debit));
             section.AppendChild("totalCredit", _ToXAFDecimal(credit));
         }
@@ -158,7 +164,7 @@ namespace Renterel.BusinessLayer.IO.Export
                 Node subledger = subledgers.AppendChild(subName);
                 subledger.AppendChild("sbType", _ToXAFSubledgerType(type));
                 subledger.AppendChild("sbDesc", type == RekeningkaartType.Debiteur ? "Debiteuren" : "Crediteuren");
-                AddTotals(subledger, sbMuts);
+                AddTotals(subledger, sbMuts, false);
                 foreach (CommonTypes.Entities.Mutatie m in sbMuts)
                 {
                     if (openingsbalans)
@@ -207,17 +213,31 @@ namespace Renterel.BusinessLayer.IO.Export
                 transaction.AppendChild("amntTp", "D");
             }
 
+            // The mutation is two-sided: the line of Rek (the dagboek) takes the side of the
+            // amount and the mutation ID as its number, the line of Tgr the other side, so each
+            // transaction balances.
+            Node rekLine = transaction.AppendChild("trLine");
+            rekLine.AppendChild("nr", m.ID.ToString());
+            rekLine.AppendChild("accID", m.RekNr.ToString());
+            rekLine.AppendChild("docRef", m.BoekNr.ToString());
+            rekLine.AppendChild("effDate", _ToXAFDate(m.Datum.Value));
+            rekLine.AppendChild("desc", m.Description);
+            rekLine.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));
+            rekLine.AppendChild("amntTp", m.Credit != null ? "C" : "D");
+            if (m.Rek.Type == RekeningkaartType.Debiteur || m.Rek.Type == RekeningkaartType.Crediteur)
+            {
+                rekLine.AppendChild("custSupID", m.RekNr.ToString());
+            }
+
             Node line = transaction.AppendChild("trLine");
 
-            // The transaction and its single trLine share the mutation ID as their number, so each
-            // transaction always holds exactly one line.
-            line.AppendChild("nr", m.ID.ToString());   //uniek nummer van deze tranactieregel
+            line.AppendChild("nr", m.ID.ToString() + "-2");   //uniek nummer van deze tranactieregel
             line.AppendChild("accID", m.TgrNr.ToString());   //grootboekrekening
             line.AppendChild("docRef", m.BoekNr.ToString());//factuurnummer
             line.AppendChild("effDate", _ToXAFDate(m.Datum.Value));   //datum factuur
             line.AppendChild("desc", m.Description);   //omschrijving transactie
             line.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag)); //bedrag in valuta administratie
-            if (m.Credit != null) //Credit amount indicator. Possible values: 'C' = credit, 'D' = debit
+            if (m.Credit == null) //Credit amount indicator. Possible values: 'C' = credit, 'D' = debit
             {
                 line.AppendChild("amntTp", "C");
             }
@@ -226,8 +246,7 @@ namespace Renterel.BusinessLayer.IO.Export
                 line.AppendChild("amntTp", "D");
             }
 
-            // Only customer and supplier contra accounts get a custSupID, and here it is the Tgr
-            // code. The subledger lines below use RekNr instead.
+            // A customer or supplier contra account gets its custSupID on this line.
             if(m.Tgr.Type == RekeningkaartType.Debiteur || m.Tgr.Type == RekeningkaartType.Crediteur)
             {
                 line.AppendChild("custSupID", m.Tgr.Code.ToString());   //Referentie van geboekte klant/leverancier
@@ -280,7 +299,7 @@ namespace Renterel.BusinessLayer.IO.Export
         {
             Node sbLine = subLedger.AppendChild("sbLine");
             sbLine.AppendChild("nr", m.ID.ToString());   //Uniek nummer van de afboeking
-			sbLine.AppendChild("jrnID", m.TgrNr.ToString());
+			sbLine.AppendChild("jrnID", m.RekNr.ToString());
             sbLine.AppendChild("trNr", m.ID.ToString());
             sbLine.AppendChild("trLineNr", m.ID.ToString());
             sbLine.AppendChild("desc", m.Description);
