@@ -88,6 +88,17 @@ namespace Renterel.Tests
         }
 
         [Fact]
+        public void IngMt940LinesCarryTheStatementAccount()
+        {
+            using (TestAdmin t = new TestAdmin())
+            {
+                // The account that the configuration maps to a ledger card: the IBAN of :25:
+                // without the currency ING writes after it.
+                Assert.All(Import(t, "MT940ING", "ing.sta").Cast<BankMutatie>(), bm => Assert.Equal("NL69INGB0123456789", bm.Rek));
+            }
+        }
+
+        [Fact]
         public void RuleMadeFromALineBooksItOnItsAccount()
         {
             using (TestAdmin t = new TestAdmin())

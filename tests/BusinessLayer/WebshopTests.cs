@@ -17,8 +17,8 @@ namespace Renterel.Tests
     public class WebshopTests
     {
         /// <summary>
-        /// A shop folder with one customer and one order of that customer (2 articles for 121.00
-        /// incl. 21% BTW), set as webshop.server; boekjaar 2020 and revenue account 8000.
+        /// A shop folder with one customer and two orders of that customer (the first 2 articles for
+        /// 121.00 incl. 21% BTW), set as webshop.server; boekjaar 2020 and revenue account 8000.
         /// </summary>
         static string MaakShop(TestAdmin t)
         {
@@ -27,10 +27,11 @@ namespace Renterel.Tests
             Directory.CreateDirectory(Path.Combine(shop, "orders"));
             File.WriteAllText(Path.Combine(shop, "customers", "klant1.xml"), "<row><cboid>W1001</cboid><dmodified>2020-02-03T10:15:00</dmodified>"
                 + "<ccompname>Bakkerij Korenschoof</ccompname><cfirstname>Jan</cfirstname><cmiddlenam>de</cmiddlenam><clastname>Vries</clastname><caddress1>Dorpsstraat 12</caddress1>"
-                + "<czipcode>1234 AB</czipcode><ccity>Wijkstad</ccity></row>");
+                + "<czipcode>1234 AB</czipcode><ccity>Wijkstad</ccity><cemailaddr>jan@korenschoof.nl</cemailaddr></row>");
             File.WriteAllText(Path.Combine(shop, "orders", "order1.xml"), "<row><iid>5001</iid><ccustboid>W1001</ccustboid><dorder>2020-02-05T09:30:00</dorder>"
                 + "<ccurcode>EUR</ccurcode><orderlines><orderline><cartboid>A1</cartboid><cdescshort>Meelzak</cdescshort><nquantity>2</nquantity>"
                 + "<nprice>121.00</nprice><nvatrate>21</nvatrate><npriceqty>1</npriceqty><ndiscount>0</ndiscount></orderline></orderlines></row>");
+            File.WriteAllText(Path.Combine(shop, "orders", "order2.xml"), "<row><iid>5002</iid><ccustboid>W1001</ccustboid><dorder>2020-02-06T09:30:00</dorder><ccurcode>EUR</ccurcode></row>");
             Administratie a = t.Administratie;
             a.Settings.SetSetting("webshop.server", shop);
             a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(2020));
@@ -51,26 +52,45 @@ namespace Renterel.Tests
             {
                 string shop = MaakShop(t);
                 Administratie a = t.Administratie;
+                // The field mapping as frmWebShopMapping stores it: Extra 2 is the e-mail address.
+                a.Settings.SetSetting("webshopdebmapping", "<mapping><extra1></extra1><extra2>cemailaddr</extra2></mapping>");
                 Assert.Equal("OK", a.Webshop.TestWebserviceConnection(shop));
                 a.Webshop.Synchroniseer(true, true, true, true);
                 Assert.Equal(1, a.ShopData.Count("customers"));
-                Assert.Equal(1, a.ShopData.Count("orders"));
+                Assert.Equal(2, a.ShopData.Count("orders"));
 
-                // Approve both, as the import screen's Goedkeuren and Verwerken do.
+                // A posted invoice with booking number 2 makes order number 2 count as used, so
+                // the second order takes the highest stored order number plus one.
+                CommonTypes.Entities.DebCred vast = a.DebCred.CreateEmptyItem();
+                vast.Code = new B36(a.DebCred.GetFreeDebNummer());
+                vast.Type = 1;
+                vast.Naam = "Vaste klant";
+                Assert.True(a.DebCred.Insert(vast).Success);
+                CommonTypes.Entities.Mutatie m = a.Mutatie.CreateEmptyItem(2020);
+                foreach (string[] v in new[] { new[] { "reknr", vast.Code.ToString() }, new[] { "tgrnr", "8000" }, new[] { "datum", "01-02-2020" }, new[] { "absbedrag", "10" }, new[] { "dc", "D" }, new[] { "boeknr", "2" } })
+                    a.Mutatie.FromDisplayString(m, v[0], v[1], a.AdminValuta);
+                Assert.True(a.Mutatie.Insert(m).Success);
+
+                // Approve all, as the import screen's Goedkeuren and Verwerken do.
                 var prospects = a.ShopData.GetAllTempCustomers();
                 Assert.False(prospects[0].Existing);
                 prospects[0].Status = ImportStatus.Goedgekeurd;
                 a.Webshop.VerwerkProspects(prospects);
                 var orders = a.ShopData.GetAllTempOrders();
-                orders[0].Status = ImportStatus.Goedgekeurd;
+                foreach (var o in orders)
+                    o.Status = ImportStatus.Goedgekeurd;
                 a.Webshop.VerwerkOrders(orders);
 
-                CommonTypes.Entities.DebCred deb = a.DebCred.SelectForPopupDebiteur().Cast<CommonTypes.Entities.DebCred>().Single();
+                CommonTypes.Entities.DebCred deb = a.DebCred.SelectForPopupDebiteur().Cast<CommonTypes.Entities.DebCred>().Single(d => d.Naam != "Vaste klant");
                 Assert.Equal("Bakkerij Korenschoof", deb.Naam);
                 Assert.Equal("Jan de Vries", a.DebCred.SelectDebiteur(deb.Code).AdresFactuur.Naam2);
+                Assert.Equal("jan@korenschoof.nl", a.DebCred.SelectDebiteur(deb.Code).Extra2);
                 Query q = new Query();
                 q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, 0, ClauseMatchType.GreaterThan));
-                CommonTypes.Entities.Factuur order = a.Facturen.Select(a.Facturen.Select(q).Cast<CommonTypes.Entities.Factuur>().Single().ID);
+                // Each order gets the next definitive order number.
+                CommonTypes.Entities.Factuur[] besteld = a.Facturen.Select(q).Cast<CommonTypes.Entities.Factuur>().OrderBy(f => f.ExtNummer).ToArray();
+                Assert.Equal(new[] { 1, 2 }, besteld.Select(f => f.Nummer).ToArray());
+                CommonTypes.Entities.Factuur order = a.Facturen.Select(besteld[0].ID);
                 Assert.Equal(deb.Code.ToString(), order.Debiteur.Code.ToString());
                 Assert.Equal(5001, order.ExtNummer);
                 Assert.Equal(new[] { "Weborder nummer: 5001|0.00", "Meelzak|50.00" }, order.Regels.Cast<CommonTypes.Entities.FactuurRegel>().Select(r => r.Omschrijving + "|" + r.Prijs).ToArray());

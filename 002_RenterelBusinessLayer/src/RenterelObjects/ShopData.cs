@@ -176,6 +176,13 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			}
 			nieuwDebiteur.AdresFactuur.Tel = telefoon;
 			nieuwDebiteur.AdresFactuur.Type = 2;
+			// extra1..extra10 as Webshop stored them from the mapped shop fields.
+			for (int i = 1; i <= 10; i++)
+			{
+				string extra = "extra" + i.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				if (d.Root.SelectSingleNode(extra) != null)
+					this.Administratie.DebCred.FromDisplayString(nieuwDebiteur, extra, d.Root.GetText(extra));
+			}
 
 
 

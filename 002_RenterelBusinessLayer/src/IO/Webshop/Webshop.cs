@@ -286,9 +286,12 @@ namespace Renterel.BusinessLayer.IO.Webshop
                     case ImportStatus.Goedgekeurd:
                         B36 debcode = new B36(o.ShopData.DebCode);
                         CommonTypes.Entities.Factuur fact = Administratie.ShopData.CreateFullOrder(o.ShopData.Data, omzetkaart, debcode);
+                        // The next definitive order number, as frmOrder takes when it saves.
+                        fact.Nummer = Administratie.Facturen.GetDefinitiefOrderVolgNr(fact, Renterel.BusinessLayer.RenterelObjects.Factuur.FactuurNummerMode.NummerJaar);
 
-                        // The order is marked accepted before its invoice batch is inserted.
-                        // Invoices are flushed once 21 are collected.
+                        // The order is marked accepted before it is inserted. Each order is stored
+                        // before the next is numbered, so a number taken past the highest stored
+                        // order also counts the orders before it.
                         Administratie.ShopData.SetStatus(o.ShopData.ID, ImportStatus.Goedgekeurd);
                         verwerk.Add(fact);
                         break;
@@ -297,7 +300,7 @@ namespace Renterel.BusinessLayer.IO.Webshop
                         break;
                 }
 
-                if (verwerk.Count > 20) {
+                if (verwerk.Count > 0) {
                     Administratie.Facturen.Insert(verwerk);
                     verwerk.Clear();
                 }
@@ -428,7 +431,7 @@ namespace Renterel.BusinessLayer.IO.Webshop
                 return false;
             }
 
-            bool f =  this.CreateShopData(result.SelectSingleNode("result/customers"));
+            bool f =  this.CreateShopData(result.SelectSingleNode("result/customers"), mapping);
             // The sync time is stored only when the run was not cancelled, so a cancelled download
             // is fetched again from the old point next time. It records the moment after
             // processing, not the moment of the query; the one-hour margin covers that gap.
@@ -458,13 +461,14 @@ namespace Renterel.BusinessLayer.IO.Webshop
                 return false;
             }
 
-            return this.CreateShopData(result.SelectSingleNode("result/orders"));
+            return this.CreateShopData(result.SelectSingleNode("result/orders"), null);
         }
 
         /// <summary>
-        /// A missing customers or orders node yields false without touching stored data.
+        /// A missing customers or orders node yields false without touching stored data. A
+        /// customer gets extra1..extra10 from the shop fields that the mapping names.
         /// </summary>
-        private bool CreateShopData(MelriNor.Xml.Node data) {
+        private bool CreateShopData(MelriNor.Xml.Node data, MelriNor.Xml.Document mapping) {
             if (data == null)
                 return false;
 
@@ -497,6 +501,11 @@ namespace Renterel.BusinessLayer.IO.Webshop
                     case "customers":
                         cd.CBoID = item.GetText("cboid");
                         cd.Table = "customers";
+                        for (int i = 1; i <= 10; i++) {
+                            string field = mapping.Root.GetText("extra" + i.ToString(CultureInfo.InvariantCulture));
+                            if (field.Length > 0)
+                                cd.Data.Root.SetText("extra" + i.ToString(CultureInfo.InvariantCulture), item.GetText(field));
+                        }
                         break;
                     case "orders":
                         // Orders are keyed by their iid, customers by cboid. Matching in

@@ -23,10 +23,14 @@ namespace Renterel.BusinessLayer.IO.Telebankieren.MT940
         #region Protected Methods
 
         /// <summary>
-        /// Intentionally empty: the account line is not copied to the mutation.
+        /// Removes the four-character tag and strips leading zeros from the account; ING writes the
+        /// currency after the IBAN (NL69INGB0123456789EUR), which is dropped. bm may be null.
         /// </summary>
         protected override void Process25(string line, BankMutatie bm)
         {
+            string rek = System.Text.RegularExpressions.Regex.Replace(line.Substring(4, line.Length - 4).Trim(), "[A-Z]{3}$", "");
+            if (bm != null)
+                bm.Rek = rek.TrimStart("0".ToCharArray());
         }
 
         protected override void Process61(string line, BankMutatie bm)
