@@ -88,16 +88,19 @@ namespace Renterel
         }
 
         /// <summary>
-        /// Shows the year chooser modally when no financial year is active, as the journal entry
-        /// case does; false when it was cancelled.
+        /// Shows the year chooser modally when no financial year is active; false when it was
+        /// cancelled. Any other dialog result counts as chosen, ActiefBoekjaar is not checked again.
         /// </summary>
         private bool BoekjaarGekozen()
         {
             if (App.Current.Administratie.Boekjaar.ActiefBoekjaar != null)
                 return true;
+            // Niemand heeft een boekjaar actief, toon setActief-venster
             Renterel.Forms.Boekjaar.frmSetActief frmSetActief = new Renterel.Forms.Boekjaar.frmSetActief();
             frmSetActief.Init();
             DialogResult result = frmSetActief.ShowDialog();
+            // A form shown with ShowDialog is hidden, not disposed, when it closes, so it has to
+            // be disposed here explicitly.
             frmSetActief.Dispose();
             return result != DialogResult.Cancel;
         }
@@ -202,23 +205,10 @@ namespace Renterel
                 
                 case FormKeys.InvoerenMutaties:
                     // Journal entry screens need an active financial year. When none is set, the
-                    // year chooser is shown modally first. Only Cancel stops here; any other
-                    // dialog result continues, and ActiefBoekjaar is not checked again.
-                    if (App.Current.Administratie.Boekjaar.ActiefBoekjaar == null)
-                    {
-                        // Niemand heeft een boekjaar actief, toon setActief-venster
-                        Renterel.Forms.Boekjaar.frmSetActief frmSetActief = new Renterel.Forms.Boekjaar.frmSetActief();
-                        frmSetActief.Init();
-                        DialogResult result = frmSetActief.ShowDialog();
-                        // A form shown with ShowDialog is hidden, not disposed, when it closes, so
-                        // it has to be disposed here explicitly.
-                        frmSetActief.Dispose();
-
-                        // On Cancel this returns before the wait cursor is set, so there is no
-                        // cursor to restore.
-                        if (result == DialogResult.Cancel)
-                            return null;
-                    }
+                    // year chooser is shown modally first. Only Cancel stops here, before the wait
+                    // cursor is set; any other dialog result continues.
+                    if (!BoekjaarGekozen())
+                        return null;
 
                     if (true)
                     {
@@ -246,18 +236,8 @@ namespace Renterel
                     break;
                 
                 case FormKeys.RestoreMutatie:
-
-                    if (App.Current.Administratie.Boekjaar.ActiefBoekjaar == null)
-                    {
-                        // Niemand heeft een boekjaar actief, toon setActief-venster
-                        Renterel.Forms.Boekjaar.frmSetActief frmSetActief = new Renterel.Forms.Boekjaar.frmSetActief();
-                        frmSetActief.Init();
-                        DialogResult result = frmSetActief.ShowDialog();
-                        frmSetActief.Dispose();
-
-                        if (result == DialogResult.Cancel)
-                            return null;
-                    }
+                    if (!BoekjaarGekozen())
+                        return null;
 
                     if (true)
                     {
@@ -1041,17 +1021,8 @@ namespace Renterel
                 case FormKeys.TBConfigs:
                     // The bank import configuration also requires an active financial year and
                     // uses the same chooser. Cancel returns null before anything else opens.
-                    if (App.Current.Administratie.Boekjaar.ActiefBoekjaar == null)
-                    {
-                        // Niemand heeft een boekjaar actief, toon setActief-venster
-                        Renterel.Forms.Boekjaar.frmSetActief frmSetActief = new Renterel.Forms.Boekjaar.frmSetActief();
-                        frmSetActief.Init();
-                        DialogResult result = frmSetActief.ShowDialog();
-                        frmSetActief.Dispose();
-
-                        if (result == DialogResult.Cancel)
-                            return null;
-                    }
+                    if (!BoekjaarGekozen())
+                        return null;
 
                     if (true)
                     {
