@@ -256,7 +256,6 @@ namespace Renterel.BusinessLayer.IO.Webshop
 
             int count = 0;
             
-            FactuurCollection verwerk = new FactuurCollection();
             Dictionary<int, string> debcodes = new Dictionary<int, string> ();
             MelriNor.Data.IntCollection ids = new MelriNor.Data.IntCollection();
             foreach (ImportObjectOrder o in orders) {
@@ -293,21 +292,13 @@ namespace Renterel.BusinessLayer.IO.Webshop
                         // before the next is numbered, so a number taken past the highest stored
                         // order also counts the orders before it.
                         Administratie.ShopData.SetStatus(o.ShopData.ID, ImportStatus.Goedgekeurd);
-                        verwerk.Add(fact);
+                        Administratie.Facturen.Insert(new FactuurCollection(fact));
                         break;
                     case ImportStatus.Afgekeurd:
                         Administratie.ShopData.SetStatus(o.ShopData.ID, ImportStatus.Afgekeurd);
                         break;
                 }
-
-                if (verwerk.Count > 0) {
-                    Administratie.Facturen.Insert(verwerk);
-                    verwerk.Clear();
-                }
                 count++;
-            }
-            if (verwerk.Count > 0) {
-                Administratie.Facturen.Insert(verwerk);
             }
         }
 
