@@ -216,42 +216,9 @@ namespace Renterel.BusinessLayer.IO.Export
             // The mutation is two-sided: the line of Rek (the dagboek) takes the side of the
             // amount and the mutation ID as its number, the line of Tgr the other side, so each
             // transaction balances.
-            Node rekLine = transaction.AppendChild("trLine");
-            rekLine.AppendChild("nr", m.ID.ToString());
-            rekLine.AppendChild("accID", m.RekNr.ToString());
-            rekLine.AppendChild("docRef", m.BoekNr.ToString());
-            rekLine.AppendChild("effDate", _ToXAFDate(m.Datum.Value));
-            rekLine.AppendChild("desc", m.Description);
-            rekLine.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));
-            rekLine.AppendChild("amntTp", m.Credit != null ? "C" : "D");
-            if (m.Rek.Type == RekeningkaartType.Debiteur || m.Rek.Type == RekeningkaartType.Crediteur)
-            {
-                rekLine.AppendChild("custSupID", m.RekNr.ToString());
-            }
+            AddTrLine(transaction, m.ID.ToString(), m.RekNr, m.Rek, m, m.Credit != null);
+            Node line = AddTrLine(transaction, m.ID.ToString() + "-2", m.TgrNr, m.Tgr, m, m.Credit == null);
 
-            Node line = transaction.AppendChild("trLine");
-
-            line.AppendChild("nr", m.ID.ToString() + "-2");   //uniek nummer van deze tranactieregel
-            line.AppendChild("accID", m.TgrNr.ToString());   //grootboekrekening
-            line.AppendChild("docRef", m.BoekNr.ToString());//factuurnummer
-            line.AppendChild("effDate", _ToXAFDate(m.Datum.Value));   //datum factuur
-            line.AppendChild("desc", m.Description);   //omschrijving transactie
-            line.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag)); //bedrag in valuta administratie
-            if (m.Credit == null) //Credit amount indicator. Possible values: 'C' = credit, 'D' = debit
-            {
-                line.AppendChild("amntTp", "C");
-            }
-            else
-            {
-                line.AppendChild("amntTp", "D");
-            }
-
-            // A customer or supplier contra account gets its custSupID on this line.
-            if(m.Tgr.Type == RekeningkaartType.Debiteur || m.Tgr.Type == RekeningkaartType.Crediteur)
-            {
-                line.AppendChild("custSupID", m.Tgr.Code.ToString());   //Referentie van geboekte klant/leverancier
-            } 
-            
             if(m.Type == MutatieType.Factuur || m.Type == MutatieType.Betaling) 
             {
                 line.AppendChild("invRef", m.BoekNr.ToString());
@@ -289,6 +256,27 @@ namespace Renterel.BusinessLayer.IO.Export
                 currency.AppendChild("curCode", m.OriginalValuta);	//valuta
                 currency.AppendChild("curAmnt", _ToXAFDecimal(m.OriginalBedrag));	//bedrag in originele valuta
             }
+        }
+
+        /// <summary>
+        /// One transaction line of the mutation on account accNr (card kaart), credit or debit; a
+        /// customer or supplier account also gets its custSupID.
+        /// </summary>
+        protected Node AddTrLine(Node transaction, string nr, B36 accNr, CommonTypes.Entities.Rekeningkaart kaart, CommonTypes.Entities.Mutatie m, bool credit)
+        {
+            Node line = transaction.AppendChild("trLine");
+            line.AppendChild("nr", nr);   //uniek nummer van deze tranactieregel
+            line.AppendChild("accID", accNr.ToString());   //grootboekrekening
+            line.AppendChild("docRef", m.BoekNr.ToString());//factuurnummer
+            line.AppendChild("effDate", _ToXAFDate(m.Datum.Value));   //datum factuur
+            line.AppendChild("desc", m.Description);   //omschrijving transactie
+            line.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag)); //bedrag in valuta administratie
+            line.AppendChild("amntTp", credit ? "C" : "D"); //Credit amount indicator. Possible values: 'C' = credit, 'D' = debit
+            if (kaart.Type == RekeningkaartType.Debiteur || kaart.Type == RekeningkaartType.Crediteur)
+            {
+                line.AppendChild("custSupID", kaart.Code.ToString());   //Referentie van geboekte klant/leverancier
+            }
+            return line;
         }
 
         /// <summary>
