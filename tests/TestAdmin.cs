@@ -70,6 +70,25 @@ namespace Renterel.Tests
             Assert.True(a.Rekeningschema.Insert(r).Success);
         }
 
+        /// <summary>
+        /// A journal entry as the entry screen stores it; velden are further field/value pairs set
+        /// before the insert.
+        /// </summary>
+        public static Mutatie Boek(Administratie a, string rek, string tgr, string datum, string bedrag, string dc, string desc, params string[] velden)
+        {
+            Mutatie m = a.Mutatie.CreateEmptyItem(2020);
+            a.Mutatie.FromDisplayString(m, "reknr", rek, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "tgrnr", tgr, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "datum", datum, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "absbedrag", bedrag, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "dc", dc, a.AdminValuta);
+            a.Mutatie.FromDisplayString(m, "description", desc, a.AdminValuta);
+            for (int i = 0; i + 1 < velden.Length; i += 2)
+                a.Mutatie.FromDisplayString(m, velden[i], velden[i + 1], a.AdminValuta);
+            Assert.True(a.Mutatie.Insert(m).Success);
+            return m;
+        }
+
         public void Dispose()
         {
             if (Administratie != null) { Administratie.Close(); Administratie.Dispose(); }

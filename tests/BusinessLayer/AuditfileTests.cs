@@ -13,19 +13,6 @@ namespace Renterel.Tests
     /// </summary>
     public class AuditfileTests
     {
-        static Mutatie Boek(Administratie a, string rek, string tgr, string datum, string bedrag, string dc, string desc)
-        {
-            Mutatie m = a.Mutatie.CreateEmptyItem(2020);
-            a.Mutatie.FromDisplayString(m, "reknr", rek, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "tgrnr", tgr, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "datum", datum, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "absbedrag", bedrag, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "dc", dc, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "description", desc, a.AdminValuta);
-            Assert.True(a.Mutatie.Insert(m).Success);
-            return m;
-        }
-
         static string Export(TestAdmin t, string type)
         {
             Administratie a = t.Administratie;
@@ -39,11 +26,11 @@ namespace Renterel.Tests
             d.Naam = "Jansen";
             Assert.Equal(0, a.DebCred.PreInsertCheck(d));
             Assert.True(a.DebCred.Insert(d).Success);
-            Boek(a, "1000", "99999", "01-01-2020", "500", "D", "Beginsaldo");
-            Boek(a, d.Code.ToString(), "8000", "15-01-2020", "121", "D", "Factuur 1");
-            Boek(a, "1000", d.Code.ToString(), "20-01-2020", "121", "D", "Betaling 1");
-            Boek(a, "1000", "4000", "25-01-2020", "50", "C", "Papier");
-            a.Mutatie.Delete(Boek(a, "1000", "4000", "26-01-2020", "7", "C", "Vergist").ID, CommonTypes.Data.DeletedBy.User);
+            TestAdmin.Boek(a, "1000", "99999", "01-01-2020", "500", "D", "Beginsaldo");
+            TestAdmin.Boek(a, d.Code.ToString(), "8000", "15-01-2020", "121", "D", "Factuur 1");
+            TestAdmin.Boek(a, "1000", d.Code.ToString(), "20-01-2020", "121", "D", "Betaling 1");
+            TestAdmin.Boek(a, "1000", "4000", "25-01-2020", "50", "C", "Papier");
+            a.Mutatie.Delete(TestAdmin.Boek(a, "1000", "4000", "26-01-2020", "7", "C", "Vergist").ID, CommonTypes.Data.DeletedBy.User);
             string file = Path.Combine(t.Folder, "audit." + type);
             Assert.True(a.MaakAuditFile(file, 2020, type));
             return file;

@@ -24,14 +24,7 @@ namespace Renterel.Tests
     {
         static void Boek(Administratie a, string datum, string bedrag, string dc, string desc)
         {
-            Mutatie m = a.Mutatie.CreateEmptyItem(2020);
-            a.Mutatie.FromDisplayString(m, "reknr", "1000", a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "tgrnr", "8000", a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "datum", datum, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "absbedrag", bedrag, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "dc", dc, a.AdminValuta);
-            a.Mutatie.FromDisplayString(m, "description", desc, a.AdminValuta);
-            Assert.True(a.Mutatie.Insert(m).Success);
+            TestAdmin.Boek(a, "1000", "8000", datum, bedrag, dc, desc);
         }
 
         /// <summary>The entries of 2020 as text, sorted.</summary>

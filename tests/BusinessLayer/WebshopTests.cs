@@ -66,10 +66,7 @@ namespace Renterel.Tests
                 vast.Type = 1;
                 vast.Naam = "Vaste klant";
                 Assert.True(a.DebCred.Insert(vast).Success);
-                CommonTypes.Entities.Mutatie m = a.Mutatie.CreateEmptyItem(2020);
-                foreach (string[] v in new[] { new[] { "reknr", vast.Code.ToString() }, new[] { "tgrnr", "8000" }, new[] { "datum", "01-02-2020" }, new[] { "absbedrag", "10" }, new[] { "dc", "D" }, new[] { "boeknr", "2" } })
-                    a.Mutatie.FromDisplayString(m, v[0], v[1], a.AdminValuta);
-                Assert.True(a.Mutatie.Insert(m).Success);
+                TestAdmin.Boek(a, vast.Code.ToString(), "8000", "01-02-2020", "10", "D", "Factuur 2", "boeknr", "2");
 
                 // Approve all, as the import screen's Goedkeuren and Verwerken do.
                 var prospects = a.ShopData.GetAllTempCustomers();

@@ -73,6 +73,15 @@ namespace Renterel.Tests
 		{
 			string done = null;
 			ui.Invoke(() => ui.MainForm.BeginInvoke(new MethodInvoker(() => done = scherm.Print(output, soort, data, soort).ToString())));
+			KiesTemplate(ui, template);
+			if(answer != null)
+				answer();
+			return ui.WaitFor(() => done);
+		}
+
+		/// <summary>Picks template in the template dialog that output opens, and confirms it.</summary>
+		static void KiesTemplate(UiFixture ui, string template)
+		{
 			dlgPrintTemplate dlg = ui.WaitFor(() => UiFixture.Window<dlgPrintTemplate>());
 			ui.Invoke(() =>
 			{
@@ -80,9 +89,6 @@ namespace Renterel.Tests
 				l.SelectedItem = l.Items.Cast<Template>().First(t => t.Naam == template);
 			});
 			ui.Click(dlg, "OK");
-			if(answer != null)
-				answer();
-			return ui.WaitFor(() => done);
 		}
 
 		static void CloseExport(UiFixture ui)
@@ -145,19 +151,7 @@ namespace Renterel.Tests
 				Debiteuren scherm = Start(ui, out data);
 				scherm.Code = "debiteur.naam";
 				// 10 x 2,50 on an invoice not yet saved, as frmFactuur.GeneratePdf hands it on.
-				FactuurCollection factuur = ui.Invoke(() =>
-				{
-					var a = ui.App.Administratie;
-					Factuur f = a.Facturen.CreateEmptyItem(2020, FactuurType.Normal);
-					f.Debiteur = data[0].Clone();
-					FactuurRegel regel = a.FactuurRegels.CreateEmptyItem();
-					a.FactuurRegels.FromDisplayString(regel, "omschrijving", "Brood");
-					a.FactuurRegels.FromDisplayString(regel, "aantal", "10");
-					a.FactuurRegels.FromDisplayString(regel, "prijs", new Money(2.5M).ToString(ui.App.BusinessLayer.DataFormat));
-					a.Facturen.AddLine(regel, f);
-					return new FactuurCollection(f);
-				});
-				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Pdf, factuur, "Factuur", () => CloseExport(ui), "factuur"));
+				Assert.Equal("True", Print(ui, scherm, PrinterSelection.Pdf, Document(ui, data, FactuurType.Normal), "Factuur", () => CloseExport(ui), "factuur"));
 				// The line, the total excl. BTW and the total.
 				Assert.Equal(3, PdfText(Path.Combine(ui.Folder, data[0].Naam + ".pdf")).Count(x => x == "25,00"));
 			});
@@ -311,10 +305,7 @@ namespace Renterel.Tests
 					a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(2020));
 					TestAdmin.Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
 					TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 0, BalansVW.VerliesWinst);
-					Mutatie m = a.Mutatie.CreateEmptyItem(2020);
-					foreach(string[] v in new[] { new[] { "reknr", "1000" }, new[] { "tgrnr", "8000" }, new[] { "datum", "15-01-2020" }, new[] { "absbedrag", "121" }, new[] { "absbtw", "0" }, new[] { "dc", "D" }, new[] { "description", "Kasverkoop" } })
-						a.Mutatie.FromDisplayString(m, v[0], v[1], a.AdminValuta);
-					Assert.True(a.Mutatie.Insert(m).Success);
+					TestAdmin.Boek(a, "1000", "8000", "15-01-2020", "121", "D", "Kasverkoop", "absbtw", "0");
 					// Files named after the first card's code in Folder, as set under the administratie's automatic file names.
 					a.Settings.SetSetting("autonamerekdir", ui.Folder);
 					a.Settings.SetSetting("autonamerekcode", "code");
@@ -327,13 +318,7 @@ namespace Renterel.Tests
 				foreach(PrinterSelection output in new[] { PrinterSelection.Csv, PrinterSelection.Pdf })
 				{
 					ui.Invoke(() => ui.MainForm.BeginInvoke(new MethodInvoker(() => scherm.Uitvoer(output))));
-					dlgPrintTemplate dlg = ui.WaitFor(() => UiFixture.Window<dlgPrintTemplate>());
-					ui.Invoke(() =>
-					{
-						ListBox l = UiFixture.Find<ListBox>(dlg);
-						l.SelectedItem = l.Items.Cast<Template>().First(t => t.Naam == (output == PrinterSelection.Csv ? "Rekeningkaart (Excel/CSV)" : "Rekeningkaart"));
-					});
-					ui.Click(dlg, "OK");
+					KiesTemplate(ui, output == PrinterSelection.Csv ? "Rekeningkaart (Excel/CSV)" : "Rekeningkaart");
 					CloseExport(ui);
 				}
 				string[] csv = Directory.GetFiles(ui.Folder, "*.csv").SelectMany(System.IO.File.ReadAllLines).ToArray();
