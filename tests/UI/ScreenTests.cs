@@ -169,18 +169,19 @@ namespace Renterel.Tests
 					}
 				});
 				Form etiket = ui.Open(FormKeys.ArtikelEtiket);
-				foreach(string nummer in new[] { "A1", "A2" })
+				// A1 entered again on a third line keeps the first line's quantity.
+				foreach(string[] regel in new[] { new[] { "A1", "2" }, new[] { "A2", "2" }, new[] { "A1", "1" } })
 					ui.Invoke(() =>
 					{
 						EditPanel ep = UiFixture.Find<EditPanel>(etiket);
 						Assert.True(ep.Controls.Find("nummer", true)[0].Enabled && ep.Controls.Find("bestelaantal", true)[0].Enabled);
-						ep.SetFieldValue("nummer", nummer);
-						ep.SetFieldValue("bestelaantal", "2");
+						ep.SetFieldValue("nummer", regel[0]);
+						ep.SetFieldValue("bestelaantal", regel[1]);
 						// Enter in the last field finishes the line.
 						typeof(EditPanel).GetMethod("OnEditPanelFinished", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ep, null);
 					});
-				Assert.Equal(2, ui.Invoke(() => UiFixture.Find<HierarchicalGrid>(etiket).ItemCount));
-				Assert.Equal("Totaal aantal etiketten: 4", ui.Invoke(() => UiFixture.Find<Label>(etiket, "Totaal aantal etiketten: 4").Text));
+				Assert.Equal(3, ui.Invoke(() => UiFixture.Find<HierarchicalGrid>(etiket).ItemCount));
+				Assert.Equal("Totaal aantal etiketten: 5", ui.Invoke(() => UiFixture.Find<Label>(etiket, "Totaal aantal etiketten: 5").Text));
 			});
 		}
 

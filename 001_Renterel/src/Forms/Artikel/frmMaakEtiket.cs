@@ -263,10 +263,12 @@ namespace Renterel.Forms.Artikel
 				}
 			}
 			CommonTypes.Entities.Artikel a = App.Current.Administratie.Artikelen.Select(art.Nummer);
-			// A known article is stored with the quantity just entered. An unknown number is still
-			// listed, but FillToPrint leaves it out.
+			// A known article is stored as a copy of its own with the quantity just entered, so an
+			// article entered on several lines keeps each line's quantity. An unknown number is
+			// still listed, but FillToPrint leaves it out.
 			if (a != null)
 			{
+				a = a.Clone();
 				a.BestelAantal = art.BestelAantal;
 				Selected.Add(a);
 			}
