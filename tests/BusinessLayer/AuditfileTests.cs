@@ -9,17 +9,18 @@ namespace Renterel.Tests
 {
     /// <summary>
     /// Administratie.MaakAuditFile on boekjaar 2020 with three accounts, a debiteur, an opening
-    /// balance line and three entries, one of them credit, plus one deleted entry.
+    /// balance line and three entries, one of them credit, plus one deleted entry; the invoice
+    /// has 21% BTW on 8000.
     /// </summary>
     public class AuditfileTests
     {
         static string Export(TestAdmin t, string type)
         {
             Administratie a = t.Administratie;
-            a.Boekjaar.CreateBoekjaar(2020);
+            t.BoekjaarMetBtwHoog(2020);
             TestAdmin.Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
             TestAdmin.Kaart(a, "4000", "Kantoorkosten", RekeningkaartType.Grootboek, 0, BalansVW.VerliesWinst);
-            TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 0, BalansVW.VerliesWinst);
+            TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 2, BalansVW.VerliesWinst);
             DebCred d = a.DebCred.CreateEmptyItem();
             d.Code = new B36(a.DebCred.GetFreeDebNummer());
             d.Type = 1;
@@ -27,7 +28,7 @@ namespace Renterel.Tests
             Assert.Equal(0, a.DebCred.PreInsertCheck(d));
             Assert.True(a.DebCred.Insert(d).Success);
             TestAdmin.Boek(a, "1000", "99999", "01-01-2020", "500", "D", "Beginsaldo");
-            TestAdmin.Boek(a, d.Code.ToString(), "8000", "15-01-2020", "121", "D", "Factuur 1");
+            TestAdmin.Boek(a, d.Code.ToString(), "8000", "15-01-2020", "121", "D", "Factuur 1", "absbtw", "21");
             TestAdmin.Boek(a, "1000", d.Code.ToString(), "20-01-2020", "121", "D", "Betaling 1");
             TestAdmin.Boek(a, "1000", "4000", "25-01-2020", "50", "C", "Papier");
             a.Mutatie.Delete(TestAdmin.Boek(a, "1000", "4000", "26-01-2020", "7", "C", "Vergist").ID, CommonTypes.Data.DeletedBy.User);
@@ -70,7 +71,18 @@ namespace Renterel.Tests
                 Assert.Equal("1000: 1000 C 50.00 4000 D 50.00", Lines("Papier"));
                 Assert.Equal("1: 1 D 121.00 8000 C 121.00", Lines("Factuur 1"));
                 Assert.Equal("1000: 1000 D 121.00 1 C 121.00", Lines("Betaling 1"));
-                Assert.Equal("121.00", tr.SelectSingleNode("x:subledgers/x:subledger[x:sbType='CU']/x:sbLine[x:desc='Factuur 1']/x:amnt", ns).InnerText);
+                // The BTW groep of the entry goes on the 8000 line, and on no other.
+                XmlNodeList vat = tr.SelectNodes("x:journal/x:transaction/x:trLine[x:vat/x:vatPerc='21.00']", ns);
+                Assert.Equal(1, vat.Count);
+                Assert.Equal("8000 2 21.00", vat[0].SelectSingleNode("x:accID", ns).InnerText + " " + vat[0].SelectSingleNode("x:vat/x:vatID", ns).InnerText + " " + vat[0].SelectSingleNode("x:vat/x:vatAmnt", ns).InnerText);
+                // The debtor subledger holds the invoice, a debit invoice, and the payment, which
+                // has the debtor as Tgr, on the debtor's side.
+                XmlNode cu = tr.SelectSingleNode("x:subledgers/x:subledger[x:sbType='CU']", ns);
+                XmlNode factuur = cu.SelectSingleNode("x:sbLine[x:desc='Factuur 1']", ns);
+                Assert.Equal("121.00 D D", factuur.SelectSingleNode("x:amnt", ns).InnerText + " " + factuur.SelectSingleNode("x:amntTp", ns).InnerText + " " + factuur.SelectSingleNode("x:invTp", ns).InnerText);
+                XmlNode betaling = cu.SelectSingleNode("x:sbLine[x:desc='Betaling 1']", ns);
+                Assert.Equal("C 1", betaling.SelectSingleNode("x:amntTp", ns).InnerText + " " + betaling.SelectSingleNode("x:custSupID", ns).InnerText);
+                Assert.Equal("121.00 121.00", cu.SelectSingleNode("x:totalDebit", ns).InnerText + " " + cu.SelectSingleNode("x:totalCredit", ns).InnerText);
             }
         }
 

@@ -23,8 +23,8 @@ namespace Renterel.BusinessLayer.IO.Export
         /// <summary>
         /// Returns false without writing a file when the fiscal year does not exist. The whole
         /// fiscal year is period 1; every mutation is a transaction in the journal of its Rek
-        /// account, the dagboek (the jrnID the subledger lines refer to), and mutations whose Rek
-        /// is a debtor or creditor account also go into the subledgers.
+        /// account, the dagboek (the jrnID the subledger lines refer to), and mutations with a
+        /// debtor or creditor account as Rek or Tgr also go into the subledgers.
         /// </summary>
         public override bool MaakAuditFile(string fileName, int boekjaar)
         {
@@ -109,9 +109,10 @@ namespace Renterel.BusinessLayer.IO.Export
         /// <summary>
         /// Writes linesCount, totalDebit and totalCredit of the mutations; amounts are absolute
         /// and the side follows Credit, as on the lines themselves. bothSides counts the two lines
-        /// of a transaction, Rek and Tgr, one on each side.
+        /// of a transaction, Rek and Tgr, one on each side. In the subledger of sbType a mutation
+        /// counts on the side of its debtor or creditor (see IsCredit).
         /// </summary>
-        protected void AddTotals(Node section, MutatieCollection muts, bool bothSides)
+        protected void AddTotals(Node section, MutatieCollection muts, bool bothSides, RekeningkaartType? sbType = null)
         {
             decimal debit = 0;
             decimal credit = 0;
@@ -122,9 +123,9 @@ namespace Renterel.BusinessLayer.IO.Export
                     debit += m.AbsBedrag.Value;
                     credit += m.AbsBedrag.Value;
                 }
-                else if (m.Credit != null)
+                else if (IsCredit(m, sbType))
                 {
-                    credit += m.Credit.Value;
+                    credit += m.AbsBedrag.Value;
                 }
                 else
                 {
@@ -137,8 +138,8 @@ namespace Renterel.BusinessLayer.IO.Export
         }
 
         /// <summary>
-        /// One subledger for the customers and one for the suppliers: the mutations whose Rek is a
-        /// debtor or creditor account. Nothing is written when there are none.
+        /// One subledger for the customers and one for the suppliers: the mutations whose Rek or
+        /// Tgr is a debtor or creditor account. Nothing is written when there are none.
         /// </summary>
         protected void AddSubledgers(Node parent, string name, string subName, MutatieCollection muts, bool openingsbalans)
         {
@@ -148,7 +149,7 @@ namespace Renterel.BusinessLayer.IO.Export
                 MutatieCollection sbMuts = new MutatieCollection();
                 foreach (CommonTypes.Entities.Mutatie m in muts)
                 {
-                    if (m.Rek.Type == type)
+                    if (m.Rek.Type == type || m.Tgr.Type == type)
                     {
                         sbMuts.Add(m);
                     }
@@ -164,16 +165,16 @@ namespace Renterel.BusinessLayer.IO.Export
                 Node subledger = subledgers.AppendChild(subName);
                 subledger.AppendChild("sbType", _ToXAFSubledgerType(type));
                 subledger.AppendChild("sbDesc", type == RekeningkaartType.Debiteur ? "Debiteuren" : "Crediteuren");
-                AddTotals(subledger, sbMuts, false);
+                AddTotals(subledger, sbMuts, false, type);
                 foreach (CommonTypes.Entities.Mutatie m in sbMuts)
                 {
                     if (openingsbalans)
                     {
-                        AddOBSubledgerMutatie(m, subledger);
+                        AddOBSubledgerMutatie(m, subledger, type);
                     }
                     else
                     {
-                        AddSubledgerMutatie(m, subledger);
+                        AddSubledgerMutatie(m, subledger, type);
                     }
                 }
             }
@@ -224,17 +225,12 @@ namespace Renterel.BusinessLayer.IO.Export
                 line.AppendChild("invRef", m.BoekNr.ToString());
             }
 
-            //Btw rekening
-			CommonTypes.Entities.Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
-            CommonTypes.Entities.BTWGroep btwGroep =null;
-            if (btwRekening!=null)
-            {
-                btwGroep=Admin.BTWGroep.Select(btwRekening.BTWCode);
-            }
+            //Btw groep: BTWCode is the code of the group, as in vatCodes
+            CommonTypes.Entities.BTWGroep btwGroep = Admin.BTWGroep.Select(m.BTWCode);
             if(btwGroep != null)
             {
                 Node vatRec = line.AppendChild("vat");
-                vatRec.AppendChild("vatID", m.BTWCode.ToString());   //Rekeningnummer
+                vatRec.AppendChild("vatID", m.BTWCode.ToString());   //code van de btw groep
                 vatRec.AppendChild("vatPerc",  _ToXAFDecimal(btwGroep.Percentage)); //%-Satz der Umsatzsteuer: z.B. 15, 07, 00 etc.
                 vatRec.AppendChild("vatAmnt", _ToXAFDecimal(m.AbsBtw)); // #decimal Umsatzsteuerbetrag in der Währung, in der das Konto geführt wird
                 
@@ -280,20 +276,21 @@ namespace Renterel.BusinessLayer.IO.Export
         }
 
         /// <summary>
-        /// Writes one subledger line for a mutation. trNr and trLineNr both reuse the mutation ID,
-        /// so they match the nr values written by AddJournaalMutatie for the same mutation.
+        /// Writes one subledger line for a mutation, on the side and with the code of its debtor or
+        /// creditor of type sbType. trNr and trLineNr match the nr values that AddJournaalMutatie
+        /// writes for the transaction and for the line of that account (Rek, or Tgr with "-2").
         /// </summary>
-        protected void AddSubledgerMutatie(CommonTypes.Entities.Mutatie m, Node subLedger)
+        protected void AddSubledgerMutatie(CommonTypes.Entities.Mutatie m, Node subLedger, RekeningkaartType sbType)
         {
             Node sbLine = subLedger.AppendChild("sbLine");
             sbLine.AppendChild("nr", m.ID.ToString());   //Uniek nummer van de afboeking
 			sbLine.AppendChild("jrnID", m.RekNr.ToString());
             sbLine.AppendChild("trNr", m.ID.ToString());
-            sbLine.AppendChild("trLineNr", m.ID.ToString());
+            sbLine.AppendChild("trLineNr", m.ID.ToString() + (m.Rek.Type == sbType ? "" : "-2"));
             sbLine.AppendChild("desc", m.Description);
             sbLine.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));
             //Credit-/DebitIndicator
-            if(m.Credit != null)
+            if(IsCredit(m, sbType))
             {
                 sbLine.AppendChild("amntTp", "C");
             }
@@ -301,7 +298,7 @@ namespace Renterel.BusinessLayer.IO.Export
             {
                 sbLine.AppendChild("amntTp", "D");
             }
-            sbLine.AppendChild("custSupID", m.RekNr.ToString()); //oude referentieveld voor rekening nummer van debiteur crediteur ( nu TgrNr )
+            sbLine.AppendChild("custSupID", (m.Rek.Type == sbType ? m.RekNr : m.TgrNr).ToString()); //rekening nummer van debiteur crediteur
             sbLine.AppendChild("invRef", m.BoekNr.ToString());
             sbLine.AppendChild("invPurSalTp", _ToXAFPurchaseSalesType(m)); //indicator of the item was a “P” = purchase or an “S” = sales
             sbLine.AppendChild("invTp", this.IsCreditFactuur(m) ? "C" : "D");//“C” = credit invoice or a “D” = debet invoice.
@@ -310,17 +307,12 @@ namespace Renterel.BusinessLayer.IO.Export
             sbLine.AppendChild("invDt", _ToXAFDate(m.Datum.Value));
             sbLine.AppendChild("mutTp", _ToXAFMutationType(m.Type));
 
-            //Btw rekening
-			CommonTypes.Entities.Rekeningkaart btwRekening=Admin.Rekeningschema.Select(m.BTWCode);
-            CommonTypes.Entities.BTWGroep btwGroep =null;
-            if (btwRekening!=null)
-            {
-                btwGroep=Admin.BTWGroep.Select(btwRekening.BTWCode);
-            }
+            //Btw groep: BTWCode is the code of the group, as in vatCodes
+            CommonTypes.Entities.BTWGroep btwGroep = Admin.BTWGroep.Select(m.BTWCode);
             if(btwGroep != null)
             {
                 Node vatRec = sbLine.AppendChild("vat");
-                vatRec.AppendChild("vatID", m.BTWCode.ToString());   //Rekeningnummer
+                vatRec.AppendChild("vatID", m.BTWCode.ToString());   //code van de btw groep
                 vatRec.AppendChild("vatPerc",  _ToXAFDecimal(btwGroep.Percentage)); //%-Satz der Umsatzsteuer: z.B. 15, 07, 00 etc.
                 vatRec.AppendChild("vatAmnt", _ToXAFDecimal(m.AbsBtw)); // #decimal Umsatzsteuerbetrag in der Währung, in der das Konto geführt wird
                 
@@ -479,7 +471,7 @@ namespace Renterel.BusinessLayer.IO.Export
 
 
         //Mutaties van het openstaande posten
-        protected void AddOBSubledgerMutatie(CommonTypes.Entities.Mutatie m, Node subLedger)
+        protected void AddOBSubledgerMutatie(CommonTypes.Entities.Mutatie m, Node subLedger, RekeningkaartType sbType)
         {
             // Open items reuse the mutation ID for both nr and obLineNr.
             Node obSbLine = subLedger.AppendChild("obSbLine");
@@ -488,7 +480,7 @@ namespace Renterel.BusinessLayer.IO.Export
             obSbLine.AppendChild("desc", m.Description);
             obSbLine.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag));
             //Credit-/DebitIndicator
-            if(m.Credit != null)
+            if(IsCredit(m, sbType))
             {
                 obSbLine.AppendChild("amntTp", "C");
             }
@@ -496,7 +488,7 @@ namespace Renterel.BusinessLayer.IO.Export
             {
                 obSbLine.AppendChild("amntTp", "D");
             }
-            obSbLine.AppendChild("custSupID", m.RekNr.ToString()); //oude referentieveld voor rekening nummer van debiteur crediteur ( nu TgrNr )
+            obSbLine.AppendChild("custSupID", (m.Rek.Type == sbType ? m.RekNr : m.TgrNr).ToString()); //rekening nummer van debiteur crediteur
             obSbLine.AppendChild("invRef", m.BoekNr.ToString());
             obSbLine.AppendChild("invPurSalTp", _ToXAFPurchaseSalesType(m)); //indicator of the item was a “P” = purchase or an “S” = sales
             obSbLine.AppendChild("invTp", this.IsCreditFactuur(m) ? "C" : "D");//“C” = credit invoice or a “D” = debet invoice.
@@ -506,19 +498,29 @@ namespace Renterel.BusinessLayer.IO.Export
 
         protected bool IsCreditFactuur(CommonTypes.Entities.Mutatie m)
         {
-            // A mutation counts as a credit invoice when the booking runs against the normal side
-            // of the customer or supplier account: D on a customer via Rek, C on a customer via
-            // Tgr, and the reverse for suppliers. Rek and Tgr must both be non-null, because every
-            // branch reads their Type.
-            if( (m.Rek.Type == RekeningkaartType.Debiteur && m.DC == 'D') ||
-                (m.Tgr.Type == RekeningkaartType.Debiteur && m.DC == 'C') ||
-                (m.Rek.Type == RekeningkaartType.Crediteur && m.DC == 'C') ||
-                (m.Tgr.Type == RekeningkaartType.Crediteur && m.DC == 'D') )
+            // A mutation counts as a credit invoice when it books the customer or supplier account
+            // on the side opposite its invoices: a sales invoice debits the customer and a
+            // purchase invoice credits the supplier, so C on a customer via Rek, D on a customer
+            // via Tgr, and the reverse for suppliers. Rek and Tgr must both be non-null, because
+            // every branch reads their Type.
+            if( (m.Rek.Type == RekeningkaartType.Debiteur && m.DC == 'C') ||
+                (m.Tgr.Type == RekeningkaartType.Debiteur && m.DC == 'D') ||
+                (m.Rek.Type == RekeningkaartType.Crediteur && m.DC == 'D') ||
+                (m.Tgr.Type == RekeningkaartType.Crediteur && m.DC == 'C') )
             {
                 return true;
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Whether the line of m stands on the credit side: the side of its Rek, or the other side
+        /// in the subledger of sbType when its debtor or creditor is the Tgr.
+        /// </summary>
+        protected static bool IsCredit(CommonTypes.Entities.Mutatie m, RekeningkaartType? sbType)
+        {
+            return (m.Credit != null) == (sbType == null || m.Rek.Type == sbType);
         }
 
         //adres ophalen verzendadres en factuuradres falen terug op adres.
