@@ -225,33 +225,7 @@ namespace Renterel.BusinessLayer.IO.Export
                 line.AppendChild("invRef", m.BoekNr.ToString());
             }
 
-            //Btw groep: BTWCode is the code of the group, as in vatCodes
-            CommonTypes.Entities.BTWGroep btwGroep = Admin.BTWGroep.Select(m.BTWCode);
-            if(btwGroep != null)
-            {
-                Node vatRec = line.AppendChild("vat");
-                vatRec.AppendChild("vatID", m.BTWCode.ToString());   //code van de btw groep
-                vatRec.AppendChild("vatPerc",  _ToXAFDecimal(btwGroep.Percentage)); //%-Satz der Umsatzsteuer: z.B. 15, 07, 00 etc.
-                vatRec.AppendChild("vatAmnt", _ToXAFDecimal(m.AbsBtw)); // #decimal Umsatzsteuerbetrag in der Währung, in der das Konto geführt wird
-                
-                //Credit-/DebitIndicator
-                if(m.Credit!=null)
-                {
-                    vatRec.AppendChild("vatAmntTp", "C");
-                }
-                else
-                {
-                    vatRec.AppendChild("vatAmntTp", "D");
-                }
-            }
-
-            //Als valuta afwijkt van de administratie dan ook het originele bedrag en valuta tonen
-            if (m.OriginalValuta != Admin.AdminValuta)
-            {
-                Node currency = line.AppendChild("currency");
-                currency.AppendChild("curCode", m.OriginalValuta);	//valuta
-                currency.AppendChild("curAmnt", _ToXAFDecimal(m.OriginalBedrag));	//bedrag in originele valuta
-            }
+            AddBtwEnValuta(line, m);
         }
 
         /// <summary>
@@ -307,11 +281,20 @@ namespace Renterel.BusinessLayer.IO.Export
             sbLine.AppendChild("invDt", _ToXAFDate(m.Datum.Value));
             sbLine.AppendChild("mutTp", _ToXAFMutationType(m.Type));
 
+            AddBtwEnValuta(sbLine, m);
+        }
+
+        /// <summary>
+        /// The vat element of the mutation's BTW groep and, for a currency other than the
+        /// administration's, the original amount, on a transaction or subledger line.
+        /// </summary>
+        protected void AddBtwEnValuta(Node line, CommonTypes.Entities.Mutatie m)
+        {
             //Btw groep: BTWCode is the code of the group, as in vatCodes
             CommonTypes.Entities.BTWGroep btwGroep = Admin.BTWGroep.Select(m.BTWCode);
             if(btwGroep != null)
             {
-                Node vatRec = sbLine.AppendChild("vat");
+                Node vatRec = line.AppendChild("vat");
                 vatRec.AppendChild("vatID", m.BTWCode.ToString());   //code van de btw groep
                 vatRec.AppendChild("vatPerc",  _ToXAFDecimal(btwGroep.Percentage)); //%-Satz der Umsatzsteuer: z.B. 15, 07, 00 etc.
                 vatRec.AppendChild("vatAmnt", _ToXAFDecimal(m.AbsBtw)); // #decimal Umsatzsteuerbetrag in der Währung, in der das Konto geführt wird
@@ -330,7 +313,7 @@ namespace Renterel.BusinessLayer.IO.Export
             //Als valuta afwijkt van de administratie dan ook het originele bedrag en valuta tonen
             if (m.OriginalValuta != Admin.AdminValuta)
             {
-                Node currency = sbLine.AppendChild("currency");
+                Node currency = line.AppendChild("currency");
                 currency.AppendChild("curCode", m.OriginalValuta);	//valuta
                 currency.AppendChild("curAmnt", _ToXAFDecimal(m.OriginalBedrag));	//bedrag in originele valuta
             }
