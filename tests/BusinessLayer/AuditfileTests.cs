@@ -10,7 +10,7 @@ namespace Renterel.Tests
     /// <summary>
     /// Administratie.MaakAuditFile on boekjaar 2020 with three accounts, a debiteur, an opening
     /// balance line and three entries, one of them credit, plus one deleted entry; the invoice
-    /// has 21% BTW on 8000.
+    /// has 21% BTW on 8000, and 1600 is the BTW card of that groep.
     /// </summary>
     public class AuditfileTests
     {
@@ -21,6 +21,7 @@ namespace Renterel.Tests
             TestAdmin.Kaart(a, "1000", "Kas", RekeningkaartType.KBG, 0, BalansVW.Balans);
             TestAdmin.Kaart(a, "4000", "Kantoorkosten", RekeningkaartType.Grootboek, 0, BalansVW.VerliesWinst);
             TestAdmin.Kaart(a, "8000", "Omzet", RekeningkaartType.Verkoop, 2, BalansVW.VerliesWinst);
+            TestAdmin.Kaart(a, "1600", "BTW hoog", RekeningkaartType.BTW, 2, BalansVW.Balans);
             DebCred d = a.DebCred.CreateEmptyItem();
             d.Code = new B36(a.DebCred.GetFreeDebNummer());
             d.Type = 1;
@@ -54,8 +55,8 @@ namespace Renterel.Tests
                 Assert.Equal("500.00", doc.SelectSingleNode("//x:openingBalance/x:totalDebit", ns).InnerText);
                 XmlNode tr = doc.SelectSingleNode("//x:transactions", ns);
                 // Each entry is two lines, its dagboek (Rek) on its own side and the contra account
-                // on the other, in the journal of the dagboek.
-                Assert.Equal("6", tr.SelectSingleNode("x:linesCount", ns).InnerText);
+                // on the other, in the journal of the dagboek; the invoice's BTW is a third line.
+                Assert.Equal("7", tr.SelectSingleNode("x:linesCount", ns).InnerText);
                 Assert.Equal("292.00", tr.SelectSingleNode("x:totalDebit", ns).InnerText);
                 Assert.Equal("292.00", tr.SelectSingleNode("x:totalCredit", ns).InnerText);
                 Assert.Equal(3, tr.SelectNodes("x:journal/x:transaction", ns).Count);
@@ -69,12 +70,12 @@ namespace Renterel.Tests
                     return lines;
                 }
                 Assert.Equal("1000: 1000 C 50.00 4000 D 50.00", Lines("Papier"));
-                Assert.Equal("1: 1 D 121.00 8000 C 121.00", Lines("Factuur 1"));
+                Assert.Equal("1: 1 D 121.00 8000 C 100.00 1600 C 21.00", Lines("Factuur 1"));
                 Assert.Equal("1000: 1000 D 121.00 1 C 121.00", Lines("Betaling 1"));
-                // The BTW groep of the entry goes on the 8000 line, and on no other.
+                // The BTW groep of the entry goes on the 8000 line, on its side, and on no other.
                 XmlNodeList vat = tr.SelectNodes("x:journal/x:transaction/x:trLine[x:vat/x:vatPerc='21.00']", ns);
                 Assert.Equal(1, vat.Count);
-                Assert.Equal("8000 2 21.00", vat[0].SelectSingleNode("x:accID", ns).InnerText + " " + vat[0].SelectSingleNode("x:vat/x:vatID", ns).InnerText + " " + vat[0].SelectSingleNode("x:vat/x:vatAmnt", ns).InnerText);
+                Assert.Equal("8000 2 21.00 C", vat[0].SelectSingleNode("x:accID", ns).InnerText + " " + vat[0].SelectSingleNode("x:vat/x:vatID", ns).InnerText + " " + vat[0].SelectSingleNode("x:vat/x:vatAmnt", ns).InnerText + " " + vat[0].SelectSingleNode("x:vat/x:vatAmntTp", ns).InnerText);
                 // The debtor subledger holds the invoice, a debit invoice, and the payment, which
                 // has the debtor as Tgr, on the debtor's side.
                 XmlNode cu = tr.SelectSingleNode("x:subledgers/x:subledger[x:sbType='CU']", ns);

@@ -109,19 +109,24 @@ namespace Renterel.BusinessLayer.IO.Export
         /// <summary>
         /// Writes linesCount, totalDebit and totalCredit of the mutations; amounts are absolute
         /// and the side follows Credit, as on the lines themselves. bothSides counts the two lines
-        /// of a transaction, Rek and Tgr, one on each side. In the subledger of sbType a mutation
-        /// counts on the side of its debtor or creditor (see IsCredit).
+        /// of a transaction, Rek and Tgr, one on each side, and its BTW line (see BtwKaart). In the
+        /// subledger of sbType a mutation counts on the side of its debtor or creditor (see IsCredit).
         /// </summary>
         protected void AddTotals(Node section, MutatieCollection muts, bool bothSides, RekeningkaartType? sbType = null)
         {
             decimal debit = 0;
             decimal credit = 0;
+            int btwLines = 0;
             foreach (CommonTypes.Entities.Mutatie m in muts)
             {
                 if (bothSides)
                 {
                     debit += m.AbsBedrag.Value;
                     credit += m.AbsBedrag.Value;
+                    if (BtwKaart(m) != null)
+                    {
+                        btwLines++;
+                    }
                 }
                 else if (IsCredit(m, sbType))
                 {
@@ -132,7 +137,7 @@ namespace Renterel.BusinessLayer.IO.Export
                     debit += m.AbsBedrag.Value;
                 }
             }
-            section.AppendChild("linesCount", (bothSides ? 2 * muts.Count : muts.Count).ToString(CultureInfo.InvariantCulture));
+            section.AppendChild("linesCount", (bothSides ? 2 * muts.Count + btwLines : muts.Count).ToString(CultureInfo.InvariantCulture));
             section.AppendChild("totalDebit", _ToXAFDecimal(debit));
             section.AppendChild("totalCredit", _ToXAFDecimal(credit));
         }
@@ -216,23 +221,49 @@ namespace Renterel.BusinessLayer.IO.Export
 
             // The mutation is two-sided: the line of Rek (the dagboek) takes the side of the
             // amount and the mutation ID as its number, the line of Tgr the other side, so each
-            // transaction balances.
-            AddTrLine(transaction, m.ID.ToString(), m.RekNr, m.Rek, m, m.Credit != null);
-            Node line = AddTrLine(transaction, m.ID.ToString() + "-2", m.TgrNr, m.Tgr, m, m.Credit == null);
+            // transaction balances. With BTW on a BTW card the Tgr line is without the BTW, and a
+            // third line puts the BTW on that card, on the same side.
+            CommonTypes.Entities.Rekeningkaart btwKaart = BtwKaart(m);
+            AddTrLine(transaction, m.ID.ToString(), m.RekNr, m.Rek, m, m.AbsBedrag, m.Credit != null);
+            Node line = AddTrLine(transaction, m.ID.ToString() + "-2", m.TgrNr, m.Tgr, m, btwKaart != null ? m.AbsBedrag - m.AbsBtw : m.AbsBedrag, m.Credit == null);
 
             if(m.Type == MutatieType.Factuur || m.Type == MutatieType.Betaling) 
             {
                 line.AppendChild("invRef", m.BoekNr.ToString());
             }
 
-            AddBtwEnValuta(line, m);
+            AddBtwEnValuta(line, m, m.Credit == null);
+            if (btwKaart != null)
+            {
+                AddTrLine(transaction, m.ID.ToString() + "-3", btwKaart.Code, btwKaart, m, m.AbsBtw, m.Credit == null);
+            }
         }
 
         /// <summary>
-        /// One transaction line of the mutation on account accNr (card kaart), credit or debit; a
-        /// customer or supplier account also gets its custSupID.
+        /// The card of type BTW that holds the BTWCode of a mutation with BTW, as the ledger
+        /// inquiry finds it; null without BTW or without such a card.
         /// </summary>
-        protected Node AddTrLine(Node transaction, string nr, B36 accNr, CommonTypes.Entities.Rekeningkaart kaart, CommonTypes.Entities.Mutatie m, bool credit)
+        protected CommonTypes.Entities.Rekeningkaart BtwKaart(CommonTypes.Entities.Mutatie m)
+        {
+            if (m.BTWCode == null || m.BTWCode.Value == 0 || m.AbsBtw == null || m.AbsBtw.Value == 0)
+            {
+                return null;
+            }
+            foreach (CommonTypes.Entities.Rekeningkaart rek in Admin.Rekeningschema.GetAllType(RekeningkaartType.BTW))
+            {
+                if (rek.BTWCode == m.BTWCode)
+                {
+                    return rek;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// One transaction line of the mutation on account accNr (card kaart) with amount amnt,
+        /// credit or debit; a customer or supplier account also gets its custSupID.
+        /// </summary>
+        protected Node AddTrLine(Node transaction, string nr, B36 accNr, CommonTypes.Entities.Rekeningkaart kaart, CommonTypes.Entities.Mutatie m, CommonTypes.Entities.Money amnt, bool credit)
         {
             Node line = transaction.AppendChild("trLine");
             line.AppendChild("nr", nr);   //uniek nummer van deze tranactieregel
@@ -240,7 +271,7 @@ namespace Renterel.BusinessLayer.IO.Export
             line.AppendChild("docRef", m.BoekNr.ToString());//factuurnummer
             line.AppendChild("effDate", _ToXAFDate(m.Datum.Value));   //datum factuur
             line.AppendChild("desc", m.Description);   //omschrijving transactie
-            line.AppendChild("amnt", _ToXAFDecimal(m.AbsBedrag)); //bedrag in valuta administratie
+            line.AppendChild("amnt", _ToXAFDecimal(amnt)); //bedrag in valuta administratie
             line.AppendChild("amntTp", credit ? "C" : "D"); //Credit amount indicator. Possible values: 'C' = credit, 'D' = debit
             if (kaart.Type == RekeningkaartType.Debiteur || kaart.Type == RekeningkaartType.Crediteur)
             {
@@ -281,14 +312,15 @@ namespace Renterel.BusinessLayer.IO.Export
             sbLine.AppendChild("invDt", _ToXAFDate(m.Datum.Value));
             sbLine.AppendChild("mutTp", _ToXAFMutationType(m.Type));
 
-            AddBtwEnValuta(sbLine, m);
+            AddBtwEnValuta(sbLine, m, IsCredit(m, sbType));
         }
 
         /// <summary>
-        /// The vat element of the mutation's BTW groep and, for a currency other than the
-        /// administration's, the original amount, on a transaction or subledger line.
+        /// The vat element of the mutation's BTW groep, on the side of the line (credit or debit),
+        /// and, for a currency other than the administration's, the original amount, on a
+        /// transaction or subledger line.
         /// </summary>
-        protected void AddBtwEnValuta(Node line, CommonTypes.Entities.Mutatie m)
+        protected void AddBtwEnValuta(Node line, CommonTypes.Entities.Mutatie m, bool credit)
         {
             //Btw groep: BTWCode is the code of the group, as in vatCodes
             CommonTypes.Entities.BTWGroep btwGroep = Admin.BTWGroep.Select(m.BTWCode);
@@ -300,7 +332,7 @@ namespace Renterel.BusinessLayer.IO.Export
                 vatRec.AppendChild("vatAmnt", _ToXAFDecimal(m.AbsBtw)); // #decimal Umsatzsteuerbetrag in der Währung, in der das Konto geführt wird
                 
                 //Credit-/DebitIndicator
-                if(m.Credit!=null)
+                if(credit)
                 {
                     vatRec.AppendChild("vatAmntTp", "C");
                 }
