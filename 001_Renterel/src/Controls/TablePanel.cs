@@ -147,6 +147,8 @@ namespace Renterel.Controls
 
                     if (remaining > 0)
                         colwidth[0] += remaining;
+
+                    width = Width;
                 }
             }
 
