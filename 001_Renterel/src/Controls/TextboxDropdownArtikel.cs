@@ -65,13 +65,15 @@ namespace Renterel.Controls
                 }
             }
 
-            data = new ArtikelCollection();
+            ArtikelCollection target = new ArtikelCollection();
+            data = target;
 
-            // The delegate reads the data field when the thread runs, not when it is created.
-            ThreadStart starter = delegate { ArtFill((ArtikelCollection)data); };
+            // The delegate fills the collection created for this load.
+            ThreadStart starter = delegate { ArtFill(target); };
             artFillThread = new Thread(starter);
             // A background thread does not keep the process alive on exit.
             artFillThread.IsBackground = true;
+            bDynamicArtTreadRunning = true;
             artFillThread.Start();
         }
 
