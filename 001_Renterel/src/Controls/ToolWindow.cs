@@ -24,7 +24,7 @@ namespace Renterel.Controls
             get
             {
                 CreateParams createParams = base.CreateParams;
-                createParams.Style = createParams.ExStyle & -1;
+                createParams.Style = createParams.Style & -1;
                 // Adds the Win32 WS_EX_NOACTIVATE extended style, so clicking the window does not
                 // take activation from its owner.
                 createParams.ExStyle |= 0x8000000;
