@@ -280,6 +280,7 @@ namespace Renterel.Forms.Factuur
       {
         App.Current.Administratie.Facturen.PrepareForPrinting(WerkFactuur);
         CreateAndSendEmail("factuur", (new FactuurCollection(WerkFactuur)), "factuur", useDefaults, false);
+        return true;
       }
       return false;
     }
