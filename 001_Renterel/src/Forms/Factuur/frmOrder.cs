@@ -223,10 +223,11 @@ namespace Renterel.Forms.Factuur
 			{
 				Cursor oldCursor = App.Current.SetCursor( Cursors.WaitCursor);
 				// Unsaved changes are stored before converting, so the conversion works on what is
-				// on screen. The result of SaveData is not checked, so the conversion still runs
-				// if saving fails.
-				SaveData();
+				// on screen. If saving fails, the conversion does not run.
+				bool saved = SaveData();
 				App.Current.SetCursor(oldCursor);
+				if( !saved)
+					return;
 			}
 
             // An order without lines is never converted; the user gets an error message instead.
