@@ -487,7 +487,10 @@ namespace Renterel.Forms.Management.Administraties
 						if(ai != null)
 						{
 							if(OpenAdministratie(ai, bj))
+							{
 								Close();
+								return true;
+							}
 							else
 							{
 								// A failed open marks the row as a problem row and removes its
