@@ -671,9 +671,9 @@ namespace Renterel.Forms.Management.Filesystem
 		{
 			Node no = (Node)((MenuItem)sender).Tag;
 
-			// The directory comes from the grid's current selection, not from the node's own dir
-			// attribute.
-			string path = DbPrefix + GetSelectedDirectory() + no.GetAttribute("name");
+			// The directory comes from the node's own dir attribute, not from the grid's current
+			// selection.
+			string path = DbPrefix + no.GetAttribute("dir") + "\\" + no.GetAttribute("name");
 
 			string meta = App.Current.Administratie.GetMetadata(path);
 
@@ -703,9 +703,9 @@ namespace Renterel.Forms.Management.Filesystem
 
 			if (dlg.ShowDialog(this) == DialogResult.OK)
 			{
-				string path = DbPrefix + GetSelectedDirectory() + no.GetAttribute("name");
+				string path = DbPrefix + no.GetAttribute("dir") + "\\" + no.GetAttribute("name");
 
-				string newPath = DbPrefix + GetSelectedDirectory() + dlg.txtName.Text;
+				string newPath = DbPrefix + no.GetAttribute("dir") + "\\" + dlg.txtName.Text;
 
 				// The paths are compared upper-cased in the invariant culture, so a rename that
 				// only changes letter case does nothing.
