@@ -198,8 +198,8 @@ namespace Renterel.Forms.Management.Valuta
                 {
                     UpdateValutas();
 
-                    if (cboValuta.Items.Count > 0)
-                        SetExchangeRates(cboValuta.Items[0].ToString());
+                    if (cboValuta.SelectedItem != null)
+                        SetExchangeRates(cboValuta.SelectedItem.ToString());
 
                 }
                 catch (System.Exception ex)
