@@ -589,12 +589,12 @@ namespace Renterel
 			ProgressDialog.AllowCancel(AllowCancel);
 			ProgressDialog.Clear();
 			
+			ProgressDialog.FormClosed += new FormClosedEventHandler(ProgressDialog_FormClosed);
+
 			if(App.Current.MainForm != null)
 				ProgressDialog.ShowDialog(App.Current.MainForm);
 			else
 				ProgressDialog.ShowDialog();
-
-			ProgressDialog.FormClosed += new FormClosedEventHandler(ProgressDialog_FormClosed);
 		}
 
 		private void ProgressDialog_FormClosed(object sender, FormClosedEventArgs e)
@@ -1310,7 +1310,7 @@ namespace Renterel
             switch (direcory)
             {
                 case SystemDirectory.Renterel:
-                    return (new FileInfo(Application.ExecutablePath)).FullName;
+                    return (new FileInfo(Application.ExecutablePath)).DirectoryName;
                 case SystemDirectory.Master:
                     return Misc.AddBS(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData))
                     + "MelriNor" + Path.DirectorySeparatorChar + "Renterel-4";
