@@ -259,7 +259,7 @@ namespace Renterel.Report
             try
             {
                 Fnt f = null;
-                if (Fonts.Count > 0) f = Fonts[0];
+                if (Fonts.ContainsKey(0)) f = Fonts[0];
                 foreach (Command c in p.cmds)
                 {
                     switch (c.cmd)
@@ -267,7 +267,7 @@ namespace Renterel.Report
                         case "SetFont":
                             int fi = MelriNor.Conversions.StringToInt(c.prms[0]);
                             if (Fonts.ContainsKey(fi)) f = Fonts[fi];
-                            else if (Fonts.Count > 0) f = Fonts[0];
+                            else if (Fonts.ContainsKey(0)) f = Fonts[0];
                             else f = null;
                             break;
                         case "TextOut":
