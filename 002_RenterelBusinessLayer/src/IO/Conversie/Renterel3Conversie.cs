@@ -124,7 +124,7 @@ namespace Renterel.BusinessLayer.IO.Conversie
             // cancel during reading leaves the old data in place.
             if (overwrite == true)
             {
-                administratie.Mutatie.DeleteFullBoekjaar(boekjaar);
+                administratie.Mutatie.DeleteFullBoekjaar(boekjaar == 0 ? administratie.Boekjaar.ActiefBoekjaar.Jaar : boekjaar);
             }
 
             // The hierarchy is built before import because Import runs with MergeMode.Merge on
