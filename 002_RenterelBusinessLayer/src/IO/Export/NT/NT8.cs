@@ -226,8 +226,11 @@ namespace Renterel.BusinessLayer.IO.Export.NT
                 p1506.Add(new B36("1506"));
 
                 B36Collection p1508 = new B36Collection();
+                p1508.Add(new B36("1508"));
                 B36Collection p1515 = new B36Collection();
+                p1515.Add(new B36("1515"));
                 B36Collection p1516 = new B36Collection();
+                p1516.Add(new B36("1516"));
 
                 Rekeningkaart parentg = null;
                 Rekeningkaart parenth = null;
