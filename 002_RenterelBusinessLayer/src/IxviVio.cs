@@ -206,6 +206,8 @@ namespace Renterel.BusinessLayer {
 		/// </summary>
 		public Administratie OpenAdministratie(CommonTypes.Entities.AdministratieInfo admin) {
 			Administratie ad = _OpenAdministratie(admin);
+			if(ad == null)
+				return null;
 			AdminVersionCheck result = ad.CheckDatabaseVersion();
 			ad.ImportExport = false;
 			ad.State = result;
@@ -413,7 +415,8 @@ namespace Renterel.BusinessLayer {
 		}
 		protected virtual void Dispose(bool disposing) {
 			if(disposing) {
-				dlMaster.Dispose();
+				if(dlMaster != null)
+					dlMaster.Dispose();
 				if(BarcodeGenerator != null)
 					BarcodeGenerator.Dispose();
 			}
@@ -495,6 +498,8 @@ namespace Renterel.BusinessLayer {
 					}
 					destination.Boekjaar.CreateBoekjaar(boekjaar);
 					result = destination.Mutatie.ImportMutaties(source, boekjaar, start, end, mergeMode);
+					if(!result)
+						break;
 				}
 			}
 
@@ -723,7 +728,8 @@ namespace Renterel.BusinessLayer {
 			// Valuta
 			if((eds & ExportData.Valuta) == ExportData.Valuta && result) {
 				result = destination.Valuta.ImportExport(source, destination, msg);
-				result = destination.ExchangeRate.ImportExport(source, destination, msg);
+				if(result)
+					result = destination.ExchangeRate.ImportExport(source, destination, msg);
 			}
 
 			// Files
