@@ -702,7 +702,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     this.BusinessLayer.WriteErrorLog(ex);
                 }
             }
-            if (stream != null)
+            if (image == null)
             {
                 stream.Dispose();
             }
