@@ -292,9 +292,9 @@ namespace Renterel.BusinessLayer.RenterelObjects {
       } else {
         PreUpdate(items_asString, CommonTypes.Data.Action.Update);
         result = DLTable.Update(items_asString, keepCM);
-        // The notification goes out for the full input collection, including items skipped as
-        // duplicates, while only the non-duplicates were written.
-        PostUpdate(items, CommonTypes.Data.Action.Update);
+        // The notification goes out only for the non-duplicates, which are the items that were
+        // written.
+        PostUpdate(items_asString, CommonTypes.Data.Action.Update);
       }
       result.SetState();
       return result;
