@@ -310,6 +310,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			// The destination table is truncated only when the source has at least one article, so
 			// an empty source leaves the destination untouched.
 			ArtikelCollection allSource = source.Artikelen.LoadAll();
+			source.Artikelen.ClearCache();
 			if (allSource.Count > 0)
 			{
 				destination.Artikelen.DeleteTable();

@@ -92,7 +92,7 @@ using MelriNor.Xml;
 		/// </summary>
 		private int BFD_Code(BaseEntity item, object value)
 		{
-			if (item == null)
+			if (item == null || ((DebCred)item).Code == null)
 				return -1;
 			return ((DebCred)item).Code.CompareTo((B36)value);
 		}
