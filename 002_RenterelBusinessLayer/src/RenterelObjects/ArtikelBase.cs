@@ -583,7 +583,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				PreUpdate(updateItems, Action.Update);
 				ret = this.DLTable.Update(updateItems, keepCM);
-				PostUpdate(items, Action.Update);
+				PostUpdate(updateItems, Action.Update);
 			}
 
 			ret.SetState();
