@@ -229,7 +229,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				this.PreUpdate(items2, Action.Update);
 				result = this.DLTable.Update(items2, keepCM);
-				this.PostUpdate(items, Action.Update);
+				this.PostUpdate(items2, Action.Update);
 			}
 			else
 			{
