@@ -314,10 +314,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				PreUpdate(col, Action.Update);
 				tr = DLTable.Update(col, keepCM);
-				// The change event is raised with the original items, including any that
-				// IsDuplicate filtered out and that were not written, while PreUpdate only saw the
-				// filtered set.
-				PostUpdate(items, Action.Update);
+				// The change event is raised with the filtered items only, the same set that
+				// PreUpdate saw and that was written.
+				PostUpdate(col, Action.Update);
 			}
 			tr.SetState();
 			return tr;
