@@ -324,9 +324,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
                 this.PreUpdate(checkedItems, Action.Update);
                 tr = DLTable.Update(checkedItems, keepCM);
-                // All of items is passed here, not checkedItems, so listeners and the queued event
-                // also get the duplicates that were skipped and never written.
-                this.PostUpdate(items, Action.Update);
+                // Only checkedItems is passed here, so listeners and the queued event get just the
+                // years that were written.
+                this.PostUpdate(checkedItems, Action.Update);
 			}
 			tr.SetState();
 
