@@ -91,7 +91,11 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				if(dc != null && dc.Code != null)
 				{
-					if(!Administratie.Rekeningschema.RekeningkaartInUse(dc.Code))
+					CommonTypes.Entities.Rekeningkaart rekening = Administratie.Rekeningschema.Select(dc.Code);
+					if(rekening != null &&
+						((dc.Type == 1 && rekening.Type == RekeningkaartType.Debiteur) ||
+						(dc.Type == 2 && rekening.Type == RekeningkaartType.Crediteur)) &&
+						!Administratie.Rekeningschema.RekeningkaartInUse(dc.Code))
 					{
 						Administratie.Rekeningschema.Delete(dc.Code, deletedBy);
 					}
