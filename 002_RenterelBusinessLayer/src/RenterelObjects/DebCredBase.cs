@@ -455,7 +455,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				result = DLTable.Update( valids, keepCM);
 
-				PostUpdate( items, Action.Update);
+				PostUpdate( valids, Action.Update);
 			}
 
 			result.SetState();

@@ -429,7 +429,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
                 res = this.DLTable.Update(newItems, keepCM);
 
-				PostUpdate(items, CommonTypes.Data.Action.Update);
+				PostUpdate(newItems, CommonTypes.Data.Action.Update);
 			}
 
 			res.SetState();

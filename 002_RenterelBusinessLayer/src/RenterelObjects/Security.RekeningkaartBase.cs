@@ -295,9 +295,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				PreUpdate(nondups, CommonTypes.Data.Action.Update);
 				tr = DLTable.Update(nondups, keepCM);
-				// PostUpdate receives all items, including duplicates that were not written, so
-				// events and the recorded database event list them too.
-				PostUpdate(items, CommonTypes.Data.Action.Update);
+				// PostUpdate receives only the non-duplicates that were written.
+				PostUpdate(nondups, CommonTypes.Data.Action.Update);
 			}
 			tr.SetState();
 			return tr;
