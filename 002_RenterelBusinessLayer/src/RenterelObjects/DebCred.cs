@@ -621,6 +621,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Debiteuren " + msg + "...");
 			CommonTypes.Entities.DebCredCollection items = source.DebCred.LoadDebiteur(null, null);
+			source.DebCred.ClearCache();
 
 			if(items.Count > 0) 
 			{
@@ -635,6 +636,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		{
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Crediteuren " + msg + "...");
 			CommonTypes.Entities.DebCredCollection items = source.DebCred.LoadCrediteur(null, null);
+			source.DebCred.ClearCache();
 
 			if(items.Count > 0) 
 			{

@@ -281,6 +281,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
         {
             Administratie.BusinessLayer.SetProgressFeedbackAction(99999, @"Wisselkoersen " + msg + "...");
             Entities.ExchangeRateCollection exchanges = source.ExchangeRate.LoadAll();
+            source.ExchangeRate.ClearCache();
             if (exchanges.Count > 0)
             {
                 destination.ExchangeRate.DeleteTable();

@@ -289,6 +289,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
             // LoadAll also fills this source's cache; an empty source leaves the destination table
             // untouched.
             CommonTypes.Entities.ValutaCollection vs = source.Valuta.LoadAll();
+            source.Valuta.ClearCache();
 			if (vs.Count > 0)
 			{
 				// The destination table is emptied only when the source has at least one currency,
