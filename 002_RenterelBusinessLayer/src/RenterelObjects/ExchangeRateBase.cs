@@ -344,10 +344,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				
 				tr = this.DLTable.Update(clone, keepCM);
 				
-				// Subscribers receive the full input list, including items skipped as duplicates
-				// and never written, while PreUpdate and the data layer see only the filtered
-				// list.
-				this.PostUpdate(items, Action.Update);
+				// Subscribers receive the same filtered list that PreUpdate and the data layer
+				// see.
+				this.PostUpdate(clone, Action.Update);
 			}
 
 			tr.SetState();
