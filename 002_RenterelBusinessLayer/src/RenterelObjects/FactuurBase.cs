@@ -342,7 +342,7 @@ public abstract class FactuurBase : Renterel.BusinessLayer.AdministratieBase
 
 				tr = this.DLTable.Update(updateitems, keepCM);
 
-				this.PostUpdate(items, Action.Update);
+				this.PostUpdate(updateitems, Action.Update);
 			}
 			tr.SetState();
 			return tr;
