@@ -660,7 +660,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 Administratie.Saldilijst.ClearSaldilijst(nieuwBoekjaar);
 
                 // Voeg een event toe aan de collector.
-                OnMutatieChanged(Action.Update, savingItems);
+                OnMutatieChanged(Action.Update, mutaties);
             }
         }
 
