@@ -169,7 +169,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 }
                 else
                 {
-                    if (n.GetAttributeBool("override"))
+                    MelriNor.Xml.Node n1 = doc1.Root.SelectSingleNode(node.Name);
+                    if (n1 != null && n1.GetAttributeBool("override"))
                     {
                         n.Text = n.Text;
                     }
