@@ -1223,8 +1223,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			CT.Rapport r = this._Select(id);
 
 			// RapportForLinkedItem always returns a collection, never null, so this is true
-			// whenever the report exists.
-			if ((r != null) && ((object) this.Administratie.Rapport.RapportForLinkedItem(r.Code, 0)) != null)
+			// when at least one report links to this report.
+			if ((r != null) && this.Administratie.Rapport.RapportForLinkedItem(r.Code, 0).Count > 0)
 			{
 				Result = true;
 			}

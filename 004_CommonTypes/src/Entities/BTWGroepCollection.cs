@@ -22,7 +22,7 @@ namespace CommonTypes.Entities
 			{
 				foreach (BTWGroep Item in this)
 				{
-					if (Item.Code.ToString() == code)
+					if (Item.Code != null && Item.Code.ToString() == code)
 					{
 						return Item;
 					}

@@ -318,10 +318,10 @@ namespace CommonTypes.Entities
         /// <returns>The Rekeningkaart, or null when not found</returns>
         public Rekeningkaart FindCode(string code)
         {
-            // Compares the string form of the code. A card with a null Code would throw here.
+            // Compares the string form of the code. A card with a null Code is skipped.
             foreach (Rekeningkaart item in g)
             {
-                if (item.Code.ToString() == code)
+                if (item.Code != null && item.Code.ToString() == code)
                 {
                     return item;
                 }
@@ -341,7 +341,8 @@ namespace CommonTypes.Entities
                 UniqueStringCollection codes = new UniqueStringCollection();
                 foreach (Rekeningkaart kaart in g)
                 {
-                    codes.Add(kaart.Code.ToString());
+                    if (kaart.Code != null)
+                        codes.Add(kaart.Code.ToString());
                 }
 
                 return codes;
