@@ -19,7 +19,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		/// </summary>
 		protected bool FullUpdateMutatieType(int boekjaar)
 		{
-			// A cancel returns early without restoring BulkInsert and DisableInternalEvents.
+			// A cancel restores BulkInsert and DisableInternalEvents before it returns.
 			BulkInsert = true;
 			this.Administratie.DisableInternalEvents = true;
 
@@ -29,7 +29,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			query.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
 			// selecteer alle mutaties van dit boekjaar
 			MutatieCollection mutaties = _Select(query);
-			if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) return false;
+			if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) { this.Administratie.DisableInternalEvents = false; BulkInsert = false; return false; }
 
 			MutatieCollection mutatiesCommit = new MutatieCollection();
 			int i = 0;
@@ -45,7 +45,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 					this.Administratie.BusinessLayer.SetProgressFeedbackAction(-1, "Mutaties (" + boekjaar.ToString(CultureInfo.InvariantCulture) + ") " + i.ToString(CultureInfo.InvariantCulture) + "/" + mutaties.Count.ToString(CultureInfo.InvariantCulture));
 				}
 				i++;
-				if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) return false;
+				if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) { this.Administratie.DisableInternalEvents = false; BulkInsert = false; return false; }
 			}
 			// Flushes the last partial batch.
 			if (mutatiesCommit.Count > 0) _Update(mutatiesCommit, false);

@@ -1124,7 +1124,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 						foreach (Index n in i.AllItems)
 						{
 							CommonTypes.Entities.Rekeningkaart r = (CommonTypes.Entities.Rekeningkaart)n.Item;
-							if (r.Type == RekeningkaartType.BTW && r.BTWCode.Value != 0)
+							if (r.Type == RekeningkaartType.BTW && r.BTWCode != null && r.BTWCode.Value != 0)
 							{
 								col.Add(r.BTWCode.ToString());
 							}
@@ -1512,7 +1512,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public bool Import(RekeningkaartCollection items, MergeMode mergeMode)
 		{
 			bool result = true;
-			// BulkInsert is only reset on the success path. A cancel returns with it still true.
+			// BulkInsert is reset before every return, including a cancel.
 			BulkInsert = true;//trigger rebuild code table etc. manually
 
 			// maak een hierarchie in de items:
@@ -1527,6 +1527,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 			if (Administratie.BusinessLayer.GetProgressFeedbackCancelRequest())
 			{
+				BulkInsert = false;
 				return false;
 			}
 
@@ -1546,6 +1547,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			//is de cancel verzocht?  Dan genereren we een unknown object result
 			if (Administratie.BusinessLayer.GetProgressFeedbackCancelRequest())
 			{
+				BulkInsert = false;
 				return false;
 			}
 
