@@ -479,7 +479,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			{
 				PreUpdate(processedItems,Data.Action.Update);
 				transactionResult=DLTable.Update(processedItems,keepCM);
-				PostUpdate(items,Data.Action.Update);
+				PostUpdate(processedItems,Data.Action.Update);
 			}
 			transactionResult.SetState();
 			return transactionResult;
