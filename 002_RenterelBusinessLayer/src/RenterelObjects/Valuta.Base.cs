@@ -383,7 +383,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				res = DLTable.Update(tempColl, keepCM); 
 
-				PostUpdate(items, CommonTypes.Data.Action.Update);
+				PostUpdate(tempColl, CommonTypes.Data.Action.Update);
 			}
 
 			res.SetState();
