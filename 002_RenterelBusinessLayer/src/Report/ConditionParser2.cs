@@ -94,7 +94,7 @@ namespace Renterel.BusinessLayer.Report
 
         protected string Tokenize(string s)
         {
-            Regex rx = new Regex(@"(?:'(?<string>(?:(?:\')|(?:\\)|(?:[^']))*)')|(?:""(?<string>(?:(?:\"")|(?:\\)|(?:[^']))*)"")" +
+            Regex rx = new Regex(@"(?:'(?<string>(?:(?:\\')|(?:\\)|(?:[^']))*)')|(?:""(?<string>(?:(?:\\"")|(?:\\)|(?:[^""]))*)"")" +
                 @"|(?<comparison>==|!=|<>|>=|<=|>|<|!|=)" +
                 @"|(?<calc1>\*|\/)" +
                 @"|(?<calc2>\+|\-)" +
@@ -154,7 +154,7 @@ namespace Renterel.BusinessLayer.Report
             Token token = null;
             Match m;
 
-            int i = findToken(mc, "calc2", ref token);
+            int i = findLastToken(mc, "calc2", ref token);
             if (i >= 0)
             {
                 m = mc[i];
@@ -165,7 +165,7 @@ namespace Renterel.BusinessLayer.Report
                     m.Index + m.Length < formula.Length ? ParseFormula1(formula.Substring(m.Index + m.Length)) : null);
             }
 
-            i = findToken(mc, "calc1", ref token);
+            i = findLastToken(mc, "calc1", ref token);
             if (i >= 0)
             {
                 m = mc[i];
@@ -702,7 +702,7 @@ namespace Renterel.BusinessLayer.Report
                 case "abs":
                     if (param != null && param.Length > 0)
                     {
-                        object p = ParseFormula(param[0]);
+                        object p = ParseFormula1(param[0]);
                         if (p is int) return Math.Abs((int)p);
                         if (p is Decimal) return new Decimal(Math.Abs(((Decimal)p).Value));
                         if (p is Money) return new Money() { Value = Math.Abs(((Money)p).Value) };
@@ -767,6 +767,24 @@ namespace Renterel.BusinessLayer.Report
         private object ParseCode(string code)
         {
             return TokenValue(code);
+        }
+        private int findLastToken(MatchCollection mc, string type, ref Token token)
+        {
+            for (int i = mc.Count - 1; i >= 0; i--)
+            {
+                int t = Conversions.StringToInt(mc[i].Groups[1].Value);
+                if (t < 0 || t >= tokens.Count || tokens[t].type != type)
+                    continue;
+                if (i > 0)
+                {
+                    int pt = Conversions.StringToInt(mc[i - 1].Groups[1].Value);
+                    if (pt >= 0 && pt < tokens.Count && (tokens[pt].type == "calc1" || tokens[pt].type == "calc2"))
+                        continue;
+                }
+                token = tokens[t];
+                return i;
+            }
+            return -1;
         }
         protected int findToken(MatchCollection mc, string type, ref Token token)
         {
