@@ -677,7 +677,7 @@ namespace Renterel.BusinessLayer.Report
 											Node FontNode = xmlTemplate.SelectSingleNode("template/fonts//font[@id='" + font + "']");
 											if (FontNode != null && !Fonts.ContainsKey(font))
 												Fonts.Add(font, CreateFont(FontNode));
-											n.SetAttribute("height", Conversions.FloatToString( Math.Max(fontheight * 1.3f, CalcTextHeight(font, n.InnerText, cx) ) ) );
+											n.SetAttribute("height", Conversions.FloatToString( Math.Max(fontheight * 1.3f, Fonts.ContainsKey(font) ? CalcTextHeight(font, n.InnerText, cx) : 0f ) ) );
 										}
 										else
 											n.SetAttribute("height", Conversions.FloatToString(fontheight*1.3f));
@@ -1656,10 +1656,10 @@ namespace Renterel.BusinessLayer.Report
 			Node result = dest.OwnerDocument.ImportNode(page, true);
 			
 			// get rid of \rs and triming
-			foreach(Node n in page.SelectNodes(".//text[@trim='true']"))
+			foreach(Node n in result.SelectNodes(".//text[@trim='true']"))
 			{
-				string s = n.Text.Replace("\\r", "");
-				string[] vals = s.Split("\\n".ToCharArray());
+				string s = n.Text.Replace("\r", "");
+				string[] vals = s.Split("\n".ToCharArray());
 				if (vals.Length > 1)
 				{
 					s = "";
@@ -1825,7 +1825,7 @@ namespace Renterel.BusinessLayer.Report
 								{
 									object val = bec[j][column];
 									if (val != null)
-										strValue += " " + val.ToString();
+										strValue += " " + StringOps.ToSortableString(val);
 								}	
 								strValue = strValue.Trim();
 								// Items whose row key is empty join no row collection.
@@ -2354,7 +2354,7 @@ namespace Renterel.BusinessLayer.Report
 											n.GetFloat("@scy", 0),
 											n.GetText("@medium", true, ""),
 											n.GetText("@align", true, "center"),
-											n.GetBool("keepaspectratio", true, true)
+											n.GetBool("@keepaspectratio", true, true)
 										);
 						break;
 					
