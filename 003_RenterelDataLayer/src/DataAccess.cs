@@ -139,9 +139,8 @@ namespace Renterel.DataLayer
 			DbTransaction transaction = null;
 			System.Threading.Mutex mut = new System.Threading.Mutex(false,MutexKey);
 
-			// Waits up to five seconds for the instance mutex. On timeout nothing runs, stats are
-			// left unchanged and the empty DataSet is returned.
-			if (mut.WaitOne(5000, false))
+			// Waits for the instance mutex, so calls on this object run one at a time.
+			if (mut.WaitOne())
 			{
 				// autoCommit = true to be sure that the command is executed
 				try
@@ -221,7 +220,7 @@ namespace Renterel.DataLayer
 			DbTransaction transaction = null;
 			System.Threading.Mutex mut = new System.Threading.Mutex(false,MutexKey);
 
-			if (mut.WaitOne(5000, false))
+			if (mut.WaitOne())
 			{
 				// autoCommit = true to be sure that the command is executed
 				try
@@ -279,7 +278,7 @@ namespace Renterel.DataLayer
 			DbCommand dbCommand = null;
 			DbTransaction transaction = null;
 			System.Threading.Mutex mut = new System.Threading.Mutex(false,MutexKey);
-			if (mut.WaitOne(5000, false))
+			if (mut.WaitOne())
 			{
 				// autoCommit = true to be sure that the command is executed
 				try
@@ -344,7 +343,7 @@ namespace Renterel.DataLayer
 			DbTransaction transaction = null;
 			System.Threading.Mutex mut = new System.Threading.Mutex(false,MutexKey);
 
-			if (mut.WaitOne(5000, false))
+			if (mut.WaitOne())
 			{
 				// autoCommit = true to be sure that the command is executed
 				try
@@ -411,7 +410,7 @@ namespace Renterel.DataLayer
 			DbTransaction transaction = null;
 			System.Threading.Mutex mut = new System.Threading.Mutex(false,MutexKey);
 
-			if (mut.WaitOne(5000, false))
+			if (mut.WaitOne())
 			{
 				// autoCommit = true to be sure that the command is executed
 				try
@@ -474,7 +473,7 @@ namespace Renterel.DataLayer
 			DbTransaction transaction = null;
 			System.Threading.Mutex mut = new System.Threading.Mutex(false,MutexKey);
 
-			if (mut.WaitOne(5000, false))
+			if (mut.WaitOne())
 			{
 				// autoCommit = true to be sure that the command is executed
 				try
