@@ -114,7 +114,7 @@ namespace Renterel.DataLayer.SQLite
 		}
 
 		/// <summary>
-		/// True only when the query returns more than two rows, which is more than the two table
+		/// True only when the query returns two rows, one for each of the two table
 		/// names listed in the filter.
 		/// </summary>
 		public override bool TestDatabase()
@@ -127,7 +127,7 @@ namespace Renterel.DataLayer.SQLite
 				if(ds.Tables.Count > 0)
 				{
 					// Check for number of rows
-					if(ds.Tables[0].Rows.Count > 2)
+					if(ds.Tables[0].Rows.Count >= 2)
 					{
 						ret = true;
 					}
