@@ -19,11 +19,12 @@ namespace Renterel.DataLayer.Tables.SQL
         /// <returns>Those records as a DebCredCollection</returns>
         public override DebCredCollection SelectForPopup(int type)
         {
-            // The type argument is not used in the query, so debtors and creditors are returned
-            // together, ordered by code.
+            // Only records of the requested type are returned, ordered by code.
             DebCredCollection result = new DebCredCollection();
 
-            System.Data.DataSet ds = Database.ExecuteSql("SELECT code,zoekcode,naam FROM DebCred WHERE deleted=0 ORDER BY code");
+            System.Collections.Generic.List<System.Data.Common.DbParameter> prms = new System.Collections.Generic.List<System.Data.Common.DbParameter>();
+            prms.Add(Database.CreateParameter("@type", type));
+            System.Data.DataSet ds = Database.ExecuteSql("SELECT code,zoekcode,naam FROM DebCred WHERE deleted=0 AND [type]=@type ORDER BY code", prms, null);
 
             if (ds != null)
             {
@@ -94,26 +95,26 @@ namespace Renterel.DataLayer.Tables.SQL
             {
                 case ClauseEntity.AdresVestigingPlaats:
                     {
-                        // An inner join leaves out rows that have no matching location address.
-                        batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                        // A left join keeps rows that have no matching location address.
+                        batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[plaats]" + dir);
                     }
                     break;
                 case ClauseEntity.AdresVestigingPostcode:
                     {
-                        batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                        batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[postcode]" + dir);
                     } 
                     break;
                 case ClauseEntity.AdresVestigingAdres:
                     {
-                        batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                        batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[adres]" + dir);
                     } 
                     break;
                 case ClauseEntity.AdresVestigingNaam1:
                     {
-                        batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                        batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
                         batchCmd.OrderFields.Add("[vestiging].[naam]" + dir);
                     } 
                     break;
@@ -135,22 +136,22 @@ namespace Renterel.DataLayer.Tables.SQL
             switch (clause.Entity)
             {
                 case ClauseEntity.AdresVestigingPlaats:
-                    batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                    batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].plaats", clause.MatchType, clause.Value, true);
                     break;
                 case ClauseEntity.AdresVestigingPostcode:
-                    batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                    batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].postcode", clause.MatchType, clause.Value, true);
                     break;
                 case ClauseEntity.AdresVestigingAdres:
-                    batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                    batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].adres", clause.MatchType, clause.Value, true);
                     break;
                 case ClauseEntity.AdresVestigingNaam1:
-                    batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+                    batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 
                     whereclause = new WhereClause("[vestiging].naam", clause.MatchType, clause.Value, true);
                     break;
