@@ -122,11 +122,11 @@ namespace Renterel.DataLayer.Tables.SQL
             }
             else
             {
-                // Without a debtor, debcode, naam and btwnummer get empty values.
-                result.Add("debcode", "");
-                result.Add("naam", "");
+                // Without a debtor, debcode gets 0 and naam and btwnummer get empty strings.
+                result.Add("debcode", "0");
+                result.Add("naam", Database.EscapeString(""));
                 result.Add("adresid", "0");
-                result.Add("btwnummer", "");
+                result.Add("btwnummer", Database.EscapeString(""));
             }
 
             return result;
