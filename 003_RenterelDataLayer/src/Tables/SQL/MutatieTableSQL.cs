@@ -176,18 +176,19 @@ namespace Renterel.DataLayer.Tables.SQL
         }
 
         /// <summary>
-        /// Despite its name, it returns true when at least one live type-1 entry exists for the
-        /// year. A debtor of 0 means all entries with an account of type 2 on either side, and any
-        /// other value limits the count to that debtor's [rek]. The invoice number argument is not
-        /// used in the query.
+        /// Despite its name, it returns true when a live type-1 entry with this invoice number
+        /// exists for the year. A debtor of 0 means all entries with an account of type 2 on either
+        /// side, and any other value limits the count to that debtor's [rek].
         /// </summary>
         public override bool CheckFactNrUnique(Int32 Factuurnummer, Int32 boekjaar, Int64 debNrVal)
         {
             object o;
+            List<System.Data.Common.DbParameter> prms = new List<System.Data.Common.DbParameter>();
+            prms.Add(Database.CreateParameter("@boeknr", Factuurnummer));
             if (debNrVal == 0)
-                o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [type]=1 AND [deleted]=0 and (rektype=2 or tgrtype=2);");
+                o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [boeknr]=@boeknr AND [type]=1 AND [deleted]=0 and (rektype=2 or tgrtype=2);", prms, null);
             else
-                o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [type]=1 AND [rek]=" + debNrVal.ToString() + " AND [deleted]=0;");
+                o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [boeknr]=@boeknr AND [type]=1 AND [rek]=" + debNrVal.ToString() + " AND [deleted]=0;", prms, null);
             return o != null && Convert.ToInt32(o, CultureInfo.InvariantCulture) > 0;
         }
 
@@ -203,9 +204,9 @@ namespace Renterel.DataLayer.Tables.SQL
                 o = Database.ExecuteScalarSql("SELECT MAX([boeknr]) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString(CultureInfo.InvariantCulture) + " AND [type]=1 AND [deleted]=0 and (rektype=2 or tgrtype=2);");
             else
                 o = Database.ExecuteScalarSql("SELECT MAX([boeknr]) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString(CultureInfo.InvariantCulture) + " AND [type]=1 AND [rek]=" + debNrVal.ToString(CultureInfo.InvariantCulture) + " AND [deleted]=0;");
-            // MAX over no rows gives DBNull. Convert.ToInt32 turns DBNull into 0, so an empty year
+            // MAX over no rows gives DBNull. DBNull is skipped and factNr stays 0, so an empty year
             // yields 0.
-            if (o != null) factNr = Convert.ToInt32(o, CultureInfo.InvariantCulture);
+            if (o != null && o != DBNull.Value) factNr = Convert.ToInt32(o, CultureInfo.InvariantCulture);
             return factNr;
         }
 
