@@ -10,14 +10,16 @@ namespace Renterel.DataLayer.Tables.SQLite
 	public class DebCredTableSQLite : DebCredTableSQLiteBase
 	{
 		/// <summary>
-		/// The type argument does not filter the query; every non-deleted customer and supplier is
-		/// returned, with only code, search code and name filled.
+		/// Every non-deleted customer or supplier of the requested type is returned, with only
+		/// code, search code and name filled.
 		/// </summary>
 		public override DebCredCollection SelectForPopup(int type)
 		{
 			DebCredCollection coll = new DebCredCollection();
 
-			DataSet ds = Database.ExecuteSql("SELECT code,zoekcode,naam FROM DebCred WHERE deleted=0 ORDER BY code");
+			System.Collections.Generic.List<System.Data.Common.DbParameter> prms = new System.Collections.Generic.List<System.Data.Common.DbParameter>();
+			prms.Add(Database.CreateParameter("@type", type));
+			DataSet ds = Database.ExecuteSql("SELECT code,zoekcode,naam FROM DebCred WHERE deleted=0 AND [type]=@type ORDER BY code", prms, null);
 			if (ds != null)
 			{
 				if (ds.Tables.Count > 0)
@@ -74,22 +76,22 @@ namespace Renterel.DataLayer.Tables.SQLite
 			switch (item.Entity)
 			{
 				case ClauseEntity.AdresVestigingPlaats:
-					// INNER JOIN drops customers or suppliers without a matching branch address
-					// from the result. Sorting and filtering on branch fields in one query both
+					// LEFT JOIN keeps customers or suppliers without a matching branch address
+					// in the result. Sorting and filtering on branch fields in one query both
 					// add this join with the same alias.
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[plaats]" + dir);
 					break;
 				case ClauseEntity.AdresVestigingPostcode:
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[postcode]" + dir);
 					break;
 				case ClauseEntity.AdresVestigingAdres:
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[adres]" + dir);
 					break;
 				case ClauseEntity.AdresVestigingNaam1:
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					batchCmd.OrderFields.Add("[vestiging].[naam]" + dir);
 					break;
 				default:
@@ -103,18 +105,18 @@ namespace Renterel.DataLayer.Tables.SQLite
 			switch (clause.Entity)
 			{
 				case ClauseEntity.AdresVestigingPlaats:
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					// The true flag is passed for text columns; numeric columns such as debcode
 					// pass false.
 					return new WhereClause("[vestiging].plaats", clause.MatchType, clause.Value, true).ToString();
 				case ClauseEntity.AdresVestigingPostcode:
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					return new WhereClause("[vestiging].postcode", clause.MatchType, clause.Value, true).ToString();
 				case ClauseEntity.AdresVestigingAdres:
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					return new WhereClause("[vestiging].adres", clause.MatchType, clause.Value, true).ToString();
 				case ClauseEntity.AdresVestigingNaam1:
-					batchCmd.Joins.Add("INNER JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
+					batchCmd.Joins.Add("LEFT JOIN [adres] AS [vestiging] on [vestiging].[id]=[debcred].[adresvestigingid]");
 					return new WhereClause("[vestiging].naam", clause.MatchType, clause.Value, true).ToString();
 				default:
 					return base.ProcessClauseEntity(clause, batchCmd);
