@@ -99,12 +99,12 @@ namespace Renterel.DataLayer.Tables.SQLite
 			}
 			else
 			{
-				// Without a customer, debcode, naam and btwnummer get empty strings here, while a
-				// customer with a null code gets "0".
-				colVals.Add("debcode", "");
-				colVals.Add("naam", "");
+				// Without a customer, the same defaults are written as for a customer with a null
+				// code and empty fields.
+				colVals.Add("debcode", "0");
+				colVals.Add("naam", Database.EscapeString(""));
 				colVals.Add("adresid", "0");
-				colVals.Add("btwnummer", "");
+				colVals.Add("btwnummer", Database.EscapeString(""));
 			}
 			return colVals;
 		}
