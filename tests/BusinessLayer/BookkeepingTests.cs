@@ -254,6 +254,11 @@ namespace Renterel.Tests
                 Administratie a = MaakAdministratie(t);
                 CommonTypes.Entities.Factuur f1 = Factuur(a, 1M, 0M);
                 Assert.Equal(1, f1.Nummer);
+                // Saved with its number locked before it is posted, f1 holds number 1: another
+                // invoice numbered 1 is given 2, also while the year has no posted invoice.
+                f1.NummerLocked = true;
+                Assert.True(a.Facturen.Insert(f1).Success);
+                Assert.Equal(2, a.Facturen.CheckFactuurNr(Factuur(a, 1M, 0M), Renterel.BusinessLayer.RenterelObjects.Factuur.FactuurNummerMode.NummerJaar, false));
                 a.Facturen.FactuurDoorboeken(f1, Jaar);
                 Assert.Equal(2, a.Facturen.GetFactuurVolgNr(Jaar));
 

@@ -458,15 +458,17 @@ namespace Renterel.DataLayer.Tables.SQLite
         public override bool CheckFactNrUnique(int Factuurnummer, int boekjaar, long debNrVal)
         {
             object o;
+            List<System.Data.Common.DbParameter> prms = new List<System.Data.Common.DbParameter>();
+            prms.Add(Database.CreateParameter("@boeknr", Factuurnummer));
             if (debNrVal == 0)
 			{
-                // The Factuurnummer argument is not part of either query, so the result depends
-                // only on year and account.
-                o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [type]=1 AND [deleted]=0 and (rektype=2 or tgrtype=2);");
+                // The Factuurnummer argument is matched against boeknr in both queries, together
+                // with year and account.
+                o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [boeknr]=@boeknr AND [type]=1 AND [deleted]=0 and (rektype=2 or tgrtype=2);", prms, null);
 			}
 			else
 			{
-				o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [type]=1 AND [rek]=" + debNrVal.ToString() + " AND [deleted]=0;");
+				o = Database.ExecuteScalarSql("SELECT COUNT(*) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [boeknr]=@boeknr AND [type]=1 AND [rek]=" + debNrVal.ToString() + " AND [deleted]=0;", prms, null);
 			}			
             if (o != null && System.Convert.ToInt32(o, System.Globalization.CultureInfo.InvariantCulture) > 0)
             {
@@ -492,8 +494,8 @@ namespace Renterel.DataLayer.Tables.SQLite
 				o = Database.ExecuteScalarSql("SELECT MAX([boeknr]) FROM [mutatie] WHERE [boekjaar]=" + boekjaar.ToString() + " AND [type]=1 AND [rek]=" + debNrVal.ToString() + " AND [deleted]=0;");
 			}		
 			// MAX over no rows returns NULL; if the call passes that back as DBNull rather than
-			// null, Convert.ToInt32 of DBNull yields 0.
-			if (o != null)
+			// null, it is skipped as well and 0 is returned.
+			if (o != null && o != System.DBNull.Value)
             {
                 nr = System.Convert.ToInt32(o, System.Globalization.CultureInfo.InvariantCulture);
             }
