@@ -68,6 +68,7 @@ namespace CommonTypes.Entities
         public static int BFD_Nummer(BaseEntity item, object value)
         {
             if (item == null) return -1;
+            if (((Artikel)item).Nummer == null) return -1;
             // Compares ordinally in the current culture; value.ToString() is not uppercased, so
             // callers must pass an upper-case number.
             return ((Artikel)item).Nummer.CompareTo(value.ToString());
