@@ -27,7 +27,7 @@ namespace CommonTypes.Entities
     public void Add(B36Collection items)
     {
       foreach (B36 b in items)
-        List.Add(b);
+        Add(b);
     }
 
     public void Clear()
