@@ -9,8 +9,8 @@ namespace CommonTypes.Entities
         public AdministratieInfo AI;
         public override string ToString()
         {
-            // Falls back to the year when there is no description; a null Description throws.
-            if (Description.Length > 0)
+            // Falls back to the year when there is no description; a null Description counts as none.
+            if (!string.IsNullOrEmpty(Description))
             {
                 return Description;
             }
