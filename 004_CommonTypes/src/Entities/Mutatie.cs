@@ -801,7 +801,7 @@ namespace CommonTypes.Entities
         {
             get
             {
-                if (Bedrag < 0)
+                if (Bedrag == null || Bedrag < 0)
                 {
                     return null;
                 }
@@ -813,7 +813,7 @@ namespace CommonTypes.Entities
         {
             get
             {
-                if (Bedrag.Value >= 0)
+                if (Bedrag == null || Bedrag.Value >= 0)
                 {
                     return null;
                 }
