@@ -339,6 +339,9 @@ namespace Renterel.Tests
                 Assert.Equal(2, rc.Count);
                 Assert.Equal(-300M, rc.FindCode("4").Saldo.Value);
                 Assert.Equal(300M, rc.FindCode("5").Saldo.Value);
+                // Report 28 lists the turnover per debtor: the invoice's 200 revenue stands on the credit side one level down too.
+                RapportCollection perDebiteur = a.Rapport.GenerateRapport(new B36("28"), new B36("28"), "<filters><boekjaar>2020</boekjaar></filters>", null, a.AdminValuta);
+                Assert.Equal(200M, ((Rapport)perDebiteur.FindCode("28").Children[0]).Saldo.Value);
             }
         }
     }

@@ -391,15 +391,15 @@ namespace CommonTypes.Entities
                     Rekeningkaart r = e as Rekeningkaart;
                     r.RecalculateSaldo();
 
-                    // A child whose Saldo is above zero adds to Debet. A zero or negative Saldo is
-                    // subtracted from Credit, so a child Saldo of -30 raises Credit by 30.
+                    // A child whose Saldo is above zero adds to Credit. A zero or negative Saldo is
+                    // subtracted from Debet, so a child Saldo of -30 raises Debet by 30.
                     if (r.Saldo > 0)
                     {
-                        Debet += r.Saldo;
+                        Credit += r.Saldo;
                     }
                     else
                     {
-                        Credit -= r.Saldo;
+                        Debet -= r.Saldo;
                     }
                 }
 
@@ -410,11 +410,11 @@ namespace CommonTypes.Entities
 
                     if (r.Saldo > 0)
                     {
-                        Debet += r.Saldo;
+                        Credit += r.Saldo;
                     }
                     else
                     {
-                        Credit -= r.Saldo;
+                        Debet -= r.Saldo;
                     }
                 }
             }
