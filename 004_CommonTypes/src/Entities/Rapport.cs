@@ -228,7 +228,8 @@ namespace CommonTypes.Entities
         StringCollection c = new UniqueStringCollection();
         foreach (var i in this)
         {
-          c.Add(i.Code.ToString());
+          if (i.Code != null)
+            c.Add(i.Code.ToString());
         }
         return c;
       }
@@ -238,7 +239,7 @@ namespace CommonTypes.Entities
     {
       foreach (var i in this)
       {
-        if (i.Code.ToString() == code)
+        if (i.Code != null && i.Code.ToString() == code)
         {
           return i;
         }
