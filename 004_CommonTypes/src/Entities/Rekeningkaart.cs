@@ -40,9 +40,7 @@ namespace CommonTypes.Entities
 		public Rekeningkaart(Int32 id) : base(id) { }
 
 		/// <summary>
-		/// Hash mixes the same fields Equals compares plus Extra.OuterXml; two cards equal by
-		/// Equals but with different Extra would hash apart, so Extra must stay in step if Equals
-		/// changes.
+		/// Hash mixes the same fields Equals compares, so cards equal by Equals hash alike.
 		/// </summary>
 		public override Int32 GetHashCode()
 		{
@@ -71,7 +69,6 @@ namespace CommonTypes.Entities
 			}
 			h ^= SubType.GetHashCode();
 			h ^= Type.GetHashCode();
-			h ^= Extra.OuterXml.GetHashCode();
 			return h;
 		}
 		/// <summary>
@@ -296,10 +293,9 @@ namespace CommonTypes.Entities
 					case "totaal":
 						return Totaal;
 					case "totaaldebet":
+						return Debet;
 					case "totaalcredit":
-						// Both totaldebet and totaalcredit give the larger of the two totals, e.g.
-						// debet 100 and credit 40 give 100 for both.
-						return new Money(Math.Max(Debet.Value, Credit.Value), Debet.Code);
+						return Credit;
 					case "rapporten":
                         StringCollection sc1 = new StringCollection();
 						foreach (B36 rp in Rapporten)
