@@ -22,9 +22,8 @@ namespace CommonTypes.Entities
 
 		public override int GetHashCode()
 		{
-			// The hash is case-sensitive while Equals ignores case, so names differing only in
-			// case can hash differently.
-			return Naam.GetHashCode();
+			// The hash ignores case, matching Equals.
+			return StringComparer.OrdinalIgnoreCase.GetHashCode(Naam);
 		}
 
         public override string ToString()
