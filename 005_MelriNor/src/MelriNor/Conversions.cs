@@ -461,12 +461,17 @@ public sealed class Conversions
 		if( isoParts.Length > 1 )
 			isoTimePart = isoParts[1];
 
-		// Fraction digits are read as a whole number of milliseconds, so ".5" means 5 ms; more
-		// than three digits go out of range.
+		// A trailing time zone suffix or offset is dropped and the clock time is kept as given.
+		int isoZone = isoTimePart.IndexOfAny( new char[] { 'Z', '+', '-' } );
+		if( isoZone >= 0 )
+			isoTimePart = isoTimePart.Substring( 0, isoZone );
+
+		// Fraction digits are scaled to milliseconds, so ".5" means 500 ms; digits after the
+		// third are dropped.
 		string[] isoTimeMSec = isoTimePart.Split('.');
 		string isoMSec = "0";
 		if( isoTimeMSec.Length > 1 )
-			isoMSec = isoTimeMSec[1];
+			isoMSec = isoTimeMSec[1].PadRight( 3, '0' ).Substring( 0, 3 );
 
 		string[] isoTime = isoTimeMSec[0].Split(':');
 		string isoHour = "0";
