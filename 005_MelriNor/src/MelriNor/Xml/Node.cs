@@ -109,7 +109,9 @@ namespace MelriNor.Xml
 			{ 
 				if (node.ParentNode != null)
 				{
-					return new Node(node.ParentNode); 
+					Node parent = new Node(node.ParentNode);
+					parent.NsMgr = this.NsMgr;
+					return parent; 
 				}
 				return null;
 			}
@@ -657,9 +659,9 @@ namespace MelriNor.Xml
 		public decimal GetDecimal(string xpath, bool searchParent, decimal defaultValue)
 		{
 			// Parsing uses the invariant culture, so the decimal point is always "." no matter the
-			// thread culture. The default, however, is turned into text with the current culture;
+			// thread culture. The default is turned into text with the invariant culture as well;
 			// if that text fails to parse, the default is still returned, by the fallback below.
-			string Num = GetText(xpath,searchParent,defaultValue.ToString() );
+			string Num = GetText(xpath,searchParent,defaultValue.ToString(CultureInfo.InvariantCulture) );
 
 			// An empty string would fail TryParse anyway; this only returns the default earlier.
 			if (Num.Length == 0) 
@@ -1647,9 +1649,9 @@ namespace MelriNor.Xml
 
 
 			float Res;
-			// AllowDecimalPoint rejects signs and exponents, so "-1.5" or "1e3" return the
-			// default.
-			if (float.TryParse(Result, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out Res))
+			// The Float style accepts surrounding whitespace, a leading sign, a decimal point and
+			// exponents, but not thousands separators.
+			if (float.TryParse(Result, NumberStyles.Float, CultureInfo.InvariantCulture, out Res))
 				return Res;
 
 			return defaultValue;
