@@ -293,6 +293,13 @@ namespace Renterel.Tests
 			public void Uitvoer(PrinterSelection output) { if(output == PrinterSelection.Csv) cmdCsv_Click(this, EventArgs.Empty); else cmdPdf_Click(this, EventArgs.Empty); }
 		}
 
+		/// <summary>The report inquiry with its search and the reports its output buttons print.</summary>
+		class RapportScherm : Renterel.Forms.Rapport.frmOpvragenRapporten
+		{
+			public void Zoek() { Search(); }
+			public Rapport[] Gemaakt { get { return ((IEnumerable<Rapport>)Rapporten).ToArray(); } }
+		}
+
 		[Fact]
 		public void LedgerInquiryToCsvAndPdfHoldsTheEntries()
 		{
@@ -324,6 +331,13 @@ namespace Renterel.Tests
 				string[] csv = Directory.GetFiles(ui.Folder, "*.csv").SelectMany(System.IO.File.ReadAllLines).ToArray();
 				Assert.Contains("2020-01-15;0;Kasverkoop;121,00", csv);
 				Assert.Contains("Kasverkoop", string.Join(" ", PdfText(Directory.GetFiles(ui.Folder, "*.pdf").Single())));
+
+				// The report inquiry prints the reports of its last search, not those of an earlier one.
+				RapportScherm rapporten = ui.Invoke(() => { RapportScherm r = new RapportScherm(); r.Init(); r.Show(); r.Zoek(); return r; });
+				Rapport[] eerste = rapporten.Gemaakt;
+				ui.Invoke(() => rapporten.Zoek());
+				Assert.NotEmpty(eerste);
+				Assert.Empty(rapporten.Gemaakt.Intersect(eerste));
 			});
 		}
 	}

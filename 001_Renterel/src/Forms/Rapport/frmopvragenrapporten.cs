@@ -51,8 +51,7 @@ namespace Renterel.Forms.Rapport {
 					defOrders.Add(se.OrderBy);
 				}
 			}
-			if (Rapporten == null)
-				Rapporten = new RapportCollection();
+			Rapporten = new RapportCollection();
 			RapportCollection rl = App.Current.Administratie.Rapport.GenerateRapport(min, max, mutatieFilter, defOrders, outputValuta);
 			foreach (CommonTypes.Entities.Rapport r in rl) {
 
@@ -61,8 +60,8 @@ namespace Renterel.Forms.Rapport {
 				// it was built in.
 				r.Valuta = App.Current.Administratie.Valuta.Valutas.FindCode3(outputValuta);
 				AddRapport(root, r, 0);
-				// Rapporten keeps reports across runs; a code already present is not added again,
-				// so the first report with that code is the one printed or exported.
+				// Rapporten holds this run's reports only; a code already present is not added
+				// again, so the first report with that code is the one printed or exported.
 				if (!Rapporten.Codes.Contains(r.Code.ToString()))
 					Rapporten.Add(r);
 			}
