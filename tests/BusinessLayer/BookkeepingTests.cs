@@ -205,6 +205,26 @@ namespace Renterel.Tests
                 Assert.Equal(-63M, Saldo(sc, "1600"));
                 AssertBalanced(sc);
                 Assert.Equal(7M, a.Artikelen.Select("A1").Voorraad.Value);
+
+                // A re-post that fails its check leaves the posting and the stock as they were.
+                f = a.Facturen.Select(f.ID);
+                f.Regels[0].OmzetKaartNr = new B36("9999");
+                Assert.Equal(FactuurCheckResult.RegelKaarten, a.Facturen.FactuurDoorboeken(f, Jaar));
+                Assert.Equal(363M, Saldo(a.Saldilijst.GetSaldilijst(Jaar), "10001"));
+                Assert.Equal(7M, a.Artikelen.Select("A1").Voorraad.Value);
+
+                // A debtor whose card is no debtor account is posted on defaultdeb, and a re-post
+                // replaces the entries there.
+                a.Settings.SetSetting("defaultdeb", "1300");
+                CommonTypes.Entities.Rekeningkaart kaart = a.Rekeningschema.Select(new B36("10001"));
+                kaart.Type = RekeningkaartType.KBG;
+                Assert.True(a.Rekeningschema.Update(kaart).Success);
+                f = Factuur(a, 1M, 0M);
+                a.Facturen.FactuurDoorboeken(f, Jaar);
+                f = a.Facturen.Select(f.ID);
+                f.Regels[0].Aantal = (Decimal)2M;
+                Assert.Equal(FactuurCheckResult.OK, a.Facturen.FactuurDoorboeken(f, Jaar));
+                Assert.Equal(242M, Saldo(a.Saldilijst.GetSaldilijst(Jaar), "1300"));
             }
         }
 

@@ -576,6 +576,14 @@ namespace Renterel.BusinessLayer.RenterelObjects
                 {
                     curRek = defaultRek;
                 }
+                else
+                {
+                    CommonTypes.Entities.Rekeningkaart k = this.Administratie.Rekeningschema.Select(curRek);
+                    if (k != null && !k.IsDebiteurCrediteur)
+                    {
+                        curRek = defaultRek;
+                    }
+                }
             }
             else if (type == (int)FactuurType.Contantbon)
             {
@@ -608,12 +616,18 @@ namespace Renterel.BusinessLayer.RenterelObjects
         protected FactuurCheckResult ItemDoorboeken(CommonTypes.Entities.Factuur f, int boekjaar, int type, bool maakMutaties)
         {
             // Re-posting an item that is already posted only happens with the master setting
-            // "bewerkdoorgeboekt". The old posting is undone first: stock from the stored lines is
-            // reversed, and when ledger entries are made the old entries are deleted.
+            // "bewerkdoorgeboekt". It is checked first; the old posting is then undone: stock from
+            // the stored lines is reversed, and when ledger entries are made the old entries are
+            // deleted.
             bool bewerkDoorgeboekt = Conversions.StringToBool(Administratie.BusinessLayer.Master.Settings.GetSetting("bewerkdoorgeboekt"));
             bool keepNumber = true;
             if (bewerkDoorgeboekt && f.Doorgeboekt == 1)
             {
+                FactuurCheckResult vooraf = this.CheckFactuur(f);
+                if (vooraf != FactuurCheckResult.OK)
+                {
+                    return vooraf;
+                }
                 CommonTypes.Entities.Factuur oudFactuur = Administratie.Facturen._Select(f.ID);
                 f.Doorgeboekt = 0;
                 // keepNumber false means a re-posted item keeps the number it already has; only a
