@@ -423,10 +423,11 @@ namespace Renterel.BusinessLayer.IO.Webshop
             }
 
             bool f =  this.CreateShopData(result.SelectSingleNode("result/customers"), mapping);
-            // The sync time is stored only when the run was not cancelled, so a cancelled download
-            // is fetched again from the old point next time. It records the moment after
-            // processing, not the moment of the query; the one-hour margin covers that gap.
-            if(!Administratie.BusinessLayer.GetProgressFeedbackCancelRequest())
+            // The sync time is stored only when the download succeeded and was not cancelled, so a
+            // failed or cancelled download is fetched again from the old point next time. It records
+            // the moment after processing, not the moment of the query; the one-hour margin covers
+            // that gap.
+            if(f && !Administratie.BusinessLayer.GetProgressFeedbackCancelRequest())
                 Administratie.Settings.SetSetting("lastsynctimedeb", Conversions.ToXmlDate(System.DateTime.Now));
             return f;
         }
