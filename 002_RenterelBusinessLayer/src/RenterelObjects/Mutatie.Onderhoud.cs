@@ -354,6 +354,8 @@ namespace Renterel.BusinessLayer.RenterelObjects
 		public void RebuildMutatieHierarchy(int boekjaar)
 		{
 			this.Administratie.BusinessLayer.SetProgressFeedbackAction(99999, "Mutatie hierarchie herstellen voor boekjaar " + boekjaar.ToString());
+			// A cancel that is already pending leaves this year's links as they are.
+			if (this.Administratie.BusinessLayer.GetProgressFeedbackCancelRequest()) return;
 			// All parent links of the year are cleared first, so splits that find no parent end up
 			// unlinked rather than keeping a stale link.
 			DLTable.ResetParentId(boekjaar);
