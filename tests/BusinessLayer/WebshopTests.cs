@@ -31,7 +31,9 @@ namespace Renterel.Tests
             File.WriteAllText(Path.Combine(shop, "orders", "order1.xml"), "<row><iid>5001</iid><ccustboid>W1001</ccustboid><dorder>2020-02-05T09:30:00</dorder>"
                 + "<ccurcode>EUR</ccurcode><orderlines><orderline><cartboid>A1</cartboid><cdescshort>Meelzak</cdescshort><nquantity>2</nquantity>"
                 + "<nprice>121.00</nprice><nvatrate>21</nvatrate><npriceqty>1</npriceqty><ndiscount>0</ndiscount></orderline></orderlines></row>");
-            File.WriteAllText(Path.Combine(shop, "orders", "order2.xml"), "<row><iid>5002</iid><ccustboid>W1001</ccustboid><dorder>2020-02-06T09:30:00</dorder><ccurcode>EUR</ccurcode></row>");
+            File.WriteAllText(Path.Combine(shop, "orders", "order2.xml"), "<row><iid>5002</iid><ccustboid>W1001</ccustboid><dorder>2020-02-06T09:30:00</dorder><ccurcode>EUR</ccurcode>"
+                + "<orderlines><orderline><cartboid>A1</cartboid><cdescshort>Meelzak</cdescshort><nquantity>1</nquantity><nprice>121.00</nprice><nvatrate>21</nvatrate>"
+                + "<npriceqty>1</npriceqty><ndiscount>12.10</ndiscount></orderline></orderlines></row>");
             Administratie a = t.Administratie;
             a.Settings.SetSetting("webshop.server", shop);
             a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(2020));
@@ -91,6 +93,9 @@ namespace Renterel.Tests
                 Assert.Equal(deb.Code.ToString(), order.Debiteur.Code.ToString());
                 Assert.Equal(5001, order.ExtNummer);
                 Assert.Equal(new[] { "Weborder nummer: 5001|0.00", "Meelzak|50.00" }, order.Regels.Cast<CommonTypes.Entities.FactuurRegel>().Select(r => r.Omschrijving + "|" + r.Prijs).ToArray());
+                // A line of 121.00 with a discount of 12.10: 10 percent off 100.00, so 90.00 and the BTW of 108.90.
+                CommonTypes.Entities.FactuurRegel korting = (CommonTypes.Entities.FactuurRegel)a.Facturen.Select(besteld[1].ID).Regels[1];
+                Assert.Equal("100.00|10|18.90|108.90", korting.Prijs + "|" + korting.KortingPercentage.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "|" + korting.BTWTotaal + "|" + korting.RegelTotaal);
 
                 // The next sync posts the decisions to the shop: the customer's new debtor number.
                 a.Webshop.Synchroniseer(true, true, true, true);

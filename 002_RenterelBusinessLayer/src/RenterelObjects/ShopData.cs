@@ -314,20 +314,23 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				regel.PrijsIncBTW = false;
 
-				// The unit price is the discounted amount excluding VAT, times PrijsPer, divided
-				// by the quantity. With 90.00, PrijsPer 1 and quantity 3 it gives 30.00.
-				regel.Prijs = new Money((decimal)((CommonTypes.Entities.Decimal)prijsExclKort.Value * regel.PrijsPer / regel.Aantal)).Round();
+				// The unit price is the amount excluding VAT before the discount, times PrijsPer,
+				// divided by the quantity. With 100.00, PrijsPer 1 and quantity 2 it gives 50.00; the
+				// discount percentage below takes the discount off.
+				regel.Prijs = new Money((decimal)((CommonTypes.Entities.Decimal)prijsExclInclKort.Value * regel.PrijsPer / regel.Aantal)).Round();
 
 				regel.Type = (int)FactuurRegelType.Artikel;
 
-				// This guard avoids dividing by zero when the discount equals the whole price. The
-				// percentage is then left unset.
-				if (prijsInclKort != (CommonTypes.Entities.Decimal)decimal.Zero)
+				// The percentage is taken of the price before the discount. This guard avoids
+				// dividing by zero when that price is zero; the percentage is then left unset.
+				if (prijsIncl != (CommonTypes.Entities.Decimal)decimal.Zero)
 				{
-					regel.KortingPercentage = (CommonTypes.Entities.Decimal)(regel.KortingBedrag * (CommonTypes.Entities.Decimal)100m / prijsInclKort);
+					regel.KortingPercentage = (CommonTypes.Entities.Decimal)(regel.KortingBedrag * (CommonTypes.Entities.Decimal)100m / prijsIncl);
 				}
+				// A fixed amount would win over the percentage and be taken off each unit again.
+				regel.KortingBedrag = null;
 
-				regel.BTWTotaal = new Money((decimal)(prijsIncl - prijsExclInclKort));
+				regel.BTWTotaal = new Money((decimal)(prijsInclKort - prijsExclKort));
 
 				Order.Regels.Add(regel);
 			}
