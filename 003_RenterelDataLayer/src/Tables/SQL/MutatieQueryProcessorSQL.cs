@@ -93,7 +93,7 @@ namespace Renterel.DataLayer.Tables.SQL
         /// <summary>
         /// Turns a comma-separated value into a list of integers for an IN clause. Empty parts are
         /// skipped, and a part that is not an integer throws FormatException. For example, " 12,
-        /// ,7" becomes "12,7". A null or empty value gives an empty string.
+        /// ,7" becomes "12,7". A null or empty value gives NULL, so the IN list matches nothing.
         /// </summary>
         private static string ToCodeList(object value)
         {
@@ -105,7 +105,7 @@ namespace Renterel.DataLayer.Tables.SQL
                     continue;
                 codes.Add(Int64.Parse(item, NumberStyles.Integer, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
             }
-            return string.Join(",", codes);
+            return codes.Count > 0 ? string.Join(",", codes) : "NULL";
         }
     }
 }
