@@ -62,10 +62,12 @@ namespace CommonTypes.Data
 
     /// <summary>
     /// Rebuilds RowsAffected and TimeTaken as the sums over the children, recursing into each child
-    /// first; with no children both end at zero.
+    /// first; a result without children keeps its own.
     /// </summary>
     public void SetState()
     {
+      if (Children.Count == 0)
+        return;
       RowsAffected = 0;
       TimeTaken = new TimeSpan(0);
       foreach (TransactionResult tr in Children)
