@@ -2,6 +2,7 @@ using System;
 
 namespace CommonTypes.Entities
 {
+  [Serializable]
   public class RapportLink
   {
     public int RapportId;
