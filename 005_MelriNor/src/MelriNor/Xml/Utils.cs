@@ -86,12 +86,12 @@ namespace MelriNor.Xml {
             if (value == null) {
                 return "";
             }
-            // &amp; is decoded first, so the input "&amp;lt;" becomes "<" rather than "&lt;".
-            value = value.Replace("&amp;", "&");
+            // &amp; is decoded last, so the input "&amp;lt;" becomes "&lt;" rather than "<".
             value = value.Replace("&lt;", "<");
             value = value.Replace("&gt;", ">");
             value = value.Replace("&apos;", "'");
             value = value.Replace("&quot;", "\"");
+            value = value.Replace("&amp;", "&");
             return value;
         }
 
