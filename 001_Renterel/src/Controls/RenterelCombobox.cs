@@ -7,7 +7,7 @@ namespace Renterel.Controls
     public class RenterelCombobox : ComboBox
     {
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public List<IRenterelComboboxBaseItem> ComboItems = new List<IRenterelComboboxBaseItem>();
+        public BindingList<IRenterelComboboxBaseItem> ComboItems = new BindingList<IRenterelComboboxBaseItem>();
         
         public RenterelCombobox()
         {
