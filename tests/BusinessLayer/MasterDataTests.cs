@@ -59,6 +59,11 @@ namespace Renterel.Tests
                 Assert.NotNull(i);
                 Assert.Equal(ouder.ID, i.Parent.ID);
                 Assert.Equal("1010", ((CommonTypes.Entities.Rekeningkaart)i.Item).Code.ToString());
+                // After the link table is rebuilt, an ID sub-item match on 100 finds 1010.
+                a.Rekeningschema.RebuildRekeningkaartSubRekeningkaartTable();
+                Query q = new Query();
+                q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, ouder.ID, ClauseMatchType.SubItemMatch));
+                Assert.True(a.Rekeningschema.Select(q).IDs.Contains(kind.ID));
 
                 // frmRekeningSchema.Store refuses a parent below the card itself.
                 ouder.ParentID = kind.ID;

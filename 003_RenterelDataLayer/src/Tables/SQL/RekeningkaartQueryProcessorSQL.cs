@@ -24,7 +24,7 @@ namespace Renterel.DataLayer.Tables.SQL
                     // any of the given account IDs through Rekeningkaart_SubRekeningKaart.
                     if (clause.MatchType == ClauseMatchType.SubItemMatch)
                     {
-                        return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + ToIdList(clause.Value) + ")))";
+                        return "([rekeningschema].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + ToIdList(clause.Value) + ")))";
                     }
                     break;
             }
@@ -39,10 +39,10 @@ namespace Renterel.DataLayer.Tables.SQL
         private static string ToIdList(object value)
         {
             string text = value.ToString();
-            // A blank value is returned unchanged.
+            // A blank value gives NULL, so the IN list matches nothing.
             if (text.Trim().Length == 0)
             {
-                return text;
+                return "NULL";
             }
             string[] parts = text.Split(',');
             for (int i = 0; i < parts.Length; i++)

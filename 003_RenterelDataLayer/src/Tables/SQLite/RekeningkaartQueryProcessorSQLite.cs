@@ -11,7 +11,7 @@ namespace Renterel.DataLayer.Tables.SQLite
             {
                 case ClauseEntity.ID:
                     if (clause.MatchType == ClauseMatchType.SubItemMatch)
-                        return "([Rekeningkaart].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + clause.Value.ToString() + ")))";
+                        return "([rekeningschema].ID IN (SELECT SubRekID FROM Rekeningkaart_SubRekeningKaart WHERE RekID IN (" + clause.Value.ToString() + ")))";
                     break;
             }
             // Other match types for this entity fall through to the base processor.
