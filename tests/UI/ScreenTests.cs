@@ -101,6 +101,11 @@ namespace Renterel.Tests
 				ui.Click(f, "OK");
 				ui.WaitFor(() => !f.Visible);
 				Assert.Equal(new[] { "EUR", "USD" }, ui.App.Administratie.Valuta.Valutas.Cast<Valuta>().Select(v => v.Code3).OrderBy(c => c));
+				// A second USD is a duplicate and is not stored.
+				Valuta dubbel = ui.App.Administratie.Valuta.CreateEmptyItem();
+				dubbel.Code3 = "USD";
+				dubbel.Code1 = "U";
+				Assert.False(ui.App.Administratie.Valuta.Insert(dubbel).Success);
 
 				Form beheer = ui.Open(FormKeys.ValutaBeheer);
 				ui.Click(beheer, "Koers wijzigen");

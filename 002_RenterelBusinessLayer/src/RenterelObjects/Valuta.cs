@@ -165,10 +165,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
 			Query q = new Query();
             ClauseCollection cc = new ClauseCollection();
             cc.ClauseType = ClauseCombinationType.Or;
-            // Code3 is compared with Code1 and Code1 with Code3, and the record itself is excluded
-            // by its ID.
+            // Code3 is compared with both codes of the other records; a sign may be shared, as the
+            // dollar sign is. The record itself is excluded by its ID.
             cc.InnerClause.Add(new Clause(ClauseEntity.Code1, item.Code3.ToUpper(CultureInfo.InvariantCulture), ClauseMatchType.Equals));
-            cc.InnerClause.Add(new Clause(ClauseEntity.Code3, item.Code1.ToUpper(CultureInfo.InvariantCulture), ClauseMatchType.Equals));
+            cc.InnerClause.Add(new Clause(ClauseEntity.Code3, item.Code3.ToUpper(CultureInfo.InvariantCulture), ClauseMatchType.Equals));
             q.Clauses.InnerClauses.Add(cc);
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.Deleted, 0, ClauseMatchType.Equals));
             q.Clauses.InnerClause.Add(new Clause(ClauseEntity.ID, item.ID, ClauseMatchType.NotEqual));
