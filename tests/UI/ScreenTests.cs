@@ -140,6 +140,22 @@ namespace Renterel.Tests
 		}
 
 		[Fact]
+		public void AuditfileThatCannotBeWrittenClosesItsProgress()
+		{
+			UiFixture.Run(ui =>
+			{
+				ui.NewAdministratie("Proef");
+				ui.Invoke(() => ui.App.Administratie.Boekjaar.SetActiefBoekjaar(ui.App.Administratie.Boekjaar.CreateBoekjaar(2020)));
+				Form f = ui.Open(FormKeys.AuditExport);
+				ui.Invoke(() => UiFixture.Find<TextBox>(f).Text = Path.Combine(ui.Folder, "geen-map", "audit.xaf"));
+				ui.Click(f, "Exporteren");
+				Form fout = ui.WaitFor(() => UiFixture.Window<Renterel.Forms.UtilForms.dlgErrorMessage>());
+				Assert.Null(ui.Invoke(() => UiFixture.Window<Renterel.Forms.dlgProgress>()));
+				ui.Click(fout, "OK");
+			});
+		}
+
+		[Fact]
 		public void TemplateHelpListsBankmutatieCodes()
 		{
 			UiFixture.Run(ui =>

@@ -85,6 +85,8 @@ namespace Renterel.Forms.Management.ImportExport
 			}
 			catch (Exception ex)
 			{
+				// The exporter's progress window is still open when it stopped on an exception.
+				App.Current.CloseProgressFeedback(true);
 				App.Current.WriteErrorLog(ex);
 				App.Current.SetCursor(cur);
 				App.Current.ShowErrorMessage("De auditfile kon niet worden gemaakt.", Text, ex.Message, MessageBoxIcon.Error, this);
