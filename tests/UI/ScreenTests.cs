@@ -156,6 +156,35 @@ namespace Renterel.Tests
 		}
 
 		[Fact]
+		public void BankImportRefusesAnUnknownAccountInAnyRow()
+		{
+			UiFixture.Run(ui =>
+			{
+				ui.NewAdministratie("Proef");
+				Renterel.Forms.Telebankieren.frmImport f = ui.Invoke(() =>
+				{
+					var a = ui.App.Administratie;
+					a.Boekjaar.SetActiefBoekjaar(a.Boekjaar.CreateBoekjaar(2020));
+					TestAdmin.Kaart(a, "1100", "Bank", CommonTypes.RekeningkaartType.KBG, 0, CommonTypes.BalansVW.Balans);
+					BankSettings bs = a.BankSettings.CreateEmptyItem();
+					bs.Name = "Bank";
+					bs.FileType = "MT940ING";
+					bs.FileName = Path.Combine(ui.Folder, "bank.sta");
+					// The second row names an account that does not exist.
+					bs.Rek = new Document("<rekmapping><mapping rek=\"NL01BANK\" mut=\"1100\"/><mapping rek=\"NL02BANK\" mut=\"9999\"/></rekmapping>");
+					var s = new Renterel.Forms.Telebankieren.frmImport();
+					s.Init(bs);
+					s.Show();
+					return s;
+				});
+				ui.Click(f, "Start import");
+				Form msg = ui.WaitFor(() => UiFixture.Window<Renterel.Forms.UtilForms.dlgMessageBox>());
+				Assert.Equal(0, ui.App.Administratie.BankSettings.LoadAll().Count);
+				ui.Click(msg, "OK");
+			});
+		}
+
+		[Fact]
 		public void TemplateHelpListsBankmutatieCodes()
 		{
 			UiFixture.Run(ui =>

@@ -300,8 +300,8 @@ namespace Renterel.Forms.Telebankieren
         }
 
         /// <summary>
-        /// Each result code maps to its own message in SaveAndCheckSettings. NoMaps is returned
-        /// only when there is no mapping node at all.
+        /// Each result code maps to its own message in SaveAndCheckSettings. Every mapping node is
+        /// checked and the first fault is returned; NoMaps only when there is no mapping node at all.
         /// </summary>
         private RekMapTestResult TestRekMapping()
         {
@@ -321,10 +321,6 @@ namespace Renterel.Forms.Telebankieren
                         {
                             return RekMapTestResult.MutNotFound;
                         }
-                        else
-                        {
-                            return RekMapTestResult.OK;
-                        }
                     }
                     else
                     {
@@ -337,7 +333,7 @@ namespace Renterel.Forms.Telebankieren
                 }
             }
 
-            return RekMapTestResult.NoMaps;
+            return nl.Count > 0 ? RekMapTestResult.OK : RekMapTestResult.NoMaps;
         }
 
         /// <summary>
