@@ -62,6 +62,10 @@ namespace Renterel.Tests
                 Boek(a, "15-01-2020", "121", "D", "Kasverkoop");
                 Boek(a, "20-01-2020", "50", "C", "Retour");
                 a.Settings.SetSetting("contantdesc", "Contant");
+                CommonTypes.Entities.Factuur order = a.Facturen.CreateEmptyItem(2020, FactuurType.Order);
+                order.Debiteur = d.Clone();
+                order.Nummer = 3;
+                a.Facturen.Insert(order);
                 ExportData eds = ExportData.None;
                 foreach (ExportData e in Enum.GetValues(typeof(ExportData)))
                     eds |= e;
@@ -81,6 +85,10 @@ namespace Renterel.Tests
                 // frmBackup, restore: the file's boekjaren into another, new administratie.
                 Administratie bron = t2.BusinessLayer.OpenAdministratieForImportExport(new AdministratieInfo { Naam = "backup", Type = DatabaseType.SQLite, DBNaam = file, SpecialPath = t2.BusinessLayer.SpecialPath });
                 Assert.True(t2.BusinessLayer.Restore(bron, t2.Administratie, Jaren(bron), eds, MergeMode.Replace));
+                // Restore with AddOnly puts back the numbered order that the administratie lacks.
+                t2.Administratie.Facturen.DeleteTable();
+                Assert.True(t2.BusinessLayer.Restore(bron, t2.Administratie, Jaren(bron), eds, MergeMode.AddOnly));
+                Assert.Equal(new[] { 3 }, t2.Administratie.Facturen.SelectID(new Query()).IDs.Cast<int>().Select(id => t2.Administratie.Facturen.Select(id).Nummer).ToArray());
                 bron.Close();
                 bron.Dispose();
 

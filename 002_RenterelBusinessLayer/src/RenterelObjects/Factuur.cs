@@ -1685,10 +1685,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     break;
                 }
 
-                // Every copy starts as new with ID 0. Under MergeAlles or MergeVanaf, a numbered
-                // invoice is only taken when MergeVanaf finds one with the same number and type in
-                // the destination, and it then overwrites that record. Unnumbered invoices are
-                // always added.
+                // Every copy starts as new with ID 0. Under AddOnly or Merge, a numbered invoice
+                // that the destination lacks (same number and type) is added; one that it holds is
+                // overwritten under Merge and skipped under AddOnly. Unnumbered invoices are always
+                // added.
                 fact.ID = 0;
                 if (fact.Nummer != 0)
                 {
@@ -1702,6 +1702,10 @@ namespace Renterel.BusinessLayer.RenterelObjects
                         if ((fcol.Count > 0) && (mergeMode == MergeMode.Merge))
                         {
                             fact.ID = fcol[0].ID;
+                            fcoll.Add(fact);
+                        }
+                        else if (fcol.Count == 0)
+                        {
                             fcoll.Add(fact);
                         }
                     }
