@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using CommonTypes;
 using CommonTypes.Clauses;
 using CommonTypes.Entities;
@@ -90,6 +91,16 @@ namespace Renterel.Tests
                 Assert.Equal(1, order.Doorgeboekt);
                 Assert.True(order.Lock);
                 Assert.Equal(1, order.Regels.Count);
+
+                // Two orders combined into one invoice: heading, line and blank line of each follow on.
+                for (int i = 0; i < 2; i++)
+                {
+                    order = Document(a, t, FactuurType.Order, a.DebCred.SelectDebiteur(new B36("10001")), 1M, 100M);
+                    order.Nummer = a.Facturen.CheckOrderNr(order, FactuurNummerMode.NummerJaar, false);
+                    a.Facturen.Insert(order);
+                }
+                IntCollection ids = a.Facturen.OrdersNaarVerzamelFactuur(null, Jaar, t.BusinessLayer.GetProgramDate(), false, true);
+                Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, a.Facturen.Select(ids[0]).Regels.Cast<FactuurRegel>().Select(r => r.Rank).ToArray());
             }
         }
 

@@ -1469,6 +1469,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                     r2.ID = 0;
                     r2.Rank = rank;
                     vf.Regels.Add(r2);
+                    rank++;
                 }
 
                 //last line rule:
@@ -1483,6 +1484,7 @@ namespace Renterel.BusinessLayer.RenterelObjects
                         newl.Omschrijving = "";
                         newl.Rank = rank;
                         vf.Regels.Add(newl);
+                        rank++;
                     }
                 }
                 // Each source order is locked and marked posted so later runs do not pick it up
