@@ -201,8 +201,12 @@ namespace Renterel.BusinessLayer.RenterelObjects
 				}
 				nieuwDebiteur.AdresVerzend.Adres = d.Root.GetText("cdeladdres");
 				nieuwDebiteur.AdresVerzend.Land = d.Root.GetText("cdelcountr");
-				nieuwDebiteur.AdresVerzend.Naam1 = d.Root.GetText("cdelname");
-				nieuwDebiteur.AdresVerzend.Naam2 = d.Root.GetText("cdelname2");
+				// Delivery names, when the customer gives them, replace the names set above.
+				if (d.Root.GetText("cdelname").Trim().Length > 0 || d.Root.GetText("cdelname2").Trim().Length > 0)
+				{
+					nieuwDebiteur.AdresVerzend.Naam1 = d.Root.GetText("cdelname");
+					nieuwDebiteur.AdresVerzend.Naam2 = d.Root.GetText("cdelname2");
+				}
 				nieuwDebiteur.AdresVerzend.Plaats = d.Root.GetText("cdelcity");
 				nieuwDebiteur.AdresVerzend.Postcode = d.Root.GetText("cdelzipcod");
 				nieuwDebiteur.AdresVerzend.Staat = d.Root.GetText("cdelstate");
@@ -290,9 +294,9 @@ namespace Renterel.BusinessLayer.RenterelObjects
 
 				regel.BTWPercentage = row.GetDecimal("nvatrate");
 
-				// PrijsPer is capped at 1. Larger shop values become 1, while zero or negative
-				// values pass through unchanged.
-				regel.PrijsPer = new CommonTypes.Entities.Decimal(Math.Min(decimal.One, row.GetDecimal("npriceqty")));
+				// PrijsPer is capped at 1. Larger shop values become 1, and a missing, zero or
+				// negative value counts as 1.
+				regel.PrijsPer = new CommonTypes.Entities.Decimal(row.GetDecimal("npriceqty") > 0 ? Math.Min(decimal.One, row.GetDecimal("npriceqty")) : decimal.One);
 
 
 				CommonTypes.Entities.Decimal prijsIncl = (CommonTypes.Entities.Decimal)new Money(row.GetDecimal("nprice"), d.Root.GetText("ccurcode"));

@@ -211,8 +211,13 @@ namespace Renterel.BusinessLayer.IO.Webshop
                 // If the pre-assigned number is already a debtor or fails the ledger check, a
                 // fresh free number is fetched. Every later prospect is then renumbered
                 // consecutively from it, so the block stays contiguous. Earlier prospects keep the
-                // numbers they already received.
+                // numbers they already received; those still pending are inserted first, so the
+                // free number lies past them.
                 if (!this.NummerCheckDC(pr.NieuwNummer) || !this.NummerCheckRek(pr.NieuwNummer)) {
+                    if (verwerk.Count > 0) {
+                        Administratie.DebCred.Insert(verwerk);
+                        verwerk.Clear();
+                    }
                     pr.NieuwNummer = new B36(Administratie.DebCred.GetFreeDebNummer());
                     for (int j = i + 1; j < nieuw.Count; j++) {
                         nieuw[j].NieuwNummer = nieuw[j - 1].NieuwNummer.Next();
