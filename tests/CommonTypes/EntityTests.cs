@@ -67,5 +67,14 @@ namespace Renterel.Tests
             Assert.Same(root, child.Parent);
             Assert.Same(grandchild, child.Children[0]);
         }
+
+        [Fact]
+        public void CollectionPathReadsFirstItemUnlessNumbered()
+        {
+            DebCredCollection c = new DebCredCollection();
+            c.Add(new DebCred { Extra1 = "eerste" }, new DebCred { Extra1 = "tweede" });
+            Assert.Equal("eerste", c["extra1"]);
+            Assert.Equal("tweede", c["1.extra1"]);
+        }
     }
 }

@@ -815,13 +815,13 @@ public sealed class Conversions
 
 	public static bool IsNumeric( string s )
 	{
-		// Unanchored match: any string containing a digit counts, e.g. "a1" is true, and "-1" or
-		// "1.5" count too. This differs from IsNumeric(object), which parses.
+		// Digits only, with optional surrounding spaces: "12" is true, "a1", "-1" and "1.5" are
+		// false. This differs from IsNumeric(object), which parses.
 		return reNumeric.IsMatch( s );
 	}
 
 
 	private static readonly Regex reInt = new Regex( @"\s*\-?\d+" );
-	private static readonly Regex reNumeric = new Regex( @"\s*\d+\s*", RegexOptions.Compiled );
+	private static readonly Regex reNumeric = new Regex( @"^\s*\d+\s*$", RegexOptions.Compiled );
 }
 }
