@@ -210,6 +210,13 @@ namespace Renterel.Tests
                             Assert.True(f.Huidig.CompareTo(f.Nieuwste) < 0);
                             Assert.Equal("http://127.0.0.1:" + port + "/download/setup.exe?sn=&v=4.0.0.0", f.Url);
                         }
+                        // No entry for this version: Handmatig downloaden has no address and does nothing.
+                        System.IO.File.WriteAllText(Path.Combine(www, "versioncheck", "index.xml"), "<versions/>");
+                        using (CheckUpdate f = new CheckUpdate())
+                        {
+                            f.Zoek();
+                            typeof(Renterel.Forms.Management.frmCheckUpdate).GetMethod("handmatigDownloadenToolStripMenuItem_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+                        }
                     }
                     finally
                     {

@@ -407,7 +407,7 @@ namespace Renterel.Forms.Management
 				wc.DownloadDataAsync(new Uri(DownloadUrl));
 
 			}
-			catch (System.Net.WebException)
+			catch (Exception)
 			{
 			}
 		}
