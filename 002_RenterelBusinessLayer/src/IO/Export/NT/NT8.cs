@@ -410,12 +410,12 @@ namespace Renterel.BusinessLayer.IO.Export.NT
 
             if (r990 != null)
             {
-                el = znDoc.CreateElement("bd-ob", "ValueAddedTaxOnInput", bdob);
+                el = znDoc.CreateElement("bd-ob", "ValueAddedTaxOwed", bdob);
                 el.SetAttribute("decimals", "INF");
                 el.SetAttribute("contextRef", "Msg");
                 el.SetAttribute("unitRef", "EUR");
-                // The Abs call only ever sees a positive balance here, because non-positive
-                // balances are written as "0".
+                // The VAT owed. The Abs call only ever sees a positive balance here, because
+                // non-positive balances are written as "0".
                 if (r990.Saldo > 0)
                     el.Text = Conversions.ToXmlDecimal(Math.Abs(r990.Saldo.Value));
                 else
