@@ -872,9 +872,15 @@ namespace Renterel.BusinessLayer.Containers
 
 			// Kolla om Templaten kan laddas
 			if (!checkLoad) return result;
-			// A load that returns an empty string counts as failure. Malformed XML throws rather
-			// than returning false.
-			return (LoadTemplate(t).Length>0);
+			// A load that returns an empty string, or malformed XML, counts as failure.
+			try
+			{
+				return (LoadTemplate(t).Length>0);
+			}
+			catch (XmlException)
+			{
+				return false;
+			}
 		}
 	}
 }
