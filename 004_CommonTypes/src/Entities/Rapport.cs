@@ -501,7 +501,7 @@ namespace CommonTypes.Entities
         }
 
         /// <summary>
-        /// Clones the rapport and all nested objects (children, linked items)
+        /// Clones the rapport and its linked items. The children are the original's own objects.
         /// </summary>
         /// <returns>cloned rapport</returns>
         public Rapport CloneDeep()
@@ -514,7 +514,10 @@ namespace CommonTypes.Entities
 
             foreach (RapportLink li in LinkedItems)
             {
-                result.LinkedItems.Add(li);
+                RapportLink copy = new RapportLink(li.Type, li.Code);
+                copy.RapportId = li.RapportId;
+                copy.Rank = li.Rank;
+                result.LinkedItems.Add(copy);
             }
 
             foreach (BaseEntity be in Children)
